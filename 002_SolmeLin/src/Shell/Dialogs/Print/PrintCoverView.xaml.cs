@@ -1,0 +1,30 @@
+using System.Windows;
+using System.Windows.Controls;
+using SolmeLin.Core.Print;
+
+namespace SolmeLin.Shell.Dialogs.Print
+{
+    /// <summary>
+    /// PrintCoverView.xaml 的交互逻辑
+    /// </summary>
+    public partial class PrintCoverView : UserControl
+    {
+        /// <summary>
+        /// Core is stored, but changing it has no effect on the view.
+        /// </summary>
+        public static readonly DependencyProperty CoreProperty;
+
+        static PrintCoverView()
+        { CoreProperty = DependencyProperty.Register("Core", typeof(PrintCoverSettings), typeof(PrintCoverView), new PropertyMetadata(null, OnPropertyChanged_Core)); }
+
+        public PrintCoverView() : base()
+        { InitializeComponent(); }
+
+        public PrintCoverSettings Core
+        {
+            get { return GetValue(CoreProperty) as PrintCoverSettings; }
+            set { SetValue(CoreProperty, value); }
+        }
+        static void OnPropertyChanged_Core(DependencyObject d, DependencyPropertyChangedEventArgs e) { }
+    }
+}

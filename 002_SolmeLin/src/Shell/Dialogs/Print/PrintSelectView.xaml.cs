@@ -1,0 +1,45 @@
+using SolmeLin.Core.Print;
+using System.Windows;
+using System.Windows.Controls;
+
+namespace SolmeLin.Shell.Dialogs.Print
+{
+    /// <summary>
+    /// PrintSelectView.xaml 的交互逻辑
+    /// </summary>
+    public partial class PrintSelectView : UserControl
+    {
+        /// <summary>
+        /// Wraps a single PrintBackItemsView; Core is held here but not yet passed on.
+        /// </summary>
+        public PrintSelectView()
+        {
+            InitializeComponent();
+        }
+
+        public static readonly DependencyProperty CoreProperty = DependencyProperty.Register(
+            "Core", typeof(PrintSelectSettings), typeof(PrintSelectView),
+            new PropertyMetadata(null, OnPropertyChanged_Core));
+
+        public PrintSelectSettings Core
+        {
+            get { return (PrintSelectSettings)GetValue(CoreProperty); }
+            set { SetValue(CoreProperty, value); }
+        }
+
+        private static void OnPropertyChanged_Core(DependencyObject d, DependencyPropertyChangedEventArgs e)
+        {
+            if (d is PrintSelectView)
+            {
+                ((PrintSelectView)d).OnCoreChanged(e);
+            }
+        }
+
+        /// <summary>
+        /// Empty hook kept so subclasses can react to a new Core.
+        /// </summary>
+        protected virtual void OnCoreChanged(DependencyPropertyChangedEventArgs e)
+        {
+        }
+    }
+}

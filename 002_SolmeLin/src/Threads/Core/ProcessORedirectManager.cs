@@ -1,0 +1,52 @@
+using SolmeLin.Threads;
+using System;
+using System.Diagnostics;
+using System.Runtime.InteropServices;
+using System.Threading;
+
+namespace SolmeLin.Threads.Core
+{
+    public class ProcessORedirectManager : BaseThreadManager
+    {
+        [DllImport("kernel32.dll", CharSet = CharSet.Ansi)]
+        public static extern int WriteFile(IntPtr hFile, string lpBuffer, int nNumberOfBytesToWrite, ref int lpNumberOfBytesWrite, IntPtr lpOverlapped);
+        private ProcessIORedirectManager parent;
+        public ProcessIORedirectManager Parent
+        {
+            get
+            {
+                return parent;
+            }
+        }
+        public Process Proc
+        {
+            get
+            {
+                return parent?.Proc;
+            }
+        }
+        public IntPtr HO
+        {
+            get
+            {
+                return parent?.HO ?? IntPtr.Zero;
+            }
+        }
+        public ProcessORedirectManager(ProcessIORedirectManager _parent):base("输出重映射",false,false,ThreadPriority.Normal)
+        {
+            parent = _parent;
+        }
+        protected override void Handle()
+        {
+            // Returns immediately when there is no parent. Otherwise it spins without yielding and
+            // never returns.
+            if (parent == null)
+            {
+                return;
+            }
+            while (true)
+            {
+            }
+        }
+    }
+}
