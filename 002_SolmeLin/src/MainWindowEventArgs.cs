@@ -1,7 +1,4 @@
 using SolmeLin.Shell.Windows;
-using SolmeLin.Shell.Models;
-using SolmeLin.Shell.ViewModels;
-using SolmeLin.Shell.Shell_Class;
 namespace SolmeLin
 {
 	public class MainWindowEventArgs : IWindowEventArgs

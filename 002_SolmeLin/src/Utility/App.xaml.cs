@@ -1,0 +1,69 @@
+using System;
+using System.Globalization;
+using System.Windows;
+
+namespace SolmeLin.Utility
+{
+    /// <summary>
+    /// 程序的WPF应用；入口在SolmeLin.AppMain.StartPoint，它填好启动信息后调用new App().Run()
+    /// </summary>
+    public partial class App : Application
+    {
+        public enum WindowsVersions
+        {
+            WindowsXP,
+            WindowsVista,
+            Windows7,
+            Windows8,
+            Windows10,
+            Other
+        }
+
+        #region Start information
+        public static SolmeLinStartInfo SolmeLinStartInfo;
+        /// <summary>
+        /// 由宿主程序启动时的信息，独立运行时为null
+        /// </summary>
+        public static SamDrawStartInfo SamDrawStartInfo;
+        /// <summary>
+        /// 启动后自动打开的工程文件，为空时不打开
+        /// </summary>
+        public static string AutoOpenFileFullPath;
+        public static InteractionFacade IFParent;
+        #endregion
+
+        #region Versions
+        public static readonly object Version_App = null;
+        public static readonly object Version_Iap = null;
+        public static WindowsVersions Version_Win { get { return GetWindowsVersion(Environment.OSVersion); } }
+
+        private static WindowsVersions GetWindowsVersion(OperatingSystem os)
+        {
+            if (os.Platform != PlatformID.Win32NT) return WindowsVersions.Other;
+            System.Version v = os.Version;
+            if (v.Major == 5) return WindowsVersions.WindowsXP;
+            if (v.Major == 6 && v.Minor == 0) return WindowsVersions.WindowsVista;
+            if (v.Major == 6 && v.Minor == 1) return WindowsVersions.Windows7;
+            if (v.Major == 6) return WindowsVersions.Windows8;
+            if (v.Major >= 10) return WindowsVersions.Windows10;
+            return WindowsVersions.Other;
+        }
+        #endregion
+
+        public static bool CultureIsZH_CN()
+        {
+            return CultureInfo.CurrentUICulture.Name.Equals("zh-CN", StringComparison.OrdinalIgnoreCase);
+        }
+
+        public App()
+        {
+            InitializeComponent();
+        }
+
+        protected override void OnStartup(StartupEventArgs e)
+        {
+            base.OnStartup(e);
+            IFParent = new InteractionFacade(this);
+        }
+    }
+}
