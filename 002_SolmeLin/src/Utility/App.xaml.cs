@@ -33,8 +33,8 @@ namespace SolmeLin.Utility
         #endregion
 
         #region Versions
-        public static readonly object Version_App = null;
-        public static readonly object Version_Iap = null;
+        public static readonly Version Version_App = new Version { Ver_Main = 1, Ver_Sub = 0, Ver_Modify = 0 };
+        public static readonly Version Version_Iap = new Version { Ver_Main = 1, Ver_Sub = 0, Ver_Modify = 0 };
         public static WindowsVersions Version_Win { get { return GetWindowsVersion(Environment.OSVersion); } }
 
         private static WindowsVersions GetWindowsVersion(OperatingSystem os)
