@@ -229,9 +229,9 @@ namespace Draverio.DALVATO
             {
                 // The three _CN models, and every model other than S7_224XP, get CV235~CV255 (21
                 // entries). This includes the case where no project or device is loaded.
-                if ((App.IFParent?.Project?.PLCDevice?.Type?.Type == EnumPLCType.S7_224XP_CN)
-                    || (App.IFParent?.Project?.PLCDevice?.Type?.Type == EnumPLCType.S7_226_CN)
-                    || (App.IFParent?.Project?.PLCDevice?.Type?.Type == EnumPLCType.S7_226M_CN))
+                if ((App.IFParent?.Project?.Device?.Type?.Type == EnumPLCType.S7_224XP_CN)
+                    || (App.IFParent?.Project?.Device?.Type?.Type == EnumPLCType.S7_226_CN)
+                    || (App.IFParent?.Project?.Device?.Type?.Type == EnumPLCType.S7_226M_CN))
                 {
                     editstyle = Enum_DALVATOEditStyle.Selection;
                     textlist = new string[]
@@ -244,7 +244,7 @@ namespace Draverio.DALVATO
                 else
                 {
                     // S7_224XP offers only CV235~CV246 (12 entries).
-                    if (App.IFParent?.Project?.PLCDevice?.Type?.Type == EnumPLCType.S7_224XP)
+                    if (App.IFParent?.Project?.Device?.Type?.Type == EnumPLCType.S7_224XP)
                     {
                         editstyle = Enum_DALVATOEditStyle.Selection;
                         textlist = new string[]
@@ -286,7 +286,7 @@ namespace Draverio.DALVATO
             editstyle = Enum_DALVATOEditStyle.Selection;
             textlist = new string[] { "0", "X6", "X0", "X1" };
             // S7_224XP replaces the default four choices with its own eleven.
-            if (App.IFParent?.Project?.PLCDevice?.Type?.Type == EnumPLCType.S7_224XP)
+            if (App.IFParent?.Project?.Device?.Type?.Type == EnumPLCType.S7_224XP)
             {
                 textlist = new string[] { "0", "X20", "X21", "X25", "X26和X30", "X27和X31", "X32", "X33", "X34", "X35", "X36" };
             }
@@ -467,7 +467,7 @@ namespace Draverio.DALVATO
                     // For Y type, the range is 0..3 when a project is loaded on a model other than
                     // S7_224XP. Otherwise it is 0..9.
                     if (App.IFParent?.Project != null
-                        && App.IFParent?.Project?.PLCDevice?.Type?.Type != EnumPLCType.S7_224XP)
+                        && App.IFParent?.Project?.Device?.Type?.Type != EnumPLCType.S7_224XP)
                     {
                         value = Math.Max(value, 0);
                         value = Math.Min(value, 3);

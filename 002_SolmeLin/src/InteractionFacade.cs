@@ -1,12 +1,18 @@
+using System;
+using System.IO;
+using System.Windows;
+using SolmeLin.Core.Models;
+using SolmeLin.Device;
+using SolmeLin.Shell.Models;
 using SolmeLin.Shell.Windows;
 using SolmeLin.Utility;
 
 namespace SolmeLin
 {
     /// <summary>
-    /// 程序的交互中心，由App启动时创建
+    /// 程序的交互中心，由App启动时创建：拥有打开的工程、主窗口和各个管理器
     /// </summary>
-    public class InteractionFacade : IInteractionFacade
+    public partial class InteractionFacade : IInteractionFacade
     {
         private App app;
         public App App { get { return app; } }
@@ -14,12 +20,110 @@ namespace SolmeLin
         private MainWindow wndMain;
         public MainWindow WNDMain { get { return wndMain; } }
 
+        private ProjectModel mdProj;
+        /// <summary>打开的工程，没有时为空</summary>
+        public ProjectModel MDProj { get { return mdProj; } }
+        public IProjectModel Project { get { return mdProj; } }
+
+        private ProjectViewModel vmdProj;
+        public ProjectViewModel VMDProj { get { return vmdProj; } }
+
         public InteractionFacade(App _app)
         {
             app = _app;
             wndMain = new MainWindow(this);
             app.MainWindow = wndMain;
             wndMain.Show();
+            if (!string.IsNullOrWhiteSpace(App.AutoOpenFileFullPath))
+                LoadProject(App.AutoOpenFileFullPath, true);
         }
+
+        #region Project
+        private void SetProject(ProjectModel _project)
+        {
+            vmdProj?.Dispose();
+            mdProj?.Dispose();
+            mdProj = _project;
+            vmdProj = mdProj != null ? new ProjectViewModel(mdProj) : null;
+            wndMain.UpdateTitle();
+        }
+
+        /// <summary>
+        /// 新建工程；设备为空时使用设备管理器中所选的设备，路径不为空时立即保存
+        /// </summary>
+        public bool CreateProject(string name, string path, PLCDevice device)
+        {
+            var project = new ProjectModel(this, name, device ?? DeviceManager.GetPLCDeviceManager().SelectDevice);
+            if (!string.IsNullOrEmpty(path)) project.Save(path);
+            SetProject(project);
+            return true;
+        }
+
+        /// <summary>
+        /// 打开工程文件，失败时工程保持不变
+        /// </summary>
+        /// <param name="isnotice">失败时是否提示</param>
+        public bool LoadProject(string path, bool isnotice)
+        {
+            var project = new ProjectModel(this, Path.GetFileNameWithoutExtension(path));
+            try
+            {
+                project.Load(path);
+            }
+            catch (Exception e)
+            {
+                project.Dispose();
+                if (isnotice) MessageBox.Show(wndMain, e.Message, Path.GetFileName(path), MessageBoxButton.OK, MessageBoxImage.Error);
+                return false;
+            }
+            SetProject(project);
+            return true;
+        }
+
+        /// <summary>
+        /// 保存工程，未保存过的工程先选择文件
+        /// </summary>
+        /// <param name="isauto">是否为定时自动保存（自动保存时不提示）</param>
+        public bool SaveProject(bool isauto)
+        {
+            if (mdProj == null) return false;
+            if (string.IsNullOrEmpty(mdProj.FileName))
+                return !isauto && wndMain.ShowSaveAsDialog();
+            return SaveProjectWithoutSktoolNotice();
+        }
+
+        /// <summary>
+        /// 保存工程，不通知宿主
+        /// </summary>
+        public bool SaveProjectWithoutSktoolNotice()
+        {
+            if (mdProj == null) return false;
+            bool result = mdProj.CastSave();
+            wndMain.UpdateTitle();
+            return result;
+        }
+
+        /// <summary>
+        /// 工程另存为
+        /// </summary>
+        /// <param name="isnotice">失败时是否提示</param>
+        /// <param name="isrename">是否把工程名改为新文件名</param>
+        public bool SaveAsProject(string path, bool isnotice, bool isrename)
+        {
+            if (mdProj == null) return false;
+            try
+            {
+                if (isrename) mdProj.ProjName = Path.GetFileNameWithoutExtension(path);
+                mdProj.Save(path);
+            }
+            catch (Exception e)
+            {
+                if (isnotice) MessageBox.Show(wndMain, e.Message, Path.GetFileName(path), MessageBoxButton.OK, MessageBoxImage.Error);
+                return false;
+            }
+            wndMain.UpdateTitle();
+            return true;
+        }
+        #endregion
     }
 }

@@ -91,8 +91,8 @@ namespace SolmeLin.Device
 
         #region GetRange
         /// <summary>
-        /// X and Y offsets of 128 or more count as expansion addresses, e.g. X130 is checked
-        /// against EXRange and X100 against XRange.
+        /// X and Y offsets of 128 or more (octal X200 and up) count as expansion addresses, e.g.
+        /// X1000 is checked against EXRange and X100 against XRange.
         /// </summary>
         public IntRange GetRange(ValueModel value)
         {

@@ -1,5 +1,3 @@
-using SolmeLin.AppMain.Project;
-using SolmeLin.LadderInstViewModel;
 using SolmeLin.Shell.Windows;
 using SolmeLin.Utility;
 

@@ -116,7 +116,6 @@ namespace SolmeLin.Core.Models
             {
                 mode = value;
                 IvProp("Mode");
-                IvProp("IsVolume");
             }
         }
 

@@ -141,12 +141,69 @@ namespace SolmeLin.Core.Models
                 aos.Add(new AIOAnalogOutputParams(this, i));
         }
 
+        /// <summary>
+        /// Channels are matched by their ID attribute, and a channel missing from the element keeps
+        /// its values. Mode and tick are list positions, as in the header.
+        /// </summary>
         public void Load(XElement xe)
         {
+            if (xe == null)
+                return;
+            foreach (XElement x in xe.Elements("AI"))
+            {
+                try
+                {
+                    var ai = ais.FirstOrDefault(p => p.ID == (int)x.Attribute("ID"));
+                    if (ai == null) continue;
+                    ai.IsEnabled = (bool)x.Attribute("IsEnabled");
+                    ai.IsFixed = (bool)x.Attribute("IsFixed");
+                    ai.Digit0 = (int)x.Attribute("Digit0");
+                    ai.Digit1 = (int)x.Attribute("Digit1");
+                    ai.DOffset = (int)x.Attribute("DOffset");
+                    int mode = (int)x.Attribute("Mode"), tick = (int)x.Attribute("Tick");
+                    ai.Mode = mode >= 0 && mode < ai.Modes.Count() ? ai.Modes[mode] : null;
+                    ai.Tick = tick >= 0 && tick < ai.Ticks.Count() ? ai.Ticks[tick] : null;
+                    ai.IsModeReg = (bool)x.Attribute("IsModeReg");
+                    ai.ModeReg = (int)x.Attribute("ModeReg");
+                }
+                catch (Exception) { }
+            }
+            foreach (XElement x in xe.Elements("AO"))
+            {
+                try
+                {
+                    var ao = aos.FirstOrDefault(p => p.ID == (int)x.Attribute("ID"));
+                    if (ao == null) continue;
+                    ao.IsEnabled = (bool)x.Attribute("IsEnabled");
+                    ao.Digit0 = (int)x.Attribute("Digit0");
+                    ao.Digit1 = (int)x.Attribute("Digit1");
+                    int mode = (int)x.Attribute("Mode"), tick = (int)x.Attribute("Tick");
+                    ao.Mode = mode >= 0 && mode < ao.Modes.Count() ? ao.Modes[mode] : null;
+                    ao.Tick = tick >= 0 && tick < ao.Ticks.Count() ? ao.Ticks[tick] : null;
+                    ao.IsModeReg = (bool)x.Attribute("IsModeReg");
+                    ao.ModeReg = (int)x.Attribute("ModeReg");
+                }
+                catch (Exception) { }
+            }
         }
 
+        /// <summary>
+        /// Like the header form, all 12 inputs and 4 outputs are written, one element each.
+        /// </summary>
         public void Save(XElement xe)
         {
+            foreach (var ai in ais)
+                xe.Add(new XElement("AI",
+                    new XAttribute("ID", ai.ID), new XAttribute("IsEnabled", ai.IsEnabled), new XAttribute("IsFixed", ai.IsFixed),
+                    new XAttribute("Mode", ai.Modes.IndexOf(ai.Mode)), new XAttribute("Tick", ai.Ticks.IndexOf(ai.Tick)),
+                    new XAttribute("Digit0", ai.Digit0), new XAttribute("Digit1", ai.Digit1), new XAttribute("DOffset", ai.DOffset),
+                    new XAttribute("IsModeReg", ai.IsModeReg), new XAttribute("ModeReg", ai.ModeReg)));
+            foreach (var ao in aos)
+                xe.Add(new XElement("AO",
+                    new XAttribute("ID", ao.ID), new XAttribute("IsEnabled", ao.IsEnabled),
+                    new XAttribute("Mode", ao.Modes.IndexOf(ao.Mode)), new XAttribute("Tick", ao.Ticks.IndexOf(ao.Tick)),
+                    new XAttribute("Digit0", ao.Digit0), new XAttribute("Digit1", ao.Digit1),
+                    new XAttribute("IsModeReg", ao.IsModeReg), new XAttribute("ModeReg", ao.ModeReg)));
         }
 
         public void Load(AIOAnalogParamsHeader header)

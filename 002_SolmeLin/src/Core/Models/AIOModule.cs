@@ -1,5 +1,3 @@
-using Norrotor.Protocol;
-using SolmeLin.Core.Communication;
 
 namespace SolmeLin.Core.Models
 {

@@ -847,6 +847,7 @@ namespace SolmeLin.Core.Models
                 Timeout = commuParams.Timeout;
 
                 IsAutoCheck = commuParams.IsAutoCheck;
+                IsAutoCheckBaudrateOnly = commuParams.IsAutoCheckBaudrateOnly;
                 IsAutoClosed = commuParams.IsAutoClosed;
                 IsStopToRun = commuParams.IsStopToRun;
                 IsRunToStop = commuParams.IsRunToStop;

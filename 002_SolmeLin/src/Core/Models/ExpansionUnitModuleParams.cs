@@ -261,8 +261,10 @@ namespace SolmeLin.Core.Models
             };
             #endregion
 
-            // _parent and _parent.Parent must be non-null here. Dispose removes this subscription.
-            this.Parent.Parent.PropertyChanged += new System.ComponentModel.PropertyChangedEventHandler(this.OnParentPropertyChanged);
+            // A module without a group (a clone) has no device to follow. Dispose removes this
+            // subscription.
+            if (this.Parent?.Parent != null)
+                this.Parent.Parent.PropertyChanged += new System.ComponentModel.PropertyChangedEventHandler(this.OnParentPropertyChanged);
             foreach (var ai in this.paraAIs)
             {
                 ai.PropertyChanged += OnAIParamsPropertyChanged;
@@ -282,7 +284,8 @@ namespace SolmeLin.Core.Models
             // A new delegate instance still removes the handler, because delegates compare equal
             // by target and method. This must run before parent is cleared, since Parent reads
             // that field.
-            this.Parent.Parent.PropertyChanged -= new System.ComponentModel.PropertyChangedEventHandler(this.OnParentPropertyChanged);
+            if (this.Parent?.Parent != null)
+                this.Parent.Parent.PropertyChanged -= new System.ComponentModel.PropertyChangedEventHandler(this.OnParentPropertyChanged);
             foreach (var ai in this.paraAIs)
             {
                 ai.PropertyChanged -= OnAIParamsPropertyChanged;
@@ -1098,7 +1101,7 @@ namespace SolmeLin.Core.Models
             }
         }
 
-        private bool AO_IsModeEnabled
+        public bool AO_IsModeEnabled
         {
             get
             {
@@ -1392,32 +1395,26 @@ namespace SolmeLin.Core.Models
                     this.aiindex = 0;
                     this.aoindex = 0;
                 }
-                // XML holds only the first four AI and both AO channels. These are written
-                // straight to the fields, with no clamping and no AI_/AO_ notifications.
-                this.paraAIs[0].IsEnabled = bool.Parse(xele1.Element("IP_Channel_CB_Enabled1").Value);
-                this.paraAIs[1].IsEnabled = bool.Parse(xele1.Element("IP_Channel_CB_Enabled2").Value);
-                this.paraAIs[2].IsEnabled = bool.Parse(xele1.Element("IP_Channel_CB_Enabled3").Value);
-                this.paraAIs[3].IsEnabled = bool.Parse(xele1.Element("IP_Channel_CB_Enabled4").Value);
+                // Channels are numbered from 1 in the element names. An AI channel without
+                // elements, as in files that held only the first four, keeps its values. Values go
+                // through the channel setters, with no clamping.
+                for (int i = 0; i < this.paraAIs.Length; i++)
+                {
+                    string n = (i + 1).ToString();
+                    var ai = this.paraAIs[i];
+                    if (xele1.Element("IP_Channel_CB_Enabled" + n) == null) continue;
+                    ai.IsEnabled = bool.Parse(xele1.Element("IP_Channel_CB_Enabled" + n).Value);
+                    if (xele1.Element("IP_Fixed" + n) != null) ai.IsFixed = bool.Parse(xele1.Element("IP_Fixed" + n).Value);
+                    ai.ModeIndex = int.Parse(xele1.Element("IP_Mode_Index" + n).Value);
+                    ai.SampleNumberIndex = int.Parse(xele1.Element("IP_SampleTime_Index" + n).Value);
+                    if (xele1.Element("SampleValue" + n) != null) ai.SampleValue = int.Parse(xele1.Element("SampleValue" + n).Value);
+                    ai.DigitRangeLow = int.Parse(xele1.Element("IP_StartRange" + n).Value);
+                    ai.DigitRangeHigh = int.Parse(xele1.Element("IP_EndRange" + n).Value);
+                }
                 this.paraAOs[0].IsEnabled = bool.Parse(xele2.Element("OP_Channel_CB_Enabled1").Value);
                 this.paraAOs[1].IsEnabled = bool.Parse(xele2.Element("OP_Channel_CB_Enabled2").Value);
-                this.paraAIs[0].ModeIndex = int.Parse(xele1.Element("IP_Mode_Index1").Value);
-                this.paraAIs[1].ModeIndex = int.Parse(xele1.Element("IP_Mode_Index2").Value);
-                this.paraAIs[2].ModeIndex = int.Parse(xele1.Element("IP_Mode_Index3").Value);
-                this.paraAIs[3].ModeIndex = int.Parse(xele1.Element("IP_Mode_Index4").Value);
                 this.paraAOs[0].ModeIndex = int.Parse(xele2.Element("OP_Mode_Index1").Value);
                 this.paraAOs[1].ModeIndex = int.Parse(xele2.Element("OP_Mode_Index2").Value);
-                this.paraAIs[0].SampleNumberIndex = int.Parse(xele1.Element("IP_SampleTime_Index1").Value);
-                this.paraAIs[1].SampleNumberIndex = int.Parse(xele1.Element("IP_SampleTime_Index2").Value);
-                this.paraAIs[2].SampleNumberIndex = int.Parse(xele1.Element("IP_SampleTime_Index3").Value);
-                this.paraAIs[3].SampleNumberIndex = int.Parse(xele1.Element("IP_SampleTime_Index4").Value);
-                this.paraAIs[0].DigitRangeLow = int.Parse(xele1.Element("IP_StartRange1").Value);
-                this.paraAIs[0].DigitRangeHigh = int.Parse(xele1.Element("IP_EndRange1").Value);
-                this.paraAIs[1].DigitRangeLow = int.Parse(xele1.Element("IP_StartRange2").Value);
-                this.paraAIs[1].DigitRangeHigh = int.Parse(xele1.Element("IP_EndRange2").Value);
-                this.paraAIs[2].DigitRangeLow = int.Parse(xele1.Element("IP_StartRange3").Value);
-                this.paraAIs[2].DigitRangeHigh = int.Parse(xele1.Element("IP_EndRange3").Value);
-                this.paraAIs[3].DigitRangeLow = int.Parse(xele1.Element("IP_StartRange4").Value);
-                this.paraAIs[3].DigitRangeHigh = int.Parse(xele1.Element("IP_EndRange4").Value);
                 this.paraAOs[0].DigitRangeLow = int.Parse(xele2.Element("OP_StartRange1").Value);
                 this.paraAOs[0].DigitRangeHigh = int.Parse(xele2.Element("OP_EndRange1").Value);
                 this.paraAOs[1].DigitRangeLow = int.Parse(xele2.Element("OP_StartRange2").Value);
@@ -1443,7 +1440,7 @@ namespace SolmeLin.Core.Models
             int keyLength = reader.ReadInt32();
 
             // 模拟量输入参数个数
-            int ipparams_count = 4;
+            int ipparams_count = this.paraAIs.Length;
 
             // 读取模块种类
             this.moduletype = ExpansionUnitModuleParams.Formats[reader.ReadInt32()];
@@ -1453,15 +1450,14 @@ namespace SolmeLin.Core.Models
             this.aiindex = reader.ReadInt32();
             // 9 bytes: the 4-byte type, the 1-byte enabled flag and the 4-byte AI index.
             keyLength -= 9;
-            // The binary block carries the first four AI channels. Channels from the fifth on keep
-            // their current values.
+            // The binary block carries every AI channel, as Save writes them.
             for (int i = 0; i < ipparams_count; i++)
             {
                 // 读取某通道模拟量输入模块块级启用值
                 this.ParaAIs[i].IsEnabled = reader.ReadBoolean();
             }
-            // Four 1-byte channel enable flags.
-            keyLength -= 4;
+            // One 1-byte enable flag per channel.
+            keyLength -= ipparams_count;
             for (int i = 0; i < ipparams_count; i++)
             {
                 // 读取某通道模拟量输入模块块级数字模式选项序号
@@ -1472,8 +1468,8 @@ namespace SolmeLin.Core.Models
                 // 读取某通道模拟量输入模块块级采样次数序号
                 this.ParaAIs[i].SampleNumberIndex = reader.ReadInt32();
             }
-            // 32 bytes: four Int32 mode indexes plus four Int32 sample-count indexes.
-            keyLength -= 32;
+            // One Int32 mode index plus one Int32 sample-count index per channel.
+            keyLength -= 8 * ipparams_count;
             int len;
             for (int i = 0; i < ipparams_count; i++)
             {
@@ -1496,8 +1492,8 @@ namespace SolmeLin.Core.Models
                 this.ParaAIs[i].DigitRangeHigh = reader.ReadInt32();
             }
 
-            // 32 bytes: four Int32 low ranges plus four Int32 high ranges.
-            keyLength -= 32;
+            // One Int32 low range plus one Int32 high range per channel.
+            keyLength -= 8 * ipparams_count;
             // 读取模拟量输出模块块级序号
             this.aoindex = reader.ReadInt32();
             foreach (var ao in this.paraAOs)
@@ -1599,32 +1595,18 @@ namespace SolmeLin.Core.Models
 
             XElement xele1 = new XElement("Input");
             xele1.Add(new XElement("IP_Channel_Index", this.aiindex));
-            xele1.Add(new XElement("IP_Channel_CB_Enabled1", this.paraAIs[0].IsEnabled));
-            xele1.Add(new XElement("IP_Channel_CB_Enabled2", this.paraAIs[1].IsEnabled));
-            xele1.Add(new XElement("IP_Channel_CB_Enabled3", this.paraAIs[2].IsEnabled));
-            xele1.Add(new XElement("IP_Channel_CB_Enabled4", this.paraAIs[3].IsEnabled));
-            xele1.Add(new XElement("IP_Mode_Index1", this.paraAIs[0].ModeIndex));
-            xele1.Add(new XElement("IP_Mode_Index2", this.paraAIs[1].ModeIndex));
-            xele1.Add(new XElement("IP_Mode_Index3", this.paraAIs[2].ModeIndex));
-            xele1.Add(new XElement("IP_Mode_Index4", this.paraAIs[3].ModeIndex));
-            xele1.Add(new XElement("IP_SampleTime_Index1", this.paraAIs[0].SampleNumberIndex));
-            xele1.Add(new XElement("IP_SampleTime_Index2", this.paraAIs[1].SampleNumberIndex));
-            xele1.Add(new XElement("IP_SampleTime_Index3", this.paraAIs[2].SampleNumberIndex));
-            xele1.Add(new XElement("IP_SampleTime_Index4", this.paraAIs[3].SampleNumberIndex));
-            // Load(XElement) reads no SampleValue elements. These are written as the fixed text
-            // 1000.
-            xele1.Add(new XElement("SampleValue1", "1000"));
-            xele1.Add(new XElement("SampleValue2", "1000"));
-            xele1.Add(new XElement("SampleValue3", "1000"));
-            xele1.Add(new XElement("SampleValue4", "1000"));
-            xele1.Add(new XElement("IP_StartRange1", this.paraAIs[0].DigitRangeLow));
-            xele1.Add(new XElement("IP_StartRange2", this.paraAIs[1].DigitRangeLow));
-            xele1.Add(new XElement("IP_StartRange3", this.paraAIs[2].DigitRangeLow));
-            xele1.Add(new XElement("IP_StartRange4", this.paraAIs[3].DigitRangeLow));
-            xele1.Add(new XElement("IP_EndRange1", this.paraAIs[0].DigitRangeHigh));
-            xele1.Add(new XElement("IP_EndRange2", this.paraAIs[1].DigitRangeHigh));
-            xele1.Add(new XElement("IP_EndRange3", this.paraAIs[2].DigitRangeHigh));
-            xele1.Add(new XElement("IP_EndRange4", this.paraAIs[3].DigitRangeHigh));
+            // Element names number the channels from 1. Every AI channel is written.
+            for (int i = 0; i < this.paraAIs.Length; i++)
+            {
+                var ai = this.paraAIs[i];
+                xele1.Add(new XElement("IP_Channel_CB_Enabled" + (i + 1), ai.IsEnabled));
+                xele1.Add(new XElement("IP_Fixed" + (i + 1), ai.IsFixed));
+                xele1.Add(new XElement("IP_Mode_Index" + (i + 1), ai.ModeIndex));
+                xele1.Add(new XElement("IP_SampleTime_Index" + (i + 1), ai.SampleNumberIndex));
+                xele1.Add(new XElement("SampleValue" + (i + 1), ai.SampleValue));
+                xele1.Add(new XElement("IP_StartRange" + (i + 1), ai.DigitRangeLow));
+                xele1.Add(new XElement("IP_EndRange" + (i + 1), ai.DigitRangeHigh));
+            }
 
             XElement xele2 = new XElement("Output");
             xele2.Add(new XElement("OP_Channel_Index", this.aoindex));
@@ -1654,8 +1636,9 @@ namespace SolmeLin.Core.Models
             // 扩展模块参数设置块级数据大小计算
             int keyLen = 0;
             // keyLen counts the bytes written after it. Load(BinaryReader) subtracts what it reads
-            // from this count and skips the rest.
-            keyLen += 127;
+            // from this count and skips the rest: 9 bytes before the channels, 34 after them, 21
+            // per AI channel, plus each sample value's bytes.
+            keyLen += 43 + 21 * this.paraAIs.Length;
             foreach (var ipparams in paraAIs)
             {
                 keyLen += Utility.ValueConverter.GetLength(ipparams.SampleValue.ToString());
@@ -1843,8 +1826,7 @@ namespace SolmeLin.Core.Models
                 }
                 if (this.IsInputUsed && that.IsInputUsed)
                 { // AI
-                    // Only the four AI and two AO channels that are persisted are compared.
-                    for (int i = 0; i < 4; i++)
+                    for (int i = 0; i < this.paraAIs.Length; i++)
                     {
                         var ai = this.paraAIs[i];
                         var thatai = that.paraAIs[i];

@@ -1,5 +1,4 @@
 using SolmeLin.Core.Files;
-using SolmeLin.Core.ValueModels;
 using SolmeLin.Properties;
 using System;
 using System.Collections.Generic;
@@ -178,9 +177,8 @@ namespace SolmeLin.Core.Models {
             }
         }
         public void Load(ExpansionUnitAIHeader header) {
-            // Any nonzero byte loads as enabled, so 0x02 on its own also gives IsEnabled true. Bit
-            // 1 is read separately for IsFixed.
-            isenabled = header.bIsEnabled > 0;
+            // Bit 0 is enabled and bit 1 is fixed, as Save packs them.
+            isenabled = (header.bIsEnabled & 0x01) > 0;
             isfixed = (header.bIsEnabled & 0x02) > 0;
             modeindex = header.bModeIndex;
             samplenumberindex = header.bSampleNumberIndex;
@@ -463,7 +461,7 @@ namespace SolmeLin.Core.Models {
         /// <summary>
         /// The register array is kept by reference, so later changes to it show through UsedInfos.
         /// </summary>
-        public ExpansionUnitModuleFormat(ExpansionModuleBaseType _basetype, ExpansionModuleDeviceType _devicetype, ExpansionModuleType _type, Boolean _isinputused, Boolean _isoutputused, Boolean _isfilterused, UsedRegisterInfo[] _usedinfos) {
+        public ExpansionUnitModuleFormat(ExpansionModuleBaseType _basetype, ExpansionModuleDeviceType _devicetype, ExpansionModuleType _type, Boolean _isinputused, Boolean _isoutputused, Boolean _isfilterused, params UsedRegisterInfo[] _usedinfos) {
             basetype = _basetype;
             devicetype = _devicetype;
             type = _type;

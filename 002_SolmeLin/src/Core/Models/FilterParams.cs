@@ -36,7 +36,6 @@ namespace SolmeLin.Core.Models
         /// Nine entries, matching the 0..8 range the FilterTimeIndex_Whole setter enforces.
         /// </summary>
         readonly static string[] FILTERTIMES = { "0.2", "0.4", "0.8", "1.6", "3.2", "6.4", "12.8", "25.6", "51.2" };
-        readonly static string[] INPUTFILTERS = { "0.2", "0.4", "0.8", "1.6", "3.2", "6.4", "12.8", "25.6", "51.2" };
         public event PropertyChangedEventHandler PropertyChanged = delegate { };
         Byte filterModeIndex;
         UInt16 filterTimeIndex_Whole;
@@ -205,8 +204,16 @@ namespace SolmeLin.Core.Models
         }
 
         #region 保存参数
+        /// <summary>
+        /// The slot arrays are written as space-separated indexes.
+        /// </summary>
         public void Save(XElement xele)
         {
+            xele.Add(new XElement("FilterModeIndex", filterModeIndex));
+            xele.Add(new XElement("FilterTimeIndex_Whole", filterTimeIndex_Whole));
+            xele.Add(new XElement("HardWare_Enable", hardWare_Enable));
+            xele.Add(new XElement("FilterTimeIndics", string.Join(" ", filterTimeIndics)));
+            xele.Add(new XElement("DivideFactorIndics", string.Join(" ", divideFactorIndics)));
         }
         /// <summary>
         /// The length prefix counts the bytes that follow it: 1 + 2 + 1 for the scalars, 4 + 4 for
@@ -247,8 +254,28 @@ namespace SolmeLin.Core.Models
         }
         #endregion
         #region 加载参数
+        /// <summary>
+        /// Values go to the fields without events. A missing or unreadable element keeps its
+        /// value, and slots beyond the saved list keep theirs.
+        /// </summary>
         public void Load(XElement xele)
         {
+            if (xele == null) return;
+            try { filterModeIndex = Byte.Parse(xele.Element("FilterModeIndex").Value); } catch (Exception) { }
+            try { filterTimeIndex_Whole = UInt16.Parse(xele.Element("FilterTimeIndex_Whole").Value); } catch (Exception) { }
+            try { hardWare_Enable = Boolean.Parse(xele.Element("HardWare_Enable").Value); } catch (Exception) { }
+            try
+            {
+                var values = xele.Element("FilterTimeIndics").Value.Split(new[] { ' ' }, StringSplitOptions.RemoveEmptyEntries).Select(UInt16.Parse).ToArray();
+                Array.Copy(values, filterTimeIndics, Math.Min(values.Length, filterTimeIndics.Length));
+            }
+            catch (Exception) { }
+            try
+            {
+                var values = xele.Element("DivideFactorIndics").Value.Split(new[] { ' ' }, StringSplitOptions.RemoveEmptyEntries).Select(UInt16.Parse).ToArray();
+                Array.Copy(values, divideFactorIndics, Math.Min(values.Length, divideFactorIndics.Length));
+            }
+            catch (Exception) { }
         }
         public void Load(BinaryReader reader)
         {
@@ -340,10 +367,10 @@ namespace SolmeLin.Core.Models
                 pairs.Add(new CompareParamsPair(Resources.Filter_Mode, FILTERMODES[filterModeIndex], FILTERMODES[that.filterModeIndex]));
             if (hardWare_Enable != that.hardWare_Enable)
                 pairs.Add(new CompareParamsPair(Resources.Enable_Hardware_Filter, hardWare_Enable.ToString(), that.hardWare_Enable.ToString()));
-            if (filterModeIndex == 1 && that.filterModeIndex == 1 && FilterTimeIndex != that.FilterTimeIndex)
-                pairs.Add(new CompareParamsPair(Resources.Filter_Time, FILTERTIMES[filterModeIndex], FILTERTIMES[that.filterModeIndex]));
+            if (filterModeIndex == 1 && that.filterModeIndex == 1 && filterTimeIndex_Whole != that.filterTimeIndex_Whole)
+                pairs.Add(new CompareParamsPair(Resources.Filter_Time, FILTERTIMES[filterTimeIndex_Whole], FILTERTIMES[that.filterTimeIndex_Whole]));
             if (filterModeIndex == 2 && that.filterModeIndex == 2 && inputFilterIndex != that.inputFilterIndex)
-                pairs.Add(new CompareParamsPair(Resources.Input_Select, INPUTFILTERS[inputFilterIndex], INPUTFILTERS[inputFilterIndex]));
+                pairs.Add(new CompareParamsPair(Resources.Input_Select, "X" + Convert.ToString(inputFilterIndex, 8), "X" + Convert.ToString(that.inputFilterIndex, 8)));
         }
     }
 }

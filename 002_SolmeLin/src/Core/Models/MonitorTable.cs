@@ -12,6 +12,7 @@ using SolmeLin.Core.Models;
 using SolmeLin.Utility;
 using SolmeLin.Core.Files;
 using SolmeLin.Shell.Windows;
+using SolmeLin.Shell.Models;
 
 namespace SolmeLin.Core.Models
 {
@@ -28,9 +29,9 @@ namespace SolmeLin.Core.Models
 
         private List<MonitorElement> children;
 
-        private MonitorWindow view;
+        private IViewModel view; // 视图类型不出现在字段上，无WPF时也能加载本类
 
-        private ProjectTreeViewItem ptvitem;
+        private object ptvitem;
 
         #endregion
 
@@ -204,7 +205,7 @@ namespace SolmeLin.Core.Models
         /// </summary>
         public MonitorWindow View
         {
-            get { return view; }
+            get { return (MonitorWindow)view; }
             set
             {
                 if (view == value)
@@ -222,7 +223,7 @@ namespace SolmeLin.Core.Models
 
         public ProjectTreeViewItem PTVItem
         {
-            get { return ptvitem; }
+            get { return (ProjectTreeViewItem)ptvitem; }
             set { ptvitem = value; }
         }
         #endregion
@@ -386,7 +387,7 @@ namespace SolmeLin.Core.Models
         {
             // Returns false when the same slot was already taken since the last VisitClear. Each
             // category keeps its own bit mask.
-            if (vmodel.Intra == ValueModel.Bases.Ai)
+            if (vmodel.Intra == ValueModel.Bases.V)
             {
                 if (((vflag >> vmodel.IntraOffset) & 1) != 0) return false;
                 // uint shifts use only the low five bits of the count, so an IntraOffset of 33
@@ -394,7 +395,7 @@ namespace SolmeLin.Core.Models
                 vflag |= 1U << vmodel.IntraOffset;
                 return true;
             }
-            if (vmodel.Intra == ValueModel.Bases.Aq)
+            if (vmodel.Intra == ValueModel.Bases.Z)
             {
                 if (((zflag >> vmodel.IntraOffset) & 1) != 0) return false;
                 zflag |= 1U << vmodel.IntraOffset;

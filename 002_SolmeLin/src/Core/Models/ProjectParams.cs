@@ -3,7 +3,6 @@ using System.ComponentModel;
 using System.IO;
 using System.Xml.Linq;
 using SolmeLin.Core.Files;
-using SolmeLin.AppMain;
 using SolmeLin.Utility;
 
 namespace SolmeLin.Core.Models
@@ -160,18 +159,65 @@ namespace SolmeLin.Core.Models
 
         public void Save(XElement xele)
         {
+            xele.Add(new XElement("WorkMode", workmode));
+            xele.Add(new XElement("IsUsed", isused));
+            xele.Add(new XElement("IPSource", ipsource));
+            xele.Add(new XElement("IPTarget", iptarget));
+            xele.Add(new XElement("SubNetMask", subnetmask));
+            xele.Add(new XElement("Gateway", gateway));
+            xele.Add(new XElement("PortSource", portsource));
+            xele.Add(new XElement("PortTarget", porttarget));
         }
 
+        /// <summary>
+        /// Like Load(NetParamsHeader), this writes the fields directly. A missing or unreadable
+        /// element keeps its value.
+        /// </summary>
         public void Load(XElement xele)
         {
+            if (xele == null) return;
+            try { workmode = (NetWorkModes)Enum.Parse(typeof(NetWorkModes), xele.Element("WorkMode").Value); } catch (Exception) { }
+            try { isused = bool.Parse(xele.Element("IsUsed").Value); } catch (Exception) { }
+            try { ipsource = Int32.Parse(xele.Element("IPSource").Value); } catch (Exception) { }
+            try { iptarget = Int32.Parse(xele.Element("IPTarget").Value); } catch (Exception) { }
+            try { subnetmask = Int32.Parse(xele.Element("SubNetMask").Value); } catch (Exception) { }
+            try { gateway = Int32.Parse(xele.Element("Gateway").Value); } catch (Exception) { }
+            try { portsource = Int32.Parse(xele.Element("PortSource").Value); } catch (Exception) { }
+            try { porttarget = Int32.Parse(xele.Element("PortTarget").Value); } catch (Exception) { }
         }
 
+        /// <summary>
+        /// The leading Int32 counts the bytes that follow: 1 + 1 + 4 * 4 + 2 * 4 = 26.
+        /// </summary>
         public void Save(BinaryWriter bw)
         {
+            bw.Write((Int32)26);
+            bw.Write((Byte)workmode);
+            bw.Write(isused);
+            bw.Write(ipsource);
+            bw.Write(iptarget);
+            bw.Write(subnetmask);
+            bw.Write(gateway);
+            bw.Write(portsource);
+            bw.Write(porttarget);
         }
 
+        /// <summary>
+        /// Bytes past the 26 read here are skipped, so the reader stays at the end of the record.
+        /// </summary>
         public void Load(BinaryReader br)
         {
+            Int32 length = br.ReadInt32();
+            workmode = (NetWorkModes)br.ReadByte();
+            isused = br.ReadBoolean();
+            ipsource = br.ReadInt32();
+            iptarget = br.ReadInt32();
+            subnetmask = br.ReadInt32();
+            gateway = br.ReadInt32();
+            portsource = br.ReadInt32();
+            porttarget = br.ReadInt32();
+            if (length > 26)
+                br.ReadBytes(length - 26);
         }
 
         public void Save(NetParamsHeader header)
@@ -395,6 +441,12 @@ namespace SolmeLin.Core.Models
 
         public void Save(XElement xele)
         {
+            xele.Add(new XElement("IsUseWDG", isUseWDG));
+            xele.Add(new XElement("WDG_Time", wdg_Time));
+            xele.Add(new XElement("RealTime_Error", realTime_Error));
+            xele.Add(new XElement("RealTime_Format", realTime_Format));
+            xele.Add(new XElement("Power_Down_Detect_Time", power_Down_Detect_Time));
+            xele.Add(new XElement("HardwareRestore", hardwarerestore));
         }
 
         public void Save(BinaryWriter writer)
@@ -421,8 +473,19 @@ namespace SolmeLin.Core.Models
             header.bHardwareRestore = (Byte)(hardwarerestore ? 1 : 0);
         }
 
+        /// <summary>
+        /// As with the header, values go straight to the fields. A missing or unreadable element
+        /// keeps its value.
+        /// </summary>
         public void Load(XElement xele)
         {
+            if (xele == null) return;
+            try { isUseWDG = bool.Parse(xele.Element("IsUseWDG").Value); } catch (Exception) { }
+            try { wdg_Time = UInt16.Parse(xele.Element("WDG_Time").Value); } catch (Exception) { }
+            try { realTime_Error = bool.Parse(xele.Element("RealTime_Error").Value); } catch (Exception) { }
+            try { realTime_Format = Byte.Parse(xele.Element("RealTime_Format").Value); } catch (Exception) { }
+            try { power_Down_Detect_Time = UInt16.Parse(xele.Element("Power_Down_Detect_Time").Value); } catch (Exception) { }
+            try { hardwarerestore = bool.Parse(xele.Element("HardwareRestore").Value); } catch (Exception) { }
         }
 
         /// <summary>

@@ -1,8 +1,5 @@
-using LibUsbDotNet;
-using LibUsbDotNet.Main;
 using SolmeLin.Core.Files;
 using SolmeLin.Properties;
-using SolmeLin.PLCPrj.Views;
 using SolmeLin.Utility;
 using System;
 using System.Collections.Generic;

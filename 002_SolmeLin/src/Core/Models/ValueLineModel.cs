@@ -36,7 +36,7 @@ namespace SolmeLin.Core.Models
         private ObservableCollection<ValueStory> children;
         private Dictionary<string, ValueStory> childdict;
         private List<ValueStory> showedchildren;
-        private ValueLineWindow view;
+        private IViewModel view; // 视图类型不出现在字段上，无WPF时也能加载本类
         private int starttime;
         private int currenttime;
         private int waittime;
@@ -135,7 +135,7 @@ namespace SolmeLin.Core.Models
         /// </summary>
         public ValueLineWindow View
         {
-            get { return view; }
+            get { return (ValueLineWindow)view; }
             set
             {
                 if (view == value)
@@ -378,7 +378,7 @@ namespace SolmeLin.Core.Models
             // A story whose name is already listed is not added again; the new one is disposed.
             if (!childdict.ContainsKey(vs.Name))
             {
-                children.Add(new ValueStory(this, store));
+                children.Add(vs);
                 childdict.Add(vs.Name, vs);
             }
             else vs.Dispose();
@@ -483,14 +483,14 @@ namespace SolmeLin.Core.Models
             double newystart = pens.YStart;
             double newylength = pens.YLength;
             // ------------------------------------------
-            // 刷新界面
+            // 刷新界面：交给视图的线程，没有视图时无需刷新
             if (waittime > 100)
             {
                 // Copied because waittime is reset before the queued delegate runs on the
                 // dispatcher.
                 int _waittime = waittime;
-                Application.Current.Dispatcher?.BeginInvoke(DispatcherPriority.Background, new ThreadStart(delegate { InvokePropertyChanged("ScanX"); }));
-                Application.Current.Dispatcher?.BeginInvoke(DispatcherPriority.Background, new ThreadStart(delegate
+                (view as DispatcherObject)?.Dispatcher?.BeginInvoke(DispatcherPriority.Background, new ThreadStart(delegate { InvokePropertyChanged("ScanX"); }));
+                (view as DispatcherObject)?.Dispatcher?.BeginInvoke(DispatcherPriority.Background, new ThreadStart(delegate
                 {
                     // The redraw rectangle starts where the last redraw ended: newtime - _waittime
                     // - starttime, spanning _waittime.
@@ -507,7 +507,7 @@ namespace SolmeLin.Core.Models
             }
             if (newxstart != oldxstart || newxlength != oldxlength || newystart != oldystart || newylength != oldylength)
             {
-                Application.Current.Dispatcher?.BeginInvoke(DispatcherPriority.Background, new ThreadStart(delegate
+                (view as DispatcherObject)?.Dispatcher?.BeginInvoke(DispatcherPriority.Background, new ThreadStart(delegate
                 {
                     SizeChanged?.Invoke(
                         this,

@@ -4,7 +4,7 @@ using System.Drawing.Printing;
 using System.Linq;
 using System.Windows.Forms;
 using SolmeLin.Core.Models;
-using SolmeLin.Core.Models.ValueModel;
+using static SolmeLin.Core.Models.ValueModel;
 using SolmeLin.Device;
 using SolmeLin.Utility;
 using SolmeLin.Properties;
@@ -534,7 +534,7 @@ namespace SolmeLin.Core.Print
             {
                 // These bases also have an extended range with its own offset, which is tried when
                 // the main range has no entry.
-                if (vb == Bases.X || vb == Bases.Y || vb == Bases.N || vb == Bases.SN)
+                if (vb == Bases.X || vb == Bases.Y || vb == Bases.XStation || vb == Bases.YStation)
                 {
                     tr = plc.GetRangeEx(vb);
                     off = parent.ValueManager.GetOffsetEx(vb);

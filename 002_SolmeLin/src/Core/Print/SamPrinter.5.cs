@@ -9,7 +9,7 @@ using System.Windows;
 namespace SolmeLin.Core.Print
 {
     using Models;
-    using Models.ValueModel;
+    using static Models.ValueModel;
     using Shell;
     using Shell.Dialogs;
     using Utility;

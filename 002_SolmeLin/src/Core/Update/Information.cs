@@ -1,5 +1,5 @@
-using SolmeLin.Base;
 using SolmeLin.Properties;
+using SolmeLin.Shell.Models;
 using SolmeLin.Shell.Windows.Update;
 using System;
 
@@ -13,14 +13,14 @@ namespace SolmeLin.Core.Update
     {
         private bool ignore;
         private UpdateManager parent;
-        private InformationUnit view;
+        private IViewModel view; // 视图类型不出现在字段上，无WPF时也能加载本类
 
         public bool Ignore
         {
             get { return ignore; }
             // The parent is notified only when the flag actually flips; setting the same value
             // again raises nothing.
-            set { if (ignore ^ value) parent.ChildrensChanged(); ignore = value; }
+            set { if (ignore == value) return; ignore = value; parent?.ChildrensChanged(); }
         }
 
         public UpdateManager Parent
@@ -31,7 +31,7 @@ namespace SolmeLin.Core.Update
         /* サブビュー */
         public InformationUnit View
         {
-            get { return view; }
+            get { return (InformationUnit)view; }
             set { view = value; }
         }
 
@@ -47,7 +47,7 @@ namespace SolmeLin.Core.Update
 
         public void Dispose()
         {
-            view.Dispose();
+            view?.Dispose();
             parent = null;
             view = null;
         }

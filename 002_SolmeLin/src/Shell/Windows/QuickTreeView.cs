@@ -364,10 +364,10 @@ namespace SolmeLin.Shell.Windows
 
                 // Instructions with these type numbers get the CreateParamsFunc menu entry. All
                 // others get no menu.
-                var funcs_sep = new int[] { 117, 123, 118, 138 };
+                var funcs_sep = new int[] { (int)LadderUnitModel.Types.CALLM };
                 // Only the first 340 formats are listed, and formats not marked IsUsed are
                 // skipped.
-                for (int i = 0; i < 340; ++i)
+                for (int i = 0; i < Math.Min(340, LadderUnitModel.Formats.Length); ++i)
                 {
                     var format = LadderUnitModel.Formats[i];
                     if (format.IsUsed)
@@ -380,7 +380,7 @@ namespace SolmeLin.Shell.Windows
                 // System values with the Mega base go under QTVI_SysM. All other system values go
                 // under QTVI_SysD.
                 foreach (var systemval in ifparent.MNGValue) if (systemval.IsSystem)
-                        CreateItem(systemval.Prototype.Base == ValueModel.Bases.Mega ? QTVI_SysM : QTVI_SysD, QuickTreeViewInfo.Types.Register, QuickTreeViewInfo.Flags.Empty, systemval, iscritical: false);
+                        CreateItem(systemval.Prototype.Base == ValueModel.Bases.SM ? QTVI_SysM : QTVI_SysD, QuickTreeViewInfo.Types.Register, QuickTreeViewInfo.Flags.Empty, systemval, iscritical: false);
             }
 
             foreach (var ldmodel in Project.Diagrams) if (!ldmodel.IsMainLadder)

@@ -1,0 +1,103 @@
+using System;
+using System.Windows;
+
+namespace SolmeLin.Core.Models
+{
+    /// <summary>
+    /// 软元件在一种读取方式（数据类型、变址、附加标志）下的监视值。
+    /// 同一方式的使用者共享一个实例，RefNum计数使用者，VisualRefNum计数可见的使用者。
+    /// </summary>
+    public class ValueStore : IValueStore
+    {
+        #region 成员变量
+        private ValueInfo parent;
+        private ValueModel.Types type;
+        private ValueModel.Bases intra;
+        private int intraoffset;
+        private int flag;
+        private object value;
+        private int refnum;
+        private int visualrefnum;
+        /// <summary>ValueChanged的处理函数。存为Delegate，使本类不依赖WPF程序集也能加载</summary>
+        private Delegate valuechanged;
+        #endregion
+
+        /// <summary>
+        /// 构造
+        /// </summary>
+        /// <param name="_parent">所属的软元件</param>
+        /// <param name="_type">数据类型</param>
+        /// <param name="_intra">变址寄存器（V/Z），无变址时为其它值</param>
+        /// <param name="_intraoffset">变址寄存器的偏移</param>
+        /// <param name="_flag">附加信息：定时器/计数器表示读当前值还是设定值，字符串监视表示字数</param>
+        public ValueStore(ValueInfo _parent, ValueModel.Types _type, ValueModel.Bases _intra, int _intraoffset, int _flag)
+        {
+            parent = _parent;
+            type = _type;
+            intra = _intra;
+            intraoffset = _intraoffset;
+            flag = _flag;
+        }
+
+        /// <summary>值改变事件</summary>
+        public event RoutedEventHandler ValueChanged
+        {
+            add { valuechanged = Delegate.Combine(valuechanged, value); }
+            remove { valuechanged = Delegate.Remove(valuechanged, value); }
+        }
+
+        #region 属性
+        public ValueInfo Parent { get { return parent; } }
+        public ValueModel.Types Type { get { return type; } }
+        public ValueModel.Bases Intra { get { return intra; } }
+        public int IntraOffset { get { return intraoffset; } }
+        public int Flag { get { return flag; } }
+        public ValueModel.Bases Base { get { return parent.Base; } }
+        public int Offset { get { return parent.Offset; } }
+        /// <summary>是否经V/Z变址</summary>
+        public bool IsIntra { get { return intra == ValueModel.Bases.V || intra == ValueModel.Bases.Z; } }
+        /// <summary>名称：软元件名，变址时加上变址寄存器，如D100V2</summary>
+        public string Name
+        {
+            get { return IsIntra ? string.Format("{0}{1}{2}", parent.Name, intra, intraoffset) : parent.Name; }
+        }
+        /// <summary>
+        /// 当前值（由监视或仿真写入），改变时引发ValueChanged
+        /// </summary>
+        public object Value
+        {
+            get { return value; }
+            set
+            {
+                if (Equals(this.value, value)) return;
+                this.value = value;
+                if (valuechanged != null) InvokeValueChanged();
+            }
+        }
+        /// <summary>使用者数目，为0时从软元件上移除</summary>
+        public int RefNum { get { return refnum; } set { refnum = value; } }
+        /// <summary>可见的使用者数目，为0时不必刷新</summary>
+        public int VisualRefNum { get { return visualrefnum; } set { visualrefnum = value; } }
+        #endregion
+
+        private void InvokeValueChanged()
+        {
+            ((RoutedEventHandler)valuechanged)(this, new RoutedEventArgs());
+        }
+
+        /// <summary>
+        /// 从本软元件开始写入一段字节（低字节在前），交给软元件管理器发往PLC
+        /// </summary>
+        /// <param name="data">数据</param>
+        /// <param name="start">数据起始位置</param>
+        /// <param name="count">字节数</param>
+        public void WriteBytes(byte[] data, int start, int count)
+        {
+            if (start < 0 || count < 0 || start + count > data.Length)
+                throw new ArgumentOutOfRangeException("count");
+            byte[] bytes = new byte[count];
+            Array.Copy(data, start, bytes, 0, count);
+            parent?.Parent?.InvokeWriteBytes(this, bytes);
+        }
+    }
+}
