@@ -33,7 +33,7 @@ namespace SolmeLin.Utility
         #endregion
 
         #region Versions
-        public static readonly Version Version_App = new Version { Ver_Main = 1, Ver_Sub = 0, Ver_Modify = 0 };
+        public static readonly Version Version_App = Version.Program;
         public static readonly Version Version_Iap = new Version { Ver_Main = 1, Ver_Sub = 0, Ver_Modify = 0 };
         public static WindowsVersions Version_Win { get { return GetWindowsVersion(Environment.OSVersion); } }
 

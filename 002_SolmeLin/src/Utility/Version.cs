@@ -6,6 +6,18 @@ namespace SolmeLin.Utility
     /// </summary>
     public class Version
     {
+        /// <summary>
+        /// The program's own version, taken from the assembly version; App.Version_App is this
+        /// object, and the project model reads it here so it needs no WPF application.
+        /// </summary>
+        public static readonly Version Program = FromAssembly();
+
+        private static Version FromAssembly()
+        {
+            System.Version v = typeof(Version).Assembly.GetName().Version;
+            return new Version { Ver_Main = v.Major, Ver_Sub = v.Minor, Ver_Modify = v.Build, Ver_Temporary = v.Revision };
+        }
+
         public int Ver_Main { get; set; }
         public int Ver_Sub { get; set; }
         public int Ver_Modify { get; set; }

@@ -97,7 +97,7 @@ namespace SolmeLin.Core.Models
             funcblocks.Add(libfuncblock);
             password = string.Empty;
             passwordisenable = false;
-            version = (App.Version_App as Utility.Version) ?? new Utility.Version();
+            version = Utility.Version.Program;
             minorappversion = FormatAppVersion;
             ismodified = false;
         }
@@ -296,7 +296,7 @@ namespace SolmeLin.Core.Models
         /// </summary>
         public void Save(BinaryWriter writer)
         {
-            version = (App.Version_App as Utility.Version) ?? version;
+            version = Utility.Version.Program;
             minorappversion = FormatAppVersion;
             writer.Write(FileMagic);
             writer.Write(FileFormatVersion);

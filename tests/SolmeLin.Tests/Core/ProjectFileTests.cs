@@ -1,0 +1,34 @@
+using System.IO;
+using System.Linq;
+using SolmeLin.Core.Models;
+using SolmeLin.Device;
+using Xunit;
+
+namespace SolmeLin.Tests.Core
+{
+    public class ProjectFileTests
+    {
+        [Fact]
+        public void NewEditSaveReopenKeepsTheProgram()
+        {
+            string path = Path.Combine(Path.GetTempPath(), "solmelin-roundtrip.ssp");
+            var project = new ProjectModel(null, "Demo", DeviceManager.GetDeviceByType(PLCType.FGs_32MT_A));
+            var network = project.MainDiagram.Children[0];
+            var contact = LadderUnitModel.Parse(network, "LD X0");
+            network.Add(contact);
+            var move = LadderUnitModel.Parse(network, "MOV D0 D1");
+            move.X = 9;
+            network.Add(move);
+            project.Save(path);
+
+            var reopened = new ProjectModel(null, "Other");
+            reopened.Load(path);
+            Assert.Equal("Demo", reopened.ProjName);
+            Assert.Equal(PLCType.FGs_32MT_A, reopened.Device.Type);
+            var units = reopened.MainDiagram.Children[0].Children.ToList();
+            Assert.Equal(new[] { "LD X0", "MOV D0 D1" }, units.Select(u => u.InstName + " " + string.Join(" ", u.Children.Select(c => c.Text))));
+            Assert.Equal(9, units[1].X);
+            File.Delete(path);
+        }
+    }
+}
