@@ -1,0 +1,64 @@
+using System.IO;
+using System.Xml.Linq;
+using SolmeLin.Core.Files;
+using SolmeLin.Core.Models;
+using SolmeLin.Device;
+using Xunit;
+
+namespace SolmeLin.Tests.Core
+{
+    public class ProjectParamsTests
+    {
+        private static ProjectPropertyParams Edited()
+        {
+            var project = new ProjectModel(null, "P", DeviceManager.GetDeviceByType(PLCType.FGs_32MT_A));
+            var para = project.PARAProj;
+            para.PARACom232.StationNumber = 7;
+            para.PARAHolding.DStartAddr = 4000;
+            para.PARAHolding.DLength = 100;
+            para.PARAFilter.FilterModeIndex = 1;
+            para.PARAOther.IsUseWDG = true;
+            return para;
+        }
+
+        private static void AssertEdited(ProjectPropertyParams para)
+        {
+            Assert.Equal(7, para.PARACom232.StationNumber);
+            Assert.Equal(4000, para.PARAHolding.DStartAddr);
+            Assert.Equal(100, para.PARAHolding.DLength);
+            Assert.Equal(1, para.PARAFilter.FilterModeIndex);
+            Assert.True(para.PARAOther.IsUseWDG);
+        }
+
+        private static ProjectPropertyParams Fresh()
+        {
+            return new ProjectModel(null, "Q", DeviceManager.GetDeviceByType(PLCType.FGs_32MT_A)).PARAProj;
+        }
+
+        [Fact]
+        public void XmlForm()
+        {
+            var xele = new XElement("Params");
+            Edited().Save(xele);
+            var loaded = Fresh();
+            loaded.Load(XElement.Parse(xele.ToString()));
+            AssertEdited(loaded);
+        }
+
+        [Fact]
+        public void HeaderForm()
+        {
+            var stream = new MemoryStream();
+            FileFormat.BeginSave();
+            var located = FileFormat.AllocHeader(FileHeaderTypes.Project);
+            Edited().Save((ProjectHeader)located.Header);
+            FileFormat.EndSave(new BinaryWriter(stream));
+
+            stream.Position = 0;
+            FileFormat.Load(new BinaryReader(stream));
+            var loaded = Fresh();
+            loaded.Load((ProjectHeader)FileFormat.GetHeader(located.LPHeader, FileHeaderTypes.Project));
+            AssertEdited(loaded);
+        }
+    }
+}
