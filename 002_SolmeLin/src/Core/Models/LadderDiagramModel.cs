@@ -12,7 +12,7 @@ namespace SolmeLin.Core.Models
     /// <summary>
     /// 梯形图程序（主程序或子程序），由若干网络组成
     /// </summary>
-    public class LadderDiagramModel : IModel
+    public class LadderDiagramModel : IModel, ILadderDiagramModel
     {
         #region 成员变量
         private bool isdisposed;
@@ -103,6 +103,9 @@ namespace SolmeLin.Core.Models
         public IList<LadderDiagramArgument> Args { get { return args; } }
         /// <summary>指令表</summary>
         public InstructionDiagramModel Inst { get { return inst; } }
+        private FBDDiagramModel fbddiagram;
+        /// <summary>程序的FBD形式，不是FBD程序时为空</summary>
+        public FBDDiagramModel FBDDiagram { get { return fbddiagram; } set { fbddiagram = value; InvokeModify(); } }
         /// <summary>是否正在增删网络，此时网络序号可能尚未整理</summary>
         public bool IsExecuting { get { return isexecuting; } }
         public IViewModel View
@@ -219,6 +222,8 @@ namespace SolmeLin.Core.Models
             foreach (var arg in args) arg.Save(writer);
             writer.Write(children.Count);
             foreach (var network in children) network.Save(writer);
+            writer.Write(fbddiagram != null);
+            fbddiagram?.Save(writer);
         }
 
         public void Load(BinaryReader reader)
@@ -246,6 +251,12 @@ namespace SolmeLin.Core.Models
             }
             if (children.Count == 0)
                 children.Add(new LadderNetworkModel(this, 0));
+            fbddiagram = null;
+            if (reader.ReadBoolean())
+            {
+                fbddiagram = new FBDDiagramModel(this);
+                fbddiagram.Load(reader);
+            }
             InvokePropertyChanged("Name");
             InvokePropertyChanged("NetworkCount");
         }

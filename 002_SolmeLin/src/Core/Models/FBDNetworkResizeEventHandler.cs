@@ -1,0 +1,4 @@
+namespace SolmeLin.Core.Models
+{
+    public delegate void FBDNetworkResizeEventHandler(object sender, FBDNetworkResizeEventArgs e);
+}
