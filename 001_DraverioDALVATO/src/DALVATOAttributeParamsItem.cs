@@ -1,5 +1,5 @@
+using SolmeLin.Core.Models;
 using SolmeLin.Device;
-using SolmeLin.Utility;
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;
@@ -35,7 +35,7 @@ namespace Draverio.DALVATO
             Enum_DALVATOParamsAttributeItem _e)
         {
             // Offset comes from the first digit run of the enum name, and the first letter picks
-            // the register kind. For example "D42_XPosCountInSameIndex" gives offset 42 as a D
+            // the register kind. For example "D48_XType" gives offset 48 as a D
             // item, and "M13_M31_Reserved" gives offset 13 as an M item. Later digit runs are
             // ignored.
             string name = _e.ToString();
@@ -57,11 +57,6 @@ namespace Draverio.DALVATO
             // A name with no digits parses an empty string, so TryParse fails and leaves offset at
             // 0.
             int.TryParse(name.Substring(sI, fI - sI), out offset);
-            if (e == Enum_DALVATOParamsAttributeItem.D42_XPosCountInSameIndex)
-            {
-                editstyle = Enum_DALVATOEditStyle.Selection;
-                textlist = new string[] { "0", "1", "2", "3", "4", "5", "6", "7", "8", "9", };
-            }
             if (e == Enum_DALVATOParamsAttributeItem.D48_XType)
             {
                 editstyle = Enum_DALVATOEditStyle.Selection;
@@ -190,7 +185,7 @@ namespace Draverio.DALVATO
             if (e == Enum_DALVATOParamsAttributeItem.D32_D46_Reserved)
             {
                 isreserved = true;
-                reservedcount = 0x11;
+                reservedcount = 0xF;
             }
             // Reserved count is the number of consecutive registers the item spans from its
             // offset. For example, 0x13 = 19 with a zero base gives D52~D70.
@@ -229,9 +224,9 @@ namespace Draverio.DALVATO
             {
                 // The three _CN models, and every model other than S7_224XP, get CV235~CV255 (21
                 // entries). This includes the case where no project or device is loaded.
-                if ((App.IFParent?.Project?.Device?.Type?.Type == EnumPLCType.S7_224XP_CN)
-                    || (App.IFParent?.Project?.Device?.Type?.Type == EnumPLCType.S7_226_CN)
-                    || (App.IFParent?.Project?.Device?.Type?.Type == EnumPLCType.S7_226M_CN))
+                if ((LadExSubCreators.Project?.Device?.Type?.Type == EnumPLCType.S7_224XP_CN)
+                    || (LadExSubCreators.Project?.Device?.Type?.Type == EnumPLCType.S7_226_CN)
+                    || (LadExSubCreators.Project?.Device?.Type?.Type == EnumPLCType.S7_226M_CN))
                 {
                     editstyle = Enum_DALVATOEditStyle.Selection;
                     textlist = new string[]
@@ -244,7 +239,7 @@ namespace Draverio.DALVATO
                 else
                 {
                     // S7_224XP offers only CV235~CV246 (12 entries).
-                    if (App.IFParent?.Project?.Device?.Type?.Type == EnumPLCType.S7_224XP)
+                    if (LadExSubCreators.Project?.Device?.Type?.Type == EnumPLCType.S7_224XP)
                     {
                         editstyle = Enum_DALVATOEditStyle.Selection;
                         textlist = new string[]
@@ -286,7 +281,7 @@ namespace Draverio.DALVATO
             editstyle = Enum_DALVATOEditStyle.Selection;
             textlist = new string[] { "0", "X6", "X0", "X1" };
             // S7_224XP replaces the default four choices with its own eleven.
-            if (App.IFParent?.Project?.Device?.Type?.Type == EnumPLCType.S7_224XP)
+            if (LadExSubCreators.Project?.Device?.Type?.Type == EnumPLCType.S7_224XP)
             {
                 textlist = new string[] { "0", "X20", "X21", "X25", "X26和X30", "X27和X31", "X32", "X33", "X34", "X35", "X36" };
             }
@@ -301,7 +296,7 @@ namespace Draverio.DALVATO
         /// <returns>strcmp结果</returns>
         public int CompareTo(DALVATOAttributeParamsItem other)
         {
-            // Null sorts first. D items sort before M items, then by offset, e.g. D42 < D48 < M4.
+            // Null sorts first. D items sort before M items, then by offset, e.g. D32 < D48 < M4.
             if (other == null) return 1;
             if (isd && !other.IsD) return -1;
             else if (!isd && other.IsD) return 1;
@@ -466,8 +461,8 @@ namespace Draverio.DALVATO
                 {
                     // For Y type, the range is 0..3 when a project is loaded on a model other than
                     // S7_224XP. Otherwise it is 0..9.
-                    if (App.IFParent?.Project != null
-                        && App.IFParent?.Project?.Device?.Type?.Type != EnumPLCType.S7_224XP)
+                    if (LadExSubCreators.Project != null
+                        && LadExSubCreators.Project?.Device?.Type?.Type != EnumPLCType.S7_224XP)
                     {
                         value = Math.Max(value, 0);
                         value = Math.Min(value, 3);

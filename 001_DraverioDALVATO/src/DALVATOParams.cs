@@ -334,9 +334,9 @@ namespace Draverio.DALVATO
                 // layout that GetStlList writes.
                 Frees.FreeParams free = parent as Frees.FreeParams;
                 IList<KeyPoint> points = free.GetKeyPoints();
+                list.Add(new DALVATODataSetAddress(parent, Enum_DALVATODataSetAddress.Para_D14_YRMov));
                 for(int i = 0; i < points.Count(); i++)
                 {
-                    list.Add(new DALVATODataSetAddress(parent, Enum_DALVATODataSetAddress.Para_D14_YRMov));
                     list.Add(new DALVATODataSetAddress(parent, Enum_DALVATODataSetAddress.Data_D0_X, i));
                     list.Add(new DALVATODataSetAddress(parent, Enum_DALVATODataSetAddress.Data_D2_Y, i));
                     list.Add(new DALVATODataSetAddress(parent, Enum_DALVATODataSetAddress.Data_D4_LineType, i));
@@ -454,8 +454,9 @@ namespace Draverio.DALVATO
                 result.Add(new string[] { "MOVF", "K" + fly.XTotalLen, "D" + parent.DataAddr });
                 result.Add(new string[] { "MOVF", "K" + fly.SyncDegree, "D" + (parent.DataAddr + 2) });
                 result.Add(new string[] { "MOVD", "K" + fly.KnifeNumber, "D" + (parent.DataAddr + 4) });
-                // The curve type is stored as 1 for Polygen3 and 0 for any other type.
-                result.Add(new string[] { "MOVD", "K" + (fly.CurveType == Enum_LineType.Polygen3 ? 1 : 0), "D" + (parent.DataAddr + 6) });
+                // The curve type is stored as the controller reads it back (FlyParams.ReadData_KeyPoint):
+                // 2 for Polygen3, 1 for Sin and 0 for Polygen2.
+                result.Add(new string[] { "MOVD", "K" + (fly.CurveType == Enum_LineType.Polygen3 ? 2 : fly.CurveType == Enum_LineType.Sin ? 1 : 0), "D" + (parent.DataAddr + 6) });
                 result.Add(new string[] { "MOVF", "K" + fly.SyncStartDegree, "D" + (parent.DataAddr + 8) });
                 result.Add(new string[] { "MOVF", "K" + fly.SyncStartX, "D" + (parent.DataAddr + 10) });
                 result.Add(new string[] { "MOVF", "K" + fly.StartVelocity, "D" + (parent.DataAddr + 12) });

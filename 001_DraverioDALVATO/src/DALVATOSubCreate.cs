@@ -108,14 +108,14 @@ namespace Draverio.DALVATO
                 // rather than MOVD of the raw bits.
                 if (iter.EditStyle == Enum_DALVATOEditStyle.Float)
                 {
-                    ret.Add(new string[] { "MOVF", iter.Float.ToString(), iter.Address });
+                    ret.Add(new string[] { "MOVF", "K" + iter.Float, iter.Address });
                     continue;
                 }
                 // Int and selection D items write Data directly, which for a selection is the
                 // chosen index.
                 if (iter.IsD)
                 {
-                    ret.Add(new string[] { "MOVD", iter.Data.ToString(), iter.Address });
+                    ret.Add(new string[] { "MOVD", "K" + iter.Data, iter.Address });
                     continue;
                 }
                 // For M items, any positive value sets the bit, while zero or a negative value

@@ -7,6 +7,11 @@ namespace Draverio.DALVATO
     /// </summary>
     public enum Enum_DALVATOEditStyle
     {
+        /// <summary>
+        /// No edit style: the item takes no part in the byte image.
+        /// </summary>
+        [Description("无")]
+        None = -1,
         [Description("只读")]
         ReadOnly = 0,
         [Description("未知")]

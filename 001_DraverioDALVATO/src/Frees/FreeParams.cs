@@ -25,11 +25,11 @@ namespace Draverio.DALVATO.Frees
 		public FreeParams()
 		{
 			curvetype = Enum_LineType.Polygen3;
-			keypoints = new ObservableCollection<FreeParamsKeyPoint>()
-			{
-				new FreeParamsKeyPoint(this) { ID = 0, X = 0, Y = 0, K = 1 },
-				new FreeParamsKeyPoint(this) { ID = 1, X = 1000000, Y = 1000000, K = 1 },
-			};
+			// The list must exist before the points are set up: their X setter clamps against the
+			// neighbours it finds in it, and the second point needs the first one already added.
+			keypoints = new ObservableCollection<FreeParamsKeyPoint>();
+			keypoints.Add(new FreeParamsKeyPoint(this) { ID = 0, X = 0, Y = 0, K = 1 });
+			keypoints.Add(new FreeParamsKeyPoint(this) { ID = 1, X = 1000000, Y = 1000000, K = 1 });
 		}
 
 		//關鍵點

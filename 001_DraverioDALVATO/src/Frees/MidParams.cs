@@ -9,6 +9,7 @@ using System.Windows.Shapes;
 using Draverio.DALVATO.Curves;
 using System.Collections.ObjectModel;
 using System.ComponentModel;
+using System.IO;
 
 namespace Draverio.DALVATO.Frees
 {
@@ -101,6 +102,33 @@ namespace Draverio.DALVATO.Frees
                 midpoints.Add(mpc);
             }
         }
+        /// <summary>
+        /// After the base data: the point count, then X and Y of each point as Int32.
+        /// Load(BinaryReader) reads them back in the same order.
+        /// </summary>
+        public override void Save(BinaryWriter bw)
+        {
+            base.Save(bw);
+            bw.Write(midpoints.Count());
+            foreach (var mp in midpoints)
+            {
+                bw.Write(mp.X);
+                bw.Write(mp.Y);
+            }
+        }
+        public override void Load(BinaryReader br)
+        {
+            base.Load(br);
+            int count = br.ReadInt32();
+            midpoints.Clear();
+            for (int i = 0; i < count; i++)
+            {
+                var mpc = new MidParamsMidPoint(this) { ID = i };
+                mpc.X = br.ReadInt32();
+                mpc.Y = br.ReadInt32();
+                midpoints.Add(mpc);
+            }
+        }
 
         /// <summary>
         /// Integer division truncates: (0,0) and (10000,10000) give (5000,5000), and (0,0) and
@@ -168,7 +196,7 @@ namespace Draverio.DALVATO.Frees
             cancurveupdate = true;
         }
     }
-    public class MidParamsMidPoint
+    public class MidParamsMidPoint : INotifyPropertyChanged
     {
         private MidParams parent;
         private int id;

@@ -162,8 +162,8 @@ namespace Draverio.DALVATO.Shell {
         }
 
         protected Point L2V(MidPoint mp) {
-            var x = mp.X;
-            var y = mp.Y;
+            double x = mp.X;
+            double y = mp.Y;
             L2V(ref x, ref y);
             return new Point(x, y);
         }
@@ -223,9 +223,8 @@ namespace Draverio.DALVATO.Shell {
             var y2 = p2.Y;
             L2V(ref x1, ref y1);
             L2V(ref x2, ref y2);
-            // Height is ActualHeight minus the bottom padding measured from the top, so the band
-            // reaches past the plot's lower edge by Padding.Top.
-            return new Rect(x1, Padding.Top, Math.Max(0, x2 - x1), ActualHeight - Padding.Bottom);
+            // The band spans the plot height between the top and bottom padding.
+            return new Rect(x1, Padding.Top, Math.Max(0, x2 - x1), Math.Max(0, ActualHeight - Padding.Top - Padding.Bottom));
         }
 
         protected override void OnRender(DrawingContext ctx) {

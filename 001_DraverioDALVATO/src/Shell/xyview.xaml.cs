@@ -77,9 +77,13 @@ namespace Draverio.DALVATO.Shell
                 _LA_Material.OnCurveChanged(e);
         }
 
+        /// <summary>
+        /// The plot takes the curve through its binding; the zone outline of the old curve is
+        /// hidden.
+        /// </summary>
         protected virtual void OnCurveChanged(DependencyPropertyChangedEventArgs e)
         {
-            
+            ZoneIndex = -1;
         }
 
         /// <summary>
