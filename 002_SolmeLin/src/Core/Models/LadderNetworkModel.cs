@@ -9,7 +9,7 @@ namespace SolmeLin.Core.Models
     /// <summary>
     /// 梯形图网络（程序段）：若干行，每格至多一个元件，格的右侧可以有一条竖线
     /// </summary>
-    public class LadderNetworkModel : INotifyPropertyChanged, IDisposable
+    public class LadderNetworkModel : INotifyPropertyChanged, IDisposable, ILadderNetworkModel
     {
         #region 成员变量
         private bool isdisposed;

@@ -8,7 +8,7 @@ namespace SolmeLin.Core.Models
     /// <summary>
     /// 梯形图中的一个元件（指令、横线或竖线），带各操作数
     /// </summary>
-    public partial class LadderUnitModel
+    public partial class LadderUnitModel : ILadderUnitModel
     {
         #region 成员变量
         private LadderNetworkModel parent;
