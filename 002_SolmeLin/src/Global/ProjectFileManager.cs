@@ -33,6 +33,10 @@ namespace SolmeLin.Global
 
         public IInteractionFacade IFParent { get { return ifParent; } }
         /// <summary>
+        /// The program was started by a host tool (App.SamDrawStartInfo is set); the facade sets it.
+        /// </summary>
+        public bool IsHostMode { get; set; }
+        /// <summary>
         /// Returns a copy, so changes to the returned list do not reach the manager.
         /// </summary>
         public IList<ProjectFileInfo> Recents { get { return recents.Values.ToArray(); } }
@@ -92,8 +96,9 @@ namespace SolmeLin.Global
 
                 }
             }
-            // When this is set, recents read from the file are discarded, but backups are kept.
-            if (App.SamDrawStartInfo != null)
+            // When the program runs under a host, recents read from the file are discarded, but
+            // backups are kept.
+            if (IsHostMode)
             {
                 recents.Clear();
             }
@@ -128,8 +133,11 @@ namespace SolmeLin.Global
         {
             LocalizedDateTime dateTime = new LocalizedDateTime(DateTime.Now);
             ProjectFileInfo pfinfo = new ProjectFileInfo(this, dateTime, projname, filename);
-            // There is no de-duplication here. An entry with the same time and file name as an
-            // existing one makes Add throw ArgumentException.
+            // An entry with the same time and file name as an existing one replaces it.
+            if (backups.ContainsKey(pfinfo))
+            {
+                RemoveBackup(backups[pfinfo]);
+            }
             backups.Add(pfinfo, pfinfo);
             while (backups.Count() > MaxCapacity)
             {

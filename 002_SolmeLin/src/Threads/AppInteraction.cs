@@ -13,6 +13,7 @@ namespace SolmeLin.Threads
         SwitchHMI1, SwitchHMI2,
         Create1, Create2,
         Open1, Open2, Open3, Open4,
-        Save1, Save2
+        Save1, Save2,
+        SaveAs1
     }
 }

@@ -34,6 +34,13 @@ namespace SolmeLin.Threads {
         public COMInfo COM232 { get { return com232; } }
         private COMInfo com485;
         public COMInfo COM485 { get { return com485; } }
+        /// <summary>
+        /// 仿真串口的编号（COMInfo.COMID）
+        /// </summary>
+        public enum COMType {
+            SERIAL_232 = 0,
+            SERIAL_485 = 1,
+        }
         public class COMInfo {
             public enum Types {
                 Null,
@@ -209,6 +216,10 @@ namespace SolmeLin.Threads {
                 WriteData(data, ref wlen, (AppInteractionInfo)obj);
             } else if (obj is AppInteractionInfo.COMInfo) {
                 WriteData(data, ref wlen, (AppInteractionInfo.COMInfo)obj);
+            } else if (obj is ModbusInteractionTable) {
+                WriteData(data, ref wlen, (ModbusInteractionTable)obj);
+            } else if (obj is ModbusReturnTable) {
+                WriteData(data, ref wlen, (ModbusReturnTable)obj);
             } else if (obj is System.Collections.IEnumerable) {
                 foreach (object tarobj in (System.Collections.IEnumerable)obj) {
                     WriteData(data, ref wlen, tarobj);
@@ -235,10 +246,10 @@ namespace SolmeLin.Threads {
         }
         void WriteData(byte[] data, ref int wlen, string s) {
             data[wlen++] = TYPE_STRING;
-            WriteData(data, ref wlen, s.Length);
-            for (int i = 0; i < s.Length; i++) {
-                data[wlen++] = (byte)s[i];
-            }
+            byte[] bytes = System.Text.Encoding.UTF8.GetBytes(s);
+            WriteData(data, ref wlen, bytes.Length);
+            System.Array.Copy(bytes, 0, data, wlen, bytes.Length);
+            wlen += bytes.Length;
         }
         void WriteData(byte[] data, ref int wlen, byte[] bytes) {
             data[wlen++] = TYPE_BYTES;
@@ -370,11 +381,9 @@ namespace SolmeLin.Threads {
             }
             case TYPE_STRING: {
                 int tlen = _ReadLength(data, ref rlen, 1);
-                System.Text.StringBuilder sb = new System.Text.StringBuilder();
-                while (tlen-- > 0) {
-                    sb.Append((char)data[rlen++]);
-                }
-                return sb.ToString();
+                string s = System.Text.Encoding.UTF8.GetString(data, rlen, tlen);
+                rlen += tlen;
+                return s;
             }
             case TYPE_BYTES: {
                 int tlen = _ReadLength(data, ref rlen, 1);

@@ -1,7 +1,9 @@
   using System;
   using System.Collections.Generic;
   using System.IO.Pipes;
+  using SolmeLin.Core.Simulate;
   using SolmeLin.Shell.Models;
+  using SolmeLin.Utility;
   using System.Linq;
   
   namespace SolmeLin.Threads
@@ -398,22 +400,36 @@
   					comlinkers.Remove(cl);
   					Simu_CloseCOM(cl.TID, cl.TCOMID);
   					// The far end is told its port was released, so it can mark its simulated port
-  					// as free.
-  					Post(new AppInteractionMessage(AppID, AppInteractionMessage.Types.Simu_CloseCOM, cl.TID, cl.TCOMID), cl.TID);
+  					// as free. When the far end is the hub itself, it frees its own port here.
+  					if( cl.TID == appid )
+  						FreeSimuCOM(cl.TCOMID);
+  					else
+  						Post(new AppInteractionMessage(AppID, AppInteractionMessage.Types.Simu_CloseCOM, cl.TID, cl.TCOMID), cl.TID);
   				}
   			}
   			else if( isclient )
   				Post(new AppInteractionMessage(AppID, AppInteractionMessage.Types.Simu_CloseCOM, sid, scid));
   		}
   		
+  		/// <summary>
+  		/// 释放本地的仿真串口（0为232口，1为485口）
+  		/// </summary>
+  		private void FreeSimuCOM(int comid)
+  		{
+  			if( comid == 0 )
+  				IFParent.MNGSimu.MNGCOM232.OccupyType = AppInteractionInfo.COMInfo.Types.Free;
+  			if( comid == 1 )
+  				IFParent.MNGSimu.MNGCOM485.OccupyType = AppInteractionInfo.COMInfo.Types.Free;
+  		}
+  		
   		public void Simu_ReadCOM(int comid)
   		{
-  			var data = Core.Simulate.SimulateDllModel.COM_Read(comid);
+  			var data = SimulateDllModel.COM_Read(comid);
   			// An empty read sends nothing, and COM_SendFinish is not called in that case.
   			if( data.Length == 0 )
   				return;
   			Simu_SendCOM(appid, comid, data);
-  			Core.Simulate.SimulateDllModel.COM_SendFinish(comid);
+  			SimulateDllModel.COM_SendFinish(comid);
   		}
   		
   		private void Simu_SendCOM(uint sid, int scid, byte[] data)
@@ -468,11 +484,11 @@
   				switch(returncode)
   				{
   				case 0x05:
-  				case 0x0F: data = new byte[len]; Core.Simulate.SimulateDllModel.GetBit(item.MasteRegister, len, data); break;
+  				case 0x0F: data = new byte[len]; SimulateDllModel.GetBit(item.MasteRegister, len, data); break;
   				case 0x06:
-  				case 0x10: data = new byte[len * 2]; Core.Simulate.SimulateDllModel.GetWord_Byte(item.MasteRegister, len, data); break;
+  				case 0x10: data = new byte[len * 2]; SimulateDllModel.GetWord_Byte(item.MasteRegister, len, data); break;
   				case 0x32:
-  				case 0x33: data = new byte[len * 4]; Core.Simulate.SimulateDllModel.GetDoubleWord_Byte(item.MasteRegister, len, data); break;
+  				case 0x33: data = new byte[len * 4]; SimulateDllModel.GetDoubleWord_Byte(item.MasteRegister, len, data); break;
   				default: data = new byte[0]; break;
   				}
   				
@@ -535,34 +551,34 @@
   				{
   					case 0x05: // write single coil
   					case 0x0F:
-  						Core.Simulate.SimulateDllModel.SetBit(op, len, gdata);
+  						SimulateDllModel.SetBit(op, len, gdata);
   						break;
   					case 0x06: // write single register
   					case 0x10:
-  						Core.Simulate.SimulateDllModel.SetWord_Byte(op, len, gdata);
+  						SimulateDllModel.SetWord_Byte(op, len, gdata);
   						break;
   					case 0x32: // write single double register
   					case 0x33:
-  						Core.Simulate.SimulateDllModel.SetDoubleWord_Byte(op, len, gdata);
+  						SimulateDllModel.SetDoubleWord_Byte(op, len, gdata);
   						break;
   					case 0x01:
   					case 0x02: // discrete/coil
   						gdata = new byte[len];
-  						Core.Simulate.SimulateDllModel.GetBit(op, len, gdata);
+  						SimulateDllModel.GetBit(op, len, gdata);
   						ritem = new ModbusReturnItem(item.HandleCode, item.MasterAddress, len, gdata);
   						ritems.Add(ritem);
   						break;
   					case 0x03:
   					case 0x04: // read word register
   						gdata = new byte[len * 2];
-  						Core.Simulate.SimulateDllModel.GetWord_Byte(op, len, gdata);
+  						SimulateDllModel.GetWord_Byte(op, len, gdata);
   						ritem = new ModbusReturnItem(item.HandleCode, item.MasterAddress, len, gdata);
   						ritems.Add(ritem);
   						break;
   					case 0x30:
   					case 0x31: // read double register
   						gdata = new byte[len * 4];
-  						Core.Simulate.SimulateDllModel.GetDoubleWord_Byte(op, len, gdata);
+  						SimulateDllModel.GetDoubleWord_Byte(op, len, gdata);
   						ritem = new ModbusReturnItem(item.HandleCode, item.MasterAddress, len, gdata);
   						ritems.Add(ritem);
   						break;
@@ -615,15 +631,15 @@
   				{
   				case 0x01:
   				case 0x02:
-  					Core.Simulate.SimulateDllModel.SetBit(op, length, data);
+  					SimulateDllModel.SetBit(op, length, data);
   					break;
   				case 0x03:
   				case 0x04:
-  					Core.Simulate.SimulateDllModel.SetWord_Byte(op, length, data);
+  					SimulateDllModel.SetWord_Byte(op, length, data);
   					break;
   				case 0x30:
   				case 0x31:
-  					Core.Simulate.SimulateDllModel.SetDoubleWord_Byte(op, length, data);
+  					SimulateDllModel.SetDoubleWord_Byte(op, length, data);
   					break;
   				default:
   					continue;
@@ -633,7 +649,7 @@
   		
   		public void Simu_WriteCOM(int comid, byte[] data)
   		{
-  			Core.Simulate.SimulateDllModel.COM_Write(comid, data);
+  			SimulateDllModel.COM_Write(comid, data);
   		}
   		
           /// <summary>
@@ -715,15 +731,23 @@
                   datain = bufin;
               }
               
-              if(stream != null && stream.IsConnected)
+              // The parser reads one message from the bytes this read delivered. A broken pipe ends
+              // the read with no bytes or an IOException, and that gives no message.
+              int inlen = 0;
+              try
               {
-                  stream.EndRead(result);
-                  stream.Flush();
+                  if(stream != null)
+                      inlen = stream.EndRead(result);
               }
-              
-              // The parser starts with the whole buffer length and reads a single message from it.
-              int inlen = datain.Length;
-              var msg = AppInteractionMessage.ReadData(datain, ref inlen);
+              catch(System.IO.IOException)
+              {
+              }
+              catch(ObjectDisposedException)
+              {
+              }
+              var msg = inlen > 0
+                  ? AppInteractionMessage.ReadData(datain, ref inlen)
+                  : new AppInteractionMessage(0, AppInteractionMessage.Types.Null);
               switch(msg.Type)
               {
                   case AppInteractionMessage.Types.RequireAppInfos:
@@ -821,12 +845,7 @@
 						// Ports are numbered 0 for the 232 port and 1 for the 485 port. Only the
 						// targeted copy frees its port.
 						if( tid == appid )
-						{
-							if( scid == 0 )
-								IFParent.MNGSimu.MNGCOM232.OccupyType = AppInteractionInfo.COMInfo.Types.Free;
-							if( scid == 1 )
-								IFParent.MNGSimu.MNGCOM485.OccupyType = AppInteractionInfo.COMInfo.Types.Free;
-						}
+							FreeSimuCOM(scid);
 					}
                   	break;
                   case AppInteractionMessage.Types.Simu_WriteCOM:
@@ -855,7 +874,7 @@
 				case AppInteractionMessage.Types.Simu_WriteModbus:
 					if( isserver )
 					{
-						var mid = (uint) msg.Args[0];
+						var mid = (uint)(int) msg.Args[0];
 						var mcid = (int) msg.Args[1];
 						var mitable = (ModbusInteractionTable) msg.Args[2];
 						
@@ -863,7 +882,7 @@
 					}
 					else if( isclient )
 					{
-						var mid = (uint) msg.Args[0];
+						var mid = (uint)(int) msg.Args[0];
 						var mcid = (int) msg.Args[1];
 						var scid = (int) msg.Args[2];
 						var mitable = (ModbusInteractionTable) msg.Args[3];
@@ -873,9 +892,9 @@
 					break;
 				case AppInteractionMessage.Types.Simu_ReturnModbus:
 					{
-						var mid = (uint) msg.Args[0];
+						var mid = (uint)(int) msg.Args[0];
                   		var mcid = (int) msg.Args[1];
-                  		var sid = (uint) msg.Args[2];
+                  		var sid = (uint)(int) msg.Args[2];
 						var scid = (int) msg.Args[3];
 						var mrtable = (ModbusReturnTable) msg.Args[4];
 						

@@ -40,7 +40,7 @@ namespace SolmeLin.Threads {
                             }
                         }
                         if (tbool) {
-                            diag.Inst?.View?.Update();
+                            (diag.Inst?.View as Shell.Models.IInstructionViewModel)?.Update();
                         }
                         if (!ThAlive || !ThActive) {
                             return;

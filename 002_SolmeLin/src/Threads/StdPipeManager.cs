@@ -220,6 +220,9 @@ namespace SolmeLin.Threads
                                             ifparent.WNDMain.Close();
                                         }));
                                         break;
+                                    case PLC_SAVEAS_CODE:
+                                        status = StdPipeStatus.SaveAs1;
+                                        break;
                                     case PLC_ALTERPRJ_CODE:
                                     case PLC_ALTERPRJ_NCODE:
                                         status = StdPipeStatus.Open1;
@@ -256,67 +259,7 @@ namespace SolmeLin.Threads
                                 System.Windows.Application.Current.Dispatcher.Invoke(new ThreadStart(() =>
                                 {
                                     App.SamDrawStartInfo.HMIDeviceName = word;
-                                    // The same HMI name can map to a different PLC type depending
-                                    // on whether the host is SKTOOL. Names that match no case
-                                    // leave the selected device unchanged.
-                                    if (App.SamDrawStartInfo.IsSKTOOL)
-                                    {
-                                        switch (word)
-                                        {
-                                            case "EAH043A":
-                                            case "SKH043A":
-                                                DeviceManager.GetPLCDeviceManager().SetSelectDeviceType(PLCType.GC043S_16M4AA);
-                                                break;
-                                            case "EAH050C":
-                                                DeviceManager.GetPLCDeviceManager().SetSelectDeviceType(PLCType.GC050_32MAI);
-                                                break;
-                                            case "SKH070B":
-                                            case "SKH070C":
-                                            case "EAH070B":
-                                            case "EAH070C":
-                                                DeviceManager.GetPLCDeviceManager().SetSelectDeviceType(PLCType.GC070S_32MAA);
-                                                break;
-                                            case "EAH070BV25":
-                                            case "EAH070CV25":
-                                                DeviceManager.GetPLCDeviceManager().SetSelectDeviceType(PLCType.GC070S_32MAA_V2_5);
-                                                break;
-                                        }
-                                    }
-                                    else
-                                    {
-                                        switch (word)
-                                        {
-                                            case "EAH043A":
-                                                DeviceManager.GetPLCDeviceManager().SetSelectDeviceType(PLCType.GC043_16M4AI);
-                                                break;
-                                            case "EAH050C":
-                                                DeviceManager.GetPLCDeviceManager().SetSelectDeviceType(PLCType.GC050_32MAI);
-                                                break;
-                                            case "EAH070B":
-                                                DeviceManager.GetPLCDeviceManager().SetSelectDeviceType(PLCType.GC070_24MAI);
-                                                break;
-                                            case "EAH070C":
-                                                DeviceManager.GetPLCDeviceManager().SetSelectDeviceType(PLCType.GC070_32MAA);
-                                                break;
-                                            case "EAH070D":
-                                                DeviceManager.GetPLCDeviceManager().SetSelectDeviceType(PLCType.GC070_24MAA);
-                                                break;
-                                            case "EAH043AV25":
-                                                DeviceManager.GetPLCDeviceManager().SetSelectDeviceType(PLCType.GC043_16M4AI_V2_5);
-                                                break;
-                                            case "EAH050CV25":
-                                                DeviceManager.GetPLCDeviceManager().SetSelectDeviceType(PLCType.GC050_32MAI_V2_5);
-                                                break;
-                                            case "EAH070AV25":
-                                            case "EAH070BV25":
-                                            case "EAH070CV25":
-                                                DeviceManager.GetPLCDeviceManager().SetSelectDeviceType(PLCType.GC070_32MAA_V2_5);
-                                                break;
-                                            case "EAH070DV25":
-                                                DeviceManager.GetPLCDeviceManager().SetSelectDeviceType(PLCType.GC070_24MAA_V2_5);
-                                                break;
-                                        }
-                                    }
+                                    SelectHMIDevice(word);
                                     // Both the project device and PARAProj.NewDevice take the
                                     // newly selected device, but only when a project is loaded.
                                     if (ifparent.MDProj != null)
@@ -387,25 +330,11 @@ namespace SolmeLin.Threads
                                 ifparent.WNDMain.Dispatcher.Invoke(DispatcherPriority.Normal, new ThreadStart(() =>
                                 {
                                     // The project is loaded first so that MDProj exists when its
-                                    // device is assigned below. Here only the four basic EAH names
-                                    // are mapped.
+                                    // device is assigned below. The name maps as in the switch path.
                                     ifparent.LoadProject(openpath, false);
-                                    switch (word)
-                                    {
-                                        case "EAH043A":
-                                            DeviceManager.GetPLCDeviceManager().SetSelectDeviceType(PLCType.GC043_16M4AI);
-                                            break;
-                                        case "EAH050C":
-                                            DeviceManager.GetPLCDeviceManager().SetSelectDeviceType(PLCType.GC050_32MAI);
-                                            break;
-                                        case "EAH070B":
-                                            DeviceManager.GetPLCDeviceManager().SetSelectDeviceType(PLCType.GC070_24MAI);
-                                            break;
-                                        case "EAH070C":
-                                            DeviceManager.GetPLCDeviceManager().SetSelectDeviceType(PLCType.GC070_32MAA);
-                                            break;
-                                    }
-                                    ifparent.MDProj.PARAProj.NewDevice = ifparent.MDProj.Device = DeviceManager.GetPLCDeviceManager().SelectDevice;
+                                    SelectHMIDevice(word);
+                                    if (ifparent.MDProj != null)
+                                        ifparent.MDProj.PARAProj.NewDevice = ifparent.MDProj.Device = DeviceManager.GetPLCDeviceManager().SelectDevice;
                                 }));
                                 status = StdPipeStatus.Free;
                             }
@@ -441,6 +370,17 @@ namespace SolmeLin.Threads
                                 status = StdPipeStatus.Free;
                             }
                             break;
+                        // Save-as frame: SAMD, a length, then the name, saved as in SAM2 with a name.
+                        case StdPipeStatus.SaveAs1:
+                            word = Read(4);
+                            if (word != null)
+                            {
+                                if (ParseWordSize(word))
+                                    status = StdPipeStatus.Save2;
+                                else
+                                    status = StdPipeStatus.Error;
+                            }
+                            break;
                         case StdPipeStatus.Save2:
                             word = Read(wordsize);
                             if (word != null)
@@ -457,6 +397,72 @@ namespace SolmeLin.Threads
                             break;
                     }
                 } while (status != last);
+            }
+        }
+        /// <summary>
+        /// Selects the PLC that goes with the HMI device the host names. The same name can map to a
+        /// different PLC type depending on whether the host is SKTOOL; names that match no case leave
+        /// the selected device unchanged.
+        /// </summary>
+        private void SelectHMIDevice(string word)
+        {
+            if (App.SamDrawStartInfo.IsSKTOOL)
+            {
+                switch (word)
+                {
+                    case "EAH043A":
+                    case "SKH043A":
+                        DeviceManager.GetPLCDeviceManager().SetSelectDeviceType(PLCType.GC043S_16M4AA);
+                        break;
+                    case "EAH050C":
+                        DeviceManager.GetPLCDeviceManager().SetSelectDeviceType(PLCType.GC050_32MAI);
+                        break;
+                    case "SKH070B":
+                    case "SKH070C":
+                    case "EAH070B":
+                    case "EAH070C":
+                        DeviceManager.GetPLCDeviceManager().SetSelectDeviceType(PLCType.GC070S_32MAA);
+                        break;
+                    case "EAH070BV25":
+                    case "EAH070CV25":
+                        DeviceManager.GetPLCDeviceManager().SetSelectDeviceType(PLCType.GC070S_32MAA_V2_5);
+                        break;
+                }
+            }
+            else
+            {
+                switch (word)
+                {
+                    case "EAH043A":
+                        DeviceManager.GetPLCDeviceManager().SetSelectDeviceType(PLCType.GC043_16M4AI);
+                        break;
+                    case "EAH050C":
+                        DeviceManager.GetPLCDeviceManager().SetSelectDeviceType(PLCType.GC050_32MAI);
+                        break;
+                    case "EAH070B":
+                        DeviceManager.GetPLCDeviceManager().SetSelectDeviceType(PLCType.GC070_24MAI);
+                        break;
+                    case "EAH070C":
+                        DeviceManager.GetPLCDeviceManager().SetSelectDeviceType(PLCType.GC070_32MAA);
+                        break;
+                    case "EAH070D":
+                        DeviceManager.GetPLCDeviceManager().SetSelectDeviceType(PLCType.GC070_24MAA);
+                        break;
+                    case "EAH043AV25":
+                        DeviceManager.GetPLCDeviceManager().SetSelectDeviceType(PLCType.GC043_16M4AI_V2_5);
+                        break;
+                    case "EAH050CV25":
+                        DeviceManager.GetPLCDeviceManager().SetSelectDeviceType(PLCType.GC050_32MAI_V2_5);
+                        break;
+                    case "EAH070AV25":
+                    case "EAH070BV25":
+                    case "EAH070CV25":
+                        DeviceManager.GetPLCDeviceManager().SetSelectDeviceType(PLCType.GC070_32MAA_V2_5);
+                        break;
+                    case "EAH070DV25":
+                        DeviceManager.GetPLCDeviceManager().SetSelectDeviceType(PLCType.GC070_24MAA_V2_5);
+                        break;
+                }
             }
         }
         /// <summary>

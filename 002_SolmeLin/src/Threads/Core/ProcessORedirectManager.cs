@@ -38,14 +38,18 @@ namespace SolmeLin.Threads.Core
         }
         protected override void Handle()
         {
-            // Returns immediately when there is no parent. Otherwise it spins without yielding and
-            // never returns.
-            if (parent == null)
+            // Returns immediately when there is no parent or process. Otherwise it copies the child process's
+            // standard output to HO until the child closes it; Read blocks without spinning.
+            if (parent == null || Proc == null)
             {
                 return;
             }
-            while (true)
+            char[] buff = new char[1024];
+            int size, wb = 0;
+            while ((size = Proc.StandardOutput.Read(buff, 0, buff.Length)) > 0)
             {
+                string text = new string(buff, 0, size);
+                WriteFile(HO, text, text.Length, ref wb, IntPtr.Zero);
             }
         }
     }
