@@ -56,9 +56,9 @@ namespace SolmeLin
             bottom.Children.Add(ok);
             bottom.Children.Add(cancel);
             var panel = new DockPanel();
-            DockPanel.SetDock(bottom, Dock.Bottom);
-            DockPanel.SetDock(list, Dock.Left);
-            DockPanel.SetDock(description, Dock.Top);
+            DockPanel.SetDock(bottom, System.Windows.Controls.Dock.Bottom);
+            DockPanel.SetDock(list, System.Windows.Controls.Dock.Left);
+            DockPanel.SetDock(description, System.Windows.Controls.Dock.Top);
             list.Width = 280;
             panel.Children.Add(bottom);
             panel.Children.Add(list);

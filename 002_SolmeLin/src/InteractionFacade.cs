@@ -31,9 +31,13 @@ namespace SolmeLin
         public InteractionFacade(App _app)
         {
             app = _app;
+            Shell.Managers.FontManager.Load();
             wndMain = new MainWindow(this);
+            InitializeWindows();
             app.MainWindow = wndMain;
             wndMain.Show();
+            InitializeThreads();
+            wndMain.Closed += (sender, e) => { mngcomu?.AbortAll(); console?.Dispose(); };
             if (!string.IsNullOrWhiteSpace(App.AutoOpenFileFullPath))
                 LoadProject(App.AutoOpenFileFullPath, true);
         }
@@ -45,7 +49,10 @@ namespace SolmeLin
             mdProj?.Dispose();
             mdProj = _project;
             vmdProj = mdProj != null ? new ProjectViewModel(mdProj) : null;
+            if (mdProj != null) mdProj.ValueManager.BytesWriting += WriteValue;
             wndMain.UpdateTitle();
+            OnProjectChanged();
+            ProjectOpened();
         }
 
         /// <summary>
@@ -69,6 +76,11 @@ namespace SolmeLin
             try
             {
                 project.Load(path);
+                if (!CheckOpenProjectNotice(project))
+                {
+                    project.Dispose();
+                    return false;
+                }
             }
             catch (Exception e)
             {
@@ -122,6 +134,7 @@ namespace SolmeLin
                 return false;
             }
             wndMain.UpdateTitle();
+            ProjectOpened();
             return true;
         }
         #endregion

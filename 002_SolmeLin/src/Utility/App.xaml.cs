@@ -30,6 +30,8 @@ namespace SolmeLin.Utility
         /// </summary>
         public static string AutoOpenFileFullPath;
         public static InteractionFacade IFParent;
+        /// <summary>与同时运行的其他实例通信</summary>
+        public static SolmeLin.Threads.AppInteractionManager MNGAppInact;
         #endregion
 
         #region Versions
@@ -64,6 +66,13 @@ namespace SolmeLin.Utility
         {
             base.OnStartup(e);
             IFParent = new InteractionFacade(this);
+            MNGAppInact = new SolmeLin.Threads.AppInteractionManager(IFParent);
+        }
+
+        protected override void OnExit(ExitEventArgs e)
+        {
+            MNGAppInact?.Post(SolmeLin.Threads.AppInteractionMessage.Types.CloseApp);
+            base.OnExit(e);
         }
     }
 }

@@ -6,7 +6,7 @@ namespace SolmeLin.Core.Communication
         /// The download kind is passed to the base and is also written into the payload ahead of
         /// the package id.
         /// </summary>
-        public F0F1F2DownloadPackage(byte downcode, ushort id, byte[] data) : base((10 + data.Length), 11, downcode)
+        public F0F1F2DownloadPackage(byte downcode, ushort id, byte[] data) : base((11 + data.Length), 11, downcode)
         {
             SendAppend(downcode);
             SendAppend(id);

@@ -10,6 +10,13 @@ namespace SolmeLin.Core.Communication
         public F0F1F2NoReceive(int sendcount,byte funccode)
             : base(sendcount, 0, funccode)
         { }
+
+        /// <summary>
+        /// Nothing comes back, so sending is the whole success; the empty buffer is never read.
+        /// </summary>
+        public override bool IsSuccess { get { return true; } }
+
+        public override bool IsFailed { get { return false; } }
     }
 
     public class F0F1F2ChangeCommParas : F0F1F2NoReceive

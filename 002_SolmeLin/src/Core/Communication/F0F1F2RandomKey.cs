@@ -9,7 +9,7 @@ namespace SolmeLin.Core.Communication
     /// </summary>
     public class F0F1F2RandomKey : F0F1F2YesOrExce
     {
-        public F0F1F2RandomKey(int binsize, ushort plccode) : base(26, 8, 0x11)
+        public F0F1F2RandomKey(int binsize, ushort plccode) : base(26, 9, 0x11)
         {
             RandomNumberGenerator ran = RandomNumberGenerator.Create();
             byte[] keys = new byte[12];

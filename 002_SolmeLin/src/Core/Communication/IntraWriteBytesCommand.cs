@@ -50,7 +50,7 @@ namespace SolmeLin.Core.Communication
             // Rounds up to an even count: with 7, (6 >> 1) + 1 = 4, and 4 << 1 = 8.
             datacount = (datacount - 1 >> 1) + 1 << 1;
             // Eight header bytes, the data, then the two CRC bytes.
-            cmd = new byte[11 + datacount];
+            cmd = new byte[10 + datacount];
             cmd[0] = CommunicationDataDefine.SLAVE_ADDRESS;
             cmd[1] = 0xFF;
             cmd[2] = 0x00;

@@ -1,4 +1,4 @@
-using Samkoon.Protocol;
+using Norrotor.Protocol;
 using SolmeLin.Utility.Win32;
 using System;
 

@@ -1,4 +1,4 @@
-using Samkoon.Protocol;
+using Norrotor.Protocol;
 
 namespace SolmeLin.Core.Communication
 {

@@ -1,4 +1,4 @@
-using Samkoon.Protocol;
+using Norrotor.Protocol;
 using SolmeLin.Utility;
 using System;
 using System.Collections.Generic;
@@ -298,7 +298,7 @@ namespace SolmeLin.Core.Communication
             sb.Append(string.Format("LR={0}\nPC={1}\nSP={2}\n", LR, PC, SP));
             sb.Append(string.Format("R0={0}\nR1={1}\nR2={2}\nR3={3}\nR12={4}\n", R0, R1, R2, R3, R12));
             sb.Append(string.Format("PSR={0}\nBFAR={1}\nCFSR={2}\nHFSR={3}\nDFSR={4}\nAFSR={5}\n", PSR, BFAR, CFSR, HFSR, DFSR, AFSR));
-            sb.Append(string.Format("EXC_RETURN=0x{0:x8}\nDEV_MODEL=1x{1:x8}\n", EXC_RETURN, DEV_MODEL));
+            sb.Append(string.Format("EXC_RETURN=0x{0:x8}\nDEV_MODEL=0x{1:x8}\n", EXC_RETURN, DEV_MODEL));
             sb.Append(string.Format("APP_VERSION={0}.{1}.{2}\n", APP_VERSION1, APP_VERSION2, APP_VERSION3));
             sb.Append(string.Format("[{0}/{1}/{2} {3:d2}:{4:d2}]\n", YEAR, MONTH, DAY, HOUR, MINUTE));
             return sb.ToString();

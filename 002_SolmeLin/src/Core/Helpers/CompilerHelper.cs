@@ -107,7 +107,7 @@ namespace SolmeLin.Core.Helpers
         /// <summary>
         /// 目录:ARM编译器执行文件目录
         /// </summary>
-        private static string dir_arm_exe=string.Format("{0}\\Compiler\\arm\\bin", FileHelper.AppRootPath);
+        private static string dir_arm_exe = Path.DirectorySeparatorChar == '\\' ? string.Format("{0}\\Compiler\\arm\\bin", FileHelper.AppRootPath) : "/usr/bin";
         /// <summary>
         /// 目录:编译工作目录
         /// </summary>
@@ -127,6 +127,21 @@ namespace SolmeLin.Core.Helpers
         public const string linux_so = @"/usr/lib";
 
         public const string linux_config = @"/configfs";
+
+        /// <summary>
+        /// 是否RT1061内核（App.SolmeLinStartInfo）、是否Windows XP（App.Version_Win），由调用方在编译前读一次App后设置
+        /// </summary>
+        public static bool IsRT1061 { get; set; }
+
+        public static bool IsWindowsXP { get; set; }
+
+        /// <summary>
+        /// 路径按Windows的写法拼成，不在Windows上时把“\”换成本机的分隔符
+        /// </summary>
+        private static string Native(string text)
+        {
+            return Path.DirectorySeparatorChar == '\\' ? text : text.Replace('\\', Path.DirectorySeparatorChar);
+        }
 
         /// <summary>
         /// ARM编译器名称:ARM gcc编译工具
@@ -294,9 +309,7 @@ namespace SolmeLin.Core.Helpers
         {
             StringBuilder builder = new StringBuilder();
             builder.Append("-mcpu=cortex-m7 -mthumb -mfloat-abi=hard -mfpu=fpv5-d16 -munaligned-access -std=c++11 -O3 -fno-exceptions -g -fsigned-char -ffunction-sections -fdata-sections -ffreestanding -fsingle-precision-constant --specs=nosys.specs");
-            // This fragment starts directly after --specs=nosys.specs with no separating space,
-            // unlike the other builders.
-            builder.Append(string.Format("-T \"{0}\\mem_RT1061PLC.ld\" -T \"{0}\\libs.ld\" -T \"{0}\\sections_xip_RT1061PLC.ld\" -nostartfiles -Xlinker -gc-sections --specs=nano.specs -L \"{0}\" -o \"{1}\\downc.elf\" ", dir_rt1052, FileHelper.AppRootPath));
+            builder.Append(string.Format(" -T \"{0}\\mem_RT1061PLC.ld\" -T \"{0}\\libs.ld\" -T \"{0}\\sections_xip_RT1061PLC.ld\" -nostartfiles -Xlinker -gc-sections --specs=nano.specs -L \"{0}\" -o \"{1}\\downc.elf\" ", dir_rt1052, FileHelper.AppRootPath));
             foreach (string item in ofiles)
             {
                 builder.Append("\"");
@@ -376,6 +389,7 @@ namespace SolmeLin.Core.Helpers
                 case EnumPLCType.CDF6_48ET:
                 case EnumPLCType.XD5_32ET:
                 case EnumPLCType.CDP6_72ET:
+                case EnumPLCType.CDP6_120_ET:
                     mem_ld = "mem(F207PLC).ld";
                     break;
                 case EnumPLCType.XL3_16MRE:
@@ -397,9 +411,6 @@ namespace SolmeLin.Core.Helpers
                 case EnumPLCType.CDECO_XE2_32MTE:
                     mem_ld = "mem(F407PLC).ld";
                     break;
-                case EnumPLCType.CDP6_120_ET:
-                    mem_ld = "mem(RT1061PLC).ld";
-                    break;
                 // Models not listed here fall back to the F103PLC memory layout.
                 default:
                     mem_ld = "mem(F103PLC).ld";
@@ -409,8 +420,8 @@ namespace SolmeLin.Core.Helpers
             {
                 // Old outputs are removed first so a failed build cannot leave a stale image
                 // behind.
-                File.Delete(string.Format("{0}\\downc.elf", FileHelper.AppRootPath));
-                File.Delete(string.Format("{0}\\downc.bin", FileHelper.AppRootPath));
+                File.Delete(Native(string.Format("{0}\\downc.elf", FileHelper.AppRootPath)));
+                File.Delete(Native(string.Format("{0}\\downc.bin", FileHelper.AppRootPath)));
                 List<string> cfiles = InstHelper.CFiles.ToList();
                 List<string> ofiles = new List<string>();
                 // downc.c is always compiled first, so it becomes downc_0.o. Sources from
@@ -428,7 +439,7 @@ namespace SolmeLin.Core.Helpers
                 // On Windows XP, all commands are fed to one cmd shell through stdin and run in
                 // the order written. Overflow text is not parsed in this path; only the existence
                 // of downc.bin decides the result.
-                if (App.Version_Win == App.WindowsVersions.WindowsXP)
+                if (IsWindowsXP)
                 {
                     string filename = null;
                     string arguments_ = null;
@@ -536,8 +547,8 @@ namespace SolmeLin.Core.Helpers
                             Process unitCmd = new Process();
 
                             unitCmd.StartInfo.RedirectStandardError = true;
-                            unitCmd.StartInfo.FileName = string.Format("{0}\\{1}", dir_arm_exe, ARM_GCC);
-                            unitCmd.StartInfo.Arguments = string.Format("{0} -c \"{1}\" -o \"{2}\"", arguments, cfile, ofile);
+                            unitCmd.StartInfo.FileName = Native(string.Format("{0}\\{1}", dir_arm_exe, ARM_GCC));
+                            unitCmd.StartInfo.Arguments = Native(string.Format("{0} -c \"{1}\" -o \"{2}\"", arguments, cfile, ofile));
                             TempDebugger.WriteLineWithDate(string.Format("{0} {1}", unitCmd.StartInfo.FileName, unitCmd.StartInfo.Arguments));
                             unitCmd.StartInfo.UseShellExecute = false;
                             unitCmd.StartInfo.CreateNoWindow = true;
@@ -588,8 +599,8 @@ namespace SolmeLin.Core.Helpers
 
                     cmd = new Process();
                     cmd.StartInfo.RedirectStandardError = true;
-                    cmd.StartInfo.FileName = string.Format("{0}\\{1}", dir_arm_exe, ARM_GCC);
-                    cmd.StartInfo.Arguments = string.Format("{0} -c \"{1}\\downf.c\" -o \"{2}\\downf.o\"", arguments, dir_arm_working, dir_build);
+                    cmd.StartInfo.FileName = Native(string.Format("{0}\\{1}", dir_arm_exe, ARM_GCC));
+                    cmd.StartInfo.Arguments = Native(string.Format("{0} -c \"{1}\\downf.c\" -o \"{2}\\downf.o\"", arguments, dir_arm_working, dir_build));
                     TempDebugger.WriteLineWithDate(string.Format("{0} {1}", cmd.StartInfo.FileName, cmd.StartInfo.Arguments));
                     cmd.StartInfo.UseShellExecute = false;
                     cmd.StartInfo.CreateNoWindow = true;
@@ -609,8 +620,8 @@ namespace SolmeLin.Core.Helpers
                     string libOutput = string.Format("{0}\\downlib.o", dir_build);
                     cmd = new Process();
                     cmd.StartInfo.RedirectStandardError = true;
-                    cmd.StartInfo.FileName = string.Format("{0}\\{1}", dir_arm_exe, ARM_GCC);
-                    cmd.StartInfo.Arguments = string.Format("{0} -c \"{1}\\downlib.c\" -o \"{2}\\downlib.o\"", arguments, dir_arm_working, dir_build);
+                    cmd.StartInfo.FileName = Native(string.Format("{0}\\{1}", dir_arm_exe, ARM_GCC));
+                    cmd.StartInfo.Arguments = Native(string.Format("{0} -c \"{1}\\downlib.c\" -o \"{2}\\downlib.o\"", arguments, dir_arm_working, dir_build));
                     TempDebugger.WriteLineWithDate(string.Format("{0} {1}", cmd.StartInfo.FileName, cmd.StartInfo.Arguments));
                     cmd.StartInfo.UseShellExecute = false;
                     cmd.StartInfo.CreateNoWindow = true;
@@ -629,10 +640,10 @@ namespace SolmeLin.Core.Helpers
                     _builder = new StringBuilder();
                     cmd = new Process();
                     cmd.StartInfo.RedirectStandardError = true;
-                    cmd.StartInfo.FileName = string.Format("{0}\\{1}", dir_arm_exe, ARM_GCC);
+                    cmd.StartInfo.FileName = Native(string.Format("{0}\\{1}", dir_arm_exe, ARM_GCC));
                     // The selection order must match the XP branch above so both paths link a
                     // given model the same way.
-                    cmd.StartInfo.Arguments = AssertM7(type) ? GetLINKM7(ofiles) : (AssertM4(type) && AssertGD(type)) ? GetLINKM4GD(ofiles) : AssertM4(type) ? GetLINKM4(ofiles) : AssertGD(type) ? GetLINKGD(ofiles) : GetLINK(ofiles);
+                    cmd.StartInfo.Arguments = Native(AssertM7(type) ? GetLINKM7(ofiles) : (AssertM4(type) && AssertGD(type)) ? GetLINKM4GD(ofiles) : AssertM4(type) ? GetLINKM4(ofiles) : AssertGD(type) ? GetLINKGD(ofiles) : GetLINK(ofiles));
                     TempDebugger.WriteLineWithDate(string.Format("{0} {1}", cmd.StartInfo.FileName, cmd.StartInfo.Arguments));
                     cmd.StartInfo.UseShellExecute = false;
                     cmd.StartInfo.CreateNoWindow = true;
@@ -698,8 +709,8 @@ namespace SolmeLin.Core.Helpers
                     _builder = new StringBuilder();
                     cmd = new Process();
                     cmd.StartInfo.RedirectStandardError = true;
-                    cmd.StartInfo.FileName = string.Format("{0}\\{1}", dir_arm_exe, ARM_OBJCOPY);
-                    cmd.StartInfo.Arguments = string.Format("-O binary \"{0}\\downc.elf\" \"{0}\\downc.bin\"", FileHelper.AppRootPath);
+                    cmd.StartInfo.FileName = Native(string.Format("{0}\\{1}", dir_arm_exe, ARM_OBJCOPY));
+                    cmd.StartInfo.Arguments = Native(string.Format("-O binary \"{0}\\downc.elf\" \"{0}\\downc.bin\"", FileHelper.AppRootPath));
                     TempDebugger.WriteLineWithDate(string.Format("{0} {1}", cmd.StartInfo.FileName, cmd.StartInfo.Arguments));
                     cmd.StartInfo.UseShellExecute = false;
                     cmd.StartInfo.CreateNoWindow = true;
@@ -716,7 +727,7 @@ namespace SolmeLin.Core.Helpers
                 }
                 // A present downc.bin is the only success test. The earlier delete makes sure a
                 // leftover binary from a previous build cannot pass it.
-                if (!File.Exists(string.Format("{0}\\downc.bin", FileHelper.AppRootPath)))
+                if (!File.Exists(Native(string.Format("{0}\\downc.bin", FileHelper.AppRootPath))))
                 {
                     throw new FileNotFoundException();
                 }
@@ -830,7 +841,7 @@ namespace SolmeLin.Core.Helpers
         /// </summary>
         private static bool AssertM7(PLCType type)
         {
-            if (type.Type == EnumPLCType.CDP6_120_ET && App.SolmeLinStartInfo.IsRT1061)
+            if (type.Type == EnumPLCType.CDP6_120_ET && IsRT1061)
                 return true;
             else
                 return false;

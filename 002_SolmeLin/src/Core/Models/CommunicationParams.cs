@@ -3,7 +3,7 @@ using System.ComponentModel;
 using System.Linq;
 using System.Net;
 using System.Xml.Linq;
-using Samkoon.Protocol;
+using Norrotor.Protocol;
 using SolmeLin.Core.Communication;
 using System.Runtime.CompilerServices;
 
@@ -264,7 +264,7 @@ namespace SolmeLin.Core.Models
                 lastportname = portname;
                 // Names are compared case-insensitively by upper-casing both sides. No match gives
                 // null, and VID_PID then shows an empty string.
-                var hwdesc = Samkoon.Protocol.SerialTransportManager.HwDescs.FirstOrDefault(des => des.Name.ToUpper().Equals(portname.ToUpper()));
+                var hwdesc = Norrotor.Protocol.SerialTransportManager.HwDescs.FirstOrDefault(des => des.Name.ToUpper().Equals(portname.ToUpper()));
                 HwDesc = hwdesc;
             }
         }
@@ -678,7 +678,7 @@ namespace SolmeLin.Core.Models
             // unparsable value keeps that one setting unchanged, and the rest still load. The port
             // type goes straight to the field, bypassing the setter, so no snapshot or restore
             // happens.
-            try { portType = (Samkoon.Protocol.PortTypes)Enum.Parse(typeof(Samkoon.Protocol.PortTypes), xele.Element("PortType").Value); } catch(Exception) { }
+            try { portType = (Norrotor.Protocol.PortTypes)Enum.Parse(typeof(Norrotor.Protocol.PortTypes), xele.Element("PortType").Value); } catch(Exception) { }
             // Only this setting goes through its property setter, which refreshes lastportname and
             // HwDesc and raises a notice. The other fields are written directly and raise none.
             // Each index is also copied into its last* field, so a later switch to ENET restores

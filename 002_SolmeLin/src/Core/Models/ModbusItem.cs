@@ -1,3 +1,4 @@
+using System.Linq;
 using System;
 using System.ComponentModel;
 using System.IO;
@@ -85,6 +86,12 @@ namespace SolmeLin.Core.Models
         public string[] SelectedHandleCodes()
         {
             return (string[])handlecodenames.Clone();
+        }
+
+        /// <summary>各功能码的主站寄存器（与SelectedHandleCodes()一一对应），线圈类为位、寄存器类为字</summary>
+        public ValueModel[] GetAnalyzerList()
+        {
+            return handlecodes.Select(c => new ValueModel(null, new ValueFormat("MR", c == 0x03 || c == 0x04 || c == 0x06 || c == 0x10 ? ValueModel.Types.Word : ValueModel.Types.Bit))).ToArray();
         }
 
         public void Save(BinaryWriter writer)

@@ -203,9 +203,9 @@ namespace SolmeLin.Core.Models
         /// <summary>
         /// 界面视图对象。
         /// </summary>
-        public MonitorWindow View
+        public MonitorWindow_New View
         {
-            get { return (MonitorWindow)view; }
+            get { return (MonitorWindow_New)view; }
             set
             {
                 if (view == value)
@@ -218,7 +218,7 @@ namespace SolmeLin.Core.Models
         IViewModel IModel.View
         {
             get { return View; }
-            set { View = (MonitorWindow)value; }
+            set { View = (MonitorWindow_New)value; }
         }
 
         public ProjectTreeViewItem PTVItem

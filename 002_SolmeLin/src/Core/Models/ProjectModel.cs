@@ -88,6 +88,7 @@ namespace SolmeLin.Core.Models
             foreach (var funcblock in funcblocks) funcblock.Dispose();
             funcblocks.Clear();
             modbus.Children.Clear();
+            sfcladder = new SFCLadderModel(this);
             device = _device;
             valuemanager.Initialize(device);
             maindiagram = new LadderDiagramModel(this, "Main", true);
@@ -180,6 +181,9 @@ namespace SolmeLin.Core.Models
             }
         }
         public ModbusTableModel Modbus { get { return modbus; } }
+        private SFCLadderModel sfcladder;
+        /// <summary>顺控图（SFC模式下编辑）</summary>
+        public SFCLadderModel SFCLadder { get { return sfcladder; } }
         public ValueManager ValueManager { get { return valuemanager; } }
         /// <summary>工程密码</summary>
         public string Password
@@ -209,7 +213,13 @@ namespace SolmeLin.Core.Models
         }
         /// <summary>上次保存或打开后是否被修改</summary>
         public bool IsModified { get { return ismodified; } }
-        public IViewModel View
+        /// <summary>工程的视图模型（主窗口中的工程）</summary>
+        public ProjectViewModel View
+        {
+            get { return view as ProjectViewModel; }
+            set { ((IModel)this).View = value; }
+        }
+        IViewModel IModel.View
         {
             get { return view; }
             set
@@ -317,6 +327,7 @@ namespace SolmeLin.Core.Models
             writer.Write(blocks.Length);
             foreach (var block in blocks) block.Save(writer);
             modbus.Save(writer);
+            sfcladder.Save(writer);
         }
 
         /// <summary>
@@ -365,6 +376,7 @@ namespace SolmeLin.Core.Models
             for (int i = 0; i < count; i++)
                 funcblocks.Add(new FuncBlockModel(this, reader));
             modbus.Load(reader);
+            sfcladder.Load(reader);
             ismodified = false;
             InvokePropertyChanged("ProjName");
             InvokePropertyChanged("Device");

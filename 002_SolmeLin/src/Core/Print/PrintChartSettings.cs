@@ -92,7 +92,7 @@ namespace SolmeLin.Core.Print
         }
 
         /* 枚举 */
-        public Enum_PrintChartLayout Kind
+        public Enum_PrintChartLayout E
         {
             get { return e; }
         }

@@ -1,8 +1,3 @@
-using SolmeLin.AppMain.Project;
-using SolmeLin.Extend.FuncBlockModel;
-using SolmeLin.Extend.PlsModel;
-using SolmeLin.Extend.Project;
-using SolmeLin.LadderInstViewModel;
 using SolmeLin.Utility;
 using System;
 using System.Windows;

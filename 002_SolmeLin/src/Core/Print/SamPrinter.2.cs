@@ -23,6 +23,8 @@ namespace SolmeLin.Core.Print
             // output. Labels are rebuilt here, so their page numbers come from this pass.
             ismeasuring = true;
             labels = new List<MenuLabel>();
+            lbprogram = lbfuncblock = lbmodbus = lbvaluelist = lbvalueinit = lbplstable = lbplcsetting = null;
+            ResetStatus();
 
             // 记录页数
             pageindex = 0;
@@ -44,11 +46,25 @@ namespace SolmeLin.Core.Print
 
             // 重置回原值
             pageindex = 0;
-            status.Phase = Enum_SamPrintStatus.None;
-            // The document name holds the measured page count as text.
-            prdoc.DocumentName = pagecount.ToString();
+            ResetStatus();
+            prdoc.DocumentName = parent.ProjName;
             printEventArgs.Cancel = false;
             printEventArgs.HasMorePages = false;
+        }
+
+        /// <summary>
+        /// Both passes start from the same state: no section, no text, table or element left over.
+        /// </summary>
+        private void ResetStatus()
+        {
+            status.Phase = Enum_SamPrintStatus.None;
+            status.Data = null;
+            status.CharOffset = 0;
+            status.TableTask = null;
+            status.IsTableContinue = false;
+            status.IsUnitContinue = false;
+            continueLineCount = 0;
+            continueLines = new Queue<SamPrintContinueLine>();
         }
 
         /// <summary>
@@ -286,6 +302,20 @@ namespace SolmeLin.Core.Print
                     data.Add(100);
                     DrawChart(data, new string[] { "图表 1 " }, null, rect_src, rect_trg); 
                     break;
+                case Enum_PrintFont.Cover:
+                    HandleText(coverSettings.Title, Enum_PrintFont.Cover, null);
+                    break;
+                case Enum_PrintFont.CoverText:
+                    HandleText(coverSettings.Author + "\n" + coverSettings.Date, Enum_PrintFont.CoverText, null);
+                    break;
+                case Enum_PrintFont.Contents:
+                    HandleText("目录", Enum_PrintFont.Menu_1, null);
+                    HandleText("主程序 ........................ 3\n网络 0 ........................ 3", Enum_PrintFont.Contents, null);
+                    break;
+                case Enum_PrintFont.Header:
+                case Enum_PrintFont.Footer:
+                    HandleText(_font == Enum_PrintFont.Header ? lyset.TextUp : "第 2 页", _font, null);
+                    break;
             }
 
             // Highlight is always reset, so later real printing is not drawn highlighted.
@@ -346,7 +376,8 @@ namespace SolmeLin.Core.Print
             currentX -= f.MarginLeft;
             // The callback runs only after the whole text is printed, so follow-on content never
             // starts on the page where the text was cut.
-            if (status.CharOffset + ci >= text.Length)
+            // text is already cut at CharOffset, so only what was placed now counts.
+            if (ci >= text.Length)
             {
                 status.CharOffset = 0;
                 currentY += size.Height;

@@ -5,7 +5,6 @@ using SolmeLin.Core.Models;
 using SolmeLin.Global;
 using System.Drawing;
 using System.Text;
-using SolmeLin.Core.Models.ModelSettings;
 
 namespace SolmeLin.Core.Print
 {
@@ -27,7 +26,7 @@ namespace SolmeLin.Core.Print
             Font f = null;
             Brush b = null;
             RectangleF clip = GetRemainCilp();
-            ftset.GetValue(Enum_PrintFont.Element, out f, out b);
+            ftset.GetValue(Enum_PrintFont.Menu_4, out f, out b);
             // The widest operand text sizes one grid cell. Its width is one column, and three
             // times its height is the base row height (text above, symbol line in the middle, text
             // below).
@@ -37,7 +36,6 @@ namespace SolmeLin.Core.Print
             float a = 0, b2 = 0;
             int w, falseH;
             int rw = 0;
-            LadderUnitModel pls = null;
 
             for (int yy = sy; yy <= ey; yy++)
             {
@@ -80,16 +78,13 @@ namespace SolmeLin.Core.Print
                     // The text box is two cells wide minus the margin, with a very large height,
                     // so measuring gives the wrapped height. The row grows to fit it.
                     RectangleF rr = new RectangleF(0, 0, cs.Width * 2 - Margin_Rect, 10000);
-                    SizeF sss = MeaText(st, Enum_PrintFont.Element, rr);
+                    SizeF sss = MeaText(st, Enum_PrintFont.Menu_4, rr);
                     eh = Math.Max(eh, sss.Height);
                 }
-                if (child != null && child.IsPLSTable || child is EPIDModel)
+                if (child != null && child.IsPLSTable)
                 {
-                    pls = child;
-                    if (plsUnits.LastOrDefault() != child)
-                        plsUnits.Add(pls);
                     // These units get one extra text line, for the appendix reference drawn at the
-                    // bottom of the box.
+                    // bottom of the box. The appendix list itself is gathered before printing.
                     eh += cs.Height;
                 }
                 else if (child is CALLModel)
@@ -100,7 +95,7 @@ namespace SolmeLin.Core.Print
                         sb.Append(string.Format(" {0}:{1}", item.Argument.Name, item.Register));
                     st = sb.ToString();
                     RectangleF rr = new RectangleF(0, 0, cs.Width * 2 - Margin_Rect, 10000);
-                    SizeF sss = MeaText(st, Enum_PrintFont.Element, rr);
+                    SizeF sss = MeaText(st, Enum_PrintFont.Menu_4, rr);
                     eh = Math.Max(eh, sss.Height);
                 }
 
@@ -192,10 +187,10 @@ namespace SolmeLin.Core.Print
                                         sb.Append(string.Format("{0}:{1} ", item.ShowText, item.Comment));
                             }
                             string ss = sb.ToString();
-                            SizeF iss = MeaText(ss, Enum_PrintFont.Comment, rr, sf);
+                            SizeF iss = MeaText(ss, Enum_PrintFont.Menu_3, rr, sf);
                             cch = Math.Max(cch, iss.Height);
                         }
-                        a += cs.Width;
+                        a += xxw;
                     }
                 }
 
@@ -227,7 +222,7 @@ namespace SolmeLin.Core.Print
                         DrawLine(Pen_Line, xpz, ypzu, xpz + Size_Arrow, ypz); // 续行短线1下
                         DrawLine(Pen_Line, xpz2, ypzd, xpz2 + Size_Arrow, ypz); // 续行短线2上
                         DrawLine(Pen_Line, xpz2, ypzu, xpz2 + Size_Arrow, ypz); // 续行短线2下
-                        DrawText(string.Format("*{0}", pcl.ID), Enum_PrintFont.Element, new RectangleF(currentX + a, currentY + b2, cs.Width, cs.Height), StringFormat_Center, out rw, out rs);
+                        DrawText(string.Format("*{0}", pcl.ID), Enum_PrintFont.Menu_4, new RectangleF(currentX + a, currentY + b2, cs.Width, cs.Height), StringFormat_Center, out rw, out rs);
                     }
                     a += cs.Width;
                 }
@@ -270,7 +265,7 @@ namespace SolmeLin.Core.Print
                         DrawLine(Pen_Line, arrow_x, arrow_y2, arrow_x + Size_Arrow, ypt); // 续行短线1下
                         DrawLine(Pen_Line, arrow_x2, arrow_y1, arrow_x2 + Size_Arrow, ypt); // 续行短线2上
                         DrawLine(Pen_Line, arrow_x2, arrow_y2, arrow_x2 + Size_Arrow, ypt); // 续行短线2下
-                        DrawText(string.Format("*{0}", pcl2.ID), Enum_PrintFont.Element, new RectangleF(xx2, yy2, xxw, eh), StringFormat_Center, out rw, out rs);
+                        DrawText(string.Format("*{0}", pcl2.ID), Enum_PrintFont.Menu_4, new RectangleF(xx2, yy2, xxw, eh), StringFormat_Center, out rw, out rs);
                         break;
                     }
                     // 连接上线
@@ -300,9 +295,9 @@ namespace SolmeLin.Core.Print
                             {
                                 // 字符显示
                                 if (child2.Children.Count() > 0)
-                                    DrawText(child2.Children[0].ShowText, Enum_PrintFont.Element, new RectangleF(xx2, yy2, cs.Width, cs.Height), StringFormat_Center, out rw, out rs);
+                                    DrawText(child2.Children[0].ShowText, Enum_PrintFont.Menu_4, new RectangleF(xx2, yy2, cs.Width, cs.Height), StringFormat_Center, out rw, out rs);
                                 if (child2.Children.Count() > 1)
-                                    DrawText(child2.Children[1].ShowText, Enum_PrintFont.Element, new RectangleF(xx2, yy2 + cs.Height * 2, cs.Width, cs.Height), StringFormat_Center, out rw, out rs);
+                                    DrawText(child2.Children[1].ShowText, Enum_PrintFont.Menu_4, new RectangleF(xx2, yy2 + cs.Height * 2, cs.Width, cs.Height), StringFormat_Center, out rw, out rs);
                                 // This is the lead-in wire up to the symbol. The symbol spans the
                                 // middle third of the cell, from mx to MX.
                                 DrawLine(Pen_Line, xx2, ypt, mx, ypt);
@@ -327,7 +322,7 @@ namespace SolmeLin.Core.Print
                             DrawRect(Pen_Line, xx2 + Margin_Rect, yy2, xxw - Margin_Rect, eh);
                             // st holds the text built for this row's last column. It is drawn
                             // inside the box and trimmed at word boundaries when it is too long.
-                            DrawText(st, Enum_PrintFont.Element, new RectangleF(xx2 + Margin_Rect, yy2, xxw - Margin_Rect, eh), StringFormat_TrimmingWord, out rw, out rs);
+                            DrawText(st, Enum_PrintFont.Menu_4, new RectangleF(xx2 + Margin_Rect, yy2, xxw - Margin_Rect, eh), StringFormat_TrimmingWord, out rw, out rs);
                             break;
                         case LadderUnitModel.Shapes.VerticalLine:
                         case LadderUnitModel.Shapes.EmptyUnit:
@@ -410,7 +405,7 @@ namespace SolmeLin.Core.Print
                         case LadderUnitModel.Types.INV:
                             Font font = null;
                             Brush brush = null;
-                            ftset.GetValue(Enum_PrintFont.Element, out font, out brush);
+                            ftset.GetValue(Enum_PrintFont.Menu_4, out font, out brush);
                             // A new Font is created for each such unit.
                             Font f2 = new Font(font.FontFamily, font.Size * 2, FontStyle.Bold);
                             Brush b3 = brush;
@@ -418,25 +413,21 @@ namespace SolmeLin.Core.Print
                                 graphics.DrawString(down, f2, b3, new RectangleF(mx, yy2 + cs.Height / 2, MX - mx + 4, cs.Height * 2 + 4), StringFormat_Center);
                             break;
                         default:
-                            if (up != null) DrawText(up, Enum_PrintFont.Element, new RectangleF(mx, yy2 + cs.Height, MX - mx, cs.Height), StringFormat_Center, out rw, out rs);
-                            if (down != null) DrawText(down, Enum_PrintFont.Element, new RectangleF(mx, yy2 + cs.Height, MX - mx, cs.Height), StringFormat_Center, out rw, out rs);
+                            if (up != null) DrawText(up, Enum_PrintFont.Menu_4, new RectangleF(mx, yy2 + cs.Height, MX - mx, cs.Height), StringFormat_Center, out rw, out rs);
+                            if (down != null) DrawText(down, Enum_PrintFont.Menu_4, new RectangleF(mx, yy2 + cs.Height, MX - mx, cs.Height), StringFormat_Center, out rw, out rs);
                             break;
                     }
 
-                    if (child2 != null && child2.IsPLSTable || child2 is EPIDModel || child2 is PLSRModel)
+                    if (child2 != null && child2.IsPLSTable && plsUnits.Contains(child2))
                     {
-                        // The reference uses the index of the most recent entry in plsUnits. When
-                        // the appendix label exists, the page of the matching label after it is
-                        // shown instead of the index.
-                        int i = plsUnits.Count() - 1;
+                        // The reference gives the unit's number in the appendix. When the
+                        // contents list the unit, the page of its appendix entry is shown instead.
+                        int i = plsUnits.IndexOf(child2);
                         string ss = string.Format("详见附录#{0}", i);
-                        if (this.lbplstable != null)
-                        {
-                            int ii = this.lbplstable.ID + i + 1;
-                            if (ii < labels.Count())
-                                ss = string.Format("详见第{0}页", labels[ii].Page);
-                        }
-                        DrawText(ss, Enum_PrintFont.Element, new RectangleF(xx2 + Margin_Rect, yy2 + eh - cs.Height, xxw - Margin_Rect, cs.Height), StringFormat_TrimmingWord, out rw, out rs);
+                        MenuLabel lb = labels.FirstOrDefault(l => l.DataContext == child2);
+                        if (lb != null && lb.Page > 0)
+                            ss = string.Format("详见第{0}页", lb.Page);
+                        DrawText(ss, Enum_PrintFont.Menu_4, new RectangleF(xx2 + Margin_Rect, yy2 + eh - cs.Height, xxw - Margin_Rect, cs.Height), StringFormat_TrimmingWord, out rw, out rs);
                     }
 
                     // 横向迭代
@@ -474,9 +465,9 @@ namespace SolmeLin.Core.Print
                                         sb.Append(string.Format("{0}:{1} ", item.ShowText, item.Comment));
                             }
                             string ss = sb.ToString();
-                            DrawText(ss, Enum_PrintFont.Comment, new RectangleF(xw, yw, xxw, clip.Height), sf, out rw, out rs);
+                            DrawText(ss, Enum_PrintFont.Menu_3, new RectangleF(xw, yw, xxw, clip.Height), sf, out rw, out rs);
                         }
-                        a += cs.Width;
+                        a += xxw;
                     }
                     b2 += cch;
                 }
@@ -499,7 +490,7 @@ namespace SolmeLin.Core.Print
             Font f = null;
             Brush b = null;
             RectangleF clip = GetRemainCilp();
-            ftset.GetValue(Enum_PrintFont.Element, out f, out b);
+            ftset.GetValue(Enum_PrintFont.Menu_4, out f, out b);
             SizeF cs = measureGraphics.MeasureString("-K2147483648", f, printarea.Size, StringFormat_Default);
             SizeF rs = new SizeF();
             float ew = cs.Width;
@@ -512,7 +503,7 @@ namespace SolmeLin.Core.Print
             int w;
             float mx = x + cs.Width / 3;
             float MX = mx + cs.Width / 3;
-            DrawText("X0", Enum_PrintFont.Element, new RectangleF(x, y, cs.Width, cs.Height), StringFormat_Center, out w, out rs);
+            DrawText("X0", Enum_PrintFont.Menu_4, new RectangleF(x, y, cs.Width, cs.Height), StringFormat_Center, out w, out rs);
             DrawLine(Pen_Line, x, yp, mx, yp);
             DrawLine(Pen_Line, mx, y + cs.Height, mx, y + cs.Height * 2);
             DrawLine(Pen_Line, MX, y + cs.Height, MX, y + cs.Height * 2);
@@ -527,7 +518,7 @@ namespace SolmeLin.Core.Print
             a = x - this.currentX;
             float mx2 = x + cs.Width / 3;
             float MX2 = mx2 + cs.Width / 3;
-            DrawText("Y0", Enum_PrintFont.Element, new RectangleF(x, y, cs.Width, cs.Height), StringFormat_Center, out w, out rs);
+            DrawText("Y0", Enum_PrintFont.Menu_4, new RectangleF(x, y, cs.Width, cs.Height), StringFormat_Center, out w, out rs);
             DrawLine(Pen_Line, x, yp, mx2, yp);
             RectangleF rect = new RectangleF(mx2, y + cs.Height, MX2 - mx2, cs.Height);
             float num = 45; /// 弧的角度

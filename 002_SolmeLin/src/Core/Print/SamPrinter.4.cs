@@ -25,7 +25,7 @@ namespace SolmeLin.Core.Print
             Font font = null;
             Brush brush = null;
             RectangleF clip = GetRemainCilp();
-            ftset.GetValue(Enum_PrintFont.PF_Ladder, out font, out brush);
+            ftset.GetValue(Enum_PrintFont.Menu_4, out font, out brush);
 
             // Every cell is sized to the widest operand text in the ladder font, so all columns
             // share one width and one height.
@@ -121,7 +121,7 @@ namespace SolmeLin.Core.Print
                         DrawLine(Pen_Line, px2, py3, px2 + Size_Arrow_FBD, my);
                         DrawText(
                             string.Format("*{0}", pcl.ID),
-                            Enum_PrintFont.PF_Ladder,
+                            Enum_PrintFont.Menu_4,
                             new RectangleF(currentX + cx, currentY + cy, w - Length_Arrow_FBD, h),
                             StringFormat_Center,
                             out k,
@@ -135,7 +135,7 @@ namespace SolmeLin.Core.Print
                         {
                             DrawText(
                                 value.Text,
-                                Enum_PrintFont.PF_Ladder,
+                                Enum_PrintFont.Menu_4,
                                 new RectangleF(currentX + cx, sy0, w, h),
                                 StringFormat_Right,
                                 out k,
@@ -170,7 +170,7 @@ namespace SolmeLin.Core.Print
                             DrawLine(Pen_Line, psx2, psy3, psx2 + Size_Arrow_FBD, csy);
                             DrawText(
                                 string.Format("*{0}", pcl0.ID),
-                                Enum_PrintFont.PF_Ladder,
+                                Enum_PrintFont.Menu_4,
                                 new RectangleF(
                                     csx + Length_Arrow_FBD,
                                     sy0,
@@ -336,7 +336,7 @@ namespace SolmeLin.Core.Print
                     if (text_name != null)
                         DrawText(
                             text_name, 
-                            Enum_PrintFont.PF_Ladder,
+                            Enum_PrintFont.Menu_4,
                             new RectangleF(csx, sy0, w, h),
                             StringFormat_Center,
                             out k,
@@ -344,7 +344,7 @@ namespace SolmeLin.Core.Print
                     if (text_l != null)
                         DrawText(
                             text_l,
-                            Enum_PrintFont.PF_Ladder,
+                            Enum_PrintFont.Menu_4,
                             new RectangleF(csx + Margin_Rect, sy0, w - Margin_Rect * 2.0f, h),
                             StringFormat_Default,
                             out k,
@@ -352,7 +352,7 @@ namespace SolmeLin.Core.Print
                     if (text_r != null)
                         DrawText(
                             text_r,
-                            Enum_PrintFont.PF_Ladder,
+                            Enum_PrintFont.Menu_4,
                             new RectangleF(csx + Margin_Rect, sy0, w - Margin_Rect * 2.0f, h),
                             StringFormat_Right,
                             out k,
@@ -446,18 +446,18 @@ namespace SolmeLin.Core.Print
                 tableColumnTexts.Add(Resources.Modbus_Slave_Register);
                 tableColumnTexts.Add(Resources.Modbus_Slave_Length);
                 tableColumnTexts.Add(Resources.Modbus_Master_Register);
-                b = DrawTable(tableColumnTexts, tableColumnWidths, Enum_PrintFont.PF_Modbus, StringFormat_Default, true);
+                b = DrawTable(tableColumnTexts, tableColumnWidths, Enum_PrintFont.Modbus, StringFormat_Default, true);
             }
             else if (status.ItemIndex <= status.Modbus.Children.Count())
             {
                 var item = status.Modbus.Children[status.ItemIndex - 1];
-                tableColumnTexts.Add(item.ItemID);
+                tableColumnTexts.Add((status.ItemIndex - 1).ToString());
                 tableColumnTexts.Add(item.SlaveID);
                 tableColumnTexts.Add(item.HandleCode);
                 tableColumnTexts.Add(item.SlaveRegister);
                 tableColumnTexts.Add(item.SlaveCount);
                 tableColumnTexts.Add(item.MasteRegister);
-                b = DrawTable(tableColumnTexts, tableColumnWidths, Enum_PrintFont.PF_Modbus, StringFormat_Default, status.IsTableContinue);
+                b = DrawTable(tableColumnTexts, tableColumnWidths, Enum_PrintFont.Modbus, StringFormat_Default, status.IsTableContinue);
             }
 
             // If the row did not fit, it is redrawn on the next page as a continued table, and
@@ -497,7 +497,7 @@ namespace SolmeLin.Core.Print
             {
                 HandleText(
                     string.Format("{0} {1}", Resources.Register, vb), 
-                    Enum_PrintFont.PF_SoftH1, 
+                    Enum_PrintFont.Menu_2, 
                     () => status.SubIndex = 1);
             }
             else if (status.SubIndex == 1)
@@ -506,7 +506,7 @@ namespace SolmeLin.Core.Print
                 tableColumnTexts.Add(Resources.Register);
                 tableColumnTexts.Add(Resources.Comment);
                 tableColumnTexts.Add(Resources.Element_Alias);
-                if (DrawTable(tableColumnTexts, tableColumnWidths, Enum_PrintFont.PF_ValueList, StringFormat_Default, true))
+                if (DrawTable(tableColumnTexts, tableColumnWidths, Enum_PrintFont.RegAlias, StringFormat_Default, true))
                 {
                     status.Phase = Enum_SamPrintStatus.ValueList;
                     // -1 suits a loop that increments before printing, so SubIndex 0 is tried
@@ -548,7 +548,7 @@ namespace SolmeLin.Core.Print
                 tableColumnTexts.Add(vi.ListName);
                 tableColumnTexts.Add(vi.Comment);
                 tableColumnTexts.Add(vi.Alias);
-                if (DrawTable(tableColumnTexts, tableColumnWidths, Enum_PrintFont.PF_ValueList, StringFormat_Default, status.IsTableContinue))
+                if (DrawTable(tableColumnTexts, tableColumnWidths, Enum_PrintFont.RegAlias, StringFormat_Default, status.IsTableContinue))
                     status.IsTableContinue = false;
                 else
                 {
@@ -561,12 +561,13 @@ namespace SolmeLin.Core.Print
         }
         protected void HandleValueInitInit()
         {
-            valueInitializers = parent.Parent.WNDEleInit.Elements.ToList();
+            // Without the element-initialise window there is nothing to initialise.
+            valueInitializers = eleinit?.Elements?.ToList() ?? new System.Collections.Generic.List<IElementInitializeModel>();
             status.Phase = Enum_SamPrintStatus.ValueInitTitle;
             status.ItemIndex = status.SubIndex = 0;
             // With no elements to initialize, the whole section, including its title, is skipped.
             if (valueInitializers.Count() == 0)
-                status.Phase = Enum_SamPrintStatus.Prepare_PlsTable;
+                slset.ToNext(status);
         }
         protected void HandleValueInitTitle()
         {
@@ -574,7 +575,7 @@ namespace SolmeLin.Core.Print
             {
                 HandleText(
                     Resources.MainWindow_Soft_Element_Init, 
-                    Enum_PrintFont.PF_SoftH1, 
+                    Enum_PrintFont.Menu_2, 
                     () => status.ItemIndex = 1);
                 return;
             }
@@ -590,12 +591,14 @@ namespace SolmeLin.Core.Print
                 tableColumnTexts.Add(Resources.Data_Type);
 
                 // If the header does not fit, the phase stays the same and the header is retried
-                // on the next call. This method does not end the page here.
-                if (DrawTable(tableColumnTexts, tableColumnWidths, Enum_PrintFont.PF_ValueList, StringFormat_Default, true))
+                // on the next page.
+                if (DrawTable(tableColumnTexts, tableColumnWidths, Enum_PrintFont.RegAlias, StringFormat_Default, true))
                 {
                     status.Phase = Enum_SamPrintStatus.ValueInit;
                     status.ItemIndex = 0;
                 }
+                else
+                    HandlePageEnd();
             }
         }
         protected void HandleValueInit()
@@ -608,7 +611,7 @@ namespace SolmeLin.Core.Print
             tableColumnTexts.Add(vi.ShowValue);
             // SelectIndex must be a valid index into ShowTypes.
             tableColumnTexts.Add(vi.ShowTypes[vi.SelectIndex]);
-            if (DrawTable(tableColumnTexts, tableColumnWidths, Enum_PrintFont.PF_ValueList, StringFormat_Default, status.IsTableContinue))
+            if (DrawTable(tableColumnTexts, tableColumnWidths, Enum_PrintFont.RegAlias, StringFormat_Default, status.IsTableContinue))
             {
                 status.IsTableContinue = false;
                 status.ItemIndex++;
@@ -638,18 +641,18 @@ namespace SolmeLin.Core.Print
             {
                 switch (((ECAMModel)plsm).CAMType)
                 {
-                    case ECAMModel.CAMTypes.CT_CUSTOM:
+                    case ECAMModel.CAMTypes.General:
                         str += string.Format("({0})", Resources.ECAM_Custom);
                         break;
-                    case ECAMModel.CAMTypes.CT_CATCH:
+                    case ECAMModel.CAMTypes.Static:
                         str += string.Format("({0})", Resources.ECAM_Catch);
                         break;
-                    case ECAMModel.CAMTypes.CT_FLY:
+                    case ECAMModel.CAMTypes.Flying:
                         str += string.Format("({0})", Resources.ECAM_Fly);
                         break;
                 }
             }
-            HandleText(str, Enum_PrintFont.PF_SoftH1, () => 
+            HandleText(str, Enum_PrintFont.Menu_2, () => 
             {
                 status.Phase = Enum_SamPrintStatus.PlsTable;
                 status.SubIndex = 0;

@@ -20,8 +20,11 @@ namespace SolmeLin.Core.Print
     public partial class SamPrinter : IDisposable
     {
         #region OtherHandle
-        /// <summary>处理梯形图打印</summary>
-        protected bool HandleChart(ECAMModel ecam, ECAMPenning.Types drawtype)
+        /// <summary>
+        /// 处理凸轮图表。drawtype is an ECAMPenning.Types value passed as int, so printing does not
+        /// load the WPF chart control's type.
+        /// </summary>
+        protected bool HandleChart(ECAMModel ecam, int drawtype)
         {
             var list = new List<float>();
             var tcs = new List<string>();
@@ -41,7 +44,9 @@ namespace SolmeLin.Core.Print
                     h = printarea.Height / 3 - 4;
                     break;
             }
-            var rectneed = new RectangleF(0, currentY, w, h);
+            // The rotated (stretched) chart is turned onto the page by DrawChart, where X runs up
+            // from the bottom edge; the others start at the left margin.
+            var rectneed = new RectangleF(chset.Layout.E == Enum_PrintChartLayout.Strecth ? 0 : printarea.X, currentY, w, h);
             var rectuse = new RectangleF();
             var rectremain = GetRemainCilp();
             // If the chart does not fit the rest of the page, the page is ended and false is
@@ -64,10 +69,10 @@ namespace SolmeLin.Core.Print
                 yu = rectuse.Bottom;
             switch (drawtype)
             {
-                case ECAMPenning.Types.位移:
+                case (int)ECAMPenning.Types.Data:
                     tcs.Add("位移（X轴：主轴位移，Y轴：从轴位移）");
                     break;
-                case ECAMPenning.Types.速度:
+                case (int)ECAMPenning.Types.VData:
                     // Seeding the range at ±0.0002 keeps the height non-zero when every segment
                     // has zero velocity, so the later scale never divides by zero.
                     tcs.Add("速度（X轴：主轴位移，Y轴：速度比）");
@@ -96,7 +101,7 @@ namespace SolmeLin.Core.Print
                     yu = (float)(Math.Max(yu, -yd) * 1.1);
                     yd = -yu;
                     break;
-                case ECAMPenning.Types.加速度:
+                case (int)ECAMPenning.Types.AData:
                     tcs.Add("加速度（X轴：主轴位移，Y轴：加速度比）");
                     yd = -0.0002f;
                     yu = 0.0002f;
@@ -122,7 +127,7 @@ namespace SolmeLin.Core.Print
             rectuse.Height = (float)(yu - rectuse.Y);
             switch (drawtype)
             {
-                case ECAMPenning.Types.位移:
+                case (int)ECAMPenning.Types.Data:
                     // tc records the index in list where each segment's points start, so DrawChart
                     // can mark segment boundaries; each point takes two entries, X then Y.
                     tc.Add(list.Count());
@@ -131,12 +136,12 @@ namespace SolmeLin.Core.Print
                     list.Add((float)ecam.Items[0].X);
                     list.Add((float)ecam.Items[0].Y);
                     break;
-                case ECAMPenning.Types.速度:
+                case (int)ECAMPenning.Types.VData:
                     tc.Add(list.Count());
                     list.Add((float)ecam.Items[0].X);
                     list.Add((float)ecam.Items[0].K);
                     break;
-                case ECAMPenning.Types.加速度:
+                case (int)ECAMPenning.Types.AData:
                     tc.Add(list.Count());
                     list.Add((float)ecam.Items[0].X);
                     list.Add(0);
@@ -156,10 +161,10 @@ namespace SolmeLin.Core.Print
                 ddx = Math.Min(ddx, rectuse.Width * 0.001);
                 switch (drawtype)
                 {
-                    case ECAMPenning.Types.速度:
+                    case (int)ECAMPenning.Types.VData:
                         kr = item.K;
                         break;
-                    case ECAMPenning.Types.加速度:
+                    case (int)ECAMPenning.Types.AData:
                         kr = 0;
                         break;
                 }
@@ -169,7 +174,7 @@ namespace SolmeLin.Core.Print
                 // a horizontal run instead of a slope from the previous value.
                 if (item.Type == ECAMEntity.Types.常量)
                 {
-                    if (drawtype == ECAMPenning.Types.位移)
+                    if (drawtype == (int)ECAMPenning.Types.Data)
                     {
                         list.Add((float)xr);
                         list.Add((float)kr);
@@ -189,13 +194,13 @@ namespace SolmeLin.Core.Print
                         list.Add((float)dx);
                         switch (drawtype)
                         {
-                            case ECAMPenning.Types.位移:
+                            case (int)ECAMPenning.Types.Data:
                                 list.Add((float)item.GetMove(dx));
                                 break;
-                            case ECAMPenning.Types.速度:
+                            case (int)ECAMPenning.Types.VData:
                                 list.Add((float)item.GetVelocity(dx));
                                 break;
-                            case ECAMPenning.Types.加速度:
+                            case (int)ECAMPenning.Types.AData:
                                 list.Add((float)item.GetAccelerate(dx));
                                 break;
                         }
@@ -221,9 +226,11 @@ namespace SolmeLin.Core.Print
         /// <summary>处理PLC参数设定初始化</summary>
         protected void HandlePlcSettingInit()
         {
-            status.Phase = Enum_SamPrintStatus.PLCSetting;
+            status.Phase = Enum_SamPrintStatus.PLCSettingTitle;
             status.ItemIndex = 0;
             status.SubIndex = 0;
+            if (ismeasuring && lbplcsetting != null)
+                lbplcsetting.Page = pageindex;
         }
         /// <summary>处理PLC参数设定标题</summary>
         protected void HandlePlcSettingTitle()
@@ -253,7 +260,7 @@ namespace SolmeLin.Core.Print
                     str = Properties.Resources.Other;
                     break;
             }
-            HandleText(str, Enum_PrintFont.一级标题, () => status.Phase = Enum_SamPrintStatus.PLCSetting);
+            HandleText(str, Enum_PrintFont.Menu_1, () => status.Phase = Enum_SamPrintStatus.PLCSetting);
         }
         /// <summary>处理PLC参数设定</summary>
         protected bool HandlePlcSetting()
@@ -429,7 +436,7 @@ namespace SolmeLin.Core.Print
                         case 9: filterTime = 51.2; break;
                     }
                     sb.Append($"{Properties.Resources.Filter_Mode}:{filterModel}\n");
-                    if (filter.FilterTimeIndex == 2)
+                    if (filter.FilterModeIndex == 2)
                     {
                         sb.Append($"{Properties.Resources.Input_Select}:X{ValueConverter.NBase_ToString(filter.InputFilterIndex, 8)}\n");
                     }
@@ -472,7 +479,7 @@ namespace SolmeLin.Core.Print
             // once.
             if (sb.Length > 0)
             {
-                HandleText(sb.ToString(), Enum_PrintFont.内容, delegate
+                HandleText(sb.ToString(), Enum_PrintFont.Regular, delegate
                 {
                     status.SubIndex = nid;
 
@@ -498,18 +505,17 @@ namespace SolmeLin.Core.Print
                 case 0:
                     // The cover is drawn in three calls (title, author, date). ItemIndex records
                     // which part comes next.
-                    DrawText(coverSettings.Title, Enum_PrintFont.标题, rectTitle, StringFormat_Center, out ly, out ls);
+                    DrawText(coverSettings.Title, Enum_PrintFont.Cover, rectTitle, StringFormat_Center, out ly, out ls);
                     status.ItemIndex = 1;
                     break;
                 case 1:
-                    DrawText(coverSettings.Author, Enum_PrintFont.作者时间, coverSettings.PAuthor.X, coverSettings.PAuthor.Y, StringFormat_Default, out ly, out ls);
+                    DrawText(coverSettings.Author, Enum_PrintFont.CoverText, coverSettings.PAuthor.X, coverSettings.PAuthor.Y, StringFormat_Default, out ly, out ls);
                     status.ItemIndex = 2;
                     break;
                 case 2:
-                    DrawText(coverSettings.Date, Enum_PrintFont.作者时间, coverSettings.PDate.X, coverSettings.PDate.Y, StringFormat_Default, out ly, out ls);
-                    // The phase is switched before HandlePageEnd so that the next page begins with
-                    // the table of contents.
-                    status.Phase = Enum_SamPrintStatus.Prepare_Menu;
+                    DrawText(coverSettings.Date, Enum_PrintFont.CoverText, coverSettings.PDate.X, coverSettings.PDate.Y, StringFormat_Default, out ly, out ls);
+                    // The next selected section begins on the next page.
+                    slset.ToNext(status);
                     HandlePageEnd();
                     break;
             }
@@ -559,6 +565,8 @@ namespace SolmeLin.Core.Print
                             }
                             break;
                         case Enum_SamPrintStatus.Prepare_ValueList:
+                            // Sections that print nothing get no entry.
+                            if (valueBases.Count() == 0) break;
                             lbvaluelist = new MenuLabel(this, topfmt, labels.Count(), Properties.Resources.MainWindow_Soft_Element_Manager);
                             labels.Add(lbvaluelist);
                             foreach (var itemx in valueBases)
@@ -572,12 +580,22 @@ namespace SolmeLin.Core.Print
                             }
                             break;
                         case Enum_SamPrintStatus.Prepare_ValueInit:
+                            if (!(eleinit?.Elements?.Any() ?? false)) break;
                             lbvalueinit = new MenuLabel(this, topfmt, labels.Count(), Properties.Resources.MainWindow_Soft_Element_Init);
                             labels.Add(lbvalueinit);
                             break;
                         case Enum_SamPrintStatus.Prepare_PlsTable:
+                            if (plsUnits.Count() == 0) break;
                             lbplstable = new MenuLabel(this, topfmt, labels.Count(), "梯形图指令附录");
                             labels.Add(lbplstable);
+                            // One entry per instruction of the appendix, in appendix order.
+                            var fmtpls = meset.GetFormat(Enum_MenuLabel.PlsBlock);
+                            foreach (var itemx in plsUnits)
+                            {
+                                if (!fmtpls.IsVisible)
+                                    break;
+                                labels.Add(new MenuLabel(this, fmtpls, labels.Count(), itemx));
+                            }
                             break;
                         case Enum_SamPrintStatus.Prepare_PLCSetting:
                             lbplcsetting = new MenuLabel(this, topfmt, labels.Count(), "PLC参数设定");
@@ -590,7 +608,7 @@ namespace SolmeLin.Core.Print
         /// <summary>处理菜单标题</summary>
         protected void HandleMenuTitle()
         {
-            HandleText("目录", Enum_PrintFont.一级标题, () =>
+            HandleText("目录", Enum_PrintFont.Menu_1, () =>
             {
                 status.Phase = Enum_SamPrintStatus.Menu;
                 status.ItemIndex = 0;
@@ -604,7 +622,7 @@ namespace SolmeLin.Core.Print
             var str = label.ToString();
             var rectremain = GetRemainCilp();
             Font ft2; Brush bh2;
-            ftset.GetValue(Enum_PrintFont.目录, out ft2, out bh2);
+            ftset.GetValue(Enum_PrintFont.Contents, out ft2, out bh2);
             var ly = 0; var ln = 0;
             var lsa = measureGraphics.MeasureString("abc", ft2, rectremain.Size,  StringFormat_Default, out ly, out ln);
             // If not even one line of the TOC font fits, the page is ended and this label is
@@ -625,13 +643,13 @@ namespace SolmeLin.Core.Print
             var lsc = new SizeF();
             var rect2 = new RectangleF(rect1.Right, currentY, rectLast - rect1.Right + 2, lsa.Height + 2);
             var rect3 = new RectangleF(rectLast, currentY, rectPage - rectLast + 2, lsa.Height + 2);
-            DrawText(str, Enum_PrintFont.目录, rect1, StringFormat_TrimmingWord, out ly, out lsc);
+            DrawText(str, Enum_PrintFont.Contents, rect1, StringFormat_TrimmingWord, out ly, out lsc);
             // The dot leader is measured with 200 dots; ly returns how many characters fit in the
             // gap between the name and the page number, and exactly that many dots are drawn.
             measureGraphics.MeasureString(new string('.', 200), ft2, rect2.Size, StringFormat_MenuDash, out ly, out ln);
-            DrawText(new string('.', ly), Enum_PrintFont.目录, rect2, StringFormat_MenuDash, out ly, out lsc);
+            DrawText(new string('.', ly), Enum_PrintFont.Contents, rect2, StringFormat_MenuDash, out ly, out lsc);
             var page = label.Page;
-            DrawText(page.ToString(), Enum_PrintFont.目录, rect3, StringFormat_Default, out ly, out lsc);
+            DrawText(page.ToString(), Enum_PrintFont.Contents, rect3, StringFormat_Default, out ly, out lsc);
             currentY += lsa.Height;
             status.ItemIndex++;
         }
@@ -653,8 +671,9 @@ namespace SolmeLin.Core.Print
             status.Phase = Enum_SamPrintStatus.FuncBlockTitle;
             status.Data = nextfuncblock;
             status.ItemIndex = 0;
-            isfirst = false;
-            HandlePageEnd();
+            // Each block starts on a fresh page; at the top of one it goes on right here.
+            if (!isfirst)
+                HandlePageEnd();
         }
         #endregion
         protected void HandleNextModbus()
@@ -675,8 +694,8 @@ namespace SolmeLin.Core.Print
             tableColumnWidths.Add(lwork / 6);
             tableColumnWidths.Add(lwork / 6);
             tableColumnWidths.Add(lwork / 6);
-            isfirst = false;
-            HandlePageEnd();
+            if (!isfirst)
+                HandlePageEnd();
         }
         #endregion
     }

@@ -95,6 +95,7 @@ namespace SolmeLin.Core.Print
             fbdtime = FBDUnitModel.GetTime();                   // 获取系统时间，供所有FBD元件统一计时
 
             GatherValueList();
+            GatherPlsUnits();
 
             // Phase None makes the first pass through the page loop call slset.ToFirst, which
             // picks the first section to print.
@@ -162,7 +163,7 @@ namespace SolmeLin.Core.Print
                 {
                     // The header goes in a band Margin_ChartTitle (24) high just above the top
                     // margin, outside printarea.
-                    DrawText(lyset.TextUp, Enum_PrintFont.Message, new RectangleF(printarea.Left, printarea.Top - Margin_ChartTitle, printarea.Width, Margin_ChartTitle), lyset.FmtUp, out cih, out siz);
+                    DrawText(lyset.TextUp, Enum_PrintFont.Header, new RectangleF(printarea.Left, printarea.Top - Margin_ChartTitle, printarea.Width, Margin_ChartTitle), lyset.FmtUp, out cih, out siz);
                 }
 
                 if (!String.IsNullOrEmpty(lyset.TextDown))
@@ -242,7 +243,15 @@ namespace SolmeLin.Core.Print
                         break;
                     case Enum_SamPrintStatus.Prepare_ValueList:
                         labelindex = -1;
-                        HandleValueListInit();
+                        // Without commented or aliased registers the section is skipped.
+                        if (valueBases.Count() > 0)
+                        {
+                            HandleValueListInit();
+                        }
+                        else
+                        {
+                            slset.ToNext(status);
+                        }
                         break;
                     case Enum_SamPrintStatus.Prepare_ValueInit:
                         HandleValueInitInit();
@@ -293,7 +302,7 @@ namespace SolmeLin.Core.Print
                                 }
                             }
 
-                            HandleText(String.Format("{0} : {1}", Properties.Resources.Diagram, status.Diagram.Name), Enum_PrintFont.Head,
+                            HandleText(String.Format("{0} : {1}", Properties.Resources.Diagram, status.Diagram.Name), Enum_PrintFont.Menu_1,
                                 delegate()
                                 {
                                     status.ItemIndex = 1;
@@ -301,7 +310,7 @@ namespace SolmeLin.Core.Print
                         }
                         else if (status.ItemIndex == 1)
                         {
-                            HandleText(status.Diagram.Description, Enum_PrintFont.Normal,
+                            HandleText(status.Diagram.Description, Enum_PrintFont.Menu_3,
                                 delegate()
                                 {
                                     status.ItemIndex = 0;
@@ -318,7 +327,7 @@ namespace SolmeLin.Core.Print
                         }
                         else if (status.ItemIndex == 0)
                         {
-                            HandleText("程序参数", Enum_PrintFont.Title, delegate()
+                            HandleText("程序参数", Enum_PrintFont.Menu_2, delegate()
                                 {
                                     status.ItemIndex = 1;
                                 });
@@ -346,9 +355,13 @@ namespace SolmeLin.Core.Print
 
                             // Only the header row is drawn here. Step 2 is reached only once it
                             // fits, so a header that does not fit is drawn again on the next page.
-                            if (DrawTable(tableColumnTexts, tableColumnWidths, Enum_PrintFont.TableContent, StringFormat_Default, true))
+                            if (DrawTable(tableColumnTexts, tableColumnWidths, Enum_PrintFont.RegAlias, StringFormat_Default, true))
                             {
                                 status.ItemIndex = 2;
+                            }
+                            else
+                            {
+                                HandlePageEnd();
                             }
                         }
                         else
@@ -377,7 +390,7 @@ namespace SolmeLin.Core.Print
                                 // A row that does not fit sets IsTableContinue and ends the page
                                 // without advancing ItemIndex. The same row is then drawn again on
                                 // the next page, in continuation mode.
-                                if (!DrawTable(tableColumnTexts, tableColumnWidths, Enum_PrintFont.TableContent, StringFormat_Default, status.IsTableContinue))
+                                if (!DrawTable(tableColumnTexts, tableColumnWidths, Enum_PrintFont.RegAlias, StringFormat_Default, status.IsTableContinue))
                                 {
                                     status.IsTableContinue = true;
                                     HandlePageEnd();
@@ -406,7 +419,7 @@ namespace SolmeLin.Core.Print
                                     {
                                         break;
                                     }
-                                    else if (label.DataContext is LadderNetworkModel && ((LadderNetworkModel)label.DataContext).ID == status.ItemIndex)
+                                    else if (label.DataContext == status.Network)
                                     {
                                         label.Page = pageindex;
                                         break;
@@ -415,7 +428,7 @@ namespace SolmeLin.Core.Print
                                 }
                             }
 
-                            HandleText(status.Network.Brief != null && status.Network.Brief.Length > 0 ? String.Format("{0} : {1} - {2}", Properties.Resources.Network, status.Network.ID, status.Network.Brief) : String.Format("{0} : {1}", Properties.Resources.Network, status.Network.ID), Enum_PrintFont.Title,
+                            HandleText(status.Network.Brief != null && status.Network.Brief.Length > 0 ? String.Format("{0} : {1} - {2}", Properties.Resources.Network, status.Network.ID, status.Network.Brief) : String.Format("{0} : {1}", Properties.Resources.Network, status.Network.ID), Enum_PrintFont.Menu_2,
                                 delegate()
                                 {
                                     status.SubIndex = 1;
@@ -425,7 +438,7 @@ namespace SolmeLin.Core.Print
                         {
                             // FBD networks print their own comment. Plain ladder networks print
                             // the description.
-                            HandleText(status.FBDNetwork?.Comment ?? status.Network.Description, Enum_PrintFont.Normal,
+                            HandleText(status.FBDNetwork?.Comment ?? status.Network.Description, Enum_PrintFont.Menu_3,
                                 delegate()
                                 {
                                     status.Phase = Enum_SamPrintStatus.Network;
@@ -531,7 +544,7 @@ namespace SolmeLin.Core.Print
                             }
                         }
 
-                        HandleText(String.Format("{0} : {1}", Properties.Resources.FuncBlock, status.FuncBlock.Name), Enum_PrintFont.Head,
+                        HandleText(String.Format("{0} : {1}", Properties.Resources.FuncBlock, status.FuncBlock.Name), Enum_PrintFont.Menu_1,
                             delegate()
                             {
                                 status.Phase = Enum_SamPrintStatus.FuncBlock;
@@ -544,7 +557,7 @@ namespace SolmeLin.Core.Print
                         // is where it ends: the full length if the block finished, or the saved
                         // CharOffset if it was cut.
                         int ird = status.CharOffset;
-                        HandleText(fm.Code, Enum_PrintFont.Code,
+                        HandleText(fm.Code, Enum_PrintFont.Function,
                             delegate()
                             {
                                 isfin = true;
@@ -610,7 +623,7 @@ namespace SolmeLin.Core.Print
                             }
                         }
 
-                        HandleText(String.Format("{0} : {1}", Properties.Resources.Modbus_Table, status.Modbus.Name), Enum_PrintFont.Head,
+                        HandleText(String.Format("{0} : {1}", Properties.Resources.Modbus_Table, status.Modbus.Name), Enum_PrintFont.Menu_1,
                             delegate()
                             {
                                 status.Phase = Enum_SamPrintStatus.Modbus;
@@ -707,16 +720,15 @@ namespace SolmeLin.Core.Print
                         {
                             if (labelindex < 0)
                             {
-                                // Pulse table labels are taken strictly one per table in sequence,
-                                // with no matching by content.
-                                labelindex = lbplstable.ID + 1;
+                                labelindex = lbplstable.ID;
                                 lbplstable.Page = pageindex;
                             }
 
-                            if (labelindex < labels.Count())
+                            // The entry of this instruction, if the contents list it.
+                            MenuLabel label = status.ItemIndex < plsUnits.Count() ? labels.FirstOrDefault(l => l.DataContext == plsUnits[status.ItemIndex]) : null;
+                            if (label != null)
                             {
-                                labels[labelindex].Page = pageindex;
-                                ++labelindex;
+                                label.Page = pageindex;
                             }
                         }
 

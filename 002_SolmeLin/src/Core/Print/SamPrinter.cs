@@ -39,6 +39,7 @@ namespace SolmeLin.Core.Print
         private List<string> tableColumnTexts;
         private List<ValueModel.Bases> valueBases;
         private List<IElementInitializeModel> valueInitializers;
+        private IElementInitializeWindow eleinit; // 软元件初始化窗口
         private List<LadderUnitModel> plsUnits;
         private PrintPageEventArgs printEventArgs;
         private Graphics graphics; // 在此图形上绘制
@@ -86,7 +87,7 @@ namespace SolmeLin.Core.Print
             this.pgset.Margins = new Margins(40, 40, 40, 40);
             this.coverSettings.Title = this.parent.ProjName;
             // The cover date is printed as year, month and day padded to 4, 2 and 2 digits.
-            this.coverSettings.Date = string.Format("{0:d4}\\{1:d2}\\{2:d2}", DateTime.Now.Year, DateTime.Now.Month, DateTime.Now.Day);
+            this.coverSettings.Date = string.Format("{0:d4}/{1:d2}/{2:d2}", DateTime.Now.Year, DateTime.Now.Month, DateTime.Now.Day);
             this.prdoc.PrinterSettings = this.prset;
             this.prdoc.DefaultPageSettings = this.pgset;
             this.prdoc.BeginPrint += this.OnBeginPrint;
@@ -136,6 +137,8 @@ namespace SolmeLin.Core.Print
         public bool IsDialog { get { return this.isdialog; } }
         public int PageCount { get { return this.pagecount; } }
         public int PageIndex { get { return this.pageindex; } }
+        /// <summary>软元件初始化窗口（由打开打印的一方给出），为null时不打印软元件初始化</summary>
+        public IElementInitializeWindow EleInit { get { return this.eleinit; } set { this.eleinit = value; } }
         /*****************************************************/
         public void ShowDialog_PageSetup()
         {
@@ -237,6 +240,22 @@ namespace SolmeLin.Core.Print
         }
 
         /// <summary>
+        /// Measures the part of s that fits the box. Some GDI+ implementations (libgdiplus) also
+        /// count a last line that is only partly inside the box; such a line is left to the next
+        /// box, as LineLimit asks.
+        /// </summary>
+        private SizeF MeasureFit(string s, Font font, SizeF box, StringFormat strfmt, out int i, out int l)
+        {
+            var sz = this.measureGraphics.MeasureString(s, font, box, strfmt, out i, out l);
+            while (sz.Height > box.Height && l > 1)
+            {
+                var h = sz.Height / l * (l - 1);
+                sz = this.measureGraphics.MeasureString(s, font, new SizeF(box.Width, h), strfmt, out i, out l);
+            }
+            return sz;
+        }
+
+        /// <summary>
         /// 绘制文本，并反应是否能绘制完
         /// </summary>
         private bool DrawText(string s, Enum_PrintFont e, float x, float y, out int i, out SizeF sz)
@@ -256,7 +275,7 @@ namespace SolmeLin.Core.Print
             var r = GetRemainCilp();
             var l = 0;
             this.ftset.GetValue(e, out fonttype, out fontbrush);
-            sz = this.measureGraphics.MeasureString(s, fonttype, r.Size, strfmt, out i, out l);
+            sz = this.MeasureFit(s, fonttype, r.Size, strfmt, out i, out l);
             // When the measured block is taller than the space left on the page, nothing is drawn
             // and the fitted counts are zeroed so the caller sees that nothing was output.
             if (sz.Height > r.Height)
@@ -285,7 +304,7 @@ namespace SolmeLin.Core.Print
             Brush fontbrush = null;
             var l = 0;
             this.ftset.GetValue(e, out fonttype, out fontbrush);
-            sz = this.measureGraphics.MeasureString(s, fonttype, bound.Size, strfmt, out i, out l);
+            sz = this.MeasureFit(s, fonttype, bound.Size, strfmt, out i, out l);
             if (sz.Height > bound.Height)
             {
                 l = i = 0;
@@ -325,13 +344,17 @@ namespace SolmeLin.Core.Print
                 var s = ss[u];
                 var w = ws[u];
                 var t = new RectangleF(sx, sy, w, r.Height - Margin_TableCeil * 2);
-                var sz = measureGraphics.MeasureString(s, fonttype, t.Size, strfmt, out i, out j);
+                // An empty cell is measured as one blank line: it takes a line's height and counts
+                // as drawn when that line fits.
+                var sz = MeasureFit(s.Length == 0 ? " " : s, fonttype, t.Size, strfmt, out i, out j);
                 if (sz.Height > t.Height)
                 {
                     j = i = 0;
                 }
+                var fit = s.Length == 0 ? j > 0 : i > 0;
+                if (s.Length == 0) i = 0;
                 var c = i < s.Length ? s.Substring(i) : string.Empty;
-                b0 |= i > 0;
+                b0 |= fit;
                 b1 |= c.Length > 0;
                 nss.Add(c);
                 // Row height is the tallest cell plus padding above and below, so every cell in
@@ -395,7 +418,7 @@ namespace SolmeLin.Core.Print
             var aym = lr.Height / this.chset.NYCeil;
             var nl = 0;
             SizeF sz;
-            if (chset.Layout.E == Enum_PrintLeftLayout.Row)
+            if (chset.Layout.E == Enum_PrintChartLayout.Strecth)
             {
                 if (vr.Width > r.Height) return false;
                 if (vr.Height > r.Width) return false;
@@ -416,7 +439,7 @@ namespace SolmeLin.Core.Print
             {
                 var v = lr.X + axm * u;
                 var t = new RectangleF(cr.X + wx * u, cr.Bottom, wx, SamPrinter.Margin_ChartX);
-                this.DrawText(string.Format(fx, v), Enum_PrintFont.Default, t, SamPrinter.StringFormat_Default, out nl, out sz);
+                this.DrawText(string.Format(fx, v), Enum_PrintFont.Charting, t, SamPrinter.StringFormat_Default, out nl, out sz);
                 if (u < this.chset.NXCeil - 1) DrawLine(SamPrinter.Pen_Ceil, cr.X + wx * (u + 1), cr.Top, cr.X + wx * (u + 1), cr.Bottom);
             }
             // 绘制Y轴的刻度
@@ -424,7 +447,7 @@ namespace SolmeLin.Core.Print
             {
                 var v = lr.Y + aym * u;
                 var t = new RectangleF(vr.X, cr.Y + hy * (chset.NYCeil - u - 1), SamPrinter.Margin_ChartY, hy);
-                this.DrawText(string.Format(fy, v), Enum_PrintFont.Default, t, SamPrinter.StringFormat_RightDown, out nl, out sz);
+                this.DrawText(string.Format(fy, v), Enum_PrintFont.Charting, t, SamPrinter.StringFormat_RightDown, out nl, out sz);
                 if (u < this.chset.NYCeil - 1) DrawLine(SamPrinter.Pen_Ceil, cr.Left, cr.Y + hy * (u + 1), cr.Right, cr.Y + hy * (u + 1));
             }
             var x2 = cr.Left;
@@ -452,7 +475,7 @@ namespace SolmeLin.Core.Print
             }
             // 绘制图形标题
             if (ss != null && ss.Count() > 0 && !string.IsNullOrEmpty(ss[0]))
-                this.DrawText(ss[0], Enum_PrintFont.ChartTitle, vr.X + 24, vr.Y, out nl, out sz);
+                this.DrawText(ss[0], Enum_PrintFont.Charting, vr.X + 24, vr.Y, out nl, out sz);
             // 绘制图形内容
             for (int u = 0; u + 1 < pts.Count(); u += 2)
             {
@@ -465,7 +488,7 @@ namespace SolmeLin.Core.Print
                 y2 = ly;
             }
             // The rotation must be undone so later drawing on the same page is not rotated.
-            if (chset.Layout.E == Enum_PrintLeftLayout.Row && !ismeasuring) this.graphics.ResetTransform();
+            if (chset.Layout.E == Enum_PrintChartLayout.Strecth && !ismeasuring) this.graphics.ResetTransform();
             return true;
         }
 
@@ -523,10 +546,10 @@ namespace SolmeLin.Core.Print
             var st = string.Empty;
             switch (pnet.WorkMode)
             {
-                case NetWorkModes.TCPClient: st = Resources.TCPClient; break;
-                case NetWorkModes.TCPServer: st = Resources.TCPServer; break;
-                case NetWorkModes.UDPClient: st = Resources.UDPClient; break;
-                case NetWorkModes.UDPServer: st = Resources.UDPServer; break;
+                case NetWorkModes.Client: st = Resources.TCPClient; break;
+                case NetWorkModes.Server: st = Resources.TCPServer; break;
+                case NetWorkModes.UDP: st = Resources.UDPClient; break;
+                case NetWorkModes.Listen: st = Resources.UDPServer; break;
             }
             sb.Append(string.Format("{0}:{1}\n", Resources.NetProtocol, st));
             sb.Append(string.Format("{0}:{1}\t", Resources.Local_IPAddress, ToString_IP(pnet.IPSource)));
@@ -536,8 +559,8 @@ namespace SolmeLin.Core.Print
             switch (pnet.WorkMode)
             {
                 // Target address and port are printed only for client modes.
-                case NetWorkModes.TCPClient:
-                case NetWorkModes.UDPClient:
+                case NetWorkModes.Client:
+                case NetWorkModes.UDP:
                     sb.Append(string.Format("{0}:{1}\t", Resources.Target_IPAddress, ToString_IP(pnet.IPTarget)));
                     sb.Append(string.Format("{0}:{1}\n", Resources.Target_Port, pnet.PortTarget));
                     break;
@@ -685,6 +708,23 @@ namespace SolmeLin.Core.Print
                 }
             }
             return false;
+        }
+
+        /// <summary>
+        /// 采集附录中的指令：所选程序块（所选网络范围内）中带表的指令，按打印顺序
+        /// </summary>
+        protected void GatherPlsUnits()
+        {
+            plsUnits = new List<LadderUnitModel>();
+            if (!slset.Items.Any(item => item.E == Enum_SamPrintStatus.Prepare_PlsTable)) return;
+            foreach (var item in ldset.Items)
+            {
+                for (int n = item.First; n <= item.Last; n++)
+                {
+                    var net = item.Core.Children[n];
+                    plsUnits.AddRange(net.Children.Where(u => u.IsPLSTable).OrderBy(u => u.Y).ThenBy(u => u.X));
+                }
+            }
         }
 
         /// <summary>

@@ -3,7 +3,6 @@ using System.Windows;
 using System.Drawing.Imaging;
 using System.Drawing.Printing;
 using SolmeLin.Core.Models;
-using SolmeLin.Core.Commands;
 using SolmeLin.Properties;
 using System.Text;
 using System.Linq;
@@ -35,7 +34,7 @@ namespace SolmeLin.Core.Print
                 {
                     // SubIndex moves on only through the callback, so text that has to wait for
                     // the next page is tried again at the same step.
-                    HandleText(string.Format("{0} : {1}", Resources.Mode, m.Mode == TBLModel.Modes.Relative ? Resources.Relative : Resources.Absolute), Enum_PrintFont.p10, () => status.SubIndex = 1);
+                    HandleText(string.Format("{0} : {1}", Resources.Mode, m.Mode == TBLModel.Modes.Relative ? Resources.Relative : Resources.Absolute), Enum_PrintFont.Regular, () => status.SubIndex = 1);
                     return true;
                 }
                 else if(status.SubIndex == 1)
@@ -51,14 +50,12 @@ namespace SolmeLin.Core.Print
                     tableColumnWidths.Add(48); tableColumnWidths.Add(80); tableColumnWidths.Add(80); tableColumnWidths.Add(80); tableColumnWidths.Add(80); tableColumnWidths.Add(80); tableColumnWidths.Add(80);
                     // The header is drawn as a new table. If it does not fit, the page is ended
                     // and the same step is retried on the next page.
-                    if (!DrawTable(tableColumnTexts, tableColumnWidths, Enum_PrintFont.p10, StringFormat_Default, true))
+                    if (!DrawTable(tableColumnTexts, tableColumnWidths, Enum_PrintFont.Regular, StringFormat_Default, true))
                         HandlePageEnd();
                     else
                         status.SubIndex = 2;
-                    // This returns false even after the header is drawn, so the caller sees the
-                    // same result as for a finished TBL instruction. The header and the rows after
-                    // it depend on what the caller does with that false.
-                    return false;
+                    // The rows follow at step 2, so the instruction is not finished yet.
+                    return true;
                 }
                 else if(status.SubIndex - 2 < m.Elements.Count())
                 {
@@ -74,7 +71,7 @@ namespace SolmeLin.Core.Print
                     // IsTableContinue tells DrawTable whether this row follows a page break inside
                     // the same table. It is set when a row does not fit, so the row is redrawn on
                     // the next page as a continuation.
-                    if (!DrawTable(tableColumnTexts, tableColumnWidths, Enum_PrintFont.p10, StringFormat_Default, status.IsTableContinue))
+                    if (!DrawTable(tableColumnTexts, tableColumnWidths, Enum_PrintFont.Regular, StringFormat_Default, status.IsTableContinue))
                     {
                         // The row is not advanced here. The same element is drawn again after the
                         // page end.
@@ -100,7 +97,7 @@ namespace SolmeLin.Core.Print
                     HandleText(string.Format("{0}:{1}\t{2}:{3}", Resources.ZRNRDialog_InputPort, m.OriginSignal, 
                                                                 Resources.ZRNRDialog_Pole, m.OriginPole == ZRNRModel.Poles.AlwaysOpen ? 
                                                                  Resources.ZRNRDialog_AlwaysOpen : Resources.ZRNRDialog_AlwaysClose),
-                                    Enum_PrintFont.p10, () => status.SubIndex = 1);
+                                    Enum_PrintFont.Regular, () => status.SubIndex = 1);
                     return true;
                 }
                 else if(status.SubIndex == 1)
@@ -118,7 +115,7 @@ namespace SolmeLin.Core.Print
                     HandleText(string.Format("{4}\t{0}:{1}\t{2}:{3}", Resources.ZRNRDialog_InputPort, m.PosLimSignal,
                                                                 Resources.ZRNRDialog_Pole, m.PosLimPole == ZRNRModel.Poles.AlwaysOpen ?
                                                                  Resources.ZRNRDialog_AlwaysOpen : Resources.ZRNRDialog_AlwaysClose, Resources.ZRNRDialog_UsedPositiveLimitationSignal),
-                                    Enum_PrintFont.p10, () => status.SubIndex = 2);
+                                    Enum_PrintFont.Regular, () => status.SubIndex = 2);
                     return true;
                 }
                 else if(status.SubIndex == 2)
@@ -131,7 +128,7 @@ namespace SolmeLin.Core.Print
                     HandleText(string.Format("{4}\t{0}:{1}\t{2}:{3}", Resources.ZRNRDialog_InputPort, m.NegLimSignal,
                                                                 Resources.ZRNRDialog_Pole, m.NegLimPole == ZRNRModel.Poles.AlwaysOpen ?
                                                                  Resources.ZRNRDialog_AlwaysOpen : Resources.ZRNRDialog_AlwaysClose, Resources.ZRNRDialog_UsedNegativeLimitationSignal),
-                                    Enum_PrintFont.p10, () => status.SubIndex = 3);
+                                    Enum_PrintFont.Regular, () => status.SubIndex = 3);
                     return true;
                 }
                 else if(status.SubIndex == 3)
@@ -144,7 +141,7 @@ namespace SolmeLin.Core.Print
                     HandleText(string.Format("{4}\t{0}:{1}\t{2}:{3}", Resources.ZRNRDialog_InputPort, m.ZDirSignal,
                                                                 Resources.ZRNRDialog_Pole, m.ZDirPole == ZRNRModel.Poles.AlwaysOpen ?
                                                                  Resources.ZRNRDialog_AlwaysOpen : Resources.ZRNRDialog_AlwaysClose, Resources.ZRNRDialog_UsedZDirectionSignal),
-                                    Enum_PrintFont.p10, () => status.SubIndex = 4);
+                                    Enum_PrintFont.Regular, () => status.SubIndex = 4);
                     return true;
                 }
             }
@@ -164,7 +161,8 @@ namespace SolmeLin.Core.Print
                     // The platform system comes from the first child's stored value as text. Any
                     // value other than "1" through "5" leaves the name empty, and only the label
                     // is printed.
-                    switch(lm.Children[0].Store.Value.ToString())
+                    // Without a monitored value (no store) the name stays empty.
+                    switch(Convert.ToString(lm.Children[0].Store?.Value))
                     {
                         case "1":
                             sys = Resources.PlatSys1;
@@ -182,7 +180,7 @@ namespace SolmeLin.Core.Print
                             sys = Resources.PlatSys5;
                             break;
                     }
-                    HandleText(string.Format("{0}:{1}", Resources.PlatSys, sys), Enum_PrintFont.p10, () => status.SubIndex = 1);
+                    HandleText(string.Format("{0}:{1}", Resources.PlatSys, sys), Enum_PrintFont.Regular, () => status.SubIndex = 1);
                     return true;
                 }
                 else if(status.SubIndex == 1)
@@ -201,66 +199,18 @@ namespace SolmeLin.Core.Print
                             refmode = Resources.POLY_RefTo;
                             break;
                     }
-                    HandleText(string.Format("{0}:{1}", Resources.POLY_RefMode, refmode), Enum_PrintFont.p10, () => status.SubIndex = 2);
+                    HandleText(string.Format("{0}:{1}", Resources.POLY_RefMode, refmode), Enum_PrintFont.Regular, () => status.SubIndex = 2);
                     return true;
                 }
                 else if(status.SubIndex == 2)
                 {
-                    HandleText(string.Format("{0}:{1}", Resources.POLY_RefAddr, m.RefAddr.Text), Enum_PrintFont.p10, () => status.SubIndex = 3);
+                    HandleText(string.Format("{0}:{1}", Resources.POLY_RefAddr, m.RefAddr.Text), Enum_PrintFont.Regular, () => status.SubIndex = 3);
                     return true;
                 }
-                else if(m is POLYLINEIModel)
+                else if (status.SubIndex - 3 < m.Polylines.Count())
                 {
-                    POLYLINEIModel im = (POLYLINEIModel)m;
-                    // Once the list is used up, p stays null and the instruction ends. For
-                    // example, with 2 polylines, steps 3 and 4 print them, and step 5 returns
-                    // false.
-                    if (status.SubIndex - 3 < im.Polylines.Count())
-                    {
-                        p = im.Polylines[status.SubIndex - 3];
-                    }
-                }
-                else if(m is POLYLINEFModel)
-                {
-                    POLYLINEFModel fm = (POLYLINEFModel)m;
-                    if (status.SubIndex - 3 < fm.Polylines.Count())
-                    {
-                        p = fm.Polylines[status.SubIndex - 3];
-                    }
-                }
-                else if(m is ARCHIModel)
-                {
-                    ARCHIModel im = (ARCHIModel)m;
-                    // Arc and line instructions hold a single shape, so only step 3 prints. Step
-                    // 4, reached through SubIndex++, then ends the instruction.
-                    if(status.SubIndex == 3)
-                    {
-                        p = im.Arch;
-                    }
-                }
-                else if(m is ARCHFModel)
-                {
-                    ARCHFModel fm = (ARCHFModel)m;
-                    if (status.SubIndex == 3)
-                    {
-                        p = fm.Arch;
-                    }
-                }
-                else if(m is LINEIModel)
-                {
-                    LINEIModel im = (LINEIModel)m;
-                    if (status.SubIndex == 3)
-                    {
-                        p = im.Line;
-                    }
-                }
-                else if(m is LINEFModel)
-                {
-                    LINEFModel fm = (LINEFModel)m;
-                    if (status.SubIndex == 3)
-                    {
-                        p = fm.Line;
-                    }
+                    // From step 3 on, each step prints one shape (line or arc) of the instruction.
+                    p = m.Polylines[status.SubIndex - 3];
                 }
                 if (p != null)
                 {
@@ -337,7 +287,9 @@ namespace SolmeLin.Core.Print
                     }
                     // HandlePlsTable returns false after this, even though more shapes may follow.
                     // Advancing the shapes relies on the caller calling again.
-                    HandleText(sb.ToString(), Enum_PrintFont.p10, () => status.SubIndex++);
+                    HandleText(sb.ToString(), Enum_PrintFont.Regular, () => status.SubIndex++);
+                    // The next call prints the following shape, or ends the instruction.
+                    return true;
                 }
             }
             else if(lm is ECAMModel)
@@ -467,13 +419,13 @@ namespace SolmeLin.Core.Print
                 {
                     // The chart step advances only when HandleChart reports that it has finished.
                     // Otherwise the same chart is drawn again on the next call.
-                    if(HandleChart(m, Shell.Dialogs.ECAMPenning.Types.Data))
+                    if(HandleChart(m, (int)Shell.Dialogs.ECAMPenning.Types.Data))
                         nid = 7;
                     ret = true;
                 }
                 else if(status.SubIndex == 7)
                 {
-                    if (HandleChart(m, Shell.Dialogs.ECAMPenning.Types.VData))
+                    if (HandleChart(m, (int)Shell.Dialogs.ECAMPenning.Types.VData))
                         nid = 8;
                     ret = true;
                 }
@@ -481,7 +433,7 @@ namespace SolmeLin.Core.Print
                 {
                     // 65535 is not a handled step, so the next call reaches the final else and
                     // returns false, which ends the ECAM instruction.
-                    if (HandleChart(m, Shell.Dialogs.ECAMPenning.Types.AData))
+                    if (HandleChart(m, (int)Shell.Dialogs.ECAMPenning.Types.AData))
                         nid = 65535;
                     ret = true;
                 }
@@ -493,11 +445,13 @@ namespace SolmeLin.Core.Print
                     tableColumnTexts.Add(Resources.ECAM_ID); tableColumnTexts.Add(Resources.ECAM_X); tableColumnTexts.Add(Resources.ECAM_Y); tableColumnTexts.Add(Resources.ECAM_V); tableColumnTexts.Add(Resources.ECAM_LineType);
                     ret = true;
                     // When the header does not fit, nid keeps its value of 10 and the header is
-                    // retried. Unlike the row branches, this branch does not call HandlePageEnd.
-                    if(DrawTable(tableColumnTexts, tableColumnWidths, Enum_PrintFont.p10, StringFormat_Default, true))
+                    // retried on the next page.
+                    if(DrawTable(tableColumnTexts, tableColumnWidths, Enum_PrintFont.Regular, StringFormat_Default, true))
                     {
                         nid = 1000;
                     }
+                    else
+                        HandlePageEnd();
                 }
                 else if(status.SubIndex >= 1000 && status.SubIndex < 2000)
                 {
@@ -517,7 +471,7 @@ namespace SolmeLin.Core.Print
                     tableColumnTexts.Add(et.K_S);
                     tableColumnTexts.Add(et.Type_S);
                     ret = true;
-                    if (DrawTable(tableColumnTexts, tableColumnWidths, Enum_PrintFont.p10, StringFormat_Default, status.IsTableContinue))
+                    if (DrawTable(tableColumnTexts, tableColumnWidths, Enum_PrintFont.Regular, StringFormat_Default, status.IsTableContinue))
                     {
                         status.IsTableContinue = false;
                         nid = status.SubIndex + 1;
@@ -535,7 +489,7 @@ namespace SolmeLin.Core.Print
                 }
                 if(sb.Length > 0)
                 {
-                    HandleText(sb.ToString(), Enum_PrintFont.p10, () => status.SubIndex = nid);
+                    HandleText(sb.ToString(), Enum_PrintFont.Regular, () => status.SubIndex = nid);
                 }
                 else
                 {
@@ -568,10 +522,12 @@ namespace SolmeLin.Core.Print
                     tableColumnWidths.Clear(); tableColumnTexts.Clear();
                     tableColumnWidths.Add(60); tableColumnWidths.Add(120); tableColumnWidths.Add(180);
                     tableColumnTexts.Add(Resources.HSCS_ID); tableColumnTexts.Add(Resources.HSCS_TargetValue); tableColumnTexts.Add(Resources.HSCS_CallName);
-                    if(DrawTable(tableColumnTexts, tableColumnWidths, Enum_PrintFont.p10, StringFormat_Default, true))
+                    if(DrawTable(tableColumnTexts, tableColumnWidths, Enum_PrintFont.Regular, StringFormat_Default, true))
                     {
                         nid = 2;
                     }
+                    else
+                        HandlePageEnd();
                     ret = true;
                 }
                 else
@@ -587,7 +543,7 @@ namespace SolmeLin.Core.Print
                     tableColumnTexts.Add(it.S_Target);
                     tableColumnTexts.Add(it.S_CallName);
                     ret = true;
-                    if (DrawTable(tableColumnTexts, tableColumnWidths, Enum_PrintFont.p10, StringFormat_Default, status.IsTableContinue))
+                    if (DrawTable(tableColumnTexts, tableColumnWidths, Enum_PrintFont.Regular, StringFormat_Default, status.IsTableContinue))
                     {
                         status.IsTableContinue = false;
                         nid = status.SubIndex + 1;
@@ -600,7 +556,7 @@ namespace SolmeLin.Core.Print
                 }
                 if (sb.Length > 0)
                 {
-                    HandleText(sb.ToString(), Enum_PrintFont.p10, () => status.SubIndex = nid);
+                    HandleText(sb.ToString(), Enum_PrintFont.Regular, () => status.SubIndex = nid);
                 }
                 else
                 {
@@ -630,10 +586,12 @@ namespace SolmeLin.Core.Print
                     tableColumnWidths.Clear(); tableColumnTexts.Clear();
                     tableColumnWidths.Add(120); tableColumnWidths.Add(120); tableColumnWidths.Add(120);
                     tableColumnTexts.Add(Resources.TargetValue); tableColumnTexts.Add(Resources.HandledAddress); tableColumnTexts.Add(Resources.HandleMode);
-                    if (DrawTable(tableColumnTexts, tableColumnWidths, Enum_PrintFont.p10, StringFormat_Default, true))
+                    if (DrawTable(tableColumnTexts, tableColumnWidths, Enum_PrintFont.Regular, StringFormat_Default, true))
                     {
                         nid = 2;
                     }
+                    else
+                        HandlePageEnd();
                     ret = true;
                 }
                 else
@@ -649,7 +607,7 @@ namespace SolmeLin.Core.Print
                     tableColumnTexts.Add(et.Address_S);
                     tableColumnTexts.Add(et.Mode_S);
                     ret = true;
-                    if(DrawTable(tableColumnTexts, tableColumnWidths, Enum_PrintFont.p10, StringFormat_Default, status.IsTableContinue))
+                    if(DrawTable(tableColumnTexts, tableColumnWidths, Enum_PrintFont.Regular, StringFormat_Default, status.IsTableContinue))
                     {
                         status.IsTableContinue = false;
                         nid = status.SubIndex + 1;
@@ -662,7 +620,7 @@ namespace SolmeLin.Core.Print
                 }
                 if(sb.Length > 0)
                 {
-                    HandleText(sb.ToString(), Enum_PrintFont.p10, () => status.SubIndex = nid);
+                    HandleText(sb.ToString(), Enum_PrintFont.Regular, () => status.SubIndex = nid);
                 }
                 else
                 {
@@ -741,10 +699,12 @@ namespace SolmeLin.Core.Print
                     tableColumnWidths.Add(120); tableColumnWidths.Add(180); tableColumnWidths.Add(120); tableColumnWidths.Add(180);
                     tableColumnTexts.Add(Resources.EPID_Address); tableColumnTexts.Add(Resources.EPID_ParaName);
                     tableColumnTexts.Add(Resources.EPID_ParaType); tableColumnTexts.Add(Resources.EPID_Hint);
-                    if(DrawTable(tableColumnTexts, tableColumnWidths, Enum_PrintFont.p10, StringFormat_Default, true))
+                    if(DrawTable(tableColumnTexts, tableColumnWidths, Enum_PrintFont.Regular, StringFormat_Default, true))
                     {
                         nid = (id1 << 16) + 5;
                     }
+                    else
+                        HandlePageEnd();
                     ret = true;
                 }
                 else
@@ -766,7 +726,7 @@ namespace SolmeLin.Core.Print
                     tableColumnTexts.Add(j.Type);
                     tableColumnTexts.Add(j.Hint);
                     ret = true;
-                    if(DrawTable(tableColumnTexts, tableColumnWidths, Enum_PrintFont.p10, StringFormat_Default, status.IsTableContinue))
+                    if(DrawTable(tableColumnTexts, tableColumnWidths, Enum_PrintFont.Regular, StringFormat_Default, status.IsTableContinue))
                     {
                         status.IsTableContinue = false;
                         // A step within a loop must stay below 0x10000. More than 65530 arguments
@@ -781,7 +741,7 @@ namespace SolmeLin.Core.Print
                 }
                 if(sb.Length > 0)
                 {
-                    HandleText(sb.ToString(), Enum_PrintFont.p10, () => status.SubIndex = nid);
+                    HandleText(sb.ToString(), Enum_PrintFont.Regular, () => status.SubIndex = nid);
                 }
                 else
                 {

@@ -1,4 +1,4 @@
-using SolmeLin.App;
+using static SolmeLin.Utility.App;
 using SolmeLin.Threads;
 using System;
 using System.Runtime.InteropServices;

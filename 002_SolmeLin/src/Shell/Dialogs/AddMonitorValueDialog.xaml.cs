@@ -141,7 +141,7 @@ namespace SolmeLin.Shell.Dialogs
         /// <summary>
         /// 监视的最大个数
         /// </summary>
-        public int MaxMultiNumber { get { return Math.Max(1, Math.Min(64, (MaxOffset - Offset + 1) / MultiSpan)); } }
+        public int MaxMultiNumber { get { return Math.Max(1, Math.Min(64, (MaxOffset - Offset) / MultiSpan + 1)); } }
         /// <summary>
         /// 监视的个数
         /// </summary>
@@ -184,7 +184,7 @@ namespace SolmeLin.Shell.Dialogs
                 // in Flag. Float and double-word types take two registers, except CV at offset 200
                 // or above, which counts one. Everything else takes one. MaxMultiNumber divides
                 // the free room by this and caps the result to 1..64: MaxOffset 98, Offset 90 and
-                // span 2 give (98-90+1)/2 = 4.
+                // span 2 give (98-90)/2+1 = 5.
                 if (IsBitWord || IsBitWord32)
                     return Flag;
                 else if ((ValueModel.FloatTypes.Contains(Type) || ValueModel.DoubleWordTypes.Contains(Type)) && (Base != ValueModel.Bases.CV || Offset < 200))

@@ -1,4 +1,5 @@
 using SolmeLin.Core.Models;
+using SolmeLin.Utility;
 using System;
 using System.Collections.Generic;
 using System.Security;

@@ -70,11 +70,11 @@ namespace SolmeLin.Shell.Dialogs
                 if (y > 0)
                 {
                     DemoFBDLabelTableItem item = new DemoFBDLabelTableItem();
-                    // Row y shows VAR{y+1} and D{y+1}, so the three body rows read VAR2/D2 through
-                    // VAR4/D4.
-                    item.Label = string.Format("VAR{0}", y + 1);
-                    item.Address = string.Format("D{0}", y + 1);
-                    item.Comment = string.Format("第{0}个符号", y + 1);
+                    // Row y shows VAR{y} and D{y}, so the three body rows read VAR1/D1 through
+                    // VAR3/D3.
+                    item.Label = string.Format("VAR{0}", y);
+                    item.Address = string.Format("D{0}", y);
+                    item.Comment = string.Format("第{0}个符号", y);
                     items.Add(item);
                 }
                 for (int x = 0; x < 3; x++)

@@ -81,7 +81,6 @@ namespace SolmeLin.Shell.Dialogs
 			TB_CL.Text = device.CRange.Start.ToString();
 			TB_TL.Text = device.TRange.Start.ToString();
 			TB_DL.Text = device.DRange.Start.ToString();
-			TB_SL.Text = device.SRange.Start.ToString();
 			TB_CVL.Text = device.CVRange.Start.ToString();
 			TB_TVL.Text = device.TVRange.Start.ToString();
 			TB_AIL.Text = device.AIRange.Start.ToString();
@@ -95,11 +94,10 @@ namespace SolmeLin.Shell.Dialogs
 			TB_MR.Text = (device.MRange.End - 1).ToString();
 			TB_SR.Text = (device.SRange.End - 1).ToString();
 			TB_CR.Text = (device.CRange.End - 1).ToString();
-			TB_TR.Text = "255";
+			TB_TR.Text = (device.TRange.End - 1).ToString();
 			TB_DR.Text = (device.DRange.End - 1).ToString();
-			TB_SR.Text = (device.SRange.End - 1).ToString();
 			TB_CVR.Text = (device.CVRange.End - 1).ToString();
-			TB_TVR.Text = "255";
+			TB_TVR.Text = (device.TVRange.End - 1).ToString();
 			TB_AIR.Text = (device.AIRange.End - 1).ToString();
 			TB_AOR.Text = (device.AORange.End - 1).ToString();
 		}
@@ -109,6 +107,8 @@ namespace SolmeLin.Shell.Dialogs
 		/// </summary>
 		public void Save()
 		{
+			// With nothing selected the project keeps its device.
+			if (MainList.SelectedItem == null) return;
 			// The manager's selected type must be set first, because core reads SelectDevice back
 			// from it.
 			DeviceManager.GetPLCDeviceManager().SetSelectDeviceType(MainList.SelectedItem);

@@ -6,6 +6,7 @@
  using System.Windows.Controls;
 
 using SolmeLin.Core.Models;
+using SolmeLin.Utility;
 using SolmeLin.Core.Communication;
 
 namespace SolmeLin.Shell.Dialogs
@@ -65,6 +66,8 @@ namespace SolmeLin.Shell.Dialogs
         {
             ifParent.MNGComu.CheckLink(result =>
             {
+              try
+              {
                 if (result)
                 {
                     var cct = new CommunicationTestCommand();
@@ -91,8 +94,7 @@ namespace SolmeLin.Shell.Dialogs
                         // Clears the list, count, combo box and tips so results from an earlier
                         // run do not mix with this one.
                         Modules = new List<ModuleInfo>();
-                        this.TB_Number.Text = "0";
-                        this.CB_Module.Items.Clear();
+                        this.Dispatcher.Invoke(new Action(() => { this.TB_Number.Text = "0"; this.CB_Module.Items.Clear(); }));
                         ClearTips();
                         _ModuleCheckHandle();
                     }
@@ -110,7 +112,12 @@ namespace SolmeLin.Shell.Dialogs
                     }
                 }
                 ifParent.MNGComu.AbortAll();
-                
+              }
+              finally
+              {
+                // The check is over (on every path): the button may start another one.
+                this.Dispatcher.BeginInvoke(new Action(() => this.BTN_Check.IsEnabled = true));
+              }
             }, this, true);
         }
 		private void BTN_Setting_Click(object sender, RoutedEventArgs e)
@@ -134,7 +141,7 @@ namespace SolmeLin.Shell.Dialogs
                     {
                         if (result)
                         {
-                            LocalizedMessageBox.Show(Properties.Resources.MessageBox_Communication_Success, LocalizedMessageIcon.Error, ifParent.WNDMain, false);
+                            LocalizedMessageBox.Show(Properties.Resources.MessageBox_Communication_Success, LocalizedMessageIcon.Information, ifParent.WNDMain, false);
                             dlg.Close();
                         }
                         else

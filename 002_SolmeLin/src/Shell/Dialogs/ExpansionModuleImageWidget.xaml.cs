@@ -1,5 +1,4 @@
 using SolmeLin.Core.Models;
-using SolmeLin.Shell.Interface;
 using System;
 using System.Linq;
 using System.Windows;
@@ -190,6 +189,7 @@ namespace SolmeLin.Shell.Dialogs
             replace.Load(core.Children[index - 1]);
             core.Children[index - 1].Load(core.Children[index]);
             core.Children[index].Load(replace);
+            replace.Dispose();
         }
 
         /// <summary>
@@ -201,6 +201,7 @@ namespace SolmeLin.Shell.Dialogs
             replace.Load(core.Children[index + 1]);
             core.Children[index + 1].Load(core.Children[index]);
             core.Children[index].Load(replace);
+            replace.Dispose();
         }
 
         /// <summary>
@@ -253,7 +254,7 @@ namespace SolmeLin.Shell.Dialogs
                 i.InvokeAllPropertiesChanged();
             // After measuring, the device list is set to NewDevice.Type so the device page shows
             // the same device.
-            parent.WGDevice.MainList.SelectedItem = core.Parent.NewDevice.Type.ToString();
+            parent.WGDevice.MainList.SelectedItem = core.Parent.NewDevice.Type;
         }
 
         private void OnCorePropertyChanged(object sender, PropertyChangedEventArgs e)

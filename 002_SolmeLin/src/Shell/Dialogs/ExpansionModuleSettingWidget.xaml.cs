@@ -4,7 +4,6 @@ using System.Linq;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
-using SolmeLin.Utility.Resources;
 using SolmeLin.Utility;
 
 namespace SolmeLin.Shell.Dialogs

@@ -288,7 +288,7 @@ namespace SolmeLin.Shell.Dialogs
                     TB_Cover_0.Text = TB_Cover_1.Text = TB_Cover_2.Text = this.Core.ModuleType.ToString();
                     break;
                 case Types.PLC:
-                    if (!para.NewDevice.Type.Type.Equals(para.NewDevice.Type.ToString()))
+                    if (!para.NewDevice.Type.Type.ToString().Equals(para.NewDevice.Type.ToString()))
                     {
                         RN_Cover_0.Visibility = RN_Cover_1.Visibility = RN_Cover_2.Visibility = TB_Cover_0.Visibility = TB_Cover_1.Visibility = TB_Cover_2.Visibility = Visibility.Visible;
                     }

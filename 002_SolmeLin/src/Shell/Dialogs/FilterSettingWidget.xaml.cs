@@ -39,6 +39,7 @@ namespace SolmeLin.Shell.Dialogs
         }
         public void Dispose()
         {
+            DeviceManager.GetPLCDeviceManager().PropertyChanged -= OnPLCTypeChanged;
             core = null;
             projcore = null;
             expacore = null;
@@ -103,7 +104,6 @@ namespace SolmeLin.Shell.Dialogs
         public void InitializeCB(PLCType type)
         {
             CB_InputIndex.Items.Clear();
-            CB_InputIndex.SelectedIndex = 0;
             switch (type.Type)
             {
                 case EnumPLCType.FKx_16MT_A_AC_DA:
@@ -249,6 +249,7 @@ namespace SolmeLin.Shell.Dialogs
                     }
                     break;
             }
+            CB_InputIndex.SelectedIndex = 0;
             if (type == PLCType.FGm_64MT_A)
             {
                 SP_Hardware.Visibility = Visibility.Visible;

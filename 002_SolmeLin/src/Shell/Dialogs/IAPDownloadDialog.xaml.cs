@@ -1,10 +1,9 @@
 using Lierda.WPFHelper;
 using Lierda.WPFHelper.ProgressDialog;
 using Microsoft.Win32;
-using Samkoon.Protocol;
+using Norrotor.Protocol;
 using SolmeLin.Core;
 using SolmeLin.Core.Communication;
-using SolmeLin.Core.Components;
 using SolmeLin.Core.Models;
 using SolmeLin.Shell;
 using SolmeLin.Utility;

@@ -1,5 +1,4 @@
 using SolmeLin.Core.Models;
-using SolmeLin.Shell.Interface;
 using SolmeLin.Utility;
 using System;
 using System.Text.RegularExpressions;
@@ -137,12 +136,12 @@ namespace SolmeLin.Shell.Dialogs
                 // This is an ordinal, case-sensitive comparison against the stored password.
                 if (Password_Unlock != _model.Password)
                 {
-                    LocalizedMessageBox.Show(Properties.Resources.Password_Error, LocalizedMessageIcon.Information, this);
+                    LocalizedMessageBox.Show(Properties.Resources.Password_Error, LocalizedMessageIcon.Error, this);
                     return;
                 }
                 else
                 {
-                    LocalizedMessageBox.Show(Properties.Resources.Unlocked_Success, LocalizedMessageIcon.Error, this);
+                    LocalizedMessageBox.Show(Properties.Resources.Unlocked_Success, LocalizedMessageIcon.Information, this);
                     // A correct password turns protection off and switches to the lock group,
                     // prefilled with the stored password, without closing the dialog.
                     _model.PasswordIsEnable = false;

@@ -1,4 +1,3 @@
-using SolmeLin.Utility.Resources;
 using System.Windows;
 using System.Windows.Controls;
 

@@ -59,7 +59,7 @@ namespace SolmeLin.Shell.Dialogs
         public LoadingWindowHandle(string _message)
         {
             proc = null;
-            message = _message;
+            UpdateMessage(message = _message);
             isactive = false;
         }
 

@@ -57,25 +57,25 @@ namespace SolmeLin.Shell.Dialogs
                 }
                 if (interruptNum <= 0)
                 {
-                    lowerversionmessage = string.Format(Resources.Message_LowerVersion_NoInfluence,
+                    lowerversionmessage = string.Format(Properties.Resources.Message_LowerVersion_NoInfluence,
                         App.Version_App.Ver_Main, App.Version_App.Ver_Sub, App.Version_App.Ver_Modify,
                         core.Version.Ver_Main, core.Version.Ver_Sub, core.Version.Ver_Modify
                         );
                 }
                 else
                 {
-                    lowerversionmessage = string.Format(Resources.Message_LowerVersion + "\n" + message_stb.ToString(),
+                    lowerversionmessage = string.Format(Properties.Resources.Message_LowerVersion,
                         App.Version_App.Ver_Main, App.Version_App.Ver_Sub, App.Version_App.Ver_Modify,
                         core.Version.Ver_Main, core.Version.Ver_Sub, core.Version.Ver_Modify
-                        );
+                        ) + "\n" + message_stb.ToString();
                 }
             }
-            laterversionmessage = Resources.Message_LaterVersion;
+            laterversionmessage = Properties.Resources.Message_LaterVersion;
             if ((flag & Flags.NotSupportedVersion) != 0)
             {
                 laterversionmessage =
-                    string.Format(Resources.Message_NotSupportedVersion + "\n" + ProjectModel.VersionBarrierReason,
-                    core.MinorAppVersion.Ver_Main, core.MinorAppVersion.Ver_Sub, core.MinorAppVersion.Ver_Modify);
+                    string.Format(Properties.Resources.Message_NotSupportedVersion,
+                    core.MinorAppVersion.Ver_Main, core.MinorAppVersion.Ver_Sub, core.MinorAppVersion.Ver_Modify) + "\n" + ProjectModel.VersionBarrierReason;
             }
             ispasswordaccepted = ((flag & Flags.Password) == 0);
             // init
@@ -86,6 +86,7 @@ namespace SolmeLin.Shell.Dialogs
             GB_Library.Visibility = (flag & Flags.Library) != 0 ? Visibility.Visible : Visibility.Collapsed;
             GB_Password.Visibility = ((flag & Flags.Password) == 0 || (flag & Flags.NotSupportedVersion) != 0) ? Visibility.Collapsed : Visibility.Visible;
             SP_Main.SizeChanged += SP_Main_SizeChanged;
+            RB_Clause_Accpeted.Click += (sender, e) => PropertyChanged(this, new PropertyChangedEventArgs("IsEnsureEnable"));
             DataContext = this;
         }
         public void Dispose()
@@ -135,7 +136,7 @@ namespace SolmeLin.Shell.Dialogs
         }
         public bool IsEnsureEnable
         {
-            get { return ispasswordaccepted && (flag & Flags.NotSupportedVersion) == 0; }
+            get { return ispasswordaccepted && (flag & Flags.NotSupportedVersion) == 0 && ((flag & Flags.Clause) == 0 || RB_Clause_Accpeted.IsChecked == true); }
         }
         public event RoutedEventHandler Ensure
         {
@@ -183,7 +184,7 @@ namespace SolmeLin.Shell.Dialogs
             if (!Password.Equals(core.Password))
             {
                 ispasswordaccepted = false;
-                LocalizedMessageBox.Show(Resources.Password_Error, LocalizedMessageIcon.Error, this, false);
+                LocalizedMessageBox.Show(Properties.Resources.Password_Error, LocalizedMessageIcon.Error, this, false);
                 return;
             }
             ispasswordaccepted = true;

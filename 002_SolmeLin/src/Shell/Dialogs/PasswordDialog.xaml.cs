@@ -2,17 +2,10 @@ using System;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Threading;
-using SolmeLin.AppMain;
 using SolmeLin.Core.Models;
-using SolmeLin.Core.Simulate;
-using SolmeLin.Extend.Utility;
 using SolmeLin.Shell;
-using SolmeLin.Shell.Monitors;
-using SolmeLin.Simulate;
-using SolmeLin.AppMain.UI;
 using Lierda.WPFHelper;
 using System.Windows.Shell;
-using SolmeLin.Core.Monitor;
 
 namespace SolmeLin.Shell.Dialogs
 {
@@ -32,6 +25,7 @@ namespace SolmeLin.Shell.Dialogs
         {
             InitializeComponent();
             EnsureButton.Click += EnsureButton_Click;
+            CancelButton.Click += (sender, e) => Close();
             PB_Password.Focus();
             if(_title!=null)
                 Title = _title;

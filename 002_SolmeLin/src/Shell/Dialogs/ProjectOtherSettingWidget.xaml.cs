@@ -1,5 +1,6 @@
 using System;
 using System.Windows;
+using SolmeLin.Utility;
 using System.Windows.Controls;
 using System.Windows.Data;
 using System.Windows.Shapes;
@@ -62,11 +63,11 @@ namespace SolmeLin.Shell.Dialogs
             try
             {
                 ushort value;
-                value = (ushort)RTB_WDG.NowValue;
-                if (value < 200 || value > 32767)
+                if (RTB_WDG.NowValue < 200 || RTB_WDG.NowValue > 32767)
                 {
                     return false;
                 }
+                value = (ushort)RTB_WDG.NowValue;
                 core.WDG_Time = value;
                 value = (ushort)RTB_PDDT.NowValue;
                 core.Power_Down_Detect_Time = value;

@@ -1,10 +1,11 @@
 using System;
 using System.Windows;
+using SolmeLin.Utility;
 using System.Windows.Controls;
 using SolmeLin.Shell.Dialogs;
 using SolmeLin.Core.Communication;
 using SolmeLin.Threads;
-using SolmeLin.Core.Simulation;
+using SolmeLin.Core.Simulate;
 
 namespace SolmeLin.Shell.Dialogs
 {

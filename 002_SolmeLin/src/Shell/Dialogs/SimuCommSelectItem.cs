@@ -4,7 +4,7 @@ using System.Windows.Controls;
 using SolmeLin.Shell.Dialogs;
 using SolmeLin.Core.Communication;
 using SolmeLin.Threads;
-using SolmeLin.Core.Simulation;
+using SolmeLin.Core.Simulate;
 
 namespace SolmeLin.Shell.Dialogs
 {

@@ -1,5 +1,4 @@
 using Lierda.WPFHelper;
-using SolmeLin.Shell.Input;
 using System;
 using System.Windows;
 using System.Windows.Controls;

@@ -1,4 +1,5 @@
 using SolmeLin.Core.Models;
+using SolmeLin.Shell.Windows;
 
 namespace SolmeLin.Shell.Models
 {
@@ -36,6 +37,18 @@ namespace SolmeLin.Shell.Models
 
         public IViewModel ViewParent { get { return null; } }
 
+        private SFCLadderViewModel sfcladder;
+        /// <summary>顺控图的标签页，第一次用到时建立</summary>
+        public SFCLadderViewModel SFCLadder
+        {
+            get
+            {
+                if (sfcladder == null && core?.Parent != null)
+                    sfcladder = new SFCLadderViewModel(core.Parent.TCMain, core.SFCLadder);
+                return sfcladder;
+            }
+        }
+
         public LadderModes LadderMode
         {
             get { return core != null ? core.LadderMode : LadderModes.SERIAL; }
@@ -43,6 +56,7 @@ namespace SolmeLin.Shell.Models
 
         public void Dispose()
         {
+            sfcladder?.Dispose();
             Core = null;
         }
     }

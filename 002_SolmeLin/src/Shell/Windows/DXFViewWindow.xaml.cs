@@ -1,5 +1,3 @@
-using Lierda.WPFHelper;
-using SolmeLin.AppMain;
 using SolmeLin.Core.Models;
 using SolmeLin.Shell.Models;
 using SolmeLin.Utility;

@@ -154,7 +154,7 @@ namespace SolmeLin.Shell.Windows
         {
             // Forwards changes to units whose bounds, widened by one cell, contain the point. For
             // example, X 4 with Width 2 matches x from 3 to 7.
-            if(e.Unit.X - 1 <= x && x <= e.Unit.X + e.Unit.Width + 1 && e.Unit.Y - 1 <= y && y < e.Unit.Y + e.Unit.Height + 1)
+            if(e.Unit.X - 1 <= x && x <= e.Unit.X + e.Unit.Width + 1 && e.Unit.Y - 1 <= y && y <= e.Unit.Y + e.Unit.Height + 1)
                 UnitChanged?.Invoke(this, e);
         }
 

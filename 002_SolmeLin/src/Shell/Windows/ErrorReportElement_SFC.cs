@@ -5,7 +5,6 @@ using System.Linq;
 using System.Windows;
 using System.Windows.Media;
 using System.Windows.Controls;
-using Lierda.WPFHelper.CommandHelper.DragAndDropHelper;
 using System.ComponentModel;
 
 namespace SolmeLin.Shell.Windows {

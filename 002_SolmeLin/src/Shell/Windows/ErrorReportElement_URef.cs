@@ -1,7 +1,6 @@
 using SolmeLin.Core.Generate;
 using SolmeLin.Core.Models;
 using SolmeLin.Shell.Models;
-using SolmeLin.Shell.Properties;
 
 namespace SolmeLin.Shell.Windows
 {

@@ -25,7 +25,7 @@ namespace SolmeLin.Shell.Windows
             tbinput.TextChanged += (sender, e) => { inputchanged = true; };
             lbresult = new ListBox();
             var panel = new DockPanel();
-            DockPanel.SetDock(tbinput, Dock.Top);
+            DockPanel.SetDock(tbinput, System.Windows.Controls.Dock.Top);
             panel.Children.Add(tbinput);
             panel.Children.Add(lbresult);
             Content = panel;

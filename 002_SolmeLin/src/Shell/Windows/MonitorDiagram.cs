@@ -132,7 +132,6 @@ namespace SolmeLin.Shell.Windows
             if (mode != Modes.Normal)
             {
                 geoctx.Close();
-                geoctx.Dispose();
                 geoctx = null;
                 switch (mode)
                 {

@@ -1,8 +1,5 @@
 using Microsoft.Win32;
 using SolmeLin.Core.Models;
-using SolmeLin.Extend.FuncBlockModel;
-using SolmeLin.Extend;
-using SolmeLin.Extend.Utility;
 using SolmeLin.Properties;
 using SolmeLin.Shell.Dialogs;
 using SolmeLin.Utility;
@@ -247,17 +244,17 @@ namespace SolmeLin.Shell.Windows
         {
             ifparent.ShowAddMonitorValueDialog(result =>
             {
-                for (int i = 0; i < result.MultiNumber; ++i)
+                foreach (var single in result.GetMultiResults())
                 {
                     // For IO bases the offset goes through ValueConverter.IntToDex. Other bases
                     // use the plain number.
-                    string addr = string.Format("{0}{1}", result.Base, ValueModel.IOBases.Contains(result.Base) ? ValueConverter.IntToDex(result.Offset) : result.Offset);
+                    string addr = string.Format("{0}{1}", single.Base, ValueModel.IOBases.Contains(single.Base) ? ValueConverter.IntToDex(single.Offset) : single.Offset);
                     ValueInfo vinfo = ValueManager[addr];
                     // Addresses the value manager does not know, or maps to EmptyInfo, are skipped
                     // without notice.
                     if (vinfo == null || vinfo == ValueManager.EmptyInfo)
                         continue;
-                    ValueStore vstore = AllocValueStore(vinfo, result.Type, result.Intra, result.IntraOffset, result.Flag);
+                    ValueStore vstore = AllocValueStore(vinfo, single.Type, single.Intra, single.IntraOffset, single.Flag);
                     MonitorElement element = new MonitorElement(CurrentTable, vstore);
                     CurrentTable.Add(element);
                 }
@@ -365,7 +362,9 @@ namespace SolmeLin.Shell.Windows
         private void TO_Rename_LostKeyboardFocus(object sender, KeyboardFocusChangedEventArgs e)
         {
             // Moving focus away commits the name. Running ApplyRename again with the same text
-            // gives the same name.
+            // gives the same name. A rename already left (Escape) is not committed.
+            if (!isrenaming)
+                return;
             ApplyRename();
             LeaveRename();
         }

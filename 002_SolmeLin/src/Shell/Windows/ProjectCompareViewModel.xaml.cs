@@ -315,6 +315,12 @@ namespace SolmeLin.Shell.Windows {
             this.LadderPairs = new CompareLadderPair[] { };
             this.TextPairs = new CompareTextPair[] { };
             this.ModbusPairs = new CompareModbusPair[] { };
+            this.ParamsPairs = new CompareParamsPair[] { };
+            this.modbusselectedpair = null;
+            foreach (var item in modbusmodelitems)
+                item.Dispose();
+            this.modbusmodelitems = new List<Cmp_ModbusModelItem>();
+            this.InvokePropertyChanged("ModbusModelItems");
 
         }
         #endregion
@@ -386,10 +392,10 @@ namespace SolmeLin.Shell.Windows {
             // Clearing drops the selection and raises SelectionChanged with CmpType as Null before
             // the items are re-added.
             this.CB_Type.Items.Clear();
-            this.CB_Type.Items.Add(new Cmp_ComboBoxItem(CmpTypes.Diagram));
-            this.CB_Type.Items.Add(new Cmp_ComboBoxItem(CmpTypes.Funcblock));
-            this.CB_Type.Items.Add(new Cmp_ComboBoxItem(CmpTypes.Modbus));
-            this.CB_Type.Items.Add(new Cmp_ComboBoxItem(CmpTypes.Properties));
+            this.CB_Type.Items.Add(new Cmp_ComboBoxItem(CmpTypes.Diagram, null));
+            this.CB_Type.Items.Add(new Cmp_ComboBoxItem(CmpTypes.Funcblock, null));
+            this.CB_Type.Items.Add(new Cmp_ComboBoxItem(CmpTypes.Modbus, null));
+            this.CB_Type.Items.Add(new Cmp_ComboBoxItem(CmpTypes.Properties, null));
 
             this.CB_Type.SelectedIndex = 0;
         }

@@ -188,7 +188,9 @@ namespace SolmeLin.Shell.Windows
                 this.points[prev] = point;        // 直接覆盖旧坐标
                 return;
             }
-            // 直接新增
+            // 直接新增；环满时丢弃最早的点
+            if (_Next(this.end) == this.start)
+                this.start = _Next(this.start);
             this.points[this.end] = point;      // 赋值
             this.end = _Next(this.end);         // 修改末尾坐标
         }
@@ -223,6 +225,9 @@ namespace SolmeLin.Shell.Windows
         {
             PulsePoint point = this.First();
             PulsePoint next = PulsePoint.Null;
+            // 首点已不早于新时间时无需丢弃
+            if (point.Time >= newtime)
+                return;
             while (!point.Equals(PulsePoint.Null))
             {
                 // This drops the front point and looks at the next one. The loop ends either by

@@ -1,4 +1,3 @@
-using SolmeLin.Core.Context;
 using System;
 using System.Windows;
 using System.Windows.Controls;

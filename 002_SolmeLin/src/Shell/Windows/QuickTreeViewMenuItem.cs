@@ -1,6 +1,4 @@
-using SolmeLin.Core.SSCP;
 using SolmeLin.Core.Models;
-using SolmeLin.ThirdPartyDevices;
 using System;
 using System.Windows;
 using System.Windows.Controls;

@@ -34,7 +34,7 @@ namespace SolmeLin.Shell.Windows
             var panel = new DockPanel();
             foreach (UIElement top in new UIElement[] { tbinput, tbchange, btreplace })
             {
-                DockPanel.SetDock(top, Dock.Top);
+                DockPanel.SetDock(top, System.Windows.Controls.Dock.Top);
                 panel.Children.Add(top);
             }
             panel.Children.Add(lbresult);

@@ -1,4 +1,3 @@
-using SolmeLin.AppMain.Project;
 using SolmeLin.Core.Models;
 using SolmeLin.Shell.Dialogs;
 using System.Collections.Generic;

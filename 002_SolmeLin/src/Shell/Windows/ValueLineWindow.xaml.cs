@@ -10,6 +10,7 @@ using SolmeLin.Core.Models;
 using SolmeLin.Core.Helpers;
 using SolmeLin.Shell.Dialogs;
 using SolmeLin.Shell.Models;
+using SolmeLin.Utility;
 
 namespace SolmeLin.Shell.Windows
 {

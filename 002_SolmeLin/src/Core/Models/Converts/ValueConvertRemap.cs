@@ -379,7 +379,7 @@ namespace SolmeLin.Core.Models.Converts
         /// <returns>如果添加成功，则返回新创建的转换点，否则返回添加冲突的转换点。</returns>
         public ValueConvertPoint AddCV16H(int oldindex, out bool issuccess)
         {
-            if (ncv16h >= 100) issuccess = false;
+            if (ncv16h >= 100 || ncv16 + ncv16h >= 200) issuccess = false;
             else if (issuccess = true)
             {
                 // Latched counters fill downward: the first one is C199, the next C198.
@@ -423,7 +423,7 @@ namespace SolmeLin.Core.Models.Converts
         /// <returns>如果添加成功，则返回新创建的转换点，否则返回添加冲突的转换点。</returns>
         public ValueConvertPoint AddCV32H(int oldindex, out bool issuccess)
         {
-            if (ncv32h >= 15) issuccess = false;
+            if (ncv32h >= 15 || ncv32 + ncv32h >= 35) issuccess = false;
             else if (issuccess = true)
             {
                 // The first latched 32-bit counter is C234, then C233 and so on.

@@ -95,9 +95,8 @@ namespace SolmeLin.Shell.Dialogs.Print
 
         public Object SelectedOld
         {
-            // The value is cast to PrintSelectItem, so a selection of any other type throws when
-            // read.
-            get { return (Core.Print.PrintSelectItem)GetValue(SelectedOldProperty); }
+            // Any item type: the section list holds PrintSelectItem, the ladder list PrintLadderItem.
+            get { return GetValue(SelectedOldProperty); }
             set { SetValue(SelectedOldProperty, value); }
         }
 

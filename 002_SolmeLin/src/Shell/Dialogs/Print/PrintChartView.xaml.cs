@@ -11,7 +11,20 @@ namespace SolmeLin.Shell.Dialogs.Print
             "Core",
             typeof(Core.Print.PrintChartSettings),
             typeof(PrintChartView),
-            new PropertyMetadata(null));
+            new PropertyMetadata(null, OnPropertyChanged_Core));
+
+        /// <summary>
+        /// The layout buttons edit the same settings: each shows whether its layout is chosen.
+        /// </summary>
+        private static void OnPropertyChanged_Core(DependencyObject d, DependencyPropertyChangedEventArgs e)
+        {
+            var view = d as PrintChartView;
+            if (view == null) return;
+            var core = e.NewValue as Core.Print.PrintChartSettings;
+            view.UI_Layout1.Core = core;
+            view.UI_Layout2.Core = core;
+            view.UI_Layout3.Core = core;
+        }
 
         #endregion
 
@@ -34,8 +47,7 @@ namespace SolmeLin.Shell.Dialogs.Print
         #region Property
 
         /// <summary>
-        /// Holds the chart settings this view edits. No change callback is registered, so assigning
-        /// a value only stores it.
+        /// Holds the chart settings this view edits; the layout buttons are given the same settings.
         /// </summary>
         public Core.Print.PrintChartSettings Core
         {

@@ -10,7 +10,7 @@ namespace SolmeLin.Shell.Dialogs.Print
     public partial class PrintCoverView : UserControl
     {
         /// <summary>
-        /// Core is stored, but changing it has no effect on the view.
+        /// The controls bind to Core (title, author, date and their positions).
         /// </summary>
         public static readonly DependencyProperty CoreProperty;
 

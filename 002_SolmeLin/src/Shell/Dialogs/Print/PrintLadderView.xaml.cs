@@ -13,7 +13,7 @@ namespace SolmeLin.Shell.Dialogs.Print
 
         static PrintLadderView()
         {
-            CoreProperty = DependencyProperty.Register("Core", typeof(PrintLadderSettings), typeof(PrintLadderView), new PropertyMetadata(null));
+            CoreProperty = DependencyProperty.Register("Core", typeof(PrintLadderSettings), typeof(PrintLadderView), new PropertyMetadata(null, OnPropertyChanged_Core));
             SelectedProperty = DependencyProperty.Register("Selected", typeof(PrintLadderItem), typeof(PrintLadderView), new PropertyMetadata(null));
         }
 
@@ -24,6 +24,20 @@ namespace SolmeLin.Shell.Dialogs.Print
         {
             get { return GetValue(CoreProperty) as PrintLadderSettings; }
             set { SetValue(CoreProperty, value); }
+        }
+
+        /// <summary>
+        /// The left list holds the diagrams not printed, the right one the printed diagrams in
+        /// their order.
+        /// </summary>
+        static void OnPropertyChanged_Core(DependencyObject d, DependencyPropertyChangedEventArgs e)
+        {
+            var view = d as PrintLadderView;
+            if (view == null) return;
+            var core = e.NewValue as PrintLadderSettings;
+            view.UI_Select.Olds = (System.Collections.IList)core?.Others ?? new object[] { };
+            view.UI_Select.News = (System.Collections.IList)core?.Items ?? new object[] { };
+            view.Selected = null;
         }
 
         public PrintLadderItem Selected

@@ -10,7 +10,7 @@ namespace SolmeLin.Shell.Dialogs.Print
     public partial class PrintLayoutView : UserControl
     {
         /// <summary>
-        /// Core is stored, but changing it does not update this view.
+        /// The controls bind to Core (header, footer, lines, page number).
         /// </summary>
         public static readonly DependencyProperty CoreProperty;
 

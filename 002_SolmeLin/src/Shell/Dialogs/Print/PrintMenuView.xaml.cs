@@ -61,6 +61,7 @@ namespace SolmeLin.Shell.Dialogs.Print
             // A missing format reads as hidden.
             this.CK_Net.IsChecked = netFormat?.IsVisible ?? false;
             this.CK_Func.IsChecked = funcFormat?.IsVisible ?? false;
+            UpdateShow();
         }
 
         /// <summary>

@@ -10,7 +10,7 @@ namespace SolmeLin.Shell.Dialogs.Print
     public partial class PrintSelectView : UserControl
     {
         /// <summary>
-        /// Wraps a single PrintBackItemsView; Core is held here but not yet passed on.
+        /// Wraps a single PrintBackItemsView editing the section lists of Core.
         /// </summary>
         public PrintSelectView()
         {
@@ -36,10 +36,13 @@ namespace SolmeLin.Shell.Dialogs.Print
         }
 
         /// <summary>
-        /// Empty hook kept so subclasses can react to a new Core.
+        /// The left list holds the sections not printed, the right one the printed sections in
+        /// their order.
         /// </summary>
         protected virtual void OnCoreChanged(DependencyPropertyChangedEventArgs e)
         {
+            UI_Select.Olds = (System.Collections.IList)Core?.Others ?? new object[] { };
+            UI_Select.News = (System.Collections.IList)Core?.Items ?? new object[] { };
         }
     }
 }

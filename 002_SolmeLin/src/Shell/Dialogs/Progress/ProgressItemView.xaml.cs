@@ -59,7 +59,7 @@ namespace SolmeLin.Shell.Dialogs.Progress
             this.UI_Bar.IsScrolling = this.Core?.Status == ProgressStatus.Scrolling;
             this.UI_Bar.Visibility = this.Core?.Status == ProgressStatus.Percentage || this.Core?.Status == ProgressStatus.Scrolling ? Visibility.Visible : Visibility.Hidden;
             // The Yes button also shows when the item's YesNo flag is set, whatever the status.
-            this.BN_Yes.Visibility = this.Core?.Status == ProgressStatus.Ok || this.Core?.Status == ProgressStatus.YesNo || this.Core?.Status == ProgressStatus.Finish || (this.Core?.YesNo ?? false) ? Visibility.Visible : Visibility.Hidden;
+            this.BN_Yes.Visibility = this.Core?.Status == ProgressStatus.Ok || this.Core?.Status == ProgressStatus.YesNo || this.Core?.Status == ProgressStatus.Finish || this.Core?.Status == ProgressStatus.RequestPassword || this.Core?.Status == ProgressStatus.RequestIdentity || (this.Core?.YesNo ?? false) ? Visibility.Visible : Visibility.Hidden;
             this.BN_No.Visibility = this.Core?.Status == ProgressStatus.YesNo || (this.Core?.YesNo ?? false) ? Visibility.Visible : Visibility.Hidden;
             this.TL_Yes.Visibility = this.Core?.Status == ProgressStatus.YesPhrase ? Visibility.Visible : Visibility.Hidden;
             this.TL_No.Visibility = this.Core?.Status == ProgressStatus.NoPhrase ? Visibility.Visible : Visibility.Hidden;

@@ -5,7 +5,7 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Text;
 using SolmeLin.Utility;
-using SolmeLin.Utility.App;
+using static SolmeLin.Utility.App;
 
 namespace SolmeLin.Core.Models.Converts.Delta
 {
@@ -267,7 +267,7 @@ namespace SolmeLin.Core.Models.Converts.Delta
         public int ID { get => id; set { id = value; IvProp("ID"); } }
         public DeltaValue Origin { get => origin; set { origin = value; IvProp("Origin"); IvProp("Origin_S"); } }
         public int OriginOffset { get => originoffset; set { originoffset = value; IvProp("OriginOffset"); IvProp("Origin_S"); } }
-        public int TargetOffset { get => targetoffset; set { targetoffset = value; IvProp("TargetOffset"); IvProp("Origin_S"); } }
+        public int TargetOffset { get => targetoffset; set { targetoffset = value; IvProp("TargetOffset"); IvProp("Target_S"); } }
         #endregion
 
         #region "view"

@@ -124,7 +124,7 @@ namespace SolmeLin.Core.Models.Converts.FP
                 {
                     return ConvertValueTemp(src, bid.OID);
                 }
-                if (bid.EID < 0)
+                if (bid.EID >= 0)
                 {
                     return ConvertValueLength(src, bid.OID, bid.EID);
                 }
@@ -200,19 +200,19 @@ namespace SolmeLin.Core.Models.Converts.FP
             {
                 case "TMX":
                     if (id == 0)
-                        return "TV0";
+                        return string.Format("TV{0}", arg.Offset);
                     break;
                 case "TMR":
                     if (id == 0)
-                        return "TV200";
+                        return string.Format("TV{0}", 200 + arg.Offset);
                     break;
                 case "TML":
                     if (id == 0)
-                        return "TV250";
+                        return string.Format("TV{0}", 250 + arg.Offset);
                     break;
                 case "CT":
                     if (id == 0)
-                        return "CV0";
+                        return string.Format("CV{0}", arg.Offset);
                     break;
             }
 

@@ -54,7 +54,7 @@ namespace SolmeLin.Core.Models.Converts.KVS
     /// <summary>
     /// 启动模块
     /// </summary>
-    public class KVSMDSTRTRemap : KVSUnitRemap
+    public class KVSMDSTRTRemap : KVSModuleHoldRemap
     {
         protected static readonly KVSConvertUnit SET = new KVSConvertUnit()
         {
@@ -70,6 +70,7 @@ namespace SolmeLin.Core.Models.Converts.KVS
             var retn = SET.Clone();
             if(!project.RemapContexts.TryGetValue(unit,out context)) { return ToUnitA(unit); }
             retn.Args.Add(context.UsedValues[0].Value);
+            retn.Args.Add("K1");
             return retn;
         }
     }
@@ -77,7 +78,7 @@ namespace SolmeLin.Core.Models.Converts.KVS
     /// <summary>
     /// 停止模块
     /// </summary>
-    public class KVSMDSTOPRemap : KVSUnitRemap
+    public class KVSMDSTOPRemap : KVSModuleHoldRemap
     {
         protected static readonly KVSConvertUnit RST = new KVSConvertUnit()
         {
@@ -94,6 +95,7 @@ namespace SolmeLin.Core.Models.Converts.KVS
             var retn = RST.Clone();
             if (!project.RemapContexts.TryGetValue(unit, out context)) { return ToUnitA(unit); }
             retn.Args.Add(context.UsedValues[0].Value);
+            retn.Args.Add("K1");
             return retn;
         }
     }

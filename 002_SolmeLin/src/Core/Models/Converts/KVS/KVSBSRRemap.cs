@@ -99,7 +99,7 @@ namespace SolmeLin.Core.Models.Converts.KVS
                 currentUnit.Args.Add(arg1);
                 currentUnit.Args.Add(arg3);
             }
-            return base.ToUnit(project, unit);
+            return firstUnit;
         }
     }
 }

@@ -22,8 +22,8 @@ namespace SolmeLin.Core.Models.Converts.KVS
 
         };
         /// <summary>
-        /// Asks the project for a unit function and adds no used values here, yet ToUnit reads
-        /// UsedValues[0..2], so those must already be on the context.
+        /// Asks the project for a unit function and reserves the three sequence temporaries that
+        /// ToUnit reads as UsedValues[0..2].
         /// </summary>
         public override KVSUnitRemapContext GetContext(KVSConvertProject project, KVSUnit unit)
         {
@@ -32,6 +32,8 @@ namespace SolmeLin.Core.Models.Converts.KVS
             {
                 IsNeedUnitFunc = true,
             };
+            for (int i = 0; i < 3; i++)
+                retn.UsedValues.Add(new KVSUnitRemapUsedValue(retn, Temporary));
             return retn;
         }
 

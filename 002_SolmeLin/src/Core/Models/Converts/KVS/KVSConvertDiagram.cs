@@ -65,7 +65,7 @@ namespace SolmeLin.Core.Models.Converts.KVS
             List<KVSConvertNetwork> net0scnt = new List<KVSConvertNetwork>();
 
             // 切片脚本已检索区间右边界（不含此点）
-            int scriptrb = 0;
+            int scriptrb = rowstart;
 
             // 逐行按topologic-order生成梯形图结构
             for (int rowaddr = rowstart; rowaddr < rowstart + rowcount; rowaddr++)
@@ -97,7 +97,7 @@ namespace SolmeLin.Core.Models.Converts.KVS
                     scriptrb = rowaddr + 1;
 
                     // 检索切片脚本区间
-                    for (; scriptrb - 1 < rowcount; scriptrb++)
+                    for (; scriptrb - 1 < rowstart + rowcount; scriptrb++)
                     {
                         // Row scriptrb - 1 is examined, so the first pass looks at rowaddr itself.
                         var tmp_unit = origin.Ladder.Children[origin.Ladder.ColCount - 1, scriptrb - 1];
@@ -239,7 +239,7 @@ namespace SolmeLin.Core.Models.Converts.KVS
                                     // Three-unit form: 0x58, an input unit, then 0x59 collapse
                                     // into one instruction. nextcolx skips past invt0 whether or
                                     // not a remap is found.
-                                    if (bppush_2ld2 &&
+                                    else if (bppush_2ld2 &&
                                         _format.Code == 0x58 &&
                                         _format_invt0.Code == 0x59 &&
                                         out0.IsIn)
@@ -567,7 +567,7 @@ namespace SolmeLin.Core.Models.Converts.KVS
                                             }
                                         }
 
-                                        net1.RowCount = currow;
+                                        net1.RowCount = currow + 1;
                                     }
                                     else
                                     {

@@ -61,6 +61,7 @@ namespace SolmeLin.Core.Models.Converts.KVS
                             dia_tmp.SBRID = tmpsbr;
                             dia_tmp.ITPID = tmpitp;
                             diagrams.Add(dia_tmp);
+                            if (maindiagram == null && tmpsbr < 0 && tmpitp < 0) maindiagram = dia_tmp;
                             tmpsbr = -1;
                             tmpitp = -1;
                             tmpsl = -1;

@@ -6,7 +6,7 @@ using System.Text;
 using System.Text.RegularExpressions;
 
 using SolmeLin.Utility;
-using SolmeLin.Utility.App;
+using static SolmeLin.Utility.App;
 using SolmeLin.Device;
 using SolmeLin.Utility.Files.KVS;
 using SolmeLin.Global;
@@ -307,7 +307,7 @@ namespace SolmeLin.Core.Models.Converts.KVS
                     },
                 } },
                 { 21, new KVSUnitRemap {
-                    Origin = 21, Target = LadderUnitModel.Types.SUB,
+                    Origin = 21, Target = LadderUnitModel.Types.DIV,
                     Suffixs = {
                         new KVSUnitSuffixRemap { Code = 0, Target = LadderUnitModel.Types.DIV, IsUnsigned = true },
                         new KVSUnitSuffixRemap { Code = 1, Target = LadderUnitModel.Types.DIV },
@@ -317,7 +317,7 @@ namespace SolmeLin.Core.Models.Converts.KVS
                     },
                 } },
                 { 20, new KVSUnitRemap {
-                    Origin = 20, Target = LadderUnitModel.Types.MUL,
+                    Origin = 20, Target = LadderUnitModel.Types.MOD,
                     Suffixs = {
                         new KVSUnitSuffixRemap { Code = 0, Target = LadderUnitModel.Types.MOD, IsUnsigned = true },
                         new KVSUnitSuffixRemap { Code = 1, Target = LadderUnitModel.Types.MOD },
@@ -327,7 +327,7 @@ namespace SolmeLin.Core.Models.Converts.KVS
                     },
                 } },
                 { 19, new KVSUnitRemap {
-                    Origin = 19, Target = LadderUnitModel.Types.SUB,
+                    Origin = 19, Target = LadderUnitModel.Types.REM,
                     Suffixs = {
                         new KVSUnitSuffixRemap { Code = 0, Target = LadderUnitModel.Types.REM, IsUnsigned = true },
                         new KVSUnitSuffixRemap { Code = 1, Target = LadderUnitModel.Types.REM },
@@ -743,6 +743,7 @@ namespace SolmeLin.Core.Models.Converts.KVS
             this.createvalues = new List<KVSCreateValue>();
             this.tempms = new List<KVSTemporaryValue>();
             this.tempds = new List<KVSTemporaryValue>();
+            KVSSFTFuncCreator.Reset();
 
             // 模块
             foreach (KVSModule m in origin.InitModules)
@@ -802,7 +803,7 @@ namespace SolmeLin.Core.Models.Converts.KVS
                     if (srg != null && srg.Items.Count() > 0)
                         this.systemremaps.Add(srg);
                     rg = new KVSValueRemapRange(this) { KVSBaseCode = v.Code, KVSBase = KVSArg.GetCodeName(v.Code) };
-                    rmp = null;
+                    rmp = null; srg = null;
                     // srg is a clone of the new range with the same device limits. It collects the
                     // system values of this area so they can be mapped apart from the user values.
                     KVSValuesInfo vsi = dev.VSIList.FirstOrDefault(_vsi => _vsi.Include(v));
@@ -997,6 +998,8 @@ namespace SolmeLin.Core.Models.Converts.KVS
                             int tempdcount = 0;
                             foreach (KVSUnitRemapUsedValue uv in ctx.UsedValues)
                             {
+                                // Locals (even those also marked temporary) are named in AutoCreateValue.
+                                if (uv.Format.IsLocal) continue;
                                 if (uv.Format.IsTemporary)
                                 {
                                     switch (uv.Format.ValueType)
@@ -1155,6 +1158,7 @@ namespace SolmeLin.Core.Models.Converts.KVS
 
             foreach (KVSValueRemapRange rrg in this.remaps)
             {
+                if (rrg == this.rgs) continue;
                 switch (rrg.KVSBase)
                 {
                     case "R":
@@ -1263,7 +1267,7 @@ namespace SolmeLin.Core.Models.Converts.KVS
             this._AutoRemap(this.targetplcdev.YRange, rgyr);
             this._AutoRemap(this.irgm, rgr, rgmr, rgcr);
             this._AutoRemap(this.irgd, rgdm, rgcm, rgtm, rgctc);
-            this._AutoRemap(this.targetplcdev.CRange, rgc, rgctc);
+            this._AutoRemap(this.targetplcdev.CRange, rgc);
             this._AutoRemap(this.targetplcdev.TRange, rgt);
             this._AutoRemap(this.targetplcdev.SRange, rgs);
 
@@ -1282,7 +1286,7 @@ namespace SolmeLin.Core.Models.Converts.KVS
             a |= this._IsRemapExceed(this.targetplcdev.YRange, rgyr);
             a |= this._IsRemapExceed(this.irgm, rgr, rgmr, rgcr);
             a |= this._IsRemapExceed(this.irgd, rgdm, rgcm, rgtm, rgctc);
-            a |= this._IsRemapExceed(this.targetplcdev.CRange, rgc, rgctc);
+            a |= this._IsRemapExceed(this.targetplcdev.CRange, rgc);
             a |= this._IsRemapExceed(this.targetplcdev.TRange, rgt);
             return a;
         }
@@ -1551,7 +1555,7 @@ namespace SolmeLin.Core.Models.Converts.KVS
                 // System values are looked up only in systemremaps, and all others only in remaps.
                 // Because Dict holds every offset a remap covers, an operand inside a multi-word
                 // remap finds the remap that starts before it.
-                KVSValueRemapRange rg = (v.SystemValue == null ? remaps : systemremaps)?.FirstOrDefault(_r => _r.KVSBaseCode == a.Code && _r.Dict.TryGetValue((int)a.Offset, out r));
+                KVSValueRemapRange rg = (v.SystemValue == null ? remaps : systemremaps)?.FirstOrDefault(_r => _r.KVSBaseCode == a.CodeBase && _r.Dict.TryGetValue((int)a.Offset, out r));
                 if (rg == null)
                 {
                     return false;
@@ -1821,7 +1825,7 @@ namespace SolmeLin.Core.Models.Converts.KVS
             int rfm = -1;
             // R-type and plain area numbers are read as decimal. B and W numbers are read as
             // hexadecimal, so B1F gives 31.
-            if ((m = Regex_R.Match(word))?.Success == true)
+            if ((m = Regex_R.Match(word))?.Success == true && m.Groups[2].Length > 0)
             {
                 cn = m.Groups[1].Value;
                 o = int.Parse(m.Groups[2].Value);
@@ -1829,12 +1833,12 @@ namespace SolmeLin.Core.Models.Converts.KVS
                 // For example, R1205 gives 12 * 16 + 5 = 197.
                 o = ((o / 100) << 4) + o % 100;
             }
-            else if ((m = Regex_B.Match(word))?.Success == true)
+            else if ((m = Regex_B.Match(word))?.Success == true && m.Groups[2].Length > 0)
             {
                 cn = m.Groups[1].Value;
                 o = int.Parse(m.Groups[2].Value, System.Globalization.NumberStyles.HexNumber);
             }
-            else if ((m = Regex_Value.Match(word))?.Success == true)
+            else if ((m = Regex_Value.Match(word))?.Success == true && m.Groups[2].Length > 0)
             {
                 cn = m.Groups[1].Value;
                 o = int.Parse(m.Groups[2].Value);
@@ -1962,7 +1966,7 @@ namespace SolmeLin.Core.Models.Converts.KVS
                         break;
                     default:
                         t = ValueModel.Types.Boolean;
-                        b = int.Parse(des.Substring(1));
+                        if (!int.TryParse(des.Substring(1), out b)) { b = -1; t = des == ".DF" ? ValueModel.Types.Double : ValueModel.Types.Word; }
                         break;
                 }
                 af = new KVSArgFormat();
@@ -2053,6 +2057,9 @@ namespace SolmeLin.Core.Models.Converts.KVS
                     }
                 }
             }
+            // Created timers and counters likewise come after every mapped T and C.
+            int ts = remaps.Where(_rg => "T".Equals(_rg.SamBase)).SelectMany(_rg => _rg.Items).Where(_r => _r.HasTarget).Select(_r => _r.TargetOffset + _r.Number).DefaultIfEmpty(0).Max();
+            int cs = remaps.Where(_rg => "C".Equals(_rg.SamBase)).SelectMany(_rg => _rg.Items).Where(_r => _r.HasTarget).Select(_r => _r.TargetOffset + _r.Number).DefaultIfEmpty(0).Max();
             //自动分配地址
             foreach (KVSCreateValue cv in this.createvalues)
             {
@@ -2060,7 +2067,15 @@ namespace SolmeLin.Core.Models.Converts.KVS
                 // begin. Boolean takes one M, and Word or Unsigned takes one D. Anything else
                 // takes two D words: ds 40 gives D40 and moves ds to 42. A value that fits nowhere
                 // has HasTarget cleared.
-                if (cv.ValueType == ValueModel.Types.Boolean && ms < 8000)
+                if (cv.RelativeContext is KVSUnitRemapUsedTimer)
+                {
+                    cv.TargetOffset = ts++;
+                }
+                else if (cv.RelativeContext is KVSUnitRemapUsedCounter)
+                {
+                    cv.TargetOffset = cs++;
+                }
+                else if (cv.ValueType == ValueModel.Types.Boolean && ms < 8000)
                 {
                     cv.TargetOffset = ms++;
                 }
@@ -2081,11 +2096,21 @@ namespace SolmeLin.Core.Models.Converts.KVS
             //赋值给关联对象
             foreach (KVSCreateValue cv in this.createvalues)
             {
-                // The created address is written back into the instruction's used value through
-                // RelativeContext.
+                // The created address is written back into the instruction's used value, timer or
+                // counter through RelativeContext: a timer's Value is TV5 and its Bit T5.
                 if (cv.RelativeContext is KVSUnitRemapUsedValue)
                 {
                     ((KVSUnitRemapUsedValue)cv.RelativeContext).Value = cv.Target;
+                }
+                else if (cv.RelativeContext is KVSUnitRemapUsedTimer ut)
+                {
+                    ut.Value = "TV" + cv.TargetOffset;
+                    ut.Bit = cv.Target;
+                }
+                else if (cv.RelativeContext is KVSUnitRemapUsedCounter uc)
+                {
+                    uc.Value = "CV" + cv.TargetOffset;
+                    uc.Bit = cv.Target;
                 }
             }
             foreach (KVSUnitRemapContext ctx in this.remapcontexts.Values)
@@ -2132,7 +2157,7 @@ namespace SolmeLin.Core.Models.Converts.KVS
                     int index_l_f = 0;
                     foreach (KVSUnitRemapUsedValue v in ctx.UsedValues)
                     {
-                        if (v.Format.IsTemporary)
+                        if (v.Format.IsTemporary && !v.Format.IsLocal)
                         {
                             if (v.Format.ValueType == ValueModel.Types.Boolean)
                             {
@@ -2234,7 +2259,7 @@ namespace SolmeLin.Core.Models.Converts.KVS
                         }
                         else if (dia.ITPID >= 0)
                         {
-                            name = string.Format("{0}_S{1}", mod.Origin.Name, dia.ITPID);
+                            name = string.Format("{0}_I{1}", mod.Origin.Name, dia.ITPID);
                         }
                         else
                         {

@@ -117,6 +117,8 @@ namespace SolmeLin.Core.Models.Converts.KVS
                 IsPulselize = IsPulselize,
                 IsInvert = IsInvert,
                 IsUnsigned = IsUnsigned,
+                RelateX = RelateX,
+                RelateY = RelateY,
                 Next = null
             };
             _newunit.args.AddRange(args);

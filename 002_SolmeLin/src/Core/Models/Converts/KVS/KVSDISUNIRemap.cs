@@ -63,8 +63,9 @@ namespace SolmeLin.Core.Models.Converts.KVS
                     unit0.Args[2] = context.UsedValues[0].Value;
                     unit0.Next = unit1;
                     unit1.RelateY = -1;
-                    unit0.Args.Add(value);
-                    unit0.Args.Add(context.UsedValues[0].Value);
+                    unit1.Args.Add(value);
+                    unit1.Args.Add("K2");
+                    unit1.Args.Add(context.UsedValues[0].Value);
                 }
             }
             return unit0;

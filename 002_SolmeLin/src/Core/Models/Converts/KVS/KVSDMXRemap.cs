@@ -38,7 +38,7 @@ namespace SolmeLin.Core.Models.Converts.KVS
                     return ToUnitAIn(unit, arg4, sta.Args[0].ToString());
             }
 
-            if (project.Remap(unit.Args[0], format.Formats[2], out arg1))
+            if (!project.Remap(unit.Args[0], format.Formats[2], out arg1))
             {
                 return ToUnitAIn(unit, arg4, arg5);
             }

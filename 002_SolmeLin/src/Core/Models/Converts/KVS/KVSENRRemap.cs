@@ -10,7 +10,7 @@ namespace SolmeLin.Core.Models.Converts.KVS
         /// </summary>
         protected static readonly KVSConvertUnit INV = new KVSConvertUnit
         {
-            InstType = LadderUnitModel.Types.INV,
+            InstType = LadderUnitModel.Types.WINV,
             RelateY = 1,
         };
         protected static readonly KVSConvertUnit INVD = new KVSConvertUnit
@@ -27,15 +27,14 @@ namespace SolmeLin.Core.Models.Converts.KVS
             string src1 = null;
             string src = su?.TempIn ?? TempIn ?? "LW_T";
             string dist = su?.TempOut ?? TempOut ?? "LW_T";
-            // A failed load or store remap discards the raw form and continues, while a failed
-            // operand remap returns it.
+            // A failed load, store or operand remap returns the raw form.
             if (lda != null && !project.Remap(lda.Args[0], format.Formats.FirstOrDefault(), out src))
             {
-                this.ToUnitAIn(unit, lda.Args[0].ToString(), sta?.Args[0]?.ToString() ?? dist);
+                return this.ToUnitAIn(unit, lda.Args[0].ToString(), sta?.Args[0]?.ToString() ?? dist);
             }
             if (sta != null && !project.Remap(sta.Args[0], format.Formats.LastOrDefault(), out dist))
             {
-                this.ToUnitAIn(unit, src, sta.Args[0].ToString());
+                return this.ToUnitAIn(unit, src, sta.Args[0].ToString());
             }
             if (!project.Remap(unit.Args[0], format.Formats[1], out src1))
             {
@@ -45,9 +44,8 @@ namespace SolmeLin.Core.Models.Converts.KVS
             result.Args.Add(src1);
             result.Args.Add(dist);
             {
-                // Suffixes 1 and 2 use the word inversion INV; every other suffix, including 0,
-                // uses INVD.
-                var inv = (suffix == 1 || suffix == 2) ? INV : INVD;
+                // Suffixes 0 and 1 (.U, .S) use the word inversion; 2 and 3 (.D, .L) use INVD.
+                var inv = (suffix == 0 || suffix == 1) ? INV : INVD;
                 inv = inv.Clone();
                 result.Next = inv;
                 inv.Args.Add(dist);

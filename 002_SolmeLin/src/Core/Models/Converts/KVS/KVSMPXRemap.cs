@@ -43,9 +43,8 @@ namespace SolmeLin.Core.Models.Converts.KVS
                     return ToUnitAIn(unit, arg4, sta.Args[0].ToString());
             }
 
-            // When the first operand maps directly, the instruction falls back to ToUnitAIn, and
-            // the expanded form is built only when this mapping fails.
-            if (project.Remap(unit.Args[0], format.Formats[2], out arg1))
+            // When the first operand does not map, the instruction falls back to ToUnitAIn.
+            if (!project.Remap(unit.Args[0], format.Formats[2], out arg1))
             {
                 return ToUnitAIn(unit, arg4, arg5);
             }

@@ -37,7 +37,7 @@ namespace SolmeLin.Core.Models.Converts.KVS
         };
         protected static readonly KVSConvertUnit INV = new KVSConvertUnit()
         {
-            InstType = LadderUnitModel.Types.INV,
+            InstType = LadderUnitModel.Types.WINV,
             RelateY = -1,
         };
         protected static readonly KVSConvertUnit INVD = new KVSConvertUnit()
@@ -83,8 +83,7 @@ namespace SolmeLin.Core.Models.Converts.KVS
             KVSUnitRemapContext context = null;
             string val = null;
             string offsetIn = suffixmap?.TempIn ?? TempIn ?? "LW_T";
-            // The fallback reads TempIn, not TempOut, when the suffix map has no TempOut.
-            string statempin = suffixmap?.TempOut ?? TempIn ?? "LW_T";
+            string statempin = suffixmap?.TempOut ?? TempOut ?? "LW_T";
 
             if (!project.Remap(unit.Args[0], descformat.Formats.FirstOrDefault(), out offsetIn)) { return ToUnitAIn(unit, unit.Args[0].ToString(), sta?.Args[0]?.ToString() ?? statempin); }
             if (sta != null && !project.Remap(sta.Args[0], descformat.Formats.LastOrDefault(), out statempin)) { return ToUnitAIn(unit, offsetIn, sta.Args[0].ToString()); }
@@ -94,7 +93,7 @@ namespace SolmeLin.Core.Models.Converts.KVS
             if (unit.Args[1].IsConst)
             {
                 destunit.Args.Add(offsetIn);
-                destunit.Args.Add(GetMask((int)unit.Args[0].OffsetBase));
+                destunit.Args.Add(GetMask((int)unit.Args[1].OffsetBase));
                 destunit.Args.Add(statempin);
                 return destunit;
             }

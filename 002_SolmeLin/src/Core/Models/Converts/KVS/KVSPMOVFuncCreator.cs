@@ -6,6 +6,7 @@ namespace SolmeLin.Core.Models.Converts.KVS
 {
     public class KVSPMOVFuncCreator : KVSConvertFuncCreator
     {
+        protected static readonly ValueFormat WORD = new ValueFormat("W", ValueModel.Types.WORD);
         protected static readonly ValueFormat UWORD = new ValueFormat("W", ValueModel.Types.UINT);
         protected static readonly ValueFormat UDWORD = new ValueFormat("D", ValueModel.Types.UDINT);
 
@@ -31,8 +32,8 @@ namespace SolmeLin.Core.Models.Converts.KVS
             func = new KVSConvertUnitFunc(func_name);
             func.Text = bd.ToString();
             func.Args.Add(new KVSConvertFuncArg(func, vf, tc, "S"));
-            func.Args.Add(new KVSConvertFuncArg(func, vf, tc, "T"));
-            func.Args.Add(new KVSConvertFuncArg(func, vf, "WORD", "A"));
+            func.Args.Add(new KVSConvertFuncArg(func, vf, tc, "D"));
+            func.Args.Add(new KVSConvertFuncArg(func, WORD, "WORD", "A"));
 
             return func;
         }

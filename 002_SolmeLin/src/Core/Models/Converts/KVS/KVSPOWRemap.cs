@@ -67,15 +67,14 @@ namespace SolmeLin.Core.Models.Converts.KVS
             {
                 return this.ToUnitAIn(unit, lda?.Args[0]?.ToString() ?? src, sta?.Args[0]?.ToString() ?? dist);
             }
-            // Unlike the exponent, failures on the load or store operand discard the raw form and
-            // carry on.
+            // A failed load or store operand also returns the raw form.
             if (lda != null && !project.Remap(lda.Args[0], format.Formats.FirstOrDefault(), out src))
             {
-                this.ToUnitAIn(unit, lda.Args[0].ToString(), sta?.Args[0]?.ToString() ?? dist);
+                return this.ToUnitAIn(unit, lda.Args[0].ToString(), sta?.Args[0]?.ToString() ?? dist);
             }
             if (sta != null && !project.Remap(sta.Args[0], format.Formats.LastOrDefault(), out dist))
             {
-                this.ToUnitAIn(unit, src, sta.Args[0].ToString());
+                return this.ToUnitAIn(unit, src, sta.Args[0].ToString());
             }
             if (suffix == 4)
             {

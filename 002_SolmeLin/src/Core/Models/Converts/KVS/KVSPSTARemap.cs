@@ -37,7 +37,7 @@ namespace SolmeLin.Core.Models.Converts.KVS
         };
         protected static readonly KVSConvertUnit INV = new KVSConvertUnit()
         {
-            InstType = LadderUnitModel.Types.INV,
+            InstType = LadderUnitModel.Types.WINV,
             RelateY = -1,
         };
         protected static readonly KVSConvertUnit INVD = new KVSConvertUnit()
@@ -93,12 +93,12 @@ namespace SolmeLin.Core.Models.Converts.KVS
             if (!project.Remap(unit.Args[0], descformat.Formats.LastOrDefault(), out offsetOut)) { return ToUnitAIn(unit, lda?.Args[0]?.ToString() ?? ldatempout, unit.Args[0].ToString()); }
             if (lda != null && !project.Remap(lda.Args[0], descformat.Formats.FirstOrDefault(), out ldatempout)) { return ToUnitAIn(unit, lda.Args[0].ToString(), offsetOut); }
 
-            // With a constant Args[1] the mask is a literal from GetMask on the offset base, and
-            // no shift steps are added.
+            // With a constant Args[1] the mask is a literal from GetMask on its value, and no
+            // shift steps are added.
             if (unit.Args[1].IsConst)
             {
                 destunit.Args.Add(ldatempout);
-                destunit.Args.Add(GetMask((int)unit.Args[0].OffsetBase));
+                destunit.Args.Add(GetMask((int)unit.Args[1].OffsetBase));
                 destunit.Args.Add(offsetOut);
                 return destunit;
             }

@@ -1,5 +1,4 @@
 using SolmeLin.Core.Models;
-using SolmeLin.Extend.FuncBlockModel;
 using SolmeLin.Utility;
 
 namespace SolmeLin.Core.Models.Converts.KVS

@@ -42,15 +42,14 @@ namespace SolmeLin.Core.Models.Converts.KVS
             // last fallback.
             string src = su?.TempIn ?? TempIn ?? "LW_T";
             string dist = su?.TempOut ?? TempOut ?? "LW_T";
-            // On a failed remap the raw-form unit is built but discarded, and conversion goes on
-            // with the value that was last assigned.
+            // On a failed remap the raw-form unit is returned.
             if (lda != null && !project.Remap(lda.Args[0], format.Formats.FirstOrDefault(), out src))
             {
-                this.ToUnitAIn(unit, lda.Args[0].ToString(), sta?.Args[0]?.ToString() ?? dist);
+                return this.ToUnitAIn(unit, lda.Args[0].ToString(), sta?.Args[0]?.ToString() ?? dist);
             }
             if (sta != null && !project.Remap(sta.Args[0], format.Formats.LastOrDefault(), out dist))
             {
-                this.ToUnitAIn(unit, src, sta.Args[0].ToString());
+                return this.ToUnitAIn(unit, src, sta.Args[0].ToString());
             }
             // Suffix 4 operates on the operands directly; every other suffix works through "LF_T"
             // with conversions around it.

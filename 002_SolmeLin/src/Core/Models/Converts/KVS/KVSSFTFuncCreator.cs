@@ -10,9 +10,14 @@ namespace SolmeLin.Core.Models.Converts.KVS
         /// <summary>
         /// Shared by all instances. It only advances when the reset routine is built, so the
         /// set/reset pair, clock and reset routines built before that share one numeric suffix and
-        /// the same _SFT_DATA_ flag.
+        /// the same _SFT_DATA_ flag. Each new KVSConvertProject restarts it through Reset.
         /// </summary>
         private static int total = 0;
+
+        public static void Reset()
+        {
+            total = 0;
+        }
 
         protected static readonly ValueFormat BIT = new ValueFormat("B", ValueModel.Types.Discrete);
         protected static readonly ValueFormat WORD = new ValueFormat("W", ValueModel.Types.WORD);

@@ -196,8 +196,7 @@ namespace SolmeLin.Core.Models.Converts.KVS
             return _context;
         }
         /// <summary>
-        /// Arguments are added to a clone built here, but the result of base.ToUnit is what gets
-        /// returned.
+        /// The timer (its T name) and the delay go to the target clone built here.
         /// </summary>
         public override KVSConvertUnit ToUnit(KVSConvertProject project, KVSUnit unit)
         {
@@ -215,9 +214,9 @@ namespace SolmeLin.Core.Models.Converts.KVS
                 return ToUnitA(unit);
             if (!project.Remap(unit.Args[0], LFormat.Formats[1], out _dst))
                 return ToUnitA(unit);
-            ccu.Args.Add(_context.UsedTimers[0].Value);
+            ccu.Args.Add(_context.UsedTimers[0].Bit);
             ccu.Args.Add(_dst);
-            return base.ToUnit(project, unit);
+            return ccu;
         }
         /// <summary>
         /// Adds a following rung: the reserved timer's bit drives an output to the second operand.
@@ -249,8 +248,7 @@ namespace SolmeLin.Core.Models.Converts.KVS
     public class KVSSHOTRemap : KVSUnitRemap
     {
         /// <summary>
-        /// Describes a bit used to hold the rising state; GetContext here reserves only a timer and
-        /// no used value.
+        /// Describes a bit used to hold the rising state; GetContext reserves it with the timer.
         /// </summary>
         protected static readonly KVSUnitRemapUsedValueFormat RisingHold = new KVSUnitRemapUsedValueFormat()
         {
@@ -265,6 +263,7 @@ namespace SolmeLin.Core.Models.Converts.KVS
         {
             KVSUnitRemapContext _context = new KVSUnitRemapContext(unit);
             _context.UsedTimers.Add(new KVSUnitRemapUsedTimer(_context, KVSUnitRemapUsedTimerType.ms10));
+            _context.UsedValues.Add(new KVSUnitRemapUsedValue(_context, RisingHold));
             return _context;
         }
         /// <summary>
@@ -303,8 +302,6 @@ namespace SolmeLin.Core.Models.Converts.KVS
             KVSConvertUnit ccu = null;
             string _dst = null;
             ccu = new KVSConvertUnit() { InstType = LadderUnitModel.Types.LoadOpen, RelateX = -1, RelateY = 0 };
-            // Reads UsedValues[0], which this class's GetContext never fills, so the list is empty
-            // here.
             ccu.Args.Add(_context.UsedValues[0].Value);
             _ccn.Items.Add(ccu);
             ccu = new KVSConvertUnit() { InstType = LadderUnitModel.Types.Compare, RelateX = 0, RelateY = 0 };

@@ -28,7 +28,7 @@ namespace SolmeLin.Core.Models.Converts.KVS
         public override KVSConvertUnit ToUnit(KVSConvertProject project, KVSUnit unit)
         {
             KVSConvertUnit ccu = base.ToUnit(project, unit);
-            KVSValueRemapRange range = project.Remaps.FirstOrDefault(_r => _r.SamBase.Equals("S"));
+            KVSValueRemapRange range = project.Remaps.FirstOrDefault(_r => "S".Equals(_r.SamBase));
             // If no S range is mapped, the step end is emitted with no arguments.
             if (range == null)
                 return ccu;

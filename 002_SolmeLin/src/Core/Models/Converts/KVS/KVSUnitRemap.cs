@@ -204,7 +204,7 @@ namespace SolmeLin.Core.Models.Converts.KVS
         /// <param name="lda">旧输入指令</param>
         /// <param name="sta">旧输出指令</param>
         /// <returns></returns>
-        public virtual KVSConvertUnit ToUnitIn(KVSConvertProject project, KVSUnit unit, KVSUnit lda, KVSUnit sta)
+        public virtual KVSConvertUnit ToUnitIn(KVSConvertProject project, KVSUnit unit, KVSUnit lda = null, KVSUnit sta = null)
         {
             // Slot layout: input name first, then the KVS arguments, then the output name, so the
             // format needs arguments + 2 slots.
@@ -243,7 +243,7 @@ namespace SolmeLin.Core.Models.Converts.KVS
         /// <param name="unit"></param>
         /// <param name="sta">旧输出指令</param>
         /// <returns></returns>
-        public virtual KVSConvertUnit ToUnitLD(KVSConvertProject project, KVSUnit unit, KVSUnit sta)
+        public virtual KVSConvertUnit ToUnitLD(KVSConvertProject project, KVSUnit unit, KVSUnit sta = null)
         {
             // Layout without an input slot: KVS arguments from slot 0, then the output name, so
             // arguments + 1 slots are needed.
@@ -276,7 +276,7 @@ namespace SolmeLin.Core.Models.Converts.KVS
         /// <param name="unit"></param>
         /// <param name="lda">旧输入指令</param>
         /// <returns></returns>
-        public virtual KVSConvertUnit ToUnitST(KVSConvertProject project, KVSUnit unit, KVSUnit lda)
+        public virtual KVSConvertUnit ToUnitST(KVSConvertProject project, KVSUnit unit, KVSUnit lda = null)
         {
             // Layout without an output slot: the input name in slot 0, then KVS arguments from
             // slot 1, so arguments + 1 slots are needed.

@@ -150,11 +150,11 @@ namespace SolmeLin.Core.Models.Converts.KVS
                 case "X":
                 case "Y":
                     {
-                        // All characters are checked before any are accumulated, so a rejected
-                        // string leaves ofs at 0. An empty string passes and yields 0.
+                        // All characters are checked to be octal digits before any are accumulated,
+                        // so a rejected string leaves ofs at 0. An empty string passes and yields 0.
                         foreach (char c in str)
                         {
-                            if (!Char.IsDigit(c))
+                            if (c < '0' || c > '7')
                                 return false;
                         }
                         foreach (char c in str)

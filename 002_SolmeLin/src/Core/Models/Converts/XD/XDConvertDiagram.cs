@@ -87,7 +87,7 @@ namespace SolmeLin.Core.Models.Converts.XD
                         active.LineCmts.Add(line);
                     }
                 }
-                for (int y = cmt.Y; y < _rowend; y++)
+                for (int y = Math.Max(cmt.Y, 0); y < _rowend; y++)
                 {
                     XDUnit block = origin.Children[0, y];
                     switch (block?.InstName)
@@ -123,6 +123,7 @@ namespace SolmeLin.Core.Models.Converts.XD
                                 if (y + 1 < _rowend)
                                 {
                                     active = new XDConvertNetwork(this, y + 1, _rowend - y - 1);
+                                    children.Add(active);
                                 }
                             }
                             gf--;

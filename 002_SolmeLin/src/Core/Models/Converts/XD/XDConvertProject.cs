@@ -8,7 +8,6 @@ using System.Text.RegularExpressions;
 using SolmeLin.Utility;
 using SolmeLin.Device;
 using SolmeLin.Global;
-using SolmeLin.Utility.Common;
 using SolmeLin.Utility.Files;
 using SolmeLin.Utility.Files.XD;
 
@@ -667,7 +666,7 @@ namespace SolmeLin.Core.Models.Converts.XD
             XDValue vsrc = null;
             if (!origin.Values.TryGetValue(var, out vsrc))
             {
-                return "???";
+                return Regex.IsMatch(var, @"^[KH]-?[0-9A-F.]+$") ? var : "???";
             }
             foreach (var r in remaps)
             {

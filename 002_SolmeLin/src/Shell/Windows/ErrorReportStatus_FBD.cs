@@ -1,0 +1,8 @@
+namespace SolmeLin.Shell.Windows
+{
+    public enum ErrorReportStatus_FBD
+    {
+        Error,
+        Warning,
+    }
+}

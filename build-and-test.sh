@@ -1,0 +1,15 @@
+#!/usr/bin/env bash
+# Builds everything (the program, the cam library and its example, the stand-ins) and runs the tests under Mono.
+set -euo pipefail
+cd "$(dirname "$0")"
+need=()
+command -v mono >/dev/null || need+=(mono-devel)
+command -v arm-none-eabi-gcc >/dev/null || need+=(gcc-arm-none-eabi binutils-arm-none-eabi libnewlib-arm-none-eabi)
+command -v gcc >/dev/null || need+=(gcc)
+if [ ${#need[@]} -gt 0 ]; then apt-get update && apt-get install -y "${need[@]}"; fi
+sh stubs/PLCRuntime/build.sh
+dotnet build tests/SolmeLin.Tests -nologo -v q
+dotnet build 001_DraverioDALVATO/example -nologo -v q
+dotnet build stubs/LoadingWindow -nologo -v q
+gcc -shared -fPIC -o 002_SolmeLin/bin/Debug/net48/libsimu.so stubs/SimuEngine/simu.c
+mono "${NUGET_PACKAGES:-$HOME/.nuget/packages}/xunit.runner.console/2.9.3/tools/net48/xunit.console.exe" tests/SolmeLin.Tests/bin/Debug/net48/SolmeLin.Tests.dll

@@ -1,0 +1,168 @@
+using System;
+using System.Linq;
+using System.Net;
+using Norrotor.Protocol;
+using SolmeLin.Core.Communication;
+using SolmeLin.Core.Models;
+using SolmeLin.Device;
+using StandIn;
+using Xunit;
+
+namespace SolmeLin.Tests.Communication
+{
+    /// <summary>
+    /// Each job through CommunicationManager and the command classes, against the stand-in PLC
+    /// listening on a free loopback port.
+    /// </summary>
+    public class CommunicationJobTests : IDisposable
+    {
+        private readonly PLCStandIn plc;
+        private readonly CommunicationManager mng;
+
+        public CommunicationJobTests()
+        {
+            plc = new PLCStandIn(0, 0).Start();
+            mng = new CommunicationManager(null);
+            mng.PARACom.PortType = PortTypes.ENET;
+            mng.PARACom.IPAddress = IPAddress.Loopback;
+            mng.PARACom.PortNumber = plc.Port;
+            mng.PARACom.Timeout = 1000;
+        }
+
+        public void Dispose()
+        {
+            mng.AbortAll();
+            plc.Stop();
+        }
+
+        private static ValueStore Store(ValueModel.Bases bas, int offset, ValueModel.Types type)
+        {
+            return new ValueStore(new ValueInfo(null, bas, offset, bas.ToString() + offset, false), type, ValueModel.Bases.INVALID, 0, 0);
+        }
+
+        [Fact]
+        public void LinkIdentifiesThePLC()
+        {
+            Assert.True(mng.Link());
+            Assert.Equal(PLCType.FGs_32MT_A, mng.PLCMessage.PLCType);
+            Assert.Equal(new byte[] { 1, 0 }, mng.PLCMessage.PLCTypeArray);
+        }
+
+        [Fact]
+        public void LinkOverUdp()
+        {
+            mng.MNGNet.Protocol = NetProtocol.UDP;
+            Assert.True(mng.Link());
+            Assert.Same(mng.MNGNet.MUdp, mng.MNGNet.Current);
+        }
+
+        [Fact]
+        public void RunAndStop()
+        {
+            Assert.True(mng.SwitchRunStatus(true));
+            Assert.Equal(1, plc.RunState);
+            Assert.True(mng.SwitchRunStatus(false));
+            Assert.Equal(0, plc.RunState);
+        }
+
+        [Fact]
+        public void PasswordCheck()
+        {
+            plc.DownloadPassword = "abc123";
+            FGs_ERR_CODE err;
+            Assert.True(mng.CheckPassword(CommunicationDataDefine.PASSWORD_DOWNLOAD, "abc123", out err));
+            Assert.False(mng.CheckPassword(CommunicationDataDefine.PASSWORD_DOWNLOAD, "wrong", out err));
+            Assert.Equal(FGs_ERR_CODE.FGs_PASSWORD_ERR, err);
+        }
+
+        [Fact]
+        public void DownloadThenUploadGiveTheFilesBack()
+        {
+            byte[] exe = Enumerable.Range(0, 2500).Select(i => (byte)(i * 7)).ToArray();
+            byte[] pro = Enumerable.Range(0, 3000).Select(i => (byte)(i * 13 + 1)).ToArray();
+            Assert.Equal(CommuicationError.Success, mng.Download(exe, pro));
+            Assert.Equal(exe, plc.Files[CommunicationDataDefine.FILE_EXE]);
+            Assert.Equal(pro, mng.Upload(CommunicationDataDefine.FILE_PROJECT));
+        }
+
+        [Fact]
+        public void HoldingRanges()
+        {
+            var para = new HoldingSectionParams(null) { DStartAddr = 200, DLength = 300, NotClear = true };
+            Assert.True(mng.WriteHoldingSection(para));
+            Assert.Equal(25, plc.HoldingRanges.Length);
+            Assert.Equal(200, plc.HoldingRanges[4] | plc.HoldingRanges[5] << 8);
+            Assert.Equal(1, plc.HoldingRanges[24]);
+        }
+
+        [Fact]
+        public void WriteBitWordAndBytes()
+        {
+            Assert.True(mng.WriteValue(Store(ValueModel.Bases.Y, 2, ValueModel.Types.Bit), new byte[] { 1 }));
+            Assert.Equal(1, plc.Word(CommandHelper.GetBitWordAddrType(ValueModel.Bases.Y, 2).Value)[2]);
+            Assert.True(mng.WriteValue(Store(ValueModel.Bases.D, 100, ValueModel.Types.Word), BitConverter.GetBytes((short)1234)));
+            Assert.Equal(1234, plc.Word(0x07)[100]);
+            // 300 bytes: more than one frame of six 32-byte fragments.
+            byte[] data = Enumerable.Range(0, 300).Select(i => (byte)i).ToArray();
+            Assert.True(mng.WriteValue(Store(ValueModel.Bases.D, 10, ValueModel.Types.Word), data));
+            Assert.Equal(0x0100, plc.Word(0x07)[10]);
+            Assert.Equal(299 << 8 & 0xFF00 | 298, plc.Word(0x07)[10 + 149]);
+        }
+
+        [Fact]
+        public void CancelForce()
+        {
+            plc.Forced.Add(new System.Collections.Generic.KeyValuePair<byte, ushort>(0x07, 5));
+            Assert.True(mng.CancelForce(Store(ValueModel.Bases.D, 5, ValueModel.Types.Word), false));
+            Assert.Empty(plc.Forced);
+        }
+
+        [Fact]
+        public void WriteClock()
+        {
+            Assert.True(mng.WriteRealTime());
+            Assert.Equal(DateTime.Now.Year, plc.RTC[0]);
+        }
+
+        [Fact]
+        public void ReadVersion()
+        {
+            plc.Version = new ushort[] { 2, 3, 4, 0 };
+            Assert.Equal("2.3.4", mng.ReadVersion().ToString());
+        }
+
+        [Fact]
+        public void ReadHardFaultLog()
+        {
+            var log = mng.ReadHardFault();
+            Assert.Single(log);
+            Assert.Equal(plc.PLCType, log[0].DEV_MODEL);
+            Assert.Equal(DateTime.Now.Year, log[0].YEAR);
+        }
+
+        [Fact]
+        public void FactoryReset()
+        {
+            plc.Files[CommunicationDataDefine.FILE_EXE] = new byte[] { 1, 2, 3, 4 };
+            Assert.True(mng.FactoryReset());
+            Assert.Empty(plc.Files);
+        }
+
+        [Fact]
+        public void RawSend()
+        {
+            byte[] reply = mng.SendRaw(new CommunicationTestCommand().GetCommand());
+            Assert.Equal(47, reply.Length);
+            Assert.Equal(0x60, reply[5]);
+        }
+
+        [Fact]
+        public void NoPLCListeningFailsTheLink()
+        {
+            plc.Stop();
+            mng.PARACom.Timeout = 200;
+            Assert.False(mng.Link());
+            Assert.False(mng.CommunicationHandle(new VersionCommand(), false, 0, 2));
+        }
+    }
+}
