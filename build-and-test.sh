@@ -6,8 +6,12 @@ need=()
 command -v mono >/dev/null || need+=(mono-devel)
 command -v arm-none-eabi-gcc >/dev/null || need+=(gcc-arm-none-eabi binutils-arm-none-eabi libnewlib-arm-none-eabi)
 command -v gcc >/dev/null || need+=(gcc)
+[ -e /usr/lib/cups/backend/cups-pdf ] || need+=(cups printer-driver-cups-pdf)
 if [ ${#need[@]} -gt 0 ]; then apt-get update && apt-get install -y "${need[@]}"; fi
 sh stubs/PLCRuntime/build.sh
+# The print tests lay pages out on a real printer's settings: a local PDF printer.
+pgrep -x cupsd >/dev/null || { cupsd; sleep 2; }
+lpstat -d 2>/dev/null | grep -q PDF || { lpadmin -p PDF -E -v cups-pdf:/ -m lsb/usr/cups-pdf/CUPS-PDF_opt.ppd && lpadmin -d PDF; }
 dotnet build tests/SolmeLin.Tests -nologo -v q
 dotnet build 001_DraverioDALVATO/example -nologo -v q
 dotnet build stubs/LoadingWindow -nologo -v q

@@ -39,7 +39,7 @@ namespace SolmeLin.Core.Models
         /// </summary>
         public static LadderUnitModel Create(LadderNetworkModel parent, Types type)
         {
-            return new LadderUnitModel(parent, type);
+            return CreateKind(parent, type) ?? new LadderUnitModel(parent, type);
         }
 
         /// <summary>

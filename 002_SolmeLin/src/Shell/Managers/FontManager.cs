@@ -1,4 +1,6 @@
 using System;
+using System.Collections.Generic;
+using SolmeLin.ExtendFunction.Print;
 using System.IO;
 using System.Windows.Media;
 using System.Xml.Linq;
@@ -12,26 +14,25 @@ namespace SolmeLin.Shell.Managers
     public static class FontManager
     {
         #region Fonts
-        private static FontData ladder;
-        private static FontData textladder;
-        private static FontData texttitle;
-        private static FontData textcomment;
-        private static FontData func;
-        private static FontData fbdnetwork;
-        private static FontData fbdvalue;
-        private static FontData fbdcomment;
-        private static FontData fbdtable;
-        private static FontData fbdmonitor;
-
-        static FontManager()
-        {
-            CreateDefault(out ladder, out textladder, out texttitle, out textcomment, out func,
-                out fbdnetwork, out fbdvalue, out fbdcomment, out fbdtable, out fbdmonitor);
-        }
+        /// <summary>
+        /// 打印用的各类字体（PrintFontSettings.SaveGlobal/LoadGlobal按下标存取）
+        /// </summary>
+        public static readonly List<PrintFontData> Prints = new List<PrintFontData>();
 
         /// <summary>
-        /// 默认字体（DemoFontManager也用它建立示范用的一组）
+        /// The display fonts are built on first use, so the print fonts above need no WPF font objects.
         /// </summary>
+        private static class Fonts
+        {
+            internal static FontData ladder, textladder, texttitle, textcomment, func, fbdnetwork, fbdvalue, fbdcomment, fbdtable, fbdmonitor;
+
+            static Fonts()
+            {
+                CreateDefault(out ladder, out textladder, out texttitle, out textcomment, out func,
+                    out fbdnetwork, out fbdvalue, out fbdcomment, out fbdtable, out fbdmonitor);
+            }
+        }
+
         internal static void CreateDefault(out FontData _ladder, out FontData _textladder, out FontData _texttitle, out FontData _textcomment,
             out FontData _func, out FontData _fbdnetwork, out FontData _fbdvalue, out FontData _fbdcomment, out FontData _fbdtable, out FontData _fbdmonitor)
         {
@@ -47,16 +48,16 @@ namespace SolmeLin.Shell.Managers
             _fbdmonitor = new FontData("FBD监视", "Arial", 12, Colors.Blue, 8, 25);
         }
 
-        public static FontData GetLadder() { return ladder; }
-        public static FontData GetTextLadder() { return textladder; }
-        public static FontData GetTextTitle() { return texttitle; }
-        public static FontData GetTextComment() { return textcomment; }
-        public static FontData GetFunc() { return func; }
-        public static FontData GetFBDNetwork() { return fbdnetwork; }
-        public static FontData GetFBDValue() { return fbdvalue; }
-        public static FontData GetFBDComment() { return fbdcomment; }
-        public static FontData GetFBDTable() { return fbdtable; }
-        public static FontData GetFBDMonitor() { return fbdmonitor; }
+        public static FontData GetLadder() { return Fonts.ladder; }
+        public static FontData GetTextLadder() { return Fonts.textladder; }
+        public static FontData GetTextTitle() { return Fonts.texttitle; }
+        public static FontData GetTextComment() { return Fonts.textcomment; }
+        public static FontData GetFunc() { return Fonts.func; }
+        public static FontData GetFBDNetwork() { return Fonts.fbdnetwork; }
+        public static FontData GetFBDValue() { return Fonts.fbdvalue; }
+        public static FontData GetFBDComment() { return Fonts.fbdcomment; }
+        public static FontData GetFBDTable() { return Fonts.fbdtable; }
+        public static FontData GetFBDMonitor() { return Fonts.fbdmonitor; }
         #endregion
 
         #region Save & Load
@@ -68,7 +69,7 @@ namespace SolmeLin.Shell.Managers
 
         private static FontData[] All
         {
-            get { return new FontData[] { ladder, textladder, texttitle, textcomment, func, fbdnetwork, fbdvalue, fbdcomment, fbdtable, fbdmonitor }; }
+            get { return new FontData[] { Fonts.ladder, Fonts.textladder, Fonts.texttitle, Fonts.textcomment, Fonts.func, Fonts.fbdnetwork, Fonts.fbdvalue, Fonts.fbdcomment, Fonts.fbdtable, Fonts.fbdmonitor }; }
         }
 
         private static readonly string[] ElementNames = { "Ladder", "TextLadder", "TextTitle", "TextComment", "Func", "FBDNetwork", "FBDValue", "FBDComment", "FBDTable", "FBDMonitor" };

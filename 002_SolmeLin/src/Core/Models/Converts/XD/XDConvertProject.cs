@@ -195,6 +195,14 @@ namespace SolmeLin.Core.Models.Converts.XD
             UnitRemaps.Add("DRVI", new XDDRVIRemap("DRVI", LadderUnitModel.Types.PLSR_H));
             UnitRemaps.Add("DRVA", new XDDRVIRemap("DRVA", LadderUnitModel.Types.PLSR_B));
             UnitRemaps.Add("STOP", new XDSTOPRemap("STOP"));
+            UnitRemaps.Add("PWM", new XDPWMRemap("PWM"));
+            // Timers and counters: TMR gives TON; a counter becomes ECNT, or HCNT in the high-speed area.
+            UnitRemaps.Add("TMR", new XDTMRRemap("TMR"));
+            UnitRemaps.Add("CNT", new XDOutRemap("CNT", LadderUnitModel.Types.ECNT));
+            UnitRemaps.Add("DCNT", new XDOutRemap("DCNT", LadderUnitModel.Types.ECNT));
+            UnitRemaps.Add("CNT_AB", new XDOutRemap("CNT_AB", LadderUnitModel.Types.CTCNT));
+            foreach (string mb in new[] { "COLR", "INPR", "REGR", "INRR", "COLW", "REGW", "MCLW", "MGRW" })
+                UnitRemaps.Add(mb, new XDModbusRemap(mb));
         }
 
         private static readonly ValueFormat Format_Y = new ValueFormat("Y", ValueModel.Types.Boolean, true, true, 0, new Regex[] { ValueModel.VerifyBitRegex4 }, null, null, null, null);
@@ -638,6 +646,9 @@ namespace SolmeLin.Core.Models.Converts.XD
             if (!bas.Equals("CV")) { return false; }
             return true;
         }
+        /// <summary>
+        /// A C name in the high-speed counter area (C1, C600 to C634).
+        /// </summary>
         public bool IsHighCounter(string var)
         {
             string bas;
@@ -645,7 +656,7 @@ namespace SolmeLin.Core.Models.Converts.XD
             string suffix;
             if (!TryRemap(var, Format_CV32, out bas, out ofs, out suffix)) { return false; }
             if (!bas.Equals("CV")) { return false; }
-            return true;
+            return XDValueRange.Find("C", ofs)?.E == Enum_XDValue.C1;
         }
         public bool IsPulse(string var)
         {

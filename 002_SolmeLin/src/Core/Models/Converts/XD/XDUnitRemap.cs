@@ -283,40 +283,13 @@ namespace SolmeLin.Core.Models.Converts.XD
     }
 
     /// <summary>
-    /// XD DPLSR 转换
+    /// XD DPLSR 转换：频率、脉冲数、加减速时间与输出口依次对应目标（PLSA）的四个操作数，按基类逐个重映射
     /// </summary>
     public class XDDPLSRRemap : XDUnitRemap
     {
         public XDDPLSRRemap(string _source, LadderUnitModel.Types _target)
             : base(_source, _target)
         { }
-
-        public override LadderUnitModel Convert(XDConvertProject project, 
-            XDUnit origin, 
-            LadderNetworkModel parent, 
-            int x, int y)
-        {
-            // The type is chosen from the first operand in the same way as for OUT, not from the
-            // target passed to the constructor.
-            LadderUnitModel.Types type =
-                project.IsHighCounter(origin.Args[0]) ? LadderUnitModel.Types.CTCNT :
-                project.IsCounter(origin.Args[0]) ? LadderUnitModel.Types.ECNT :
-                LadderUnitModel.Types.OUT;
-            LadderUnitFormat uf = LadderUnitModel.Formats[(int)type];
-            LadderUnitModel unit = LadderUnitModel.Create(parent, type);
-            string[] args = new string[uf.Formats.Count()];
-            // Only the first three operands come from the source; the fourth is fixed as Y1000.
-            for (int n = 0; n < 3; ++n)
-            {
-                args[n] = project.Remap(origin.Args[n], uf.Formats[n]);
-            }
-            // Writes index 3, so the chosen format must have at least four operands.
-            args[3] = "Y1000";
-            unit.X = x;
-            unit.Y = y;
-            unit.Parse(args, false, true);
-            return unit;
-        }
     }
 
     /// <summary>
@@ -384,6 +357,23 @@ namespace SolmeLin.Core.Models.Converts.XD
         public XDModbusRemap(string _source)
             : base(_source, LadderUnitModel.Types.MODBUS)
         { }
+
+        /// <summary>
+        /// The communication becomes the one item of a new Modbus table of the project, which an
+        /// MBUS unit runs on the port GetPortID gives (K0 where it gives none).
+        /// </summary>
+        public override LadderUnitModel Convert(XDConvertProject project, XDUnit origin, LadderNetworkModel parent, int x, int y)
+        {
+            ModbusTableModel tables = parent.Parent.Parent.Modbus;
+            ModbusModel table = new ModbusModel(tables, string.Format("{0}_{1}", origin.InstName, tables.Children.Count));
+            table.Children.Add(ConvertModbus(project, origin, table));
+            tables.Children.Add(table);
+            LadderUnitModel unit = LadderUnitModel.Create(parent, target);
+            unit.X = x;
+            unit.Y = y;
+            unit.Parse(new[] { "K" + Math.Max(0, GetPortID(project, origin)), table.Name }, false, true);
+            return unit;
+        }
 
         /// <summary>
         /// Returns the port number from the source argument, minus its one-letter prefix. It is -1
