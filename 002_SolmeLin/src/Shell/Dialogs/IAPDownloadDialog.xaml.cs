@@ -241,8 +241,10 @@ namespace SolmeLin.Shell.Dialogs
                                 handle.ShowProgressBar();
                                 DownloadExecute(handle);
                                 handle.CloseProgressBar();
+                                this.ifParent.MNGComu.AbortAll();
                             });
-                            break;
+                            // The task closes the link when the transfer ends.
+                            return;
                     }
                 }
                 else
@@ -343,18 +345,21 @@ namespace SolmeLin.Shell.Dialogs
                             TempDebugger.WriteLine("SymbolicName = " + usbreg.SymbolicName);
 
                             ProgressBarHandle otherhandle = new ProgressBarHandle(Properties.Resources.IapDownloadDialog_FPGADownloading, 0, 100, _otherhandle => { }, this);
-                            otherhandles.Add(otherhandle);
+                            lock (otherhandles) otherhandles.Add(otherhandle);
                             otherhandle.ShowProgressBar();
                             otherhandle.Bar.Dispatcher.Invoke(System.Windows.Threading.DispatcherPriority.Normal, new Action(delegate
                             {
-                                otherhandle.Bar.Left = aw * w;
                                 // Bars fill down three rows per column and then move one column
-                                // right. The counters are shared across parallel threads.
-                                otherhandle.Bar.Top = ah * h++;
-                                if (h >= 3)
+                                // right. Each bar has its own UI thread, so the shared counters are locked.
+                                lock (otherhandles)
                                 {
-                                    w++;
-                                    h = 0;
+                                    otherhandle.Bar.Left = aw * w;
+                                    otherhandle.Bar.Top = ah * h++;
+                                    if (h >= 3)
+                                    {
+                                        w++;
+                                        h = 0;
+                                    }
                                 }
                             }));
                             _FPGADownloadHandle(mngcomu1, this.FPGA_Iap.ToArray(), otherhandle);
