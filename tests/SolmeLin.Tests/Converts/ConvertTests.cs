@@ -174,5 +174,123 @@ namespace SolmeLin.Tests.Converts
             remap.AddCV16H(250, out ok);
             Assert.False(ok);
         }
+
+        private static KVSConvertProject Kvs(params string[] rows)
+        {
+            var convert = new KVSConvertProject(KVSListingReader.Parse(new[] { "MODULE Main" }.Concat(rows.Select(r => "ROW " + r)).ToArray(), KVSPLCType.Items[0]));
+            convert.AutoCreateValue();
+            return convert;
+        }
+
+        private static KVSUnit Find(KVSConvertProject convert, string name)
+        {
+            return convert.Origin.Modules[0].Ladder.Children.First(u => u.Format?.Name == name);
+        }
+
+        private static KVSUnit Make(KVSConvertProject convert, ushort code, byte row, params string[] args)
+        {
+            var unit = new KVSUnit(convert.Origin.Modules[0].Ladder, code) { Row = row };
+            foreach (string a in args) unit.Args.Add(KVSListingReader.ParseArg(unit, a));
+            return unit;
+        }
+
+        private static string R(KVSConvertProject convert, string word)
+        {
+            string text;
+            Assert.True(convert.Remap(KVSListingReader.ParseArg(null, word), LadderUnitModel.Formats[(int)LadderUnitModel.Types.MOV].Formats[0], out text));
+            return text;
+        }
+
+        private static KVSUnitRemapContext Context(KVSConvertProject convert, KVSUnitRemap remap, KVSUnit unit, string temp)
+        {
+            KVSUnitRemapContext ctx = convert.RemapContexts[unit] = remap.GetContext(convert, unit);
+            foreach (KVSUnitRemapUsedValue v in ctx.UsedValues) v.Value = temp;
+            return ctx;
+        }
+
+        [Fact]
+        public void KVSCreatedTimersHoldsAndLocalsAreWrittenBack()
+        {
+            var convert = Kvs("LD R000|ONDL #100 R500", "LD R001|SHOT #50 R501", "LD R002|BOUT DM0 DM2");
+            KVSUnit ondl = Find(convert, "ONDL");
+            KVSUnitRemapUsedTimer timer = convert.RemapContexts[ondl].UsedTimers[0];
+            Assert.Equal("T0", timer.Bit);
+            Assert.Equal("TV0", timer.Value);
+            KVSConvertUnit ton = KVSConvertProject.UnitRemaps[43].ToUnit(convert, ondl);
+            Assert.Equal(new[] { "T0", "K100" }, ton.Args);
+            Assert.StartsWith("M", convert.RemapContexts[Find(convert, "SHOT")].UsedValues[0].Value);
+            Assert.Equal("LW_0", convert.RemapContexts[Find(convert, "BOUT")].UsedValues[0].Value);
+            Assert.Empty(convert.TempDs);
+        }
+
+        [Fact]
+        public void KVSRemapsFallBackOrChainAsBuilt()
+        {
+            var convert = Kvs("LD R000|MOV DM0 DM2", "LD R001|MOV DM4 DM6");
+            KVSUnit dm0 = Make(convert, 57897, 1, "DM0");
+            // A load that cannot be remapped gives the raw form instead of a half-built POW.
+            Assert.Equal(LadderUnitModel.Types.KVSA, ((KVSPOWRemap)KVSConvertProject.UnitRemaps[57897]).ToUnitIn(convert, dm0, Make(convert, 88, 1, "DM900"), null).InstType);
+            KVSConvertUnit enr = new KVSENRRemap { Target = LadderUnitModel.Types.WXOR }.ToUnitIn(convert, Make(convert, 57857, 0, "DM0"), null, null);
+            Assert.Equal(LadderUnitModel.Types.WINV, enr.Next.InstType);
+            var dmx = new KVSDMXRemap { Target = LadderUnitModel.Types.DECO };
+            KVSUnit dmxunit = Make(convert, 1, 1, "DM2");
+            Context(convert, dmx, dmxunit, "D900");
+            KVSConvertUnit deco = dmx.ToUnitIn(convert, dmxunit, null, null);
+            Assert.Equal(new[] { "D900.0", "LW_T", R(convert, "DM2") }, deco.Args);
+            Assert.Equal(LadderUnitModel.Types.MOV, deco.Next.InstType);
+            var dis = new KVSDISUNIRemap { Target = LadderUnitModel.Types.BMOV };
+            KVSUnit disunit = Make(convert, 1, 2, "DM0", "DM2", "DM4");
+            Context(convert, dis, disunit, "D901");
+            KVSConvertUnit bmov = dis.ToUnit(convert, disunit);
+            Assert.Equal("D901", bmov.Args[2]);
+            Assert.Equal(new[] { R(convert, "DM4"), "K2", "D901" }, bmov.Next.Args);
+            KVSConvertUnit wand = new KVSPLDARemap { Target = LadderUnitModel.Types.WAND }.ToUnitLD(convert, Make(convert, 1, 1, "DM0", "#4"), null);
+            Assert.Equal("H000F", wand.Args[1]);
+        }
+
+        [Fact]
+        public void KVSRangesFunctionsAndStepEnd()
+        {
+            var convert = Kvs("LD R000|MOV EM0 DM0");
+            var x = new KVSValueRemapRange(convert) { SamBase = "X" };
+            int ofs;
+            Assert.False(x.SamTryParseOffset("18", out ofs));
+            Assert.True(x.SamTryParseOffset("17", out ofs) && ofs == 15);
+            Assert.NotNull(KVSConvertProject.UnitRemaps[74].ToUnit(convert, Make(convert, 74, 1)));
+            KVSConvertUnitFunc pmov = KVSConvertProject.UnitFuncCreators[57856].ToUnitFunc(0, 1);
+            Assert.Equal(new[] { "S", "D", "A" }, pmov.Args.Select(a => a.Name));
+            Assert.Equal(ValueModel.Types.Word, pmov.Args[2].Format.Type);
+            KVSUnit res = Make(convert, 68, 0x31, "DM0", "DM2");
+            Assert.Equal("SFT_RES_0", KVSConvertProject.UnitFuncCreators[68].ToUnitFuncUnique(res).Name);
+            Kvs("LD R000|MOV DM0 DM2");
+            Assert.Equal("SFT_RES_0", KVSConvertProject.UnitFuncCreators[68].ToUnitFuncUnique(res).Name);
+        }
+
+        [Fact]
+        public void XDCountersTimersPulsesAndModbusAreRegistered()
+        {
+            XDProject origin = XDListingReader.Parse(new[]
+            {
+                "LADDER Main",
+                "ROW LD X0|CNT C0 K10",
+                "ROW LD X1|CNT C600 K100",
+                "ROW LD X2|TMR T0 K100 K10",
+                "ROW LD X3|PWM K50 K1000 Y0",
+                "ROW LD X4|DPLSR D10 D12 D14 Y1",
+                "ROW LD X5|REGR K1 K100 K2 D0 K2",
+            });
+            var convert = new XDConvertProject(origin);
+            var project = NewProject();
+            convert.Diagrams[0].Target = project.MainDiagram;
+            convert.Diagrams[0].Convert();
+            LadderNetworkModel net = project.MainDiagram.Children[0];
+            LadderUnitModel.Types[] types = Enumerable.Range(0, 6).Select(y => At(net, 1, y).Type).ToArray();
+            Assert.Equal(new[] { LadderUnitModel.Types.ECNT, LadderUnitModel.Types.CTCNT, LadderUnitModel.Types.TON,
+                LadderUnitModel.Types.PWM, LadderUnitModel.Types.PLSA, LadderUnitModel.Types.MODBUS }, types);
+            Assert.Equal("Y1", At(net, 1, 4).Children[3].Text);
+            Assert.Equal("K50", At(net, 1, 3).Children[1].Text);
+            Assert.Equal(At(net, 1, 5).Children[1].Text, project.Modbus.Children.Single().Name);
+            Assert.Single(project.Modbus.Children[0].Children);
+        }
     }
 }

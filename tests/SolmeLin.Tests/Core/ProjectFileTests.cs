@@ -19,6 +19,10 @@ namespace SolmeLin.Tests.Core
             var move = LadderUnitModel.Parse(network, "MOV D0 D1");
             move.X = 9;
             network.Add(move);
+            project.ValueManager["D0"].Comment = "speed";
+            project.FuncBlocks.Add(new FuncBlockModel(project, "Scale", "int scale(int x) { return x * 2; }", false));
+            project.Modbus.Children.Add(new ModbusModel(project.Modbus, "Slaves"));
+            project.PARAProj.PARAHolding.DLength = 50;
             project.Save(path);
 
             var reopened = new ProjectModel(null, "Other");
@@ -28,6 +32,10 @@ namespace SolmeLin.Tests.Core
             var units = reopened.MainDiagram.Children[0].Children.ToList();
             Assert.Equal(new[] { "LD X0", "MOV D0 D1" }, units.Select(u => u.InstName + " " + string.Join(" ", u.Children.Select(c => c.Text))));
             Assert.Equal(9, units[1].X);
+            Assert.Equal("speed", reopened.ValueManager["D0"].Comment);
+            Assert.Contains(reopened.FuncBlocks, f => f.Name == "Scale" && f.Code.Contains("x * 2"));
+            Assert.Equal("Slaves", reopened.Modbus.Children.Single().Name);
+            Assert.Equal(50, reopened.PARAProj.PARAHolding.DLength);
             File.Delete(path);
         }
     }

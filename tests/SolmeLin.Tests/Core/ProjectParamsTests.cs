@@ -1,3 +1,4 @@
+using System.Linq;
 using System.IO;
 using System.Xml.Linq;
 using SolmeLin.Core.Files;
@@ -59,6 +60,27 @@ namespace SolmeLin.Tests.Core
             var loaded = Fresh();
             loaded.Load((ProjectHeader)FileFormat.GetHeader(located.LPHeader, FileHeaderTypes.Project));
             AssertEdited(loaded);
+        }
+
+        [Fact]
+        public void BinaryFormOfAnExpansionUnitKeepsAllEightInputChannels()
+        {
+            var unit = Fresh().PARAExpansion.Children[0];
+            unit.ModuleType = ExpansionUnitModuleParams.FormatList.First(f => f.Type == ExpansionModuleType.E3AR08T_Mini);
+            unit.AI_Index = 7;
+            unit.AI_SampleValue = 123;
+            var stream = new MemoryStream();
+            unit.Save(new BinaryWriter(stream));
+            unit.Parent.Children[1].Save(new BinaryWriter(stream));
+
+            stream.Position = 0;
+            var reader = new BinaryReader(stream);
+            var loaded = Fresh().PARAExpansion;
+            loaded.Children[0].Load(reader);
+            loaded.Children[1].Load(reader);
+            Assert.Equal(stream.Length, stream.Position);
+            loaded.Children[0].AI_Index = 7;
+            Assert.Equal(123, loaded.Children[0].AI_SampleValue);
         }
     }
 }
