@@ -110,6 +110,8 @@ namespace SolmeLin
                 wndstrmonitor.Core = mdstrmonitor;
                 wndvalueline.Core = mdvalueline;
                 ptview.ReinitializeComponent();
+                if (mdProj.LoadedHeader != null) ptview.Load(mdProj.LoadedHeader);
+                mdProj.HeaderSaving += ptview.Save;
                 ShowLadder(mdProj.MainDiagram);
             }
             else ptview.RefreshItems(false);

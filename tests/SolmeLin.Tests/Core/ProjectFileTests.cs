@@ -1,5 +1,6 @@
 using System.IO;
 using System.Linq;
+using SolmeLin.Core.Files;
 using SolmeLin.Core.Models;
 using SolmeLin.Device;
 using Xunit;
@@ -36,6 +37,32 @@ namespace SolmeLin.Tests.Core
             Assert.Contains(reopened.FuncBlocks, f => f.Name == "Scale" && f.Code.Contains("x * 2"));
             Assert.Equal("Slaves", reopened.Modbus.Children.Single().Name);
             Assert.Equal(50, reopened.PARAProj.PARAHolding.DLength);
+            File.Delete(path);
+        }
+
+        [Fact]
+        public void TreeFolderLayoutTravelsInTheProjectFile()
+        {
+            string path = Path.Combine(Path.GetTempPath(), "solmelin-folders.ssp");
+            var project = new ProjectModel(null, "Demo");
+            // As the project tree does: one folder header per folder, its path in the string pool.
+            project.HeaderSaving += header =>
+            {
+                var root = (ProjectHeader_Version_2_2_46)header;
+                var folder = FileFormat.AllocHeader(FileHeaderTypes.FolderHeader);
+                FileFormat.AllocHeaderString(folder.Header, 0, "Demo/Programs/Sub/Motion");
+                FileFormat.AllocHeaderString(folder.Header, 1, "pw12");
+                root.dwFolderCount = 1;
+                root.lpFolder = folder.LPHeader;
+            };
+            project.Save(path);
+
+            var reopened = new ProjectModel(null, "Other");
+            reopened.Load(path);
+            var loaded = (ProjectHeader_Version_2_2_46)reopened.LoadedHeader;
+            Assert.Equal(1, loaded.dwFolderCount);
+            var folderheader = (FolderHeader_Version_2_2_46)FileFormat.GetHeader(loaded.lpFolder, FileHeaderTypes.FolderHeader);
+            Assert.Equal("Demo/Programs/Sub/Motion", FileFormat.GetString(folderheader.spPath));
             File.Delete(path);
         }
     }

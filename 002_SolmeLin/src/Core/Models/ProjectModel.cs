@@ -8,6 +8,7 @@ using System.Linq;
 using System.Text;
 using System.Xml.Linq;
 
+using SolmeLin.Core.Files;
 using SolmeLin.Device;
 using SolmeLin.Shell.Models;
 using SolmeLin.Utility;
@@ -181,6 +182,10 @@ namespace SolmeLin.Core.Models
             }
         }
         public ModbusTableModel Modbus { get { return modbus; } }
+        /// <summary>保存时在文件末尾的头结点区写入工程根结点，工程树在其中保存文件夹布局和密码</summary>
+        public event Action<ProjectHeader> HeaderSaving;
+        /// <summary>读入的工程根结点（工程树据此恢复文件夹布局），新工程为空</summary>
+        public ProjectHeader LoadedHeader { get; private set; }
         private SFCLadderModel sfcladder;
         /// <summary>顺控图（SFC模式下编辑）</summary>
         public SFCLadderModel SFCLadder { get { return sfcladder; } }
@@ -328,6 +333,10 @@ namespace SolmeLin.Core.Models
             foreach (var block in blocks) block.Save(writer);
             modbus.Save(writer);
             sfcladder.Save(writer);
+            FileFormat.BeginSave();
+            var located = FileFormat.AllocHeader(FileHeaderTypes.Project);
+            HeaderSaving?.Invoke((ProjectHeader)located.Header);
+            FileFormat.EndSave(writer);
         }
 
         /// <summary>
@@ -377,6 +386,8 @@ namespace SolmeLin.Core.Models
                 funcblocks.Add(new FuncBlockModel(this, reader));
             modbus.Load(reader);
             sfcladder.Load(reader);
+            FileFormat.Load(reader);
+            LoadedHeader = (ProjectHeader)FileFormat.GetHeader(0, FileHeaderTypes.Project);
             ismodified = false;
             InvokePropertyChanged("ProjName");
             InvokePropertyChanged("Device");
