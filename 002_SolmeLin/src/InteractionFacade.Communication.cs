@@ -36,6 +36,7 @@ namespace SolmeLin
         {
             if (console == null) console = new Win32Console();
             else { console.Dispose(); console = null; }
+            MNGComu.Console = console;
         }
 
         #region Run a job
@@ -120,7 +121,7 @@ namespace SolmeLin
             byte[] pro = string.IsNullOrEmpty(profile) ? null : File.ReadAllBytes(profile);
             RunPLCJob(() =>
             {
-                switch (MNGComu.Download(exe, pro))
+                switch (DownloadWithProgress(exe, pro))
                 {
                     case CommuicationError.Success: return Properties.Resources.MessageBox_Download_Successd;
                     case CommuicationError.Fail_Beyond: return Properties.Resources.Download_Size_Beyond;
@@ -167,6 +168,23 @@ namespace SolmeLin
                 File.WriteAllBytes(path, data);
                 WNDMain.Dispatcher.BeginInvoke(new Action(() => LoadProject(path, true)));
                 return null;
+            });
+        }
+
+        /// <summary>选择固件文件后IAP下载到PLC（以太网时经IAP端口9999）</summary>
+        public void IapDownloadFirmware()
+        {
+            var dialog = new OpenFileDialog { Filter = "Bin file|*.bin" };
+            if (dialog.ShowDialog(WNDMain) != true) return;
+            byte[] bin = File.ReadAllBytes(dialog.FileName);
+            RunPLCJob(() =>
+            {
+                switch (MNGComu.IapDownload(bin))
+                {
+                    case CommuicationError.Success: return Properties.Resources.MessageBox_Download_Successd;
+                    case CommuicationError.Fail_Comunication: return Properties.Resources.MessageBox_Communication_Failed;
+                    default: return Properties.Resources.Download_Fail;
+                }
             });
         }
 

@@ -17,7 +17,7 @@ namespace SolmeLin
         /// <summary>
         /// 编译打开的工程：无法生成的指令、Flash/RAM溢出或编译失败时提示并返回false
         /// </summary>
-        /// <param name="showsuccess">成功时是否提示（宿主要求的编译由宿主提示）</param>
+        /// <param name="showsuccess">成功时是否提示并询问是否下载（宿主要求的编译由宿主提示）</param>
         public bool CompileProject(bool showsuccess = true)
         {
             if (mdProj == null) return false;
@@ -28,6 +28,7 @@ namespace SolmeLin
             Mouse.OverrideCursor = Cursors.Wait;
             try
             {
+                UpdateErrorList(InstHelper.Generate(mdProj));
                 error = InstHelper.Compile(mdProj);
             }
             finally
@@ -36,8 +37,8 @@ namespace SolmeLin
             }
             if (error != null)
                 MessageBox.Show(wndMain, error, Global.GlobalSetting.MainTitle, MessageBoxButton.OK, MessageBoxImage.Error);
-            else if (showsuccess)
-                MessageBox.Show(wndMain, "Compiled: " + CompiledBinPath, Global.GlobalSetting.MainTitle, MessageBoxButton.OK, MessageBoxImage.Information);
+            else if (showsuccess && MessageBox.Show(wndMain, "Compiled: " + CompiledBinPath + "\nDownload to the PLC?", Global.GlobalSetting.MainTitle, MessageBoxButton.YesNo, MessageBoxImage.Question) == MessageBoxResult.Yes)
+                DownloadProject(CompiledBinPath);
             return error == null;
         }
     }

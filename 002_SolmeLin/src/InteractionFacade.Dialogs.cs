@@ -1,9 +1,11 @@
 using System;
 using System.Diagnostics;
 using System.Windows;
+using Norrotor.Protocol;
 using SolmeLin.Core.Communication;
 using SolmeLin.Core.Models;
 using SolmeLin.Shell.Dialogs;
+using SolmeLin.Shell.Dialogs.Progress;
 using SolmeLin.Shell.Managers;
 using SolmeLin.Utility;
 
@@ -99,7 +101,23 @@ namespace SolmeLin
         }
 
         /// <summary>
-        /// 打开工程前的提示（版本、函数库、密码）。返回false时不打开。
+        /// 下载并在进度列表中显示进度（在后台线程调用）；结束时条目显示结果，按“完成”关闭
+        /// </summary>
+        private CommuicationError DownloadWithProgress(byte[] exe, byte[] pro)
+        {
+            var dialog = CreateProgressScheduleDialog(Properties.Resources.IapDownloadDialog_Downloading);
+            var item = dialog.Add(Properties.Resources.IapDownloadDialog_Downloading, ProgressStatus.Percentage);
+            var result = MNGComu.Download(exe, pro, (done, total) => dialog.Update(item, i => i.Percentage = total > 0 ? done * 100.0 / total : 100));
+            dialog.Update(item, i =>
+            {
+                i.Text = result == CommuicationError.Success ? Properties.Resources.MessageBox_Download_Successd : Properties.Resources.Download_Fail;
+                i.Status = result == CommuicationError.Success ? ProgressStatus.Finish : ProgressStatus.Error;
+            });
+            return result;
+        }
+
+        /// <summary>
+        /// 打开工程前的提示（版本、库函数块、密码）。返回false时不打开。
         /// 工程启用了密码时必须输入正确的密码
         /// </summary>
         public bool CheckOpenProjectNotice(ProjectModel project)
@@ -109,12 +127,20 @@ namespace SolmeLin
             if (project.Version > App.Version_App) flag |= OpenProjectNotionDialog.Flags.LaterVersion;
             if (project.MinorAppVersion > App.Version_App) flag |= OpenProjectNotionDialog.Flags.NotSupportedVersion;
             if (project.PasswordIsEnable) flag |= OpenProjectNotionDialog.Flags.Password;
+            // 旧版本的工程带着它自己的库函数块：提示，可选择去掉
+            if (project.Version < App.Version_App && !project.Nolibrary) flag |= OpenProjectNotionDialog.Flags.Library;
             if (flag == OpenProjectNotionDialog.Flags.None) return true;
             bool result = false;
             using (var dialog = new OpenProjectNotionDialog(project, flag))
             {
                 dialog.Owner = wndMain;
-                dialog.Ensure += (sender, e) => { result = dialog.IsEnsureEnable; if (result) dialog.Close(); };
+                dialog.Ensure += (sender, e) =>
+                {
+                    result = dialog.IsEnsureEnable;
+                    if (!result) return;
+                    if (dialog.IsLibraryRemoving) project.Nolibrary = true;
+                    dialog.Close();
+                };
                 dialog.Cancel += (sender, e) => dialog.Close();
                 dialog.ShowDialog();
             }

@@ -3,6 +3,7 @@ using System.IO;
 using System.Xml.Linq;
 using SolmeLin.Core.Simulate;
 using SolmeLin.Global;
+using SolmeLin.Shell.Dialogs;
 using SolmeLin.Shell.Models;
 using SolmeLin.Shell.Windows;
 using SolmeLin.Threads;
@@ -57,6 +58,8 @@ namespace SolmeLin
             mngsimu = new SimulateManager(this);
             wndfind = new FindWindow(this);
             wndreplace = new ReplaceWindow(this);
+            wndMain.AttachFindReplace(dockmanager, wndfind, wndreplace);
+            wndMain.AttachClipboard(tcmain);
             mngprojfile = new ProjectFileManager(this) { IsHostMode = App.SamDrawStartInfo != null };
             LoadProjectFiles();
             wndMain.AttachProjectFileMenus(mngprojfile);
@@ -142,6 +145,60 @@ namespace SolmeLin
             catch (UnauthorizedAccessException)
             {
             }
+        }
+        #endregion
+
+        #region Simulated COM link
+        /// <summary>
+        /// 仿真串口连接：先向其他实例索取信息，收齐（或等待1秒）后显示对话框
+        /// </summary>
+        public void ShowSimuCommBuildDialog()
+        {
+            var mng = App.MNGAppInact;
+            if (mng == null) return;
+            int opened = 0;
+            Action open = () =>
+            {
+                if (System.Threading.Interlocked.Exchange(ref opened, 1) == 0)
+                    wndMain.Dispatcher.BeginInvoke(new Action(OpenSimuCommBuildDialog));
+            };
+            System.Windows.RoutedEventHandler received = null;
+            received = (sender, e) => { mng.ReceiveAllAppInfos -= received; open(); };
+            mng.ReceiveAllAppInfos += received;
+            mng.Post(AppInteractionMessage.Types.RequireAppInfos);
+            System.Threading.Tasks.Task.Delay(1000).ContinueWith(t => { mng.ReceiveAllAppInfos -= received; open(); });
+        }
+
+        private void OpenSimuCommBuildDialog()
+        {
+            var dialog = new SimuCommBuildDialog(this) { Owner = wndMain };
+            dialog.Ensure += (sender, e) =>
+            {
+                LinkSimuCOM(mngsimu.MNGCOM232, (int)AppInteractionInfo.COMType.SERIAL_232, dialog.Select232);
+                LinkSimuCOM(mngsimu.MNGCOM485, (int)AppInteractionInfo.COMType.SERIAL_485, dialog.Select485);
+                dialog.Close();
+            };
+            dialog.Cancel += (sender, e) => dialog.Close();
+            dialog.ShowDialog();
+        }
+
+        /// <summary>
+        /// 选了另一个实例的串口时，先断开本口原来的连接，再连到所选的口并启动本口的线程；选“无”时断开并停止线程
+        /// </summary>
+        private void LinkSimuCOM(SimulateCOMManager port, int comid, SimuCommSelectItem item)
+        {
+            var mng = App.MNGAppInact;
+            if (item == null) return;
+            if (item.Type != SimuCommSelectItem.Types.Simulate)
+            {
+                if (port.ThAlive) port.Abort();
+                port.OccupyType = AppInteractionInfo.COMInfo.Types.Free;
+                return;
+            }
+            if (port.ThAlive) mng.Simu_CloseCOM(mng.AppID, comid);
+            mng.Simu_BuildCOMLinker(mng.AppID, comid, item.Info.AppID, item.COMID);
+            port.OccupyType = AppInteractionInfo.COMInfo.Types.Simulate_Inner;
+            port.Start();
         }
         #endregion
 

@@ -1,9 +1,12 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Windows;
 using System.Windows.Controls;
 using Microsoft.Win32;
+using SolmeLin.Core.Communication;
+using SolmeLin.Core.Generate;
 using SolmeLin.Core.Models;
 using SolmeLin.Dock;
 using SolmeLin.Shell;
@@ -43,7 +46,7 @@ namespace SolmeLin
         public ValueManager MNGValue { get { return mdProj?.ValueManager; } }
 
         /// <summary>当前标签页中的程序，没有时为空</summary>
-        public LadderDiagramViewModel CurrentLadder { get { return tcmain?.CurrentItem as LadderDiagramViewModel; } }
+        public LadderDiagramViewModel CurrentLadder { get { return (tcmain?.CurrentItem as MainTabDiagramItem)?.LDVModel; } }
         /// <summary>当前标签页中的函数块，没有时为空</summary>
         public FuncBlockViewModel CurrentFuncBlock { get { return tcmain?.CurrentItem as FuncBlockViewModel; } }
 
@@ -205,6 +208,16 @@ namespace SolmeLin
                     break;
             }
         }
+
+        /// <summary>生成时无法生成的指令列入错误列表，有错误时显示列表并在状态栏提示</summary>
+        public void UpdateErrorList(IEnumerable<KeyValuePair<PLCOriginInst, string>> errors)
+        {
+            if (wnderror == null) return;
+            wnderror.Update(errors.Select(e => new ErrorReportElement(e.Key, e.Value)));
+            if (wnderror.ErrorCount > 0) ShowErrorList();
+            underbar.SetStatus(wnderror.ErrorCount > 0 ? UnderBarStatus.Error : UnderBarStatus.Normal,
+                wnderror.ErrorCount > 0 ? string.Format("{0}: {1}", Properties.Resources.ErrorReportWindow_Error, wnderror.ErrorCount) : mdProj?.ProjName ?? string.Empty);
+        }
         #endregion
 
         #region 窗口调用的功能
@@ -252,9 +265,6 @@ namespace SolmeLin
         #endregion
 
         #region 工程比较
-        /// <summary>从PLC上传工程，由通讯部分提供；为空时不能上传比较</summary>
-        public Func<ProjectModel> ProjectUploader { get; set; }
-
         /// <summary>
         /// 比较当前工程与另一工程，结果显示在比较面板中；另一工程保留到比较关闭
         /// </summary>
@@ -276,21 +286,31 @@ namespace SolmeLin
             if (mdProj == null) return;
             var dialog = new OpenFileDialog() { Filter = "Project (*.ssp)|*.ssp" };
             if (dialog.ShowDialog(wndMain) != true) return;
-            var cmpproject = new ProjectModel(null, Path.GetFileNameWithoutExtension(dialog.FileName));
-            try { cmpproject.Load(dialog.FileName); }
+            CompareWithFile(dialog.FileName);
+        }
+
+        /// <summary>读入工程文件并与当前工程比较</summary>
+        private void CompareWithFile(string filename)
+        {
+            var cmpproject = new ProjectModel(null, Path.GetFileNameWithoutExtension(filename));
+            try { cmpproject.Load(filename); }
             catch (Exception e) { ShowWarning(e.Message); cmpproject.Dispose(); return; }
             Compare(cmpproject);
         }
 
+        /// <summary>上传PLC中的工程（存入临时文件）并与当前工程比较</summary>
         public void UploadAndCompare()
         {
             if (mdProj == null) return;
-            if (ProjectUploader == null)
+            string path = Path.Combine(Path.GetTempPath(), "SolmeLin_Upload.ssp");
+            RunPLCJob(() =>
             {
-                ShowWarning(Utility.App.CultureIsZH_CN() ? "未连接PLC，无法上传。" : "No PLC connection to upload from.");
-                return;
-            }
-            Compare(ProjectUploader());
+                byte[] data = MNGComu.Upload(CommunicationDataDefine.FILE_PROJECT);
+                if (data == null) return Properties.Resources.Upload_Fail;
+                File.WriteAllBytes(path, data);
+                wndMain.Dispatcher.BeginInvoke(new Action(() => CompareWithFile(path)));
+                return null;
+            });
         }
 
         private ProjectModel mdcompare;

@@ -2,6 +2,7 @@ using System;
 using System.IO;
 using System.Windows;
 using SolmeLin.Core.Models;
+using SolmeLin.Core.Update;
 using SolmeLin.Device;
 using SolmeLin.Shell.Models;
 using SolmeLin.Shell.Windows;
@@ -28,6 +29,10 @@ namespace SolmeLin
         private ProjectViewModel vmdProj;
         public ProjectViewModel VMDProj { get { return vmdProj; } }
 
+        private UpdateManager mngupdate = new UpdateManager();
+        /// <summary>更新通知：打开由更新版本的软件保存的工程时加入一条</summary>
+        public UpdateManager MNGUpdate { get { return mngupdate; } }
+
         public InteractionFacade(App _app)
         {
             app = _app;
@@ -37,7 +42,7 @@ namespace SolmeLin
             app.MainWindow = wndMain;
             wndMain.Show();
             InitializeThreads();
-            wndMain.Closed += (sender, e) => { mngcomu?.AbortAll(); console?.Dispose(); };
+            wndMain.Closed += (sender, e) => { mngcomu?.AbortAll(); console?.Dispose(); mngupdate.Dispose(); };
             if (!string.IsNullOrWhiteSpace(App.AutoOpenFileFullPath))
                 LoadProject(App.AutoOpenFileFullPath, true);
         }
@@ -80,6 +85,11 @@ namespace SolmeLin
                 {
                     project.Dispose();
                     return false;
+                }
+                if (project.Version > App.Version_App)
+                {
+                    mngupdate.Children.Add(new Information(mngupdate));
+                    mngupdate.ChildrensChanged();
                 }
             }
             catch (Exception e)

@@ -203,7 +203,7 @@ namespace SolmeLin.Threads
                                         {
                                             // SFC projects go through MonitorProject before they
                                             // are compiled.
-                                            if(ifparent.VMDProj.LadderMode == Shell.Models.LadderModes.SFC)
+                                            if(ifparent.VMDProj?.LadderMode == Shell.Models.LadderModes.SFC)
                                             {
                                                 ifparent.MonitorProject();
                                             }

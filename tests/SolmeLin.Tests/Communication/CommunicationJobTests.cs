@@ -157,6 +157,78 @@ namespace SolmeLin.Tests.Communication
         }
 
         [Fact]
+        public void FpgaDownload()
+        {
+            // As IapDownloadDialog sends it: start, packages unscrambled with 2 (then scrambled by id), finish.
+            byte[] image = Enumerable.Range(0, 2100).Select(i => (byte)(i * 3)).ToArray();
+            Assert.True(mng.CommunicationHandle(new FPGAStartCommand((uint)image.Length)));
+            for (int id = 0; id * 1024 < image.Length; id++)
+            {
+                byte[] part = image.Skip(id * 1024).Take(1024).ToArray();
+                CommandHelper.Decrypt(2, part);
+                Assert.True(mng.CommunicationHandle(new FPGADataCommand(id, part)));
+            }
+            Assert.True(mng.CommunicationHandle(new FPGAFinishCommand()));
+            for (int id = 0; id * 1024 < image.Length; id++)
+            {
+                byte[] part = plc.FPGA.Skip(id * 1024).Take(1024).ToArray();
+                CommandHelper.Encrypt(2, part);
+                Assert.Equal(image.Skip(id * 1024).Take(1024), part);
+            }
+        }
+
+        [Fact]
+        public void BarCodeDownloadAndUploadBothForms()
+        {
+            foreach (bool ext in new[] { false, true })
+            {
+                byte[] code = new byte[18];
+                System.Text.Encoding.ASCII.GetBytes(ext ? "MODULE7" : "AB12").CopyTo(code, 0);
+                Assert.True(mng.CommunicationHandle(new DownloadIconCommand(code, ext)));
+                var up = new UploadIconCommand(ext);
+                Assert.True(mng.CommunicationHandle(up));
+                Assert.Equal(ext ? "MODULE7" : "AB12", new string(up.GetIcon()).TrimEnd('\0'));
+            }
+        }
+
+        [Fact]
+        public void ExpansionModuleScan()
+        {
+            plc.AddModule(1, "EXP-A", 3);
+            plc.AddModule(2, "EXP-B", 4);
+            var number = new ModuleNumberCommand();
+            Assert.True(mng.CommunicationHandle(number));
+            Assert.Equal(2, number.Number);
+            var info = new ModuleMessageCommand(1);
+            Assert.True(mng.CommunicationHandle(info));
+            Assert.Equal(1, info.ModuleInfo.ID);
+            Assert.StartsWith("EXP-B", info.ModuleInfo.BarCode_String);
+        }
+
+        [Fact]
+        public void FirmwareIapOverTcp()
+        {
+            // IAP goes to the fixed port 9999: wait while another run holds it.
+            PLCStandIn iap = null;
+            for (int i = 0; iap == null && i < 50; i++)
+            {
+                var p = new PLCStandIn(0, 9999);
+                try { iap = p.Start(); }
+                catch (System.Net.Sockets.SocketException) { p.Stop(); System.Threading.Thread.Sleep(200); }
+            }
+            Assert.NotNull(iap);
+            try
+            {
+                mng.PARACom.PortNumber = iap.Port;
+                byte[] bin = Enumerable.Range(0, 3000).Select(i => (byte)(i * 5)).ToArray();
+                Assert.Equal(CommuicationError.Success, mng.IapDownload(bin));
+                Assert.Equal(bin, iap.Firmware);
+                Assert.False(mng.MNGNet.MTcp.IsOpenAsIap);
+            }
+            finally { iap.Stop(); }
+        }
+
+        [Fact]
         public void NoPLCListeningFailsTheLink()
         {
             plc.Stop();

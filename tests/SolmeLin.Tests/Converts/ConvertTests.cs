@@ -230,7 +230,9 @@ namespace SolmeLin.Tests.Converts
             KVSUnit dm0 = Make(convert, 57897, 1, "DM0");
             // A load that cannot be remapped gives the raw form instead of a half-built POW.
             Assert.Equal(LadderUnitModel.Types.KVSA, ((KVSPOWRemap)KVSConvertProject.UnitRemaps[57897]).ToUnitIn(convert, dm0, Make(convert, 88, 1, "DM900"), null).InstType);
-            KVSConvertUnit enr = new KVSENRRemap { Target = LadderUnitModel.Types.WXOR }.ToUnitIn(convert, Make(convert, 57857, 0, "DM0"), null, null);
+            // ENRA is registered as XOR then inversion; accumulator instructions reach ToUnitIn/ToUnitST.
+            Assert.True(Make(convert, 57857, 0).IsIn && Make(convert, 57897, 0).IsIn && Make(convert, 101, 0).IsST);
+            KVSConvertUnit enr = KVSConvertProject.UnitRemaps[57857].ToUnitIn(convert, Make(convert, 57857, 0, "DM0"));
             Assert.Equal(LadderUnitModel.Types.WINV, enr.Next.InstType);
             var dmx = new KVSDMXRemap { Target = LadderUnitModel.Types.DECO };
             KVSUnit dmxunit = Make(convert, 1, 1, "DM2");
@@ -246,6 +248,21 @@ namespace SolmeLin.Tests.Converts
             Assert.Equal(new[] { R(convert, "DM4"), "K2", "D901" }, bmov.Next.Args);
             KVSConvertUnit wand = new KVSPLDARemap { Target = LadderUnitModel.Types.WAND }.ToUnitLD(convert, Make(convert, 1, 1, "DM0", "#4"), null);
             Assert.Equal("H000F", wand.Args[1]);
+        }
+
+        [Fact]
+        public void KVSAccumulatorChainFillsRowsDownward()
+        {
+            var convert = Kvs("LD R001|-|-|-|-|-|-|-|-|OUT R501", "LD R000|LDA DM0|ENRA DM2|-|-|-|-|-|-|STA DM4", "|||||||||END");
+            var project = NewProject();
+            KVSConvertDiagram dia = convert.Modules[0].Diagrams.Single();
+            dia.Target = project.MainDiagram;
+            dia.Convert();
+            LadderNetworkModel net = project.MainDiagram.Children.Last();
+            int x = GlobalSetting.LadderXCapacity - 1;
+            Assert.Equal("OUT Y1", At(net, x, 0).ToString());
+            Assert.Equal(LadderUnitModel.Types.WXOR, At(net, x, 1).Type);
+            Assert.Equal(LadderUnitModel.Types.WINV, At(net, x, 2).Type);
         }
 
         [Fact]

@@ -26,6 +26,10 @@ namespace SolmeLin.Tests.Dialogs
             copy.PARAExpansion.Children[0].ModuleType = ExpansionUnitModuleParams.FormatList.First();
             copy.PARAExpansion.Children[0].IsEnabled = true;
             copy.PARAExpansion.ExistCount = 1;
+            copy.PARAHolding.NotClear = true;
+            copy.PARAHolding.DLength = 2000;
+            copy.PARAFilter.FilterTimeIndex_Whole = 3;
+            copy.PARAAIO.AIs[0].Digit1 = 4000;
             Assert.NotEqual(500, project.PARAProj.PARACom485.Timeout);
 
             project.PARAProj.Load(copy);
@@ -40,6 +44,10 @@ namespace SolmeLin.Tests.Dialogs
             Assert.True(para.PARAExpansion.UseExpansionModule);
             Assert.Equal(1, para.PARAExpansion.ExistCount);
             Assert.Equal(ExpansionUnitModuleParams.FormatList.First().Type, para.PARAExpansion.Children[0].ModuleType.Type);
+            Assert.True(para.PARAHolding.NotClear);
+            Assert.Equal(2000, para.PARAHolding.DLength);
+            Assert.Equal(3, para.PARAFilter.FilterTimeIndex_Whole);
+            Assert.Equal(4000, para.PARAAIO.AIs[0].Digit1);
             File.Delete(path);
         }
     }

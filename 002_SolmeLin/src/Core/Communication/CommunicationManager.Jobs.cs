@@ -142,6 +142,35 @@ namespace SolmeLin.Core.Communication
             return data.Take(size).ToArray();
         }
 
+        /// <summary>
+        /// Firmware update (IAP): the PLC is switched to its boot loader (0x10) and the link
+        /// reopened, over TCP on the IAP port 9999; there the key frame (0x11: key, image size,
+        /// PLC type), the image in packages of DOWN_MAX_DATALEN bytes (0x12, scrambled with their
+        /// id) and the finish frame (0x13) go out. The link is closed afterwards.
+        /// </summary>
+        public CommuicationError IapDownload(byte[] bin)
+        {
+            if (plcmessage == null && !IdentifyPLC()) return CommuicationError.Fail_Comunication;
+            ICommunicationCommand cmd = new SwitchToIAPCommand(this);
+            if (!CommunicationHandle(cmd)) return Failure(cmd);
+            AbortAll();
+            mngnet.MTcp.IsOpenAsIap = true;
+            try
+            {
+                cmd = new IAPDESKEYCommand(bin.Length, this);
+                if (!CommunicationHandle(cmd, true)) return Failure(cmd);
+                int size = DOWN_MAX_DATALEN;
+                for (int id = 0; id * size < bin.Length; id++)
+                {
+                    cmd = new TransportBinCommand(id, bin.Skip(id * size).Take(size).ToArray());
+                    if (!CommunicationHandle(cmd, true)) return Failure(cmd);
+                }
+                cmd = new BinFinishedCommand(this);
+                return CommunicationHandle(cmd, true) ? CommuicationError.Success : Failure(cmd);
+            }
+            finally { AbortAll(); }
+        }
+
         #endregion
 
         #region Registers

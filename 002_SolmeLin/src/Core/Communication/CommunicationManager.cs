@@ -1,3 +1,4 @@
+using SolmeLin.Utility.Win32;
 using Norrotor.Protocol;
 using SolmeLin.Core.Models;
 using SolmeLin.Global;
@@ -68,6 +69,12 @@ namespace SolmeLin.Core.Communication
         #region Properties
 
         public InteractionFacade IFParent { get { return ifparent; } }
+
+        /// <summary>
+        /// The communication log the facade has open (null when closed); the transports write to
+        /// it without going through the facade.
+        /// </summary>
+        public Win32Console Console { get; set; }
 
         public CommunicationParams PARACom { get { return paracom; } }
 
@@ -232,6 +239,7 @@ namespace SolmeLin.Core.Communication
             var clone = new CommunicationManager(ifparent);
             clone.paracom.Load(paracom);
             clone.ismultimode = ismultimode;
+            clone.Console = Console;
             clone.mngusb.USBRegistry = mngusb.USBRegistry;
             if (plcmessage != null)
             {

@@ -37,7 +37,7 @@ namespace SolmeLin.Core.Communication
 
         public Win32Console Console
         {
-            get { return (IFParent?.Console); }
+            get { return (parent?.Console); }
         }
 
         public TcpManager MTcp

@@ -18,7 +18,7 @@ namespace SolmeLin.Core.Communication
 
         public CommunicationManager Parent { get { return parent; } }
 
-        public Win32Console Console { get { return parent?.IFParent?.Console; } }
+        public Win32Console Console { get { return parent?.Console; } }
 
         /// <summary>
         /// Takes port name, baud rate, data bits, stop bits, parity and timeout from the given

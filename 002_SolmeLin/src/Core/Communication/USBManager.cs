@@ -33,7 +33,7 @@ namespace SolmeLin.Core.Communication
 
         public CommunicationManager Parent { get { return parent; } }
 
-        public Win32Console Console { get { return parent?.IFParent?.Console; } }
+        public Win32Console Console { get { return parent?.Console; } }
 
         /// <summary>
         /// The USB device this link stands for; a cloned manager is bound to one of OtherDevices.

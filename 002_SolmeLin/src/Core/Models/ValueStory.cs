@@ -245,7 +245,7 @@ namespace SolmeLin.Core.Models
                     if (_IsShort(DataType)) return new ValueModel.Types[3] { ValueModel.Types.SHORT, ValueModel.Types.WORD, ValueModel.Types.INT16 };
                     // 32-bit ints and FLOAT share a width, so the user may switch among them. The
                     // 16-bit types are offered only among themselves, and BOOL only as itself.
-                    if (_IsInt(DataType) || _IsFloat(DataType)) return new ValueModel.Types[3] { ValueModel.Types.INT, ValueModel.Types.UINT, ValueModel.Types.FLOAT };
+                    if (_IsInt(DataType) || _IsFloat(DataType)) return new ValueModel.Types[3] { ValueModel.Types.INT, ValueModel.Types.UDWord, ValueModel.Types.FLOAT };
 
                     return new ValueModel.Types[0];
                 }
@@ -291,9 +291,9 @@ namespace SolmeLin.Core.Models
 
             return newstore;
         }
-        private bool _IsShort(ValueModel.Types type) { return (type == ValueModel.Types.SHORT || type == ValueModel.Types.WORD || type == ValueModel.Types.INT16 || type == ValueModel.Types.VSHORT); }
+        private bool _IsShort(ValueModel.Types type) { return (type == ValueModel.Types.SHORT || type == ValueModel.Types.WORD || type == ValueModel.Types.INT16 || type == ValueModel.Types.VSHORT || type == ValueModel.Types.UWord); }
         public bool IsShort { get { return _IsShort(DataType); } }
-        private bool _IsInt(ValueModel.Types type) { return (type == ValueModel.Types.INT || type == ValueModel.Types.UINT || type == ValueModel.Types.INT32); }
+        private bool _IsInt(ValueModel.Types type) { return (type == ValueModel.Types.INT || type == ValueModel.Types.UDWord); }
         public bool IsInt  { get { return _IsInt(DataType); } }
         private bool _IsFloat(ValueModel.Types type) { return (type == ValueModel.Types.FLOAT); }
         public bool IsFloat { get { return _IsFloat(DataType); } }
@@ -511,7 +511,7 @@ namespace SolmeLin.Core.Models
                 case ValueModel.Types.WORD: return String.Format("{0}", (UInt16)y);
 
                 case ValueModel.Types.INT: return String.Format("{0}", (Int32)y);
-                case ValueModel.Types.UINT: return String.Format("{0}", (UInt32)y);
+                case ValueModel.Types.UDWord: return String.Format("{0}", (UInt32)y);
 
                 // 浮点不要把不显示的位都输出...
                 case ValueModel.Types.FLOAT: return String.Format("{0:f4}", y);
@@ -622,8 +622,7 @@ namespace SolmeLin.Core.Models
                 case ValueModel.Types.VSHORT: return (UInt16)value;
 
                 case ValueModel.Types.INT: return (Int32)value;
-                case ValueModel.Types.UINT: return (UInt32)value;
-                case ValueModel.Types.INT32: return (UInt32)value;
+                case ValueModel.Types.UDWord: return (UInt32)value;
 
                 case ValueModel.Types.INT16: return ValueConverter.ToUINT16((UInt16)value);
                 case ValueModel.Types.DUINT: return ValueConverter.ToUINT32((UInt32)value);
@@ -765,7 +764,7 @@ namespace SolmeLin.Core.Models
                 case ValueModel.Types.WORD: return (UInt16)pt.ValueI;
 
                 case ValueModel.Types.INT: return (Int32)pt.ValueI;
-                case ValueModel.Types.UINT: return (UInt32)pt.ValueI;
+                case ValueModel.Types.UDWord: return (UInt32)pt.ValueI;
 
                 case ValueModel.Types.INT16: return ValueConverter.ToUINT16((UInt16)pt.ValueI);
                 case ValueModel.Types.DUINT: return ValueConverter.ToUINT32((UInt32)pt.ValueI);

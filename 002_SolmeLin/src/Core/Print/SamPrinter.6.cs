@@ -258,7 +258,7 @@ namespace SolmeLin.Core.Print
                         break;
                     case Enum_SamPrintStatus.Prepare_PlsTable:
                         labelindex = -1;
-                        // The pulse table section is skipped when GatherValueList found no pulse
+                        // The pulse table section is skipped when GatherPlsUnits found no pulse
                         // units.
                         if (plsUnits.Count() > 0)
                         {

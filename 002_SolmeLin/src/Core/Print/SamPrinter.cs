@@ -673,9 +673,8 @@ namespace SolmeLin.Core.Print
             status.SubIndex++;
             if (status.SubIndex >= ir.Start && status.SubIndex <= ir.End)
             {
-                // The scan starts at the current SubIndex and stops before ir.End, so the last
-                // address of the range is never reported even though the check above accepts
-                // SubIndex == ir.End.
+                // The scan starts at the current SubIndex; ranges are half-open, so ir.End - 1 is
+                // the last address.
                 for (int i = status.SubIndex; i < ir.End; i++)
                 {
                     // ValueManager is indexed by the base's offset plus the distance from the

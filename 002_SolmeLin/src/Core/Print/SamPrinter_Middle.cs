@@ -285,8 +285,6 @@ namespace SolmeLin.Core.Print
                                 break;
                         }
                     }
-                    // HandlePlsTable returns false after this, even though more shapes may follow.
-                    // Advancing the shapes relies on the caller calling again.
                     HandleText(sb.ToString(), Enum_PrintFont.Regular, () => status.SubIndex++);
                     // The next call prints the following shape, or ends the instruction.
                     return true;

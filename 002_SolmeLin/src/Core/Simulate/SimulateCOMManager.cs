@@ -1,4 +1,5 @@
 using static SolmeLin.Utility.App;
+using SolmeLin.Core.Models;
 using SolmeLin.Threads;
 using System;
 using System.Runtime.InteropServices;
@@ -68,6 +69,26 @@ namespace SolmeLin.Core.Simulate
             comevent = IntPtr.Zero;
         }
 
+        /// <summary>
+        /// 连接期间每次Handle：仿真PLC从本口发出的数据送到连接的另一端；本口为Modbus主站时，把工程的各Modbus表发给从站
+        /// </summary>
+        protected void Exchange(int comid)
+        {
+            var project = parent?.IFParent?.MDProj;
+            try
+            {
+                MNGAppInact.Simu_ReadCOM(comid);
+                var para = comid == 0 ? project?.PARAProj.PARACom232 : project?.PARAProj.PARACom485;
+                if (para != null && para.ComType == CommunicationInterfaceParams.ComTypes.Master)
+                    for (int i = 0; i < project.Modbus.Children.Count; i++)
+                        MNGAppInact.Simu_SendModbus(comid, i);
+            }
+            catch (Exception)
+            {
+                // 表中不是数字的文字或缺少仿真引擎时跳过这一次
+            }
+        }
+
         public override void Abort()
         {
             base.Abort();
@@ -102,8 +123,8 @@ namespace SolmeLin.Core.Simulate
 
         protected override void Handle()
         {
-            // Handle does no port work of its own; the thread only keeps the event handle until
-            // Abort.
+            // Once a second the port's data and Modbus tables go over the link, until Abort.
+            Exchange((int)AppInteractionInfo.COMType.SERIAL_232);
             System.Threading.Thread.Sleep(1000);
         }
 
@@ -133,6 +154,7 @@ namespace SolmeLin.Core.Simulate
 
         protected override void Handle()
         {
+            Exchange((int)AppInteractionInfo.COMType.SERIAL_485);
             System.Threading.Thread.Sleep(1000);
         }
 

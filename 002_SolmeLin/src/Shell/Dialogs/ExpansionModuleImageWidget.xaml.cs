@@ -309,6 +309,7 @@ namespace SolmeLin.Shell.Dialogs
                         };
                         dialog.ShowDialog();
                     }
+                    clone.Dispose();
                     // The refresh runs after the dialog closes, whichever button closed it.
                     foreach (var i in btUnits)
                         i.InvokeAllPropertiesChanged();

@@ -34,11 +34,10 @@ namespace SolmeLin.Shell.Managers
         public static FontData GetFBDMonitor() { return fbdmonitor; }
 
         /// <summary>
-        /// 把预览的字体写回FontManager
+        /// 把预览的字体写回FontManager（梯形图的图元字体不在设置界面中，不写回）
         /// </summary>
         public static void Apply()
         {
-            FontManager.GetLadder().Setup(ladder);
             FontManager.GetTextLadder().Setup(textladder);
             FontManager.GetTextTitle().Setup(texttitle);
             FontManager.GetTextComment().Setup(textcomment);

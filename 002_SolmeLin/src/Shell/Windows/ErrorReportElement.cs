@@ -30,6 +30,12 @@ namespace SolmeLin.Shell.Windows
             message = _inst?.ToString() ?? string.Empty;
         }
 
+        /// <summary>无法生成的指令及原因</summary>
+        public ErrorReportElement(PLCOriginInst _inst, string _reason) : this(_inst)
+        {
+            if (!string.IsNullOrEmpty(_reason)) message = string.Format("{0}: {1}", message, _reason);
+        }
+
         protected ErrorReportElement(int _status, string _message)
         {
             status = _status;

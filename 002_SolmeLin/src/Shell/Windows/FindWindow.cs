@@ -24,6 +24,12 @@ namespace SolmeLin.Shell.Windows
             tbinput = new TextBox();
             tbinput.TextChanged += (sender, e) => { inputchanged = true; };
             lbresult = new ListBox();
+            // 双击结果跳到该单元
+            lbresult.MouseDoubleClick += (sender, e) =>
+            {
+                var unit = lbresult.SelectedIndex >= 0 ? results[lbresult.SelectedIndex] : null;
+                if (unit?.Parent != null) ifparent.Navigate(unit.Parent, unit.X, unit.Y);
+            };
             var panel = new DockPanel();
             DockPanel.SetDock(tbinput, System.Windows.Controls.Dock.Top);
             panel.Children.Add(tbinput);

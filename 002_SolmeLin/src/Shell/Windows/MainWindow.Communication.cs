@@ -9,7 +9,7 @@ using SolmeLin.Core.Models;
 namespace SolmeLin.Shell.Windows
 {
     /// <summary>
-    /// PLC菜单：通讯、运行/停止、密码、下载/上传、写入软元件、时钟、版本、故障记录、出厂设置、原始帧
+    /// PLC菜单：通讯、运行/停止、密码、下载/上传、固件IAP、写入软元件、时钟、版本、故障记录、出厂设置、原始帧
     /// </summary>
     public partial class MainWindow
     {
@@ -20,6 +20,7 @@ namespace SolmeLin.Shell.Windows
         private void OnPLCDownloadFileClick(object sender, RoutedEventArgs e) { ifparent.DownloadChosenFiles(); }
         private void OnPLCUploadClick(object sender, RoutedEventArgs e) { ifparent.UploadProject(); }
         private void OnPLCHoldingClick(object sender, RoutedEventArgs e) { ifparent.WriteHoldingSection(); }
+        private void OnPLCFirmwareClick(object sender, RoutedEventArgs e) { ifparent.IapDownloadFirmware(); }
         private void OnPLCWriteTimeClick(object sender, RoutedEventArgs e) { ifparent.WritePLCTime(); }
         private void OnPLCVersionClick(object sender, RoutedEventArgs e) { ifparent.ShowPLCVersion(); }
         private void OnPLCHardFaultClick(object sender, RoutedEventArgs e) { ifparent.ShowHardFault(); }

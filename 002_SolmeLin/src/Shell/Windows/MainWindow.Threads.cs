@@ -4,6 +4,9 @@ using System.Linq;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
+using SolmeLin.Dock;
+using SolmeLin.Dock.Interface;
+using SolmeLin.Core.Models;
 using SolmeLin.Global;
 
 namespace SolmeLin.Shell.Windows
@@ -50,6 +53,98 @@ namespace SolmeLin.Shell.Windows
         private void OnProjectFileClick(object sender, RoutedEventArgs e)
         {
             ifparent.LoadProject((string)((MenuItem)sender).Tag, true);
+        }
+        #endregion
+
+        #region Find and replace
+        /// <summary>
+        /// 查找、替换面板放进各自的FindWindowGrid/ReplaceWindowGrid，由“视图”菜单打开为浮动窗口
+        /// </summary>
+        public void AttachFindReplace(DockManager dockmanager, FindWindow find, ReplaceWindow replace)
+        {
+            var findgrid = new FindWindowGrid();
+            findgrid.Children.Add(find);
+            var replacegrid = new ReplaceWindowGrid();
+            replacegrid.Children.Add(replace);
+            MI_View.Items.Add(new Separator());
+            foreach (IDockContent content in new IDockContent[] { findgrid, replacegrid })
+            {
+                var item = new MenuItem { Header = content.Header };
+                item.Click += (sender, e) => { dockmanager.Float(content); dockmanager.Show(content); };
+                MI_View.Items.Add(item);
+            }
+        }
+        #endregion
+
+        #region Clipboard
+        /// <summary>
+        /// 标签页中的复制（Ctrl+C）和粘贴（Ctrl+V）：程序页复制选中的程序段，把复制的程序段粘贴到选中的之后（单元粘贴进选中的程序段）；
+        /// 顺控页复制选中的单元，粘贴到已有单元的下方
+        /// </summary>
+        public void AttachClipboard(MainTabControl tabcontrol)
+        {
+            tabcontrol.CommandBindings.Add(new CommandBinding(ApplicationCommands.Copy, (sender, e) =>
+            {
+                if (SelectedNetwork() != null) LocalizedClipboard.Copy(SelectedLadder(), SelectedNetwork());
+                else if (SelectedSFCUnit() != null) LocalizedClipboard.Copy(new[] { SelectedSFCUnit() }, SelectedSFCUnit().X, SelectedSFCUnit().Y);
+            }, (sender, e) => e.CanExecute = SelectedNetwork() != null || SelectedSFCUnit() != null));
+            tabcontrol.CommandBindings.Add(new CommandBinding(ApplicationCommands.Paste, (sender, e) => Paste(),
+                (sender, e) => e.CanExecute = SelectedNetwork() != null && LocalizedClipboard.AssertNetwork()
+                    || tabcontrol.CurrentItem is SFCLadderViewModel && LocalizedClipboard.AssertSFC()));
+        }
+
+        /// <summary>定时自动保存（每GlobalSetting.SaveTimeSpan分钟）的开关</summary>
+        private void OnAutoSaveClick(object sender, RoutedEventArgs e)
+        {
+            GlobalSetting.IsSavedByTime = MI_AutoSave.IsChecked;
+        }
+
+        private LadderDiagramViewModel SelectedLadder()
+        {
+            return ifparent.CurrentLadder;
+        }
+
+        /// <summary>程序页的列表中选中的程序段</summary>
+        private LadderNetworkModel SelectedNetwork()
+        {
+            var view = SelectedLadder();
+            int index = (view?.Content as ListBox)?.SelectedIndex ?? -1;
+            return index >= 0 && index < view.Core.Children.Count ? view.Core.Children[index] : null;
+        }
+
+        /// <summary>顺控页的列表中选中的单元</summary>
+        private SFCUnitModel SelectedSFCUnit()
+        {
+            var view = ifparent.TCMain.CurrentItem as SFCLadderViewModel;
+            int index = (view?.Content as ListBox)?.SelectedIndex ?? -1;
+            return index >= 0 && index < view.Core.Children.Count ? view.Core.Children[index] : null;
+        }
+
+        private void Paste()
+        {
+            var network = SelectedNetwork();
+            var sfc = (ifparent.TCMain.CurrentItem as SFCLadderViewModel)?.Core;
+            var data = network != null ? LocalizedClipboard.Paste(network) : sfc != null ? LocalizedClipboard.Paste(sfc) : null;
+            if (data is LocalizedClipboardData_Networks networks)
+            {
+                int id = network.ID + 1;
+                foreach (var n in networks.Networks) n.ID = id++;
+                network.Parent.ReplaceN(new LadderNetworkModel[0], networks.Networks);
+                SelectedLadder().Refresh();
+            }
+            else if (data is LocalizedClipboardData_Units units)
+            {
+                foreach (var unit in units.Units) network.Add(unit);
+            }
+            else if (data is LocalizedClipboardData_SFC sfcdata && sfcdata.Units.Count > 0)
+            {
+                int dy = (sfc.Children.Count > 0 ? sfc.Children.Max(u => u.Y) + 1 : 0) - sfcdata.Units.Min(u => u.Y);
+                foreach (var unit in sfcdata.Units) unit.Y += dy;
+                try { sfc.Add(sfcdata.Units); }
+                catch (InvalidOperationException) { }
+                (ifparent.TCMain.CurrentItem as SFCLadderViewModel).DynamicUpdate();
+            }
+            data?.Dispose();
         }
         #endregion
 

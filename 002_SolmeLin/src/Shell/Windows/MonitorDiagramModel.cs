@@ -35,7 +35,7 @@ namespace SolmeLin.Shell.Windows
         /// <summary>是否各个波形可见</summary>
         private bool[] ispulsevisibles;
         /// <summary>该窗体在浏览器中的对应项</summary>
-        private ProjectTreeViewItem ptvitem;
+        private QuickTreeViewInfo ptvitem;
         #endregion
 
         #region 事件
@@ -258,7 +258,7 @@ namespace SolmeLin.Shell.Windows
         /// <summary>
         /// 其在浏览器中所对应的项
         /// </summary>
-        public ProjectTreeViewItem PTVItem
+        public QuickTreeViewInfo PTVItem
         {
             get { return this.ptvitem; }
             set { this.ptvitem = value; }

@@ -1,5 +1,7 @@
+using SolmeLin.Core.Models;
 using SolmeLin.Shell.Models;
 using System;
+using System.Collections.Generic;
 using System.Linq;
 using System.ComponentModel;
 
@@ -60,6 +62,8 @@ namespace SolmeLin.Shell.Windows
 
             // This needs Core set first, since it reads PulseCount and IsPulseVisibles from it.
             this.InitializePulseCheckBox();
+            this.UpdateInsts();
+            this.GD_Args.Visibility = this.IsPulseOnly ? Visibility.Collapsed : Visibility.Visible;
         }
         #endregion
 
@@ -210,6 +214,10 @@ namespace SolmeLin.Shell.Windows
             switch (e.PropertyName)
             {
                 case "IsPulseOnly":
+                    // 只显示波形时隐藏指令参数栏
+                    this.GD_Args.Visibility = this.IsPulseOnly ? Visibility.Collapsed : Visibility.Visible;
+                    this.InvokePropertyChanged(e.PropertyName);
+                    break;
                 case "IsPulseAuto":
                     this.InvokePropertyChanged(e.PropertyName);
                     break;
@@ -251,6 +259,51 @@ namespace SolmeLin.Shell.Windows
         }
 
         
+        #endregion
+
+        #region 指令参数与按钮
+        /// <summary>
+        /// 重新列出工程中的脉冲输出类指令，保留原先的选择
+        /// </summary>
+        private void UpdateInsts()
+        {
+            object selected = this.CB_Inst.SelectedItem;
+            this.CB_Inst.ItemsSource = this.core?.Parent == null ? null : this.core.Parent.Diagrams
+                .SelectMany(d => d.Children).SelectMany(n => n.Children)
+                .Where(u => u.Format.Outline == LadderUnitModel.Outlines.PULSE).ToArray();
+            this.CB_Inst.SelectedItem = selected;
+        }
+
+        /// <summary>
+        /// 选择指令时，参数表列出它的各参数名与当前写法
+        /// </summary>
+        private void CB_Inst_SelectionChanged(object sender, SelectionChangedEventArgs e)
+        {
+            LadderUnitModel unit = this.CB_Inst.SelectedItem as LadderUnitModel;
+            this.DG_Args.ItemsSource = unit == null ? null : unit.Format.Formats
+                .Zip(unit.Children, (f, v) => new KeyValuePair<string, string>(f.Name, v.Text)).ToArray();
+        }
+
+        /// <summary>
+        /// 更新：重新列出指令，并把扫描处移到最后记录的时间
+        /// </summary>
+        private void BT_Update_Click(object sender, RoutedEventArgs e)
+        {
+            this.UpdateInsts();
+            if (this.core != null && this.core.TimeEnd != int.MinValue)
+                this.Diagram.XScanTo(this.core.TimeEnd);
+        }
+
+        /// <summary>
+        /// 清除：清空全部记录并重画
+        /// </summary>
+        private void BT_Clear_Click(object sender, RoutedEventArgs e)
+        {
+            if (this.core == null)
+                return;
+            this.core.Reset();
+            this.Diagram.Drawing.Update();
+        }
         #endregion
 
         /// <summary>

@@ -265,6 +265,19 @@ namespace SolmeLin.Shell.Windows
 
         private void BT_AddQ_Click(object sender, RoutedEventArgs e)
         {
+            // Quick add: the address after the selected element (or the last one) with the same
+            // data type and index; 32-bit types step two words. An empty table opens the dialog.
+            MonitorElement last = SelectedElement ?? TableChildren.LastOrDefault();
+            if (last == null) { BT_Add_Click(sender, e); return; }
+            ValueStore store = last.Store;
+            bool isdouble = store.Type == ValueModel.Types.DWord || store.Type == ValueModel.Types.UDWord || store.Type == ValueModel.Types.DHex || store.Type == ValueModel.Types.Float || store.Type == ValueModel.Types.DUINT;
+            int offset = store.Offset + (isdouble ? 2 : 1);
+            string addr = string.Format("{0}{1}", store.Base, ValueModel.IOBases.Contains(store.Base) ? ValueConverter.IntToDex(offset) : offset);
+            ValueInfo vinfo = ValueManager[addr];
+            if (vinfo == null || vinfo == ValueManager.EmptyInfo)
+                return;
+            CurrentTable.Add(new MonitorElement(CurrentTable, AllocValueStore(vinfo, store.Type, store.Intra, store.IntraOffset, store.Flag)));
+            InvokePropertyChanged("TableChildren");
         }
 
         private void BT_Del_Click(object sender, RoutedEventArgs e)

@@ -1835,7 +1835,7 @@ namespace SolmeLin.Shell.Windows
             {
                 // Walks up the Parent chain from the hit element to the row that holds the node.
                 var items = (FrameworkElement)obj;
-                while (!(items is ProjectTreeViewItem) && items.Parent is FrameworkElement) items = (FrameworkElement)items.Parent;
+                while (!(items is QuickTreeViewItem) && items.Parent is FrameworkElement) items = (FrameworkElement)items.Parent;
                 if (items is QuickTreeViewItem)
                     return ((QuickTreeViewItem)items).Info;
             }

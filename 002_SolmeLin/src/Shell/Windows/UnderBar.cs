@@ -1,3 +1,4 @@
+using System.Linq;
 using System.Windows.Controls;
 using System.Windows.Controls.Primitives;
 
@@ -12,6 +13,7 @@ namespace SolmeLin.Shell.Windows
         private TextBlock statustext = new TextBlock();
         private TextBlock messagetext = new TextBlock();
         private UnderBarStatus status;
+        private StackPanel updatepanel = new StackPanel() { Orientation = Orientation.Horizontal };
 
         public UnderBar(InteractionFacade _ifparent)
         {
@@ -19,7 +21,22 @@ namespace SolmeLin.Shell.Windows
             Items.Add(new StatusBarItem() { Content = statustext });
             Items.Add(new Separator());
             Items.Add(new StatusBarItem() { Content = messagetext });
+            Items.Add(new StatusBarItem() { Content = updatepanel });
             SetStatus(UnderBarStatus.Normal, string.Empty);
+            ifparent.MNGUpdate.PropertyChanged += (sender, e) => UpdateNotices();
+        }
+
+        /// <summary>
+        /// 显示未被忽略的更新通知
+        /// </summary>
+        private void UpdateNotices()
+        {
+            updatepanel.Children.Clear();
+            foreach (var info in ifparent.MNGUpdate.Children.Where(i => !i.Ignore))
+            {
+                if (info.View == null) info.CreateView();
+                updatepanel.Children.Add(info.View);
+            }
         }
 
         public InteractionFacade IFParent { get { return ifparent; } }

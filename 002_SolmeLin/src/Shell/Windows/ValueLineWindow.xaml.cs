@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Windows;
 using System.Windows.Controls;
+using System.Windows.Input;
 using System.Windows.Documents;
 using System.Windows.Media;
 using System.ComponentModel;
@@ -30,6 +31,12 @@ namespace SolmeLin.Shell.Windows
             BT_Export.Content = new ToolbarIcon(BT_Export, 72, 24, 24);
             BT_Import.Content = new ToolbarIcon(BT_Import, 73, 24, 24);
             BT_LockView.Content = new ToolbarIcon(BT_LockView, 78, 24, 24);
+            // 滚轮缩放、方向键平移；缩放或平移后视图锁定，取消锁定时回到跟随数据的全部范围
+            GP_Main.Focusable = true;
+            GP_Main.MouseDown += (sender, e) => GP_Main.Focus();
+            GP_Main.MouseWheel += (sender, e) => { if (e.Delta > 0) ZoomIn(); else ZoomOut(); BT_LockView.IsChecked = true; };
+            GP_Main.KeyDown += OnChartKeyDown;
+            BT_LockView.Click += (sender, e) => { if (BT_LockView.IsChecked != true) GP_Main.ResetView(); };
             UpdateButtonEnable();
             DataContext = this;
         }
@@ -149,6 +156,20 @@ namespace SolmeLin.Shell.Windows
         public void MoveRight()
         {
             GP_Main.MoveRight();
+        }
+
+        private void OnChartKeyDown(object sender, KeyEventArgs e)
+        {
+            switch (e.Key)
+            {
+                case Key.Up: MoveUp(); break;
+                case Key.Down: MoveDown(); break;
+                case Key.Left: MoveLeft(); break;
+                case Key.Right: MoveRight(); break;
+                default: return;
+            }
+            BT_LockView.IsChecked = true;
+            e.Handled = true;
         }
 
         public event IWindowEventHandler Post;

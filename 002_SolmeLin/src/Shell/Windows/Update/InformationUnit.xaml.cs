@@ -20,13 +20,14 @@
         public InformationUnit(Information _core)
         {
             InitializeComponent();
-            core = _core;
+            Core = _core;
         }
 
+        /// <summary>The notice shown; the Ignore box is bound to it.</summary>
         public Information Core
         {
             get { return core; }
-            set { core = value; }
+            set { core = value; DataContext = value; }
         }
 
        

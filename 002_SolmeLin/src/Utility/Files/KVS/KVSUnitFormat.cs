@@ -34,14 +34,14 @@ namespace SolmeLin.Utility.Files.KVS
             Add(18, "ADD", KVSUnitKind.In); Add(19, "REM", KVSUnitKind.In); Add(20, "MOD", KVSUnitKind.In);
             Add(21, "DIV", KVSUnitKind.In); Add(22, "MUL", KVSUnitKind.In); Add(23, "SUB", KVSUnitKind.In);
             Add(88, "LDA", KVSUnitKind.LD); Add(89, "STA", KVSUnitKind.ST);
-            // 数据处理
+            // 数据处理（带 KVSUnitKind 的经累加器：映射类重写 ToUnitIn/ToUnitST，或目标比操作数多出入、出两格）
             Add(87, "MOV"); Add(91, "BMOV"); Add(92, "FMOV", KVSUnitKind.None, 2);
             Add(93, "BIN"); Add(57856, "PMOV", KVSUnitKind.None, 2); Add(58195, "BYLMOV"); Add(58196, "BYBMOV");
             Add(94, "NEG"); Add(95, "ABS"); Add(96, "XCH"); Add(97, "COM"); Add(98, "INC"); Add(99, "DEC");
-            Add(100, "ROOT"); Add(57897, "POW"); Add(101, "CMP"); Add(102, "ZCMP");
-            Add(103, "ANDA"); Add(104, "ORA"); Add(105, "EORA"); Add(57857, "ENRA"); Add(106, "COMA"); Add(107, "SWAP");
-            Add(108, "SRA"); Add(109, "SLA"); Add(57907, "SR"); Add(57908, "SL"); Add(110, "BCNT"); Add(111, "BCNTB");
-            Add(57860, "RRA"); Add(57861, "RLA");
+            Add(100, "ROOT", KVSUnitKind.In); Add(57897, "POW", KVSUnitKind.In); Add(101, "CMP", KVSUnitKind.ST); Add(102, "ZCMP", KVSUnitKind.ST);
+            Add(103, "ANDA", KVSUnitKind.In); Add(104, "ORA", KVSUnitKind.In); Add(105, "EORA", KVSUnitKind.In); Add(57857, "ENRA", KVSUnitKind.In); Add(106, "COMA", KVSUnitKind.In); Add(107, "SWAP");
+            Add(108, "SRA", KVSUnitKind.In); Add(109, "SLA", KVSUnitKind.In); Add(57907, "SR"); Add(57908, "SL"); Add(110, "BCNT"); Add(111, "BCNTB");
+            Add(57860, "RRA", KVSUnitKind.In); Add(57861, "RLA", KVSUnitKind.In);
             // 不支持的指令（只列出，不转换）
             Add(57356, "TMU"); Add(58, "UDT"); Add(56, "ITVL"); Add(69, "MEMSW"); Add(90, "TMIN"); Add(152, "HKEY"); Add(170, "HSP");
         }

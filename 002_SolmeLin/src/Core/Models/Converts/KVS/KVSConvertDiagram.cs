@@ -449,11 +449,11 @@ namespace SolmeLin.Core.Models.Converts.KVS
                                             net0t2.ColCount = varcap;
                                             for (var _tmpi = _net; _tmpi != null; _tmpi = _tmpi.Next)
                                             {
-                                                // Shifting by the maximum makes every RelateY 0 or
-                                                // less, so the unit with the largest RelateY lands
-                                                // on currow and the rest sit above it. The chain
+                                                // Shifting by the minimum makes every RelateY 0 or
+                                                // more, so the chain fills rows currow to
+                                                // currow + RowCount - 1 in order. The chain
                                                 // units are changed in place.
-                                                _tmpi.RelateY -= maxrelativeuniti;
+                                                _tmpi.RelateY -= minrelativeuniti;
                                                 if (_tmpi.InstType == LadderUnitTypes.HLine)
                                                 {
                                                     net0t2.SetHLine(_tmpi.RelateX, _tmpi.RelateY);

@@ -607,7 +607,7 @@ namespace SolmeLin.Core.Models.Converts.KVS
                         new KVSUnitSuffixRemap { Code = 3, Target = LadderUnitModel.Types.DWXOR },
                     },
                 } },
-                { 57857, new KVSUnitRemap {
+                { 57857, new KVSENRRemap {
                     Origin = 57857, Target = LadderUnitModel.Types.WXOR,
                     Suffixs = {
                         new KVSUnitSuffixRemap { Code = 0, Target = LadderUnitModel.Types.WXOR, IsUnsigned = true },
