@@ -83,6 +83,24 @@ namespace SolmeLin
             dialog.ShowDialog();
         }
 
+        /// <summary>
+        /// 打开GXW文件：在对话框中选择工程类型、系列、机型和语言。本程序没有 GX 工程的读取与转换，
+        /// 确定后提示所选的设置无法转换
+        /// </summary>
+        public void ImportGX(string filename)
+        {
+            var dialog = new GXWOpenDialog(Path.GetFileName(filename));
+            dialog.Ensure += (s, e) =>
+            {
+                string choices = string.Join(" / ", dialog.GXProjectType, dialog.GXPLCSeries, dialog.GXPLCType, dialog.GXLanguage);
+                dialog.Close();
+                LocalizedMessageBox.Show(string.Format("{0}（{1}）：没有可用的 GX 工程转换", Path.GetFileName(filename), choices), LocalizedMessageIcon.Warning, WNDMain);
+            };
+            dialog.Cancel += (s, e) => dialog.Close();
+            dialog.Closed += (s, e) => dialog.Dispose();
+            dialog.ShowDialog();
+        }
+
         /// <summary>导入XD</summary>
         public bool ImportXD(string filename)
         {

@@ -234,6 +234,11 @@ namespace SolmeLin.Tests.Converts
             Assert.True(Make(convert, 57857, 0).IsIn && Make(convert, 57897, 0).IsIn && Make(convert, 101, 0).IsST);
             KVSConvertUnit enr = KVSConvertProject.UnitRemaps[57857].ToUnitIn(convert, Make(convert, 57857, 0, "DM0"));
             Assert.Equal(LadderUnitModel.Types.WINV, enr.Next.InstType);
+            // SWAP.D through the accumulator swaps the words of the loaded value by a 16-bit rotation.
+            KVSConvertUnit swap = KVSConvertProject.UnitRemaps[107].ToUnitIn(convert, Make(convert, 107, 3), Make(convert, 88, 3, "DM0"), Make(convert, 89, 3, "DM4"));
+            Assert.True(Make(convert, 107, 3).IsIn);
+            Assert.Equal(LadderUnitModel.Types.ROLD, swap.InstType);
+            Assert.Equal(new[] { R(convert, "DM0"), "K16", R(convert, "DM4") }, swap.Args);
             var dmx = new KVSDMXRemap { Target = LadderUnitModel.Types.DECO };
             KVSUnit dmxunit = Make(convert, 1, 1, "DM2");
             Context(convert, dmx, dmxunit, "D900");

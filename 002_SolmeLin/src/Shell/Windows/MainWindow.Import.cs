@@ -12,9 +12,9 @@ namespace SolmeLin.Shell.Windows
         private const string ListingFilter = "Listing (*.txt)|*.txt|All files (*.*)|*.*";
 
         /// <summary>选择要导入的清单文件，取消时返回null</summary>
-        private string PickImportFile(string title)
+        private string PickImportFile(string title, string filter = ListingFilter)
         {
-            var dialog = new OpenFileDialog { Filter = ListingFilter, Title = title };
+            var dialog = new OpenFileDialog { Filter = filter, Title = title };
             return dialog.ShowDialog(this) == true ? dialog.FileName : null;
         }
 
@@ -42,6 +42,12 @@ namespace SolmeLin.Shell.Windows
         private void OnImportFPClick(object sender, RoutedEventArgs e)
         {
             Import("FP", f => ifparent.ImportFP(f));
+        }
+
+        private void OnImportGXClick(object sender, RoutedEventArgs e)
+        {
+            string filename = PickImportFile("GX Works", "GX Works (*.gxw)|*.gxw|All files (*.*)|*.*");
+            if (filename != null) ifparent.ImportGX(filename);
         }
 
         private void OnImportStep7Click(object sender, RoutedEventArgs e)

@@ -39,7 +39,7 @@ namespace SolmeLin.Utility.Files.KVS
             Add(93, "BIN"); Add(57856, "PMOV", KVSUnitKind.None, 2); Add(58195, "BYLMOV"); Add(58196, "BYBMOV");
             Add(94, "NEG"); Add(95, "ABS"); Add(96, "XCH"); Add(97, "COM"); Add(98, "INC"); Add(99, "DEC");
             Add(100, "ROOT", KVSUnitKind.In); Add(57897, "POW", KVSUnitKind.In); Add(101, "CMP", KVSUnitKind.ST); Add(102, "ZCMP", KVSUnitKind.ST);
-            Add(103, "ANDA", KVSUnitKind.In); Add(104, "ORA", KVSUnitKind.In); Add(105, "EORA", KVSUnitKind.In); Add(57857, "ENRA", KVSUnitKind.In); Add(106, "COMA", KVSUnitKind.In); Add(107, "SWAP");
+            Add(103, "ANDA", KVSUnitKind.In); Add(104, "ORA", KVSUnitKind.In); Add(105, "EORA", KVSUnitKind.In); Add(57857, "ENRA", KVSUnitKind.In); Add(106, "COMA", KVSUnitKind.In); Add(107, "SWAP", KVSUnitKind.In);
             Add(108, "SRA", KVSUnitKind.In); Add(109, "SLA", KVSUnitKind.In); Add(57907, "SR"); Add(57908, "SL"); Add(110, "BCNT"); Add(111, "BCNTB");
             Add(57860, "RRA", KVSUnitKind.In); Add(57861, "RLA", KVSUnitKind.In);
             // 不支持的指令（只列出，不转换）

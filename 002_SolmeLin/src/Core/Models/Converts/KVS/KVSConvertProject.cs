@@ -625,13 +625,14 @@ namespace SolmeLin.Core.Models.Converts.KVS
                         new KVSUnitSuffixRemap { Code = 3, Target = LadderUnitModel.Types.DWINV },
                     },
                 } },
-                { 107, new KVSUnitRemap {
+                { 107, new KVSSWAPRemap {
                     Origin = 107, Target = LadderUnitModel.Types.SWAP,
                     Suffixs = {
                         new KVSUnitSuffixRemap { Code = 0, Target = LadderUnitModel.Types.SWAP, IsUnsigned = true },
                         new KVSUnitSuffixRemap { Code = 1, Target = LadderUnitModel.Types.SWAP },
-                        new KVSUnitSuffixRemap { Code = 2, Target = LadderUnitModel.Types.SWAPD, IsUnsigned = true },
-                        new KVSUnitSuffixRemap { Code = 3, Target = LadderUnitModel.Types.SWAPD },
+                        // KVSSWAPRemap writes S, K16, D: the words swap by a 16-bit rotation.
+                        new KVSUnitSuffixRemap { Code = 2, Target = LadderUnitModel.Types.ROLD, IsUnsigned = true, TempIn = "LD_T", TempOut = "LD_T" },
+                        new KVSUnitSuffixRemap { Code = 3, Target = LadderUnitModel.Types.ROLD, TempIn = "LD_T", TempOut = "LD_T" },
                         new KVSUnitSuffixRemap { Code = 4, Target = LadderUnitModel.Types.SWAPF },
                     },
                 } },

@@ -1,3 +1,4 @@
+// Stand-in: reads a plain text listing of a S7 project in place of the vendor's project file, which no served package reads. Compiled into SolmeLin.exe (it builds the program's own object model).
 using System;
 using System.Collections.Generic;
 using System.IO;
