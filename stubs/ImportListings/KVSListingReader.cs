@@ -110,7 +110,7 @@ namespace SolmeLin.Utility.Files.KVS
                 {
                     KVSArg arg = ParseArg(unit, word);
                     unit.Args.Add(arg);
-                    project.GetValue(arg.Code, arg.OffsetBase).Args.Add(arg);
+                    if (!arg.IsName) project.GetValue(arg.Code, arg.OffsetBase).Args.Add(arg);
                 }
                 ladder.Add(unit, x, line.Y);
             }
@@ -136,6 +136,8 @@ namespace SolmeLin.Utility.Files.KVS
             }
             Match m = argregex.Match(word);
             int code = m.Success ? KVSArg.GetCode(m.Groups[1].Value) : -1;
+            // 宏调用（MCALL、MSTRT、MEND、MDSTRT、MDSTOP）的操作数是模块名
+            if (code < 0 && parent != null && parent.Code >= 57604 && parent.Code <= 57608) return new KVSArg(parent, word);
             if (code < 0) throw new FormatException(string.Format("unknown operand {0}", word));
             string num = m.Groups[2].Value;
             uint ofs;

@@ -109,6 +109,7 @@ namespace SolmeLin.Tests.Converts
                 "NETWORK",
                 "ROW ST X0|-|-|OT Y1",
                 "ROW ST R10|F0_MV DT10 DT20",
+                "ROW ST X1|TMR T5 SV5",
             });
             var project = NewProject();
             new FPConvertProject(origin, project).Convert();
@@ -117,6 +118,8 @@ namespace SolmeLin.Tests.Converts
             Assert.Equal("OUT Y1", net.Children.Single(u => u.Type == LadderUnitModel.Types.OUT).ToString());
             Assert.Equal("MOV D10 D20", net.Children.Single(u => u.Type == LadderUnitModel.Types.MOV).ToString());
             Assert.Equal("LD M16", At(net, 0, 1).ToString());
+            // A TMR timer lands in the 10 ms area as its current value.
+            Assert.Equal("TV205", net.Children.Single(u => u.Type == LadderUnitModel.Types.TON).Children[0].Text);
         }
 
         [Fact]
@@ -152,7 +155,7 @@ namespace SolmeLin.Tests.Converts
             var convert = new KVSConvertProject(KVSListingReader.Parse(new[] { "MODULE Main" }, KVSPLCType.Items[0]));
             ValueFormat vf;
             Assert.Null(convert.GetScriptArg("R", out vf));
-            Assert.Equal(ValueModel.Types.Double, (convert.GetScriptArg("DM10.DF", out vf) != null ? vf.Type : ValueModel.Types.Invalid));
+            Assert.Equal(ValueModel.Types.Float, (convert.GetScriptArg("DM10.DF", out vf) != null ? vf.Type : ValueModel.Types.Invalid));
         }
 
         [Fact]
@@ -217,7 +220,7 @@ namespace SolmeLin.Tests.Converts
             Assert.Equal("T0", timer.Bit);
             Assert.Equal("TV0", timer.Value);
             KVSConvertUnit ton = KVSConvertProject.UnitRemaps[43].ToUnit(convert, ondl);
-            Assert.Equal(new[] { "T0", "K100" }, ton.Args);
+            Assert.Equal(new[] { "TV0", "K100" }, ton.Args);
             Assert.StartsWith("M", convert.RemapContexts[Find(convert, "SHOT")].UsedValues[0].Value);
             Assert.Equal("LW_0", convert.RemapContexts[Find(convert, "BOUT")].UsedValues[0].Value);
             Assert.Empty(convert.TempDs);

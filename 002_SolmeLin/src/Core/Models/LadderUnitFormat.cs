@@ -21,13 +21,13 @@ namespace SolmeLin.Core.Models
         private static readonly ValueRegex ResetRegex = new ValueRegex(
             @"^(?:(?:Y|M|SM|S|T|C|D|CV|TV|V|Z)\d+(?:[VZ]\d+)?|(?:D|V|Z)\d+\.(?:1[0-5]|[0-9A-F]))$", "Y/M/S/SM/T/C/D/CV/TV/V/Z（可加V/Z变址）");
         private static readonly ValueRegex YRegex = new ValueRegex(@"^Y\d+$", "Y");
-        private static readonly ValueRegex TRegex = new ValueRegex(@"^T\d+$", "T");
-        private static readonly ValueRegex CRegex = new ValueRegex(@"^C\d+$", "C");
+        private static readonly ValueRegex TRegex = new ValueRegex(@"^TV?\d+$", "T/TV");
+        private static readonly ValueRegex CRegex = new ValueRegex(@"^CV?\d+$", "C/CV");
         private static readonly ValueRegex SRegex = new ValueRegex(@"^S\d+$", "S");
 
         /// <summary>
         /// 按“名称:代码”生成操作数格式。代码：B/b 位读/写，W/w 字读/写，D/d 双字读/写，F/f 浮点读/写，
-        /// R 复位对象，Y 输出点，T 计时器，C 计数器，S 状态，N 名称文本（不校验，类型为Invalid）
+        /// R 复位对象，Y 输出点，T 计时器（T或其当前值TV），C 计数器（C或其当前值CV），S 状态，N 名称文本（不校验，类型为Invalid）
         /// </summary>
         private static ValueFormat CreateValueFormat(string spec, int position)
         {

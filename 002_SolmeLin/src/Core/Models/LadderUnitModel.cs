@@ -186,7 +186,7 @@ namespace SolmeLin.Core.Models
         }
 
         /// <summary>
-        /// 解析一行指令，如“LD X0”、“MOV D0 D1”、“TON T0 K10”；指令名后加P为上升沿执行
+        /// 解析一行指令，如“LD X0”、“MOV D0 D1”、“TON TV0 K10”；指令名后加P为上升沿执行
         /// </summary>
         /// <exception cref="FormatException">指令名未知，或操作数不合法</exception>
         public static LadderUnitModel Parse(LadderNetworkModel parent, string line)

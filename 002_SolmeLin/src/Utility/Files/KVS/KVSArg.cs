@@ -44,8 +44,16 @@ namespace SolmeLin.Utility.Files.KVS
             parent = _parent;
         }
 
+        /// <summary>名称操作数（宏调用的模块名），不是软元件</summary>
+        public KVSArg(KVSUnit _parent, string _name) : this(_parent)
+        {
+            name = _name;
+        }
+
         #region 属性
         private KVSUnit parent;
+        private string name;
+        public bool IsName { get { return name != null; } }
         public KVSUnit Parent { get { return parent; } }
         public ushort Code { get; set; }
         public ulong Offset { get; set; }
@@ -71,11 +79,12 @@ namespace SolmeLin.Utility.Files.KVS
 
         public KVSArg Clone()
         {
-            return new KVSArg(parent) { Code = Code, Offset = Offset };
+            return new KVSArg(parent, name) { Code = Code, Offset = Offset };
         }
 
         public override string ToString()
         {
+            if (IsName) return this.name;
             string name = GetCodeName(Code);
             if (IsConst)
             {

@@ -194,8 +194,8 @@ namespace SolmeLin.Core.Models.Converts.FP
             {
                 return "???";
             }
-            // For timers and counters, operand 0 maps to a fixed current-value base instead of the
-            // source operand.
+            // For timers and counters, operand 0 maps to the current value of the same timer or
+            // counter, the TMR and TML timers shifted to their areas.
             switch (src.ToString())
             {
                 case "TMX":

@@ -227,8 +227,8 @@ namespace SolmeLin.Core.Models.Converts.KVS
                                     var bppush_2ld1 = _format_out0 == null ? false : outs.Count() == 1;
                                     var bppush_2ld2 = bppush_2ld1 && _format_invt0 != null && invts.Count() == 1;
                          
-                                    // This test is outside the else-if chain below, so a later
-                                    // branch can still replace the MOV result and nextcolx.
+                                    // The MOV case heads the else-if chain below, so no later
+                                    // branch replaces its result and nextcolx.
                                     if (bppush_2ld1 &&
                                         _format.Code == 0x58 &&
                                         _format_out0.Code == 0x59)

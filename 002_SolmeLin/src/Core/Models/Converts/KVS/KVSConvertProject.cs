@@ -1228,8 +1228,7 @@ namespace SolmeLin.Core.Models.Converts.KVS
                 }
             }
 
-            // This runs after the loop so the step range, which is also in remaps, ends with the S
-            // area whatever the switch set.
+            // The switch skips the step range, which is also in remaps; it gets the S area here.
             if (rgs != null)
                 rgs.SetSamRange("S", this.targetplcdev.SRange);
 
@@ -1857,9 +1856,12 @@ namespace SolmeLin.Core.Models.Converts.KVS
                 if (m.Groups[6].Value.Length > 0)
                 {
                     // Group 6 includes the colon, so n[0] is ':' and n[1] tells Z from a plain
-                    // number. ":Z3" gives rm "Z" and 3, while ":5" gives 5.
+                    // number. ":Z3" gives rm "Z" and 3, while ":5" gives 5. A bare ":" or ":Z"
+                    // carries no index.
                     n = m.Groups[6].Value;
-                    if (n[1] == 'Z')
+                    if (n.Length < 2 || n == ":Z")
+                        rfm = -1;
+                    else if (n[1] == 'Z')
                     {
                         rm = "Z";
                         rfm = int.Parse(n.Substring(2));
@@ -1967,7 +1969,7 @@ namespace SolmeLin.Core.Models.Converts.KVS
                         break;
                     default:
                         t = ValueModel.Types.Boolean;
-                        if (!int.TryParse(des.Substring(1), out b)) { b = -1; t = des == ".DF" ? ValueModel.Types.Double : ValueModel.Types.Word; }
+                        if (!int.TryParse(des.Substring(1), out b)) { b = -1; t = des == ".DF" ? ValueModel.Types.Float : ValueModel.Types.Word; }
                         break;
                 }
                 af = new KVSArgFormat();
@@ -2270,6 +2272,8 @@ namespace SolmeLin.Core.Models.Converts.KVS
                         project.Diagrams.Add(ldm);
                         dia.Target = ldm;
                     }
+                    // Macro calls name the diagram they call by this.
+                    dia.Name = dia.Target.Name;
                 }
             }
             // Every dia.Target is assigned in the loop above before any diagram is converted.

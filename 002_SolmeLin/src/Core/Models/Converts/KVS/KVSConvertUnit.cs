@@ -109,8 +109,8 @@ namespace SolmeLin.Core.Models.Converts.KVS
         public KVSConvertUnit Clone()
         {
             // The copy gets its own argument list, so adding arguments to it leaves the template
-            // untouched. RelateX and RelateY are not copied and Next is cleared, so the copy
-            // starts detached at 0,0.
+            // untouched. RelateX and RelateY are copied and Next is cleared, so the copy
+            // starts detached.
             KVSConvertUnit _newunit = new KVSConvertUnit()
             {
                 InstType = InstType,

@@ -196,7 +196,7 @@ namespace SolmeLin.Core.Models.Converts.KVS
             return _context;
         }
         /// <summary>
-        /// The timer (its T name) and the delay go to the target clone built here.
+        /// The timer (its current value) and the delay go to the target clone built here.
         /// </summary>
         public override KVSConvertUnit ToUnit(KVSConvertProject project, KVSUnit unit)
         {
@@ -214,7 +214,7 @@ namespace SolmeLin.Core.Models.Converts.KVS
                 return ToUnitA(unit);
             if (!project.Remap(unit.Args[0], LFormat.Formats[1], out _dst))
                 return ToUnitA(unit);
-            ccu.Args.Add(_context.UsedTimers[0].Bit);
+            ccu.Args.Add(_context.UsedTimers[0].Value);
             ccu.Args.Add(_dst);
             return ccu;
         }

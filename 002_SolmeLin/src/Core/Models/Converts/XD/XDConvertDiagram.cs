@@ -113,9 +113,8 @@ namespace SolmeLin.Core.Models.Converts.XD
                             gf++;
                             break;
                         case "GROUPE":
-                            // Only the outermost GROUPE closes the network. A network begun after
-                            // it is not added to children here, so later rows reach the list only
-                            // through a new comment block.
+                            // Only the outermost GROUPE closes the network; the rows after it
+                            // begin a new network.
                             if (gf == 1)
                             {
                                 active.RowCount = y - active.RowStart;

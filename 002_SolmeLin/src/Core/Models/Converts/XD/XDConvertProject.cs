@@ -668,9 +668,9 @@ namespace SolmeLin.Core.Models.Converts.XD
             return true;
         }
         /// <summary>
-        /// The format is not used. The value must exist in the old project. The first remap whose
-        /// base and old range contain its offset, and which gives a non-null result, decides the
-        /// new name. Otherwise the result is "???".
+        /// The format is not used. A K or H constant passes through; any other value must exist in
+        /// the old project. The first remap whose base and old range contain its offset, and which
+        /// gives a non-null result, decides the new name. Otherwise the result is "???".
         /// </summary>
         public string Remap(string var, ValueFormat fmt)
         {
