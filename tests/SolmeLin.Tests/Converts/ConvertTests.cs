@@ -259,6 +259,27 @@ namespace SolmeLin.Tests.Converts
         }
 
         [Fact]
+        public void KVSMacroCallNamesTheMacroDiagram()
+        {
+            var convert = new KVSConvertProject(KVSListingReader.Parse(new[] {
+                "MODULE Main CYCLE", "ROW LD R000|-|-|-|-|-|-|-|-|MCALL Mac", "ROW |||||||||END",
+                "MODULE Mac MACRO", "ROW LD R001|-|-|-|-|-|-|-|-|OUT R501", "ROW |||||||||END",
+            }, KVSPLCType.Items[0]));
+            convert.AutoCreateValue();
+            var project = NewProject();
+            // As Convert does: each module's diagram gets its target and that target's name.
+            foreach (KVSConvertModule mod in convert.Modules)
+            {
+                KVSConvertDiagram dia = mod.MainDiagram;
+                dia.Target = mod.Origin.Name == "Main" ? project.MainDiagram : new LadderDiagramModel(project, mod.Origin.Name, true);
+                dia.Name = dia.Target.Name;
+            }
+            convert.Modules[0].MainDiagram.Convert();
+            LadderUnitModel call = project.MainDiagram.Children.SelectMany(n => n.Children).Single(u => u.Type == LadderUnitModel.Types.CALL);
+            Assert.Equal("Mac", call.Children[0].Text);
+        }
+
+        [Fact]
         public void KVSAccumulatorChainFillsRowsDownward()
         {
             var convert = Kvs("LD R001|-|-|-|-|-|-|-|-|OUT R501", "LD R000|LDA DM0|ENRA DM2|-|-|-|-|-|-|STA DM4", "|||||||||END");
