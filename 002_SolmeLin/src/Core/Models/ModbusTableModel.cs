@@ -38,15 +38,7 @@ namespace SolmeLin.Core.Models
         public IViewModel View
         {
             get { return view; }
-            set
-            {
-                if (view == value) return;
-                IViewModel old = view;
-                view = null;
-                if (old != null && old.Core == this) old.Core = null;
-                view = value;
-                if (view != null && view.Core != this) view.Core = this;
-            }
+            set { ModelViews.Link(this, ref view, value); }
         }
 
         /// <summary>某张表的内容改变</summary>

@@ -1,4 +1,3 @@
-using SolmeLin.Core.Models.Converts.KVS;
 using System.Linq;
 
 namespace SolmeLin.Shell.Dialogs
@@ -6,27 +5,14 @@ namespace SolmeLin.Shell.Dialogs
     /// <summary>
     /// 系统软元件转换的页面，没有用到系统软元件时跳过。
     /// </summary>
-    public class SamWizardKVSSystemRemapPage : SamWizardPage
+    public class SamWizardKVSSystemRemapPage : SamWizardKVSProjectPage
     {
         public SamWizardKVSSystemRemapPage(SamWizardCore _core)
             : base(_core) { }
-        #region 成员
-        KVSConvertProject core;
-        #endregion
 
-        #region 属性
-        public KVSConvertProject Core
-        {
-            get { return core; }
-            set { core = value; }
-        }
-        #endregion
-
-        #region 方法
         public override bool CanSkip()
         {
-            return core == null || core.SystemRemaps.Count() == 0 || base.CanSkip();
+            return Core == null || Core.SystemRemaps.Count() == 0 || base.CanSkip();
         }
-        #endregion
     }
 }
