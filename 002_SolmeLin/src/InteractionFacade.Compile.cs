@@ -28,8 +28,9 @@ namespace SolmeLin
             Mouse.OverrideCursor = Cursors.Wait;
             try
             {
-                UpdateErrorList(InstHelper.Generate(mdProj));
-                error = InstHelper.Compile(mdProj);
+                var errors = InstHelper.Generate(mdProj);
+                UpdateErrorList(errors);
+                error = InstHelper.Compile(mdProj, errors);
             }
             finally
             {

@@ -8,7 +8,7 @@ namespace SolmeLin.Utility.Files.Delta
     /// <summary>
     /// 从纯文本清单读入 Delta 工程。每行一条，# 起始为注释：PROJECT 名称；ROUTINE 名称；NETWORK [注释]；
     /// ROW 格|格|...（格为空、"-" 横线、"LD|LDI|LDP|LDF 软元件"触点、"OUT|RST|SET 软元件"线圈、
-    /// "CMP 符号 操作数..." 比较触点、"BOX 指令 输入... ; 输出..." 输出方框；格开头的"+"为该格左侧向下的竖线）。
+    /// "CMP 符号 操作数..." 比较触点、"BOX 指令 输入... ; 输出..." 输出方框；格开头的"+"为该格右侧向下接到下一行的竖线）。
     /// </summary>
     public static class DeltaListingReader
     {

@@ -72,10 +72,30 @@ namespace SolmeLin.Tests.Converts
             dia.Target = project.MainDiagram;
             dia.Convert();
             LadderNetworkModel net = project.MainDiagram.Children[0];
-            Assert.Equal("first", convert.Diagrams[0].Children[0].Comment);
+            Assert.Equal("first", net.Description);
             Assert.Equal(LadderUnitModel.Types.LD, At(net, 0, 0).Type);
             Assert.Equal("D100", net.Children.Single(u => u.Type == LadderUnitModel.Types.MOV).Children[1].Text);
             Assert.Equal(2, net.RowCount);
+        }
+
+        [Fact]
+        public void XDParallelBranchKeepsItsContactAndCompiles()
+        {
+            XDProject origin = XDListingReader.Parse(new[]
+            {
+                "LADDER Main",
+                "ROW LD X3+|ANI M20|-|-|-|-|-|-|-|OUT Y2",
+                "ROW LD X4",
+            });
+            var convert = new XDConvertProject(origin);
+            var project = NewProject();
+            convert.Diagrams[0].Target = project.MainDiagram;
+            convert.Diagrams[0].Convert();
+            LadderNetworkModel net = project.MainDiagram.Children[0];
+            Assert.Equal("LD X3", At(net, 0, 0).ToString());
+            Assert.Equal(LadderUnitModel.Types.VLine, net.GetVLine(0, 0).Type);
+            Assert.DoesNotContain(net.Children, u => u.Type == LadderUnitModel.Types.VLine);
+            Assert.Null(SolmeLin.Core.Generate.InstHelper.Compile(project));
         }
 
         [Fact]

@@ -59,6 +59,20 @@ namespace SolmeLin.Tests.Core
         }
 
         [Fact]
+        public void Compile_GenerationErrorAfterAGoodCompile_LeavesNoBinary()
+        {
+            var project = NewProject();
+            var network = project.MainDiagram.Children[0];
+            Put(network, 0, 0, "LD X0");
+            Put(network, 1, 0, "OUT Y0");
+            Assert.Null(InstHelper.Compile(project));
+            Put(network, 0, 1, "TRD D0");
+
+            Assert.NotNull(InstHelper.Compile(project));
+            Assert.False(File.Exists(InstHelper.BinPath));
+        }
+
+        [Fact]
         public void Generate_UnsupportedInstructionMissingLabelOrOutOfRange_PointsBackToTheUnit()
         {
             var project = NewProject();

@@ -1,6 +1,8 @@
 using System;
 using System.Drawing;
+using System.Drawing.Imaging;
 using System.Drawing.Printing;
+using System.IO;
 using System.Linq;
 using SolmeLin.Core.Models;
 using SolmeLin.Core.Print;
@@ -60,6 +62,30 @@ namespace SolmeLin.Tests.Print
                 Assert.Equal(6, PageOf(printer, project.Modbus.Children[0]));
                 Assert.Equal("Demo", printer.PrDoc.DocumentName);
             }
+        }
+
+        /// <summary>Prints the project; returns the main diagram's page as PNG bytes.</summary>
+        private static byte[] DiagramPage(ProjectModel project)
+        {
+            using (var printer = new SamPrinter(project))
+            using (var ms = new MemoryStream())
+            {
+                var preview = new PreviewPrintController();
+                printer.PrDoc.PrintController = preview;
+                printer.PrDoc.Print();
+                preview.GetPreviewPageInfo()[PageOf(printer, project.MainDiagram) - 1].Image.Save(ms, ImageFormat.Png);
+                return ms.ToArray();
+            }
+        }
+
+        [Fact]
+        public void UnitComment_FromTheRegisterTable_IsPrintedUnderTheUnit()
+        {
+            var project = SmallProject();
+            byte[] plain = DiagramPage(project);
+            project.ValueManager["X0"].Comment = "StartButton";
+            Assert.Equal("StartButton", project.MainDiagram.Children[0].Children.First().CommentableChildren.Single().Comment);
+            Assert.NotEqual(plain, DiagramPage(project));
         }
 
         [Fact]

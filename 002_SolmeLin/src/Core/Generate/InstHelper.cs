@@ -37,11 +37,13 @@ namespace SolmeLin.Core.Generate
         #region 生成与编译
         /// <summary>
         /// 生成并编译工程，成功（生成了downc.bin）时返回null，否则返回错误说明：
-        /// 无法生成的指令、Flash/RAM溢出的字节数，或编译失败
+        /// 无法生成的指令、Flash/RAM溢出的字节数，或编译失败；无法生成时删除上次编译的downc.bin
         /// </summary>
-        public static string Compile(ProjectModel project)
+        /// <param name="errors">刚由Generate得到的结果，为空时在这里生成</param>
+        public static string Compile(ProjectModel project, IList<KeyValuePair<PLCOriginInst, string>> errors = null)
         {
-            var errors = Generate(project);
+            errors = errors ?? Generate(project);
+            if (errors.Count > 0) File.Delete(BinPath);
             if (errors.Count > 0)
                 return string.Join("\n", errors.Select(e => string.Format("{0} / {1}: {2} — {3}",
                     e.Key.Network?.Parent?.Name, e.Key.Network?.ID, e.Key.Inst, e.Value)));

@@ -141,10 +141,11 @@ namespace SolmeLin.Core.Models
 
         #region 元件操作
         /// <summary>
-        /// 放入一个元件，取代同一格中原有的元件，行数不够时增加
+        /// 放入一个元件，取代同一格中原有的元件，行数不够时增加；竖线放入竖线表
         /// </summary>
         public void Add(LadderUnitModel unit)
         {
+            if (unit.Type == LadderUnitModel.Types.VLine) { AddV(unit); return; }
             children.RemoveAll(u => u.X == unit.X && u.Y == unit.Y);
             children.Add(unit);
             if (unit.Y >= RowCount) RowCount = unit.Y + 1;

@@ -51,6 +51,7 @@ namespace SolmeLin.Core.Models.Converts.XD
             // Comment lines occupy source rows but produce no ladder row, so they are subtracted
             // from the row count.
             target.RowCount = rowcount - linecmts.Count();
+            target.Description = comment;
             for (y = rowstart; y < rowstart + rowcount; y++)
             {
                 // Line comments must be sorted by Y, since only the next one in order is checked.
