@@ -103,7 +103,7 @@ namespace SolmeLin
         }
 
         /// <summary>
-        /// 保存工程，未保存过的工程先选择文件
+        /// 保存工程，未保存过的工程先选择文件；由宿主启动时把保存成功或失败告诉宿主
         /// </summary>
         /// <param name="isauto">是否为定时自动保存（自动保存时不提示）</param>
         public bool SaveProject(bool isauto)
@@ -111,7 +111,10 @@ namespace SolmeLin
             if (mdProj == null) return false;
             if (string.IsNullOrEmpty(mdProj.FileName))
                 return !isauto && wndMain.ShowSaveAsDialog();
-            return SaveProjectWithoutSktoolNotice();
+            bool result = false;
+            try { result = SaveProjectWithoutSktoolNotice(); }
+            finally { mngpipe?.Send(result ? Threads.StdPipeManager.PLC_SAVE_STATE : Threads.StdPipeManager.PLC_SAVE_FAILED); }
+            return result;
         }
 
         /// <summary>

@@ -333,6 +333,8 @@ namespace SolmeLin.Threads {
         public static AppInteractionMessage ReadData(byte[] data, ref int rlen) {
             int ttrlen = rlen;
             rlen = 0;
+            // 只读收到的字节：长度检查（_ReadLength）以收到的字节数为界，不读缓冲区中以前留下的字节
+            System.Array.Resize(ref data, ttrlen);
             if (data[0] == TYPE_NULL) {
                 return new AppInteractionMessage(0, Types.Null);
             }

@@ -197,8 +197,8 @@ namespace SolmeLin.Threads
                                         status = StdPipeStatus.Create1;
                                         break;
                                     case PLC_COMPILE_CODE:             
-                                        // Compile has no payload. The reply is sent only on
-                                        // success, and nothing is sent on failure.
+                                        // Compile has no payload. The reply tells success or
+                                        // failure.
                                         ifparent.WNDMain.Dispatcher.Invoke(DispatcherPriority.Normal, new ThreadStart(() =>
                                         {
                                             // SFC projects go through MonitorProject before they
@@ -210,6 +210,10 @@ namespace SolmeLin.Threads
                                             if (ifparent.CompileToSamDraw())
                                             {
                                                 Send(PLC_COMPILE_SUCCESS);
+                                            }
+                                            else
+                                            {
+                                                Send(PLC_COMPILE_FAILED);
                                             }
                                         }));
                                         break;
@@ -330,11 +334,9 @@ namespace SolmeLin.Threads
                                 ifparent.WNDMain.Dispatcher.Invoke(DispatcherPriority.Normal, new ThreadStart(() =>
                                 {
                                     // The project is loaded first so that MDProj exists when its
-                                    // device is assigned below. The name maps as in the switch path.
+                                    // device is assigned.
                                     ifparent.LoadProject(openpath, false);
-                                    SelectHMIDevice(word);
-                                    if (ifparent.MDProj != null)
-                                        ifparent.MDProj.PARAProj.NewDevice = ifparent.MDProj.Device = DeviceManager.GetPLCDeviceManager().SelectDevice;
+                                    SelectOpenDevice(word);
                                 }));
                                 status = StdPipeStatus.Free;
                             }
@@ -398,6 +400,49 @@ namespace SolmeLin.Threads
                     }
                 } while (status != last);
             }
+        }
+        /// <summary>
+        /// After the project named at start is loaded: its PLC follows the HMI device name of the
+        /// start arguments as in the open frame; ROpenRCompile then compiles it and ROpenRSave saves
+        /// it, and the host is answered as for its own compile and save.
+        /// </summary>
+        public void Started()
+        {
+            SelectOpenDevice(App.SamDrawStartInfo.HMIDeviceName);
+            switch (App.SamDrawStartInfo.Code)
+            {
+                case SamDrawCode.ROpenRCompile:
+                    ifparent.MonitorProject();
+                    Send(ifparent.CompileToSamDraw() ? PLC_COMPILE_SUCCESS : PLC_COMPILE_FAILED);
+                    break;
+                case SamDrawCode.ROpenRSave:
+                    Send(ifparent.SaveProjectWithoutSktoolNotice() ? PLC_SAVE_SUCCESS : PLC_SAVE_FAILED);
+                    break;
+            }
+        }
+        /// <summary>
+        /// Selects the PLC for the HMI device named when a project is opened and gives it to the open
+        /// project. Here only the four basic EAH names are mapped, the same for every host.
+        /// </summary>
+        private void SelectOpenDevice(string word)
+        {
+            switch (word)
+            {
+                case "EAH043A":
+                    DeviceManager.GetPLCDeviceManager().SetSelectDeviceType(PLCType.GC043_16M4AI);
+                    break;
+                case "EAH050C":
+                    DeviceManager.GetPLCDeviceManager().SetSelectDeviceType(PLCType.GC050_32MAI);
+                    break;
+                case "EAH070B":
+                    DeviceManager.GetPLCDeviceManager().SetSelectDeviceType(PLCType.GC070_24MAI);
+                    break;
+                case "EAH070C":
+                    DeviceManager.GetPLCDeviceManager().SetSelectDeviceType(PLCType.GC070_32MAA);
+                    break;
+            }
+            if (ifparent.MDProj != null)
+                ifparent.MDProj.PARAProj.NewDevice = ifparent.MDProj.Device = DeviceManager.GetPLCDeviceManager().SelectDevice;
         }
         /// <summary>
         /// Selects the PLC that goes with the HMI device the host names. The same name can map to a

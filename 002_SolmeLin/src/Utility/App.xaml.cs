@@ -66,6 +66,7 @@ namespace SolmeLin.Utility
         {
             base.OnStartup(e);
             IFParent = new InteractionFacade(this);
+            IFParent.MNGPipe?.Started();
             MNGAppInact = new SolmeLin.Threads.AppInteractionManager(IFParent);
         }
 

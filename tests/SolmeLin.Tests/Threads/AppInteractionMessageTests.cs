@@ -65,9 +65,9 @@ namespace SolmeLin.Tests.Threads
             var data = new byte[10000];
             int len = 0;
             new AppInteractionMessage(1, AppInteractionMessage.Types.Simu_WriteCOM, 1u, 0, new byte[] { 1, 2, 3 }).WriteData(data, ref len);
-            // The byte string's length field (after its TYPE_BYTES tag) claims more than the buffer holds.
-            data[len - 1 - 3 - 4] = 0xff;
-            data[len - 1 - 3 - 1] = 0x7f;
+            // The byte string's length field (after its TYPE_BYTES tag) claims more than was received,
+            // though the buffer holds that much.
+            data[len - 1 - 3 - 4] = 40;
             Assert.Throws<InvalidDataException>(() => AppInteractionMessage.ReadData(data, ref len));
         }
     }
