@@ -6,6 +6,10 @@
 //   OK reply  F0 F1 F2 | len u16 | 60 | code | data... | CRC          (9 bytes when there is no data)
 //   exception F0 F1 F2 | 07 00 | error | code                         (7 bytes, no CRC)
 //   writes    SLAVE FF ... | CRC        reply: SLAVE FF result         (3 bytes, no CRC)
+//             no length field: [2] = 0 intra write (8 header bytes, up to 64 data bytes: the frame is the
+//             longest that has arrived with a matching CRC, as the program sends one frame per reply);
+//             [2] = 1 on a bit area (X Y M S T C SM) bit/word write (9 header bytes + [4] data bytes);
+//             [2] = n fragments, each 4 header bytes + 2 * its word count
 //   module bar code: F9 -> F9 20 + 21 bytes;  FA + 18 bytes + CRC -> FA 20 (or 22 on a bad CRC)
 // Result/error codes: see ERR_* (the program's FGs_ERR_CODE).  Data packages of IAP (0x12) and FPGA
 // (0x87) arrive scrambled by the program's CommandHelper.Encrypt(id, data) and are kept unscrambled.
@@ -90,10 +94,11 @@ namespace StandIn
         private volatile bool running;
         private readonly List<TcpClient> clients = new List<TcpClient>();
 
-        public PLCStandIn(int port, int iapPort = 9999)
+        public PLCStandIn(int port, int iapPort = 9999, ushort plcType = 1)
         {
             Port = port;
             IapPort = iapPort;
+            PLCType = plcType;
             var now = DateTime.Now;
             // One fault record logged at "boot", so the log reads back something from the start.
             HardFaults.Add(new int[] { 104, 0x0E0F0E0F, 0, 0, 0, 0, 0, 0x08000101, 0x08000200, 0x01000000, 0, 0, 0, 0, 0,
@@ -271,11 +276,26 @@ namespace StandIn
             }
             if (b.Count < 2) return 0;
             if (b[1] != 0xFF) return -1;
-            // Write frames carry no length: the first length with a matching CRC ends the frame.
-            var a = b.ToArray();
-            for (int l = 5; l <= a.Length; l++)
-                if (CrcOk(a, l)) return l;
-            return a.Length > 600 ? -1 : 0;
+            if (b.Count < 5) return 0;
+            int p = 3;
+            if (b[2] == 0)
+            {
+                var a = b.ToArray();
+                for (int l = Math.Min(a.Length, 74) & ~1; l >= 12; l -= 2)
+                    if (CrcOk(a, l)) return l;
+                return a.Length > 74 ? -1 : 0;
+            }
+            if (IsBitWord(b[2], b[3])) p = 9 + b[4];
+            else
+                for (int i = 0; i < b[2]; i++, p += 4 + 2 * b[p + 1])
+                    if (b.Count < p + 2) return 0;
+            return b.Count >= p + 2 ? p + 2 : 0;
+        }
+
+        /// <summary>A single group on a bit area is the bit/word write; other groups are fragments.</summary>
+        private static bool IsBitWord(byte groups, byte type)
+        {
+            return groups == 1 && (type <= 0x06 || type == 0x0F);
         }
 
         private static bool CrcOk(byte[] f, int len)
@@ -313,6 +333,7 @@ namespace StandIn
             }
             if (f[0] != 0xF0)
             {
+                if (!CrcOk(f, f.Length)) return new[] { f[0], (byte)0xFF, ERR_CRC };
                 try { return new[] { f[0], (byte)0xFF, Write(f) }; }
                 catch (IndexOutOfRangeException) { return new[] { f[0], (byte)0xFF, ERR_LENGTH }; }
             }
@@ -432,9 +453,10 @@ namespace StandIn
         }
 
         /// <summary>
-        /// SLAVE FF frames: [2]=0: intra write (offset reg type, offset, base type, offset u16, words);
-        /// [2]=n: n fragments (type, word count, address u16, words) or one bit/word write
-        /// (type, length, address u16, flag, 0, data). Words come high byte first. Returns the result code.
+        /// SLAVE FF frames (framed by FrameLength): [2]=0: intra write (offset reg type, offset, base type,
+        /// offset u16, words); [2]=1 on a bit area: bit/word write (type, length 1 bit / 2 word, address u16,
+        /// flag, 0, data); [2]=n: n fragments (type, word count, address u16, words). Words come high byte
+        /// first. Returns the result code.
         /// </summary>
         private byte Write(byte[] f)
         {
@@ -445,32 +467,18 @@ namespace StandIn
                 int index = baseAddr + (short)Word(f[3])[f[4]];
                 return Store(f[5], index, f, 8, (end - 8) / 2);
             }
-            int p = 3, n = f[2];
-            // The bit/word write: one group, length 1 (bit) or 2 (word), a small flag, a zero byte.
-            if (n == 1 && (f[4] == 1 || f[4] == 2) && f[7] <= 1 && f[8] == 0 && end > 9
-                && (f[4] == 1 ? end == 10 : (end - 9 == 2 || end - 9 == 4)))
+            if (IsBitWord(f[2], f[3]))
             {
                 int at = f[5] | f[6] << 8;
                 if (f[4] == 1) { Word(f[3])[at] = f[9]; return ERR_OK; }
-                return Store(f[3], at, f, 9, (end - 9) / 2);
+                return Store(f[3], at, f, 9, f[4] / 2);
             }
-            bool fragments = true;
-            for (int i = 0; i < n && fragments; i++)
+            for (int i = 0, p = 3; i < f[2]; i++, p += 4 + 2 * f[p + 1])
             {
-                p += 4 + 2 * f[p + 1];
-                fragments = p <= end;
+                byte r = Store(f[p], f[p + 2] | f[p + 3] << 8, f, p + 4, f[p + 1]);
+                if (r != ERR_OK) return r;
             }
-            if (fragments && p == end)
-            {
-                p = 3;
-                for (int i = 0; i < n; i++, p += 4 + 2 * f[p + 1])
-                {
-                    byte r = Store(f[p], f[p + 2] | f[p + 3] << 8, f, p + 4, f[p + 1]);
-                    if (r != ERR_OK) return r;
-                }
-                return ERR_OK;
-            }
-            return ERR_LENGTH;
+            return ERR_OK;
         }
 
         private byte Store(byte type, int index, byte[] f, int at, int words)

@@ -15,7 +15,7 @@ namespace StandIn
                 Console.Error.WriteLine("usage: PLCStandIn.exe <port> [iapport(0=none)] [plctype]");
                 return 2;
             }
-            var plc = new PLCStandIn(port, iap) { PLCType = (ushort)type };
+            var plc = new PLCStandIn(port, iap, (ushort)type);
             plc.Log = Console.WriteLine;
             plc.Start();
             Console.WriteLine("PLC stand-in listening on 127.0.0.1:{0} (TCP+UDP), IAP port {1}; Enter quits.", plc.Port, iap);

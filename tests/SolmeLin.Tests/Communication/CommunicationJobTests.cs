@@ -110,6 +110,27 @@ namespace SolmeLin.Tests.Communication
         }
 
         [Fact]
+        public void IndexedWriteOverSeveralFrames()
+        {
+            // D10V0 with V0 = 5: 100 bytes go in two frames from D15 on.
+            plc.Word(0x0D)[0] = 5;
+            var store = new ValueStore(new ValueInfo(null, ValueModel.Bases.D, 10, "D10", false), ValueModel.Types.Word, ValueModel.Bases.V, 0, 0);
+            byte[] data = Enumerable.Range(0, 100).Select(i => (byte)(i * 2 + 0x80)).ToArray();
+            Assert.True(mng.WriteValue(store, data));
+            for (int i = 0; i < 50; i++)
+                Assert.Equal(data[2 * i] | data[2 * i + 1] << 8, plc.Word(0x07)[15 + i]);
+        }
+
+        [Fact]
+        public void WriteWhoseDataHoldsItsOwnCRC()
+        {
+            // 01 FF 01 07 03 14 00 has the CRC DC 7B, the high byte first of -9093.
+            Assert.True(mng.WriteValue(Store(ValueModel.Bases.D, 20, ValueModel.Types.Word),
+                new short[] { -9093, 1, 2 }.SelectMany(BitConverter.GetBytes).ToArray()));
+            Assert.Equal(new ushort[] { 0xDC7B, 1, 2 }, plc.Word(0x07).Skip(20).Take(3));
+        }
+
+        [Fact]
         public void CancelForce()
         {
             plc.Forced.Add(new System.Collections.Generic.KeyValuePair<byte, ushort>(0x07, 5));

@@ -57,10 +57,11 @@ namespace SolmeLin.Core.Communication
             // Bytes 3 and 4 give the offset register; only the low byte of its offset is sent.
             cmd[3] = CommandHelper.GetAddrType(_vstore.Intra, (uint)_vstore.IntraOffset).Value;
             cmd[4] = (byte)_vstore.IntraOffset;
-            // Bytes 5 to 7 give the target register, with its offset sent low byte first.
+            // Bytes 5 to 7 give the target register, with its offset sent low byte first; the
+            // address moves by a word for every two bytes from the data start.
             cmd[5] = CommandHelper.GetAddrType(_vstore.Base, (uint)_vstore.Offset).Value;
-            cmd[6] = (byte)((_vstore.Offset >> 0) & 0xFF);
-            cmd[7] = (byte)((_vstore.Offset >> 8) & 0xFF);
+            cmd[6] = (byte)(((_vstore.Offset + (datastart >> 1)) >> 0) & 0xFF);
+            cmd[7] = (byte)(((_vstore.Offset + (datastart >> 1)) >> 8) & 0xFF);
 
             int p = 8;
             for (int i = datastart; i < datastart + datacount; i += 2)

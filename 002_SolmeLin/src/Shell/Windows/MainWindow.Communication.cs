@@ -5,6 +5,7 @@ using System.Windows;
 using System.Windows.Controls;
 using SolmeLin.Core.Communication;
 using SolmeLin.Core.Models;
+using SolmeLin.Utility;
 
 namespace SolmeLin.Shell.Windows
 {
@@ -45,7 +46,13 @@ namespace SolmeLin.Shell.Windows
         {
             var vstore = PromptValue(((MenuItem)sender).Header.ToString(), "D0 0", out string[] values);
             if (vstore == null) return;
-            byte[] data = values.SelectMany(v => BitConverter.GetBytes((short)int.Parse(v, CultureInfo.InvariantCulture))).ToArray();
+            string bad = values.FirstOrDefault(v => !ValueConverter.AssertInt(v));
+            if (bad != null)
+            {
+                MessageBox.Show(this, bad, Title);
+                return;
+            }
+            byte[] data = values.SelectMany(v => BitConverter.GetBytes((short)int.Parse(v))).ToArray();
             ifparent.WriteValue(vstore, data);
         }
 
