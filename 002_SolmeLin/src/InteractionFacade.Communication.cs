@@ -42,10 +42,16 @@ namespace SolmeLin
         #region Run a job
 
         /// <summary>
-        /// 检查连接后在后台执行job，显示它返回的提示（为空不提示），最后断开连接
+        /// 检查连接后在后台执行job，显示它返回的提示（为空不提示），最后断开连接；
+        /// 监视中连接由监视任务打开，job直接在后台执行，不重新连接也不断开
         /// </summary>
         private void RunPLCJob(Func<string> job)
         {
+            if (MNGComu.JobType == CommunicationType.Monitor)
+            {
+                System.Threading.Tasks.Task.Factory.StartNew(() => ShowMessage(Run(job)));
+                return;
+            }
             MNGComu.CheckLink(result =>
             {
                 string message;
@@ -53,17 +59,23 @@ namespace SolmeLin
                     message = MNGComu.MNGCurrent.Error == CommuicationError.Occupied
                         ? Properties.Resources.SerialPort_Occupied : Properties.Resources.MessageBox_Communication_Failed;
                 else
-                {
-                    try { message = job(); }
-                    catch (Exception e) { message = e.Message; }
-                }
+                    message = Run(job);
                 MNGComu.AbortAll();
-                if (!string.IsNullOrEmpty(message)) ShowMessage(message);
+                ShowMessage(message);
             }, WNDMain, true);
         }
 
+        /// <summary>执行job，异常时返回异常的消息</summary>
+        private static string Run(Func<string> job)
+        {
+            try { return job(); }
+            catch (Exception e) { return e.Message; }
+        }
+
+        /// <summary>在主窗口上提示，为空时不提示</summary>
         private void ShowMessage(string message)
         {
+            if (string.IsNullOrEmpty(message)) return;
             WNDMain.Dispatcher.BeginInvoke(new Action(() => MessageBox.Show(WNDMain, message, GlobalSettingTitle)));
         }
 
@@ -197,10 +209,15 @@ namespace SolmeLin
         }
 
         /// <summary>
-        /// 写入软元件的值（低字节在前）；工程的ValueManager.BytesWriting也由此处理
+        /// 写入软元件的值（低字节在前）；工程的ValueManager.BytesWriting也由此处理；仿真时写入仿真寄存器
         /// </summary>
         public void WriteValue(ValueStore vstore, byte[] data)
         {
+            if (mdProj?.LadderMode == SolmeLin.Shell.Models.LadderModes.PLC)
+            {
+                MNGSimu.Viewer.Write(vstore, data);
+                return;
+            }
             RunPLCJob(() => Result(MNGComu.WriteValue(vstore, data), null, Properties.Resources.MessageBox_Communication_Failed));
         }
 

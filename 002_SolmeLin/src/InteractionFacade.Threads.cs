@@ -51,11 +51,12 @@ namespace SolmeLin
 
         #region Start and close
         /// <summary>
-        /// 创建并启动后台线程（宿主模式下还有管道线程）和查找/替换面板，读入工程列表；主窗口关闭时停止线程并保存工程列表
+        /// 创建并启动后台线程（宿主模式下还有管道线程）和查找/替换面板，读入工程列表，接收主窗口的模式事件；主窗口关闭时停止线程并保存工程列表
         /// </summary>
         private void InitializeThreads()
         {
             mngsimu = new SimulateManager(this);
+            wndMain.Post += OnMainWindowPost;
             wndfind = new FindWindow(this);
             wndreplace = new ReplaceWindow(this);
             wndMain.AttachFindReplace(dockmanager, wndfind, wndreplace);

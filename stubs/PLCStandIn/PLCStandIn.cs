@@ -14,6 +14,8 @@
 // Result/error codes: see ERR_* (the program's FGs_ERR_CODE).  Data packages of IAP (0x12) and FPGA
 // (0x87) arrive scrambled by the program's CommandHelper.Encrypt(id, data) and are kept unscrambled.
 // Reply data per code (from [7]):
+//   0A read (area, address u16, count, offset register area or 0, its offset): one byte per bit (bit areas
+//      X Y M S T C SM), two per word low byte first
 //   01 test: PLC type u16, run state (0 stop, 1 run, 2 IAP), 18-byte bar code, rest zero (47 bytes in all)
 //   0x16/0x17/0x12/0x87 data frames: echo of the frame id u16;  0x20/0x21/0x41: echo of the file code
 //   0x40 upload begin: file code, file size u32;  upload data frame id n (from 0): id u16 + bytes [n*UPLOAD_PACKAGE, +UPLOAD_PACKAGE)
@@ -114,6 +116,7 @@ namespace StandIn
                 [0x07] = f => Password(f, MonitorPassword),
                 [0x08] = f => { HoldingRanges = Sub(f, 6, f.Length - 8); return Ok(f); },
                 [0x09] = f => { SerialParams = Sub(f, 6, 4); return Ok(f); },
+                [0x0A] = f => Read(f),
                 [0x10] = f => CheckType(f, 6) ?? Do(f, () => RunState = 2),
                 [0x11] = f => CheckType(f, 22) ?? Do(f, () => { FirmwareKey = Sub(f, 6, 12); binSize = I32(f, 18); binBuffer = new List<byte>(); lastId = -1; }),
                 [0x12] = f => Package(f, binBuffer, ref binSize, 6, 8, true),
@@ -285,17 +288,17 @@ namespace StandIn
                     if (CrcOk(a, l)) return l;
                 return a.Length > 74 ? -1 : 0;
             }
-            if (IsBitWord(b[2], b[3])) p = 9 + b[4];
+            if (b[2] == 1 && IsBitArea(b[3])) p = 9 + b[4];
             else
                 for (int i = 0; i < b[2]; i++, p += 4 + 2 * b[p + 1])
                     if (b.Count < p + 2) return 0;
             return b.Count >= p + 2 ? p + 2 : 0;
         }
 
-        /// <summary>A single group on a bit area is the bit/word write; other groups are fragments.</summary>
-        private static bool IsBitWord(byte groups, byte type)
+        /// <summary>The bit areas X Y M S T C SM; a single group on one is the bit/word write.</summary>
+        private static bool IsBitArea(byte type)
         {
-            return groups == 1 && (type <= 0x06 || type == 0x0F);
+            return type <= 0x06 || type == 0x0F;
         }
 
         private static bool CrcOk(byte[] f, int len)
@@ -467,7 +470,7 @@ namespace StandIn
                 int index = baseAddr + (short)Word(f[3])[f[4]];
                 return Store(f[5], index, f, 8, (end - 8) / 2);
             }
-            if (IsBitWord(f[2], f[3]))
+            if (f[2] == 1 && IsBitArea(f[3]))
             {
                 int at = f[5] | f[6] << 8;
                 if (f[4] == 1) { Word(f[3])[at] = f[9]; return ERR_OK; }
@@ -479,6 +482,16 @@ namespace StandIn
                 if (r != ERR_OK) return r;
             }
             return ERR_OK;
+        }
+
+        /// <summary>Reads count bits or words from the address, moved by the offset register when one is given.</summary>
+        private byte[] Read(byte[] f)
+        {
+            int at = (f[7] | f[8] << 8) + (f[10] != 0 ? (short)Word(f[10])[f[11]] : 0), count = f[9];
+            if (at < 0 || at + count > 0x10000) return Exc(ERR_RANGE);
+            var mem = Word(f[6]);
+            bool bit = IsBitArea(f[6]);
+            return Ok(f, Enumerable.Range(at, count).SelectMany(i => bit ? new[] { (byte)(mem[i] != 0 ? 1 : 0) } : U16(mem[i])).ToArray());
         }
 
         private byte Store(byte type, int index, byte[] f, int at, int words)

@@ -1,7 +1,7 @@
 /*
  * Stand-in for the simulator engine (the native library behind SolmeLin.Core.Simulate.SimulateDllModel).
  * The real engine runs the compiled PLC program; this one keeps only what the program reaches:
- * the simulated register memory (bits X Y M S T C, words D AI AO TV CV) and the buffers of the two
+ * the simulated register memory (bits X Y M S T C SM, words D AI AO TV CV V Z SD) and the buffers of the two
  * simulated serial ports (0 = RS232, 1 = RS485).
  * Build (Linux): gcc -shared -fPIC -o libsimu.so simu.c   -- Mono finds "simu" as libsimu.so beside
  * the assembly; on Windows the library is simu.dll.
@@ -17,13 +17,14 @@
 typedef struct { const char *prefix; int isbit; unsigned short *words; unsigned char *bits; } area_t;
 
 static unsigned char bits_x[AREA_SIZE], bits_y[AREA_SIZE], bits_m[AREA_SIZE], bits_s[AREA_SIZE],
-    bits_t[AREA_SIZE], bits_c[AREA_SIZE];
+    bits_t[AREA_SIZE], bits_c[AREA_SIZE], bits_sm[AREA_SIZE];
 static unsigned short words_d[AREA_SIZE], words_ai[AREA_SIZE], words_ao[AREA_SIZE], words_tv[AREA_SIZE],
-    words_cv[AREA_SIZE];
+    words_cv[AREA_SIZE], words_v[AREA_SIZE], words_z[AREA_SIZE], words_sd[AREA_SIZE];
 
 /* Two-letter prefixes come first so that "TV" is not read as "T". */
 static area_t areas[] = {
     { "AI", 0, words_ai, 0 }, { "AO", 0, words_ao, 0 }, { "TV", 0, words_tv, 0 }, { "CV", 0, words_cv, 0 },
+    { "SM", 1, 0, bits_sm }, { "SD", 0, words_sd, 0 }, { "V", 0, words_v, 0 }, { "Z", 0, words_z, 0 },
     { "X", 1, 0, bits_x }, { "Y", 1, 0, bits_y }, { "M", 1, 0, bits_m }, { "S", 1, 0, bits_s },
     { "T", 1, 0, bits_t }, { "C", 1, 0, bits_c }, { "D", 0, words_d, 0 },
 };

@@ -131,6 +131,47 @@ namespace SolmeLin.Tests.Communication
         }
 
         [Fact]
+        public void MonitorReadsTheVisibleStoresUntilStopped()
+        {
+            plc.Word(0x07)[100] = 1234;
+            plc.Word(0x07)[200] = 0xCDEF;
+            plc.Word(0x07)[201] = 0x0123;
+            plc.Word(0x03)[5] = 1;
+            var values = new ProjectModel(null, "P", DeviceManager.GetDeviceByType(PLCType.FGs_32MT_A)).ValueManager;
+            Func<string, ValueModel.Types, ValueStore> add = (name, type) =>
+            {
+                var store = new ValueStore(values[name], type, ValueModel.Bases.INVALID, 0, 0) { VisualRefNum = 1 };
+                values[name].Stores.Add(store);
+                return store;
+            };
+            ValueStore d100 = add("D100", ValueModel.Types.Word), d200 = add("D200", ValueModel.Types.DWord), m5 = add("M5", ValueModel.Types.Bit);
+            ValueStore hidden = add("D300", ValueModel.Types.Word);
+            hidden.VisualRefNum = 0;
+            int rounds = 0;
+            Assert.True(mng.Monitor(() => rounds < 2 ? values.GetVisibleStores() : null, () => rounds++));
+            Assert.Equal((short)1234, d100.Value);
+            Assert.Equal(0x0123CDEF, d200.Value);
+            Assert.Equal(1, m5.Value);
+            Assert.Null(hidden.Value);
+            Assert.Equal(CommunicationType.None, mng.JobType);
+        }
+
+        [Fact]
+        public void MonitorEndsWhenTheLinkIsLost()
+        {
+            var store = Store(ValueModel.Bases.D, 100, ValueModel.Types.Word);
+            mng.PARACom.Timeout = 200;
+            int rounds = 0;
+            Assert.False(mng.Monitor(() =>
+            {
+                if (rounds == 1) plc.Stop();
+                return new[] { store };
+            }, () => rounds++));
+            Assert.Equal(1, rounds);
+            Assert.Equal(CommunicationType.None, mng.JobType);
+        }
+
+        [Fact]
         public void CancelForce()
         {
             plc.Forced.Add(new System.Collections.Generic.KeyValuePair<byte, ushort>(0x07, 5));

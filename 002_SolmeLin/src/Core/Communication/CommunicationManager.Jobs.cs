@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using System.Threading;
 using Norrotor.Protocol;
 using SolmeLin.Core.Models;
 
@@ -225,6 +226,17 @@ namespace SolmeLin.Core.Communication
         }
 
         /// <summary>
+        /// Reads the store's value from the PLC into store.Value; false when no valid reply came.
+        /// </summary>
+        public bool ReadValue(ValueStore vstore)
+        {
+            var cmd = new ReadValueCommand(vstore);
+            if (!CommunicationHandle(cmd)) return false;
+            vstore.SetBytes(cmd.Data);
+            return true;
+        }
+
+        /// <summary>
         /// Cancels the force on the register, or on its whole area when isall.
         /// </summary>
         public bool CancelForce(ValueStore vstore, bool isall)
@@ -239,6 +251,45 @@ namespace SolmeLin.Core.Communication
         {
             return CommunicationHandle(new WriteRealTimeCommand());
         }
+
+        #endregion
+
+        #region Monitor
+
+        private volatile bool ismonitoring;
+
+        /// <summary>The job running in the background: Monitor while monitoring, else None.</summary>
+        public CommunicationType JobType
+        {
+            get { return ismonitoring ? CommunicationType.Monitor : CommunicationType.None; }
+        }
+
+        /// <summary>
+        /// Monitor job: reads every store stores() gives, calls refreshed after each round and goes
+        /// round again, until stores() gives null (monitoring stopped: true) or a read fails (the
+        /// link is lost: false). The link is closed at the end.
+        /// </summary>
+        public bool Monitor(Func<IList<ValueStore>> stores, Action refreshed)
+        {
+            ismonitoring = true;
+            try
+            {
+                for (IList<ValueStore> list; (list = stores()) != null; Thread.Sleep(MONITOR_INTERVAL))
+                {
+                    if (list.Any(s => !ReadValue(s))) return false;
+                    refreshed?.Invoke();
+                }
+                return true;
+            }
+            finally
+            {
+                ismonitoring = false;
+                AbortAll();
+            }
+        }
+
+        /// <summary>Pause between two monitor rounds (ms).</summary>
+        public const int MONITOR_INTERVAL = 100;
 
         #endregion
 

@@ -151,7 +151,7 @@ namespace SolmeLin.Core.Models
         public ValueModel.Bases IntrasegmentType { get { return store.Intra; } }
 
         /// <summary>
-        /// 是否显示：显示时计入监视值的VisualRefNum，使其被刷新。
+        /// 是否显示：显示时计入监视值的VisualRefNum，使其被刷新，并随监视值通知Value的改变。
         /// </summary>
         public bool IsVisible
         {
@@ -160,9 +160,25 @@ namespace SolmeLin.Core.Models
             {
                 if (isvisible == value) return;
                 isvisible = value;
-                if (store != null) store.VisualRefNum += value ? 1 : -1;
+                if (store != null)
+                {
+                    store.VisualRefNum += value ? 1 : -1;
+                    WatchStore(value);
+                }
                 PropertyChanged(this, new PropertyChangedEventArgs("IsVisible"));
             }
+        }
+
+        /// <summary>显示时跟随监视值的改变（单独的方法：没有显示过的元素不用到WPF的事件类型）</summary>
+        private void WatchStore(bool iswatch)
+        {
+            if (iswatch) store.ValueChanged += OnStoreValueChanged;
+            else store.ValueChanged -= OnStoreValueChanged;
+        }
+
+        private void OnStoreValueChanged(object sender, System.Windows.RoutedEventArgs e)
+        {
+            PropertyChanged(this, new PropertyChangedEventArgs("Value"));
         }
 
         #endregion

@@ -192,6 +192,14 @@ namespace SolmeLin.Core.Models
         #endregion
 
         /// <summary>
+        /// 有可见使用者（VisualRefNum大于0）的监视值，监视和仿真每轮刷新它们
+        /// </summary>
+        public ValueStore[] GetVisibleStores()
+        {
+            return infos.SelectMany(i => i.Stores).Where(s => s.VisualRefNum > 0).ToArray();
+        }
+
+        /// <summary>
         /// 由监视值发出的写入请求
         /// </summary>
         public void InvokeWriteBytes(ValueStore store, byte[] bytes)

@@ -74,11 +74,37 @@ namespace SolmeLin.Core.Models
                 if (valuechanged != null) InvokeValueChanged();
             }
         }
+        /// <summary>是否按位读写：X、Y、M、S、SM，以及数据类型为位的T、C（触点）</summary>
+        public bool IsBit
+        {
+            get { return ValueModel.BitBases.Contains(Base) && (type == ValueModel.Types.Bit || (Base != ValueModel.Bases.T && Base != ValueModel.Bases.C)); }
+        }
+        /// <summary>按字读写时的字数：32位类型和浮点为2，其余为1</summary>
+        public int WordCount
+        {
+            get { return ValueModel.DoubleWordTypes.Contains(type) || type == ValueModel.Types.Float ? 2 : 1; }
+        }
         /// <summary>使用者数目，为0时从软元件上移除</summary>
         public int RefNum { get { return refnum; } set { refnum = value; } }
         /// <summary>可见的使用者数目，为0时不必刷新</summary>
         public int VisualRefNum { get { return visualrefnum; } set { visualrefnum = value; } }
         #endregion
+
+        /// <summary>
+        /// 由从PLC或仿真读到的内容设置Value：位为一个字节，值为0或1；字为低字节在前的WordCount个字，
+        /// 按数据类型成为short（Word、SHORT）、int（DWord）、uint（其它32位）、float或ushort（其它16位）
+        /// </summary>
+        public void SetBytes(byte[] data)
+        {
+            if (IsBit) { Value = data[0] != 0 ? 1 : 0; return; }
+            switch (type)
+            {
+                case ValueModel.Types.Word: case ValueModel.Types.SHORT: Value = BitConverter.ToInt16(data, 0); break;
+                case ValueModel.Types.DWord: Value = BitConverter.ToInt32(data, 0); break;
+                case ValueModel.Types.Float: Value = BitConverter.ToSingle(data, 0); break;
+                default: Value = WordCount == 2 ? (object)BitConverter.ToUInt32(data, 0) : BitConverter.ToUInt16(data, 0); break;
+            }
+        }
 
         private void InvokeValueChanged()
         {

@@ -5,15 +5,53 @@ using System.Windows;
 using System.Windows.Controls;
 using SolmeLin.Core.Communication;
 using SolmeLin.Core.Models;
+using SolmeLin.Shell.Models;
 using SolmeLin.Utility;
 
 namespace SolmeLin.Shell.Windows
 {
     /// <summary>
-    /// PLC菜单：通讯、运行/停止、密码、下载/上传、固件IAP、写入软元件、时钟、版本、故障记录、出厂设置、原始帧
+    /// PLC菜单：通讯、运行/停止、密码、下载/上传、固件IAP、写入软元件、时钟、版本、故障记录、出厂设置、监视和仿真、原始帧
     /// </summary>
-    public partial class MainWindow
+    public partial class MainWindow : IWindow
     {
+        IInteractionFacade IWindow.IFParent { get { return ifparent; } }
+
+        /// <summary>监视、仿真的切换（MainWindowEventArgs）交给交互中心</summary>
+        public event IWindowEventHandler Post = delegate { };
+
+        private void PostMode(int flags)
+        {
+            Post(this, new MainWindowEventArgs(this, flags));
+        }
+
+        private void OnPLCMonitorClick(object sender, RoutedEventArgs e)
+        {
+            PostMode(MainWindowEventArgs.FLAG_MONITOR | (MI_PLCMonitor.IsChecked ? MainWindowEventArgs.TYPE_TOGGLE_DOWN : MainWindowEventArgs.TYPE_TOGGLE_UP));
+        }
+
+        private void OnPLCSimulateClick(object sender, RoutedEventArgs e)
+        {
+            PostMode(MainWindowEventArgs.FLAG_SIMULATE | (MI_PLCSimulate.IsChecked ? MainWindowEventArgs.TYPE_TOGGLE_DOWN : MainWindowEventArgs.TYPE_TOGGLE_UP));
+        }
+
+        private void OnPLCSimuStartClick(object sender, RoutedEventArgs e) { PostMode(MainWindowEventArgs.FLAG_START | MainWindowEventArgs.TYPE_TOGGLE_DOWN); }
+        private void OnPLCSimuPauseClick(object sender, RoutedEventArgs e) { PostMode(MainWindowEventArgs.FLAG_PAUSE | MainWindowEventArgs.TYPE_TOGGLE_DOWN); }
+        private void OnPLCSimuStopClick(object sender, RoutedEventArgs e) { PostMode(MainWindowEventArgs.FLAG_STOP | MainWindowEventArgs.TYPE_TOGGLE_DOWN); }
+
+        /// <summary>
+        /// 打开PLC菜单时按工程的模式勾选监视、仿真：两者互斥，仿真中才能开始、暂停、停止
+        /// </summary>
+        private void OnPLCMenuOpened(object sender, RoutedEventArgs e)
+        {
+            var mode = ifparent.MDProj?.LadderMode;
+            MI_PLCMonitor.IsChecked = mode == LadderModes.MONITOR;
+            MI_PLCSimulate.IsChecked = mode == LadderModes.PLC;
+            MI_PLCMonitor.IsEnabled = mode == LadderModes.Normal || mode == LadderModes.MONITOR;
+            MI_PLCSimulate.IsEnabled = mode == LadderModes.Normal || mode == LadderModes.PLC;
+            MI_PLCSimuStart.IsEnabled = MI_PLCSimuPause.IsEnabled = MI_PLCSimuStop.IsEnabled = mode == LadderModes.PLC;
+        }
+
         private void OnPLCTestClick(object sender, RoutedEventArgs e) { ifparent.IdentifyPLC(); }
         private void OnPLCRunClick(object sender, RoutedEventArgs e) { ifparent.SwitchPLCStatus(true); }
         private void OnPLCStopClick(object sender, RoutedEventArgs e) { ifparent.SwitchPLCStatus(false); }

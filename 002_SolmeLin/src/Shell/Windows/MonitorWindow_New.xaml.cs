@@ -360,6 +360,19 @@ namespace SolmeLin.Shell.Windows
             UpdateButtonEnable();
         }
 
+        /// <summary>
+        /// 显示出的行的元素计入可见，监视和仿真刷新它的值；行被卸下（滚出、换表）时不再计入
+        /// </summary>
+        private void DG_Main_LoadingRow(object sender, DataGridRowEventArgs e)
+        {
+            if (e.Row.Item is MonitorElement element) element.IsVisible = true;
+        }
+
+        private void DG_Main_UnloadingRow(object sender, DataGridRowEventArgs e)
+        {
+            if (e.Row.Item is MonitorElement element) element.IsVisible = false;
+        }
+
         #region Rename Method
 
         private bool isrenaming;
