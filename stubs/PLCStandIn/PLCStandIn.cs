@@ -6,10 +6,16 @@
 //   OK reply  F0 F1 F2 | len u16 | 60 | code | data... | CRC          (9 bytes when there is no data)
 //   exception F0 F1 F2 | 07 00 | error | code                         (7 bytes, no CRC)
 //   writes    SLAVE FF ... | CRC        reply: SLAVE FF result         (3 bytes, no CRC)
+//             no length field: [2] = 0 intra write (8 header bytes, up to 64 data bytes: the frame is the
+//             longest that has arrived with a matching CRC, as the program sends one frame per reply);
+//             [2] = 1 on a bit area (X Y M S T C SM) bit/word write (9 header bytes + [4] data bytes);
+//             [2] = n fragments, each 4 header bytes + 2 * its word count
 //   module bar code: F9 -> F9 20 + 21 bytes;  FA + 18 bytes + CRC -> FA 20 (or 22 on a bad CRC)
 // Result/error codes: see ERR_* (the program's FGs_ERR_CODE).  Data packages of IAP (0x12) and FPGA
 // (0x87) arrive scrambled by the program's CommandHelper.Encrypt(id, data) and are kept unscrambled.
 // Reply data per code (from [7]):
+//   0A read (area, address u16, count, offset register area or 0, its offset): one byte per bit (bit areas
+//      X Y M S T C SM), two per word low byte first
 //   01 test: PLC type u16, run state (0 stop, 1 run, 2 IAP), 18-byte bar code, rest zero (47 bytes in all)
 //   0x16/0x17/0x12/0x87 data frames: echo of the frame id u16;  0x20/0x21/0x41: echo of the file code
 //   0x40 upload begin: file code, file size u32;  upload data frame id n (from 0): id u16 + bytes [n*UPLOAD_PACKAGE, +UPLOAD_PACKAGE)
@@ -90,10 +96,11 @@ namespace StandIn
         private volatile bool running;
         private readonly List<TcpClient> clients = new List<TcpClient>();
 
-        public PLCStandIn(int port, int iapPort = 9999)
+        public PLCStandIn(int port, int iapPort = 9999, ushort plcType = 1)
         {
             Port = port;
             IapPort = iapPort;
+            PLCType = plcType;
             var now = DateTime.Now;
             // One fault record logged at "boot", so the log reads back something from the start.
             HardFaults.Add(new int[] { 104, 0x0E0F0E0F, 0, 0, 0, 0, 0, 0x08000101, 0x08000200, 0x01000000, 0, 0, 0, 0, 0,
@@ -109,6 +116,7 @@ namespace StandIn
                 [0x07] = f => Password(f, MonitorPassword),
                 [0x08] = f => { HoldingRanges = Sub(f, 6, f.Length - 8); return Ok(f); },
                 [0x09] = f => { SerialParams = Sub(f, 6, 4); return Ok(f); },
+                [0x0A] = f => Read(f),
                 [0x10] = f => CheckType(f, 6) ?? Do(f, () => RunState = 2),
                 [0x11] = f => CheckType(f, 22) ?? Do(f, () => { FirmwareKey = Sub(f, 6, 12); binSize = I32(f, 18); binBuffer = new List<byte>(); lastId = -1; }),
                 [0x12] = f => Package(f, binBuffer, ref binSize, 6, 8, true),
@@ -271,11 +279,26 @@ namespace StandIn
             }
             if (b.Count < 2) return 0;
             if (b[1] != 0xFF) return -1;
-            // Write frames carry no length: the first length with a matching CRC ends the frame.
-            var a = b.ToArray();
-            for (int l = 5; l <= a.Length; l++)
-                if (CrcOk(a, l)) return l;
-            return a.Length > 600 ? -1 : 0;
+            if (b.Count < 5) return 0;
+            int p = 3;
+            if (b[2] == 0)
+            {
+                var a = b.ToArray();
+                for (int l = Math.Min(a.Length, 74) & ~1; l >= 12; l -= 2)
+                    if (CrcOk(a, l)) return l;
+                return a.Length > 74 ? -1 : 0;
+            }
+            if (b[2] == 1 && IsBitArea(b[3])) p = 9 + b[4];
+            else
+                for (int i = 0; i < b[2]; i++, p += 4 + 2 * b[p + 1])
+                    if (b.Count < p + 2) return 0;
+            return b.Count >= p + 2 ? p + 2 : 0;
+        }
+
+        /// <summary>The bit areas X Y M S T C SM; a single group on one is the bit/word write.</summary>
+        private static bool IsBitArea(byte type)
+        {
+            return type <= 0x06 || type == 0x0F;
         }
 
         private static bool CrcOk(byte[] f, int len)
@@ -313,6 +336,7 @@ namespace StandIn
             }
             if (f[0] != 0xF0)
             {
+                if (!CrcOk(f, f.Length)) return new[] { f[0], (byte)0xFF, ERR_CRC };
                 try { return new[] { f[0], (byte)0xFF, Write(f) }; }
                 catch (IndexOutOfRangeException) { return new[] { f[0], (byte)0xFF, ERR_LENGTH }; }
             }
@@ -432,9 +456,10 @@ namespace StandIn
         }
 
         /// <summary>
-        /// SLAVE FF frames: [2]=0: intra write (offset reg type, offset, base type, offset u16, words);
-        /// [2]=n: n fragments (type, word count, address u16, words) or one bit/word write
-        /// (type, length, address u16, flag, 0, data). Words come high byte first. Returns the result code.
+        /// SLAVE FF frames (framed by FrameLength): [2]=0: intra write (offset reg type, offset, base type,
+        /// offset u16, words); [2]=1 on a bit area: bit/word write (type, length 1 bit / 2 word, address u16,
+        /// flag, 0, data); [2]=n: n fragments (type, word count, address u16, words). Words come high byte
+        /// first. Returns the result code.
         /// </summary>
         private byte Write(byte[] f)
         {
@@ -445,32 +470,28 @@ namespace StandIn
                 int index = baseAddr + (short)Word(f[3])[f[4]];
                 return Store(f[5], index, f, 8, (end - 8) / 2);
             }
-            int p = 3, n = f[2];
-            // The bit/word write: one group, length 1 (bit) or 2 (word), a small flag, a zero byte.
-            if (n == 1 && (f[4] == 1 || f[4] == 2) && f[7] <= 1 && f[8] == 0 && end > 9
-                && (f[4] == 1 ? end == 10 : (end - 9 == 2 || end - 9 == 4)))
+            if (f[2] == 1 && IsBitArea(f[3]))
             {
                 int at = f[5] | f[6] << 8;
                 if (f[4] == 1) { Word(f[3])[at] = f[9]; return ERR_OK; }
-                return Store(f[3], at, f, 9, (end - 9) / 2);
+                return Store(f[3], at, f, 9, f[4] / 2);
             }
-            bool fragments = true;
-            for (int i = 0; i < n && fragments; i++)
+            for (int i = 0, p = 3; i < f[2]; i++, p += 4 + 2 * f[p + 1])
             {
-                p += 4 + 2 * f[p + 1];
-                fragments = p <= end;
+                byte r = Store(f[p], f[p + 2] | f[p + 3] << 8, f, p + 4, f[p + 1]);
+                if (r != ERR_OK) return r;
             }
-            if (fragments && p == end)
-            {
-                p = 3;
-                for (int i = 0; i < n; i++, p += 4 + 2 * f[p + 1])
-                {
-                    byte r = Store(f[p], f[p + 2] | f[p + 3] << 8, f, p + 4, f[p + 1]);
-                    if (r != ERR_OK) return r;
-                }
-                return ERR_OK;
-            }
-            return ERR_LENGTH;
+            return ERR_OK;
+        }
+
+        /// <summary>Reads count bits or words from the address, moved by the offset register when one is given.</summary>
+        private byte[] Read(byte[] f)
+        {
+            int at = (f[7] | f[8] << 8) + (f[10] != 0 ? (short)Word(f[10])[f[11]] : 0), count = f[9];
+            if (at < 0 || at + count > 0x10000) return Exc(ERR_RANGE);
+            var mem = Word(f[6]);
+            bool bit = IsBitArea(f[6]);
+            return Ok(f, Enumerable.Range(at, count).SelectMany(i => bit ? new[] { (byte)(mem[i] != 0 ? 1 : 0) } : U16(mem[i])).ToArray());
         }
 
         private byte Store(byte type, int index, byte[] f, int at, int words)
