@@ -96,18 +96,26 @@ namespace SolmeLin
             wndmonitor.Core = null;
             wndstrmonitor.Core = null;
             wndvalueline.Core = null;
-            mdmonitor?.Dispose();
             mdstrmonitor?.Dispose();
-            mdvalueline?.Dispose();
             mdpulse?.Dispose();
             mdmonitor = null; mdstrmonitor = null; mdvalueline = null; mdpulse = null;
             ptview.Reset();
             if (mdProj != null)
             {
-                mdmonitor = new MonitorModel(mdProj);
+                mdmonitor = mdProj.Monitor;
                 if (mdmonitor.Children.Count == 0) mdmonitor.Children.Add(new MonitorTable(mdmonitor, Properties.Resources.PTV_Table));
                 mdstrmonitor = new StringMonitorCore(mdProj);
-                mdvalueline = new ValueLineModel(mdProj);
+                // 字符串监视要用交互中心的软元件表，所以由这里读出、随工程的头结点区保存
+                var root = mdProj.LoadedHeader as Core.Files.ProjectHeader_Version_2_3_23;
+                if (root != null && root.lpSMonCore >= 0)
+                    mdstrmonitor.Load((Core.Files.StringMonitorCoreHeader)Core.Files.FileFormat.GetHeader(root.lpSMonCore, Core.Files.FileHeaderTypes.SMonCore));
+                mdProj.HeaderSaving += header =>
+                {
+                    var located = Core.Files.FileFormat.AllocHeader(Core.Files.FileHeaderTypes.SMonCore);
+                    ((Core.Files.ProjectHeader_Version_2_3_23)header).lpSMonCore = located.LPHeader;
+                    mdstrmonitor.Save((Core.Files.StringMonitorCoreHeader)located.Header);
+                };
+                mdvalueline = mdProj.ValueLine;
                 mdpulse = new MonitorDiagramModel(mdProj);
                 wndmonitor.Core = mdmonitor;
                 wndstrmonitor.Core = mdstrmonitor;

@@ -65,5 +65,40 @@ namespace SolmeLin.Tests.Core
             Assert.Equal("Demo/Programs/Sub/Motion", FileFormat.GetString(folderheader.spPath));
             File.Delete(path);
         }
+
+        [Fact]
+        public void MonitorTablesAndValueTrendTravelInTheProjectFile()
+        {
+            string path = Path.Combine(Path.GetTempPath(), "solmelin-monitor.ssp");
+            var project = new ProjectModel(null, "Demo", DeviceManager.GetDeviceByType(PLCType.FGs_32MT_A));
+            ValueStore Store(string name, ValueModel.Types type, ValueModel.Bases intra = ValueModel.Bases.INVALID)
+                => project.ValueLine.AllocValueStore(project.ValueManager[name], type, intra, 0, 0);
+            var table = project.Monitor.Children.Single();
+            table.Name = "Table";
+            table.Add(new MonitorElement(table, Store("D10", ValueModel.Types.Word)));
+            table.Add(new MonitorElement(table, Store("M0", ValueModel.Types.Bit)));
+            table.Add(new MonitorElement(table, Store("X1000", ValueModel.Types.Bit)));
+            var speeds = new MonitorTable(project.Monitor, "Speeds");
+            speeds.Add(new MonitorElement(speeds, Store("D100", ValueModel.Types.DWord)));
+            project.Monitor.Children.Add(speeds);
+            var line = project.ValueLine;
+            line.Children.Add(new ValueStory(line, Store("D10", ValueModel.Types.SHORT)));
+            // an indexed line (D11V0) is found again by its register, not by the indexed name
+            line.Children.Add(new ValueStory(line, Store("D11", ValueModel.Types.SHORT, ValueModel.Bases.V)));
+            project.Save(path);
+
+            var reopened = new ProjectModel(null, "Other");
+            reopened.Load(path);
+            Assert.Equal(new[] { "Table", "Speeds" }, reopened.Monitor.Children.Select(t => t.Name));
+            var elements = reopened.Monitor.Children.SelectMany(t => t.Children).Select(e => e.Store).ToList();
+            Assert.Equal(new[] { "D10", "M0", "X1000", "D100" }, elements.Select(s => s.Parent.Name));
+            Assert.Equal(new[] { ValueModel.Types.Word, ValueModel.Types.Bit, ValueModel.Types.Bit, ValueModel.Types.DWord }, elements.Select(s => s.Type).ToArray());
+            Assert.Same(reopened.ValueManager["D100"], elements[3].Parent);
+            var stories = reopened.ValueLine.Children;
+            Assert.Equal(new[] { "D10", "D11" }, stories.Select(s => s.Store.Parent.Name));
+            Assert.Equal(ValueModel.Bases.V, stories[1].Intra);
+            Assert.Same(reopened.ValueManager["D11"], stories[1].Store.Parent);
+            File.Delete(path);
+        }
     }
 }

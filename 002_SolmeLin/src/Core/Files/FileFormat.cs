@@ -20,14 +20,14 @@ namespace SolmeLin.Core.Files
         /// <summary>
         /// 当前写出的文件版本，等于最新头结点版本。
         /// </summary>
-        public const int VERSION_MAIN = 2, VERSION_SUB = 3, VERSION_MODIFY = 22;
+        public const int VERSION_MAIN = 2, VERSION_SUB = 3, VERSION_MODIFY = 23;
 
         /// <summary>
         /// 每族头结点按版本从旧到新排列：(起始版本, 类)。版本写作 main*10000 + sub*100 + modify。
         /// </summary>
         private static readonly Dictionary<FileHeaderTypes, Tuple<int, Type>[]> versions = new Dictionary<FileHeaderTypes, Tuple<int, Type>[]>
         {
-            { FileHeaderTypes.Project, V(0, typeof(ProjectHeader), 20246, typeof(ProjectHeader_Version_2_2_46)) },
+            { FileHeaderTypes.Project, V(0, typeof(ProjectHeader), 20246, typeof(ProjectHeader_Version_2_2_46), 20323, typeof(ProjectHeader_Version_2_3_23)) },
             { FileHeaderTypes.FolderHeader, V(0, typeof(FolderHeader), 20246, typeof(FolderHeader_Version_2_2_46), 20322, typeof(FolderHeader_Version_2_3_22)) },
             { FileHeaderTypes.FolderItemHeader, V(0, typeof(FolderItemHeader)) },
             { FileHeaderTypes.P_Com, V(0, typeof(CommunicationInterfaceHeader)) },

@@ -29,4 +29,15 @@ namespace SolmeLin.Core.Files
         public Int32 dwFolderCount;
         public Int32 lpFolder = -1;
     }
+
+    /// <summary>
+    /// 2.3.23 起加入监视表（表头结点连续存放）、字符串监视和数值趋势。
+    /// </summary>
+    public class ProjectHeader_Version_2_3_23 : ProjectHeader_Version_2_2_46
+    {
+        public Int32 dwMonitorCount;
+        public Int32 lpMonitor = -1;
+        public Int32 lpSMonCore = -1;
+        public Int32 lpValueLine = -1;
+    }
 }

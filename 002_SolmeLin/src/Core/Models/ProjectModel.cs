@@ -16,7 +16,7 @@ using SolmeLin.Utility;
 namespace SolmeLin.Core.Models
 {
     /// <summary>
-    /// 工程：设备、参数、程序、函数块、Modbus表和软元件注释，保存为工程文件（.ssp）
+    /// 工程：设备、参数、程序、函数块、Modbus表、软元件注释、监视表和数值趋势，保存为工程文件（.ssp）
     /// </summary>
     public class ProjectModel : IProjectModel
     {
@@ -46,6 +46,8 @@ namespace SolmeLin.Core.Models
         private bool nolibrary;
         private ModbusTableModel modbus;
         private ValueManager valuemanager;
+        private MonitorModel monitor;
+        private ValueLineModel valueline;
         private string password;
         private bool passwordisenable;
         private Utility.Version version;
@@ -90,8 +92,12 @@ namespace SolmeLin.Core.Models
             funcblocks.Clear();
             modbus.Children.Clear();
             sfcladder = new SFCLadderModel(this);
+            monitor?.Dispose();
+            valueline?.Dispose();
             device = _device;
             valuemanager.Initialize(device);
+            monitor = new MonitorModel(this);
+            valueline = new ValueLineModel(this);
             maindiagram = new LadderDiagramModel(this, "Main", true);
             diagrams.Add(maindiagram);
             nolibrary = false;
@@ -116,6 +122,8 @@ namespace SolmeLin.Core.Models
             foreach (var funcblock in funcblocks) funcblock.Dispose();
             funcblocks.Clear();
             modbus.Dispose();
+            monitor.Dispose();
+            valueline.Dispose();
             valuemanager.Dispose();
             maindiagram = null;
             libfuncblock = null;
@@ -182,6 +190,10 @@ namespace SolmeLin.Core.Models
             }
         }
         public ModbusTableModel Modbus { get { return modbus; } }
+        /// <summary>监视表</summary>
+        public MonitorModel Monitor { get { return monitor; } }
+        /// <summary>数值趋势</summary>
+        public ValueLineModel ValueLine { get { return valueline; } }
         /// <summary>保存时在文件末尾的头结点区写入工程根结点，工程树在其中保存文件夹布局和密码</summary>
         public event Action<ProjectHeader> HeaderSaving;
         /// <summary>读入的工程根结点（工程树据此恢复文件夹布局），新工程为空</summary>
@@ -299,7 +311,8 @@ namespace SolmeLin.Core.Models
 
         /// <summary>
         /// 格式：标记、格式版本、软件版本、最低软件版本、工程名、设备、密码、库设置、
-        /// 参数（XML文本）、软元件注释、程序、函数块（不含库函数块）、Modbus表
+        /// 参数（XML文本）、软元件注释、程序、函数块（不含库函数块）、Modbus表、顺控图，
+        /// 最后是头结点区：工程根结点、监视表、数值趋势和工程树（HeaderSaving）写入的头结点
         /// </summary>
         public void Save(BinaryWriter writer)
         {
@@ -326,8 +339,16 @@ namespace SolmeLin.Core.Models
             modbus.Save(writer);
             sfcladder.Save(writer);
             FileFormat.BeginSave();
-            var located = FileFormat.AllocHeader(FileHeaderTypes.Project);
-            HeaderSaving?.Invoke((ProjectHeader)located.Header);
+            var root = (ProjectHeader_Version_2_3_23)FileFormat.AllocHeader(FileHeaderTypes.Project).Header;
+            var tables = monitor.Children.Select(t => FileFormat.AllocHeader(FileHeaderTypes.MonitorTable)).ToArray();
+            root.dwMonitorCount = tables.Length;
+            root.lpMonitor = tables.FirstOrDefault()?.LPHeader ?? -1;
+            for (int i = 0; i < tables.Length; i++)
+                monitor.Children[i].Save((MonitorTableHeader)tables[i].Header);
+            var line = FileFormat.AllocHeader(FileHeaderTypes.ValueLine);
+            root.lpValueLine = line.LPHeader;
+            valueline.Save((ValueLineHeader)line.Header);
+            HeaderSaving?.Invoke(root);
             FileFormat.EndSave(writer);
         }
 
@@ -380,6 +401,22 @@ namespace SolmeLin.Core.Models
             sfcladder.Load(reader);
             FileFormat.Load(reader);
             LoadedHeader = (ProjectHeader)FileFormat.GetHeader(0, FileHeaderTypes.Project);
+            var root = LoadedHeader as ProjectHeader_Version_2_3_23;
+            if (root != null && root.dwMonitorCount > 0)
+            {
+                foreach (var table in monitor.Children) table.Dispose();
+                monitor.Children.Clear();
+                for (int i = 0, lp = root.lpMonitor; i < root.dwMonitorCount; i++)
+                {
+                    var header = (MonitorTableHeader)FileFormat.GetHeader(lp, FileHeaderTypes.MonitorTable);
+                    var table = new MonitorTable(monitor, string.Empty);
+                    table.Load(header);
+                    monitor.Children.Add(table);
+                    lp += header.HeaderSize;
+                }
+            }
+            if (root != null && root.lpValueLine >= 0)
+                valueline.Load((ValueLineHeader)FileFormat.GetHeader(root.lpValueLine, FileHeaderTypes.ValueLine));
             ismodified = false;
             InvokePropertyChanged("ProjName");
             InvokePropertyChanged("Device");

@@ -645,7 +645,8 @@ namespace SolmeLin.Core.Models
             header.wIntraOffset = (Int16)IntraOffset;
             header.wFlag = (Int16)Flag;
 
-            FileFormat.AllocHeaderString(header, 0, Name);
+            // 保存软元件名（不带间接寻址），读取时按它找回软元件
+            FileFormat.AllocHeaderString(header, 0, store.Parent.Name);
         }
 
         public void Load(ValueStoryHeader header)
