@@ -46,7 +46,7 @@ namespace SolmeLin.Device
         public override IntRange CV16Range { get { return _CV16Range; } }
         public override IntRange CV32Range { get { return _CV32Range; } }
         public override IntRange CVRange { get { return _CVRange; } }
-        public override String DeviceName { get { return "FGs16MT"; } }
+        public override String DeviceName { get { return _type?.Name ?? "FGs16MT"; } }
         public override IntRange DRange { get { return _DRange; } }
         public override IntRange MRange { get { return _MRange; } }
         public override IntRange SRange { get { return _SRange; } }
@@ -65,7 +65,8 @@ namespace SolmeLin.Device
     }
 
     /// <summary>
-    /// The GC models reuse the 16MT ranges and differ only in product series.
+    /// The GC models reuse the 16MT ranges and differ in product series; each reports the name of
+    /// its model (PLCType) as DeviceName.
     /// </summary>
     class EA_GC043_16MDevice : FGs16MTDevice
     {

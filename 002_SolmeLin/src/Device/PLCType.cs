@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
+using System.Linq;
 
 namespace SolmeLin.Device
 {
@@ -32,16 +33,21 @@ namespace SolmeLin.Device
         public static readonly PLCType GC070S_32MAA_V2_5 = new PLCType(EnumPLCType.SK_GC070_32MAA_V2_5, "GC070S_32MAA_V2_5");
 
         /// <summary>
-        /// All models above in declaration order, read-only. It must stay below them, since static
-        /// fields are set in textual order.
+        /// Every model of EnumPLCType in its order, read-only: the models above under their own
+        /// names, the others named as their member. It must stay below them, since static fields
+        /// are set in textual order.
         /// </summary>
-        public static readonly IList<PLCType> List = new ReadOnlyCollection<PLCType>(new PLCType[]
-        {
+        public static readonly IList<PLCType> List = new ReadOnlyCollection<PLCType>(AllModels(
             FGs_16MR_A, FGs_32MT_A, FGm_64MT_A,
             GC043_16M4AI, GC050_32MAI, GC070_24MAI, GC070_24MAA, GC070_32MAA,
             GC043S_16M4AA, GC070S_32MAA,
-            GC043_16M4AI_V2_5, GC050_32MAI_V2_5, GC070_24MAA_V2_5, GC070_32MAA_V2_5, GC070S_32MAA_V2_5
-        });
+            GC043_16M4AI_V2_5, GC050_32MAI_V2_5, GC070_24MAA_V2_5, GC070_32MAA_V2_5, GC070S_32MAA_V2_5));
+
+        private static PLCType[] AllModels(params PLCType[] named)
+        {
+            return Enum.GetValues(typeof(EnumPLCType)).Cast<EnumPLCType>()
+                .Select(t => named.FirstOrDefault(p => p.type == t) ?? new PLCType(t, t.ToString())).ToArray();
+        }
         #endregion
 
         private readonly EnumPLCType type;

@@ -26,6 +26,8 @@ namespace SolmeLin.Shell.Dialogs
 			core = _core;
 			para = _para;
 			this.DataContext = DeviceManager.GetPLCDeviceManager();
+			// 可选的机型：程序知道的全部机型
+			MainList.ItemsSource = PLCType.List;
 			// Until the user picks a model, the panel shows the type at index 1 of the device
 			// manager. Nothing in the list is selected here.
 			UpdateMessage(DeviceManager.GetDeviceByType(DeviceManager.GetPLCDeviceManager().GetTypeByIndex(1)));
