@@ -2,6 +2,7 @@ using System;
 using System.IO;
 using System.Linq;
 using System.Windows;
+using System.Xml.Linq;
 using Microsoft.Win32;
 using Norrotor.Protocol;
 using SolmeLin.Core.Communication;
@@ -19,10 +20,49 @@ namespace SolmeLin
         private CommunicationManager mngcomu;
         private Win32Console console;
 
-        /// <summary>通讯管理器，第一次使用时创建</summary>
+        /// <summary>
+        /// 上位机通信参数（端口类型、串口设置、IP地址和端口……）保存在程序目录下的这个文件中
+        /// </summary>
+        public static string CommunicationParamsPath { get { return Path.Combine(SolmeLin.Utility.FileHelper.AppRootPath, "Communication.xml"); } }
+
+        /// <summary>通讯管理器，第一次使用时创建，通信参数为上次保存的</summary>
         public CommunicationManager MNGComu
         {
-            get { return mngcomu ?? (mngcomu = new CommunicationManager(this)); }
+            get
+            {
+                if (mngcomu != null) return mngcomu;
+                mngcomu = new CommunicationManager(this);
+                try
+                {
+                    if (File.Exists(CommunicationParamsPath))
+                        mngcomu.PARACom.Load(XElement.Load(CommunicationParamsPath));
+                }
+                catch (Exception)
+                {
+                    // 文件损坏时用默认参数
+                }
+                return mngcomu;
+            }
+        }
+
+        /// <summary>
+        /// 保存上位机通信参数；主窗口关闭时调用
+        /// </summary>
+        private void SaveCommunicationParams()
+        {
+            if (mngcomu == null) return;
+            try
+            {
+                var xele = new XElement("Communication");
+                mngcomu.PARACom.Save(xele);
+                xele.Save(CommunicationParamsPath);
+            }
+            catch (IOException)
+            {
+            }
+            catch (UnauthorizedAccessException)
+            {
+            }
         }
 
         /// <summary>通讯调试控制台，未打开时为空</summary>

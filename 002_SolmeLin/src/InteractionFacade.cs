@@ -42,7 +42,7 @@ namespace SolmeLin
             app.MainWindow = wndMain;
             wndMain.Show();
             InitializeThreads();
-            wndMain.Closed += (sender, e) => { mngcomu?.AbortAll(); console?.Dispose(); mngupdate.Dispose(); };
+            wndMain.Closed += (sender, e) => { mngcomu?.AbortAll(); SaveCommunicationParams(); console?.Dispose(); mngupdate.Dispose(); };
             if (!string.IsNullOrWhiteSpace(App.AutoOpenFileFullPath))
                 LoadProject(App.AutoOpenFileFullPath, true);
         }
