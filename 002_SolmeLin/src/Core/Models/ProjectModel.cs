@@ -194,9 +194,9 @@ namespace SolmeLin.Core.Models
         public MonitorModel Monitor { get { return monitor; } }
         /// <summary>数值趋势</summary>
         public ValueLineModel ValueLine { get { return valueline; } }
-        /// <summary>保存时在文件末尾的头结点区写入工程根结点，工程树在其中保存文件夹布局和密码</summary>
+        /// <summary>保存时在文件末尾的头结点区写入工程根结点，工程树在其中保存文件夹布局和密码，交互中心保存字符串监视</summary>
         public event Action<ProjectHeader> HeaderSaving;
-        /// <summary>读入的工程根结点（工程树据此恢复文件夹布局），新工程为空</summary>
+        /// <summary>读入的工程根结点（工程树据此恢复文件夹布局，交互中心据此读出字符串监视），新工程为空</summary>
         public ProjectHeader LoadedHeader { get; private set; }
         private SFCLadderModel sfcladder;
         /// <summary>顺控图（SFC模式下编辑）</summary>
