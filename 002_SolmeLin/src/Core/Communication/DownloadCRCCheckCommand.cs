@@ -19,34 +19,40 @@ namespace SolmeLin.Core.Communication
 
         public DownloadCRCCheckCommand(byte filetype, byte[] files)
         {
-            command = new byte[0x11];
-            command[0] = CommunicationDataDefine.CMD_COMMU_FLAGS[0];
-            command[1] = CommunicationDataDefine.CMD_COMMU_FLAGS[1];
-            command[2] = CommunicationDataDefine.CMD_COMMU_FLAGS[2];
-            // 0x11 (17) body bytes + 2 CRC bytes = 19.
-            byte[] lenData = ValueConverter.GetBytes((ushort)(command.Length + 2), true);
-            command[3] = lenData[0];
-            command[4] = lenData[1];
-            command[5] = 0x2B;
-            command[6] = filetype;
-            lenData = ValueConverter.GetBytes((uint)files.Length, true);
-            for (int i = 0; i < lenData.Length; i++)
+            try
             {
-                command[7 + i] = lenData[i];
+                command = new byte[0x11];
+                command[0] = CommunicationDataDefine.CMD_COMMU_FLAGS[0];
+                command[1] = CommunicationDataDefine.CMD_COMMU_FLAGS[1];
+                command[2] = CommunicationDataDefine.CMD_COMMU_FLAGS[2];
+                // 0x11 (17) body bytes + 2 CRC bytes = 19.
+                byte[] lenData = ValueConverter.GetBytes((ushort)(command.Length + 2), true);
+                command[3] = lenData[0];
+                command[4] = lenData[1];
+                command[5] = 0x2B;
+                command[6] = filetype;
+                lenData = ValueConverter.GetBytes((uint)files.Length, true);
+                for (int i = 0; i < lenData.Length; i++)
+                {
+                    command[7 + i] = lenData[i];
+                }
+                // The CRC is taken over the whole file, and the controller compares it with its
+                // own copy.
+                var crc = CRC16.GetCRC(files);
+                for (int i = 0; i < crc.Length; i++)
+                {
+                    command[7 + lenData.Length + i] = crc[i];
+                }
+                for (int i = 0; i < 4 && i < files.Length; i++)
+                {
+                    // A file shorter than four bytes leaves the rest of the field zero.
+                    command[7 + lenData.Length + crc.Length + i] = files[i];
+                }
+                command = command.Concat(CRC16.GetCRC(command)).ToArray();
             }
-            // The CRC is taken over the whole file, and the controller compares it with its
-            // own copy.
-            var crc = CRC16.GetCRC(files);
-            for (int i = 0; i < crc.Length; i++)
+            catch (Exception)
             {
-                command[7 + lenData.Length + i] = crc[i];
             }
-            // A file shorter than four bytes leaves the rest of the field zero.
-            for (int i = 0; i < 4 && i < files.Length; i++)
-            {
-                command[7 + lenData.Length + crc.Length + i] = files[i];
-            }
-            command = command.Concat(CRC16.GetCRC(command)).ToArray();
         }
 
         public bool IsComplete { get; set; }

@@ -19,6 +19,7 @@ namespace SolmeLin.Shell.Windows
         {
             ifparent = _ifparent;
             InitializeComponent();
+            MI_AutoSave.IsChecked = GlobalSetting.IsSavedByTime;
             UpdateTitle();
         }
 
