@@ -29,6 +29,8 @@ namespace SolmeLin.Core.Models
             var list = new List<LadderUnitFormat>();
             Action<Types, string, Outlines, Shapes, string> F = (t, n, o, s, a) =>
             {
+                // 没有指令的编号：不用的格式
+                while (list.Count < (int)t) list.Add(new LadderUnitFormat((Types)list.Count, string.Empty, AUX, HL, ""));
                 if ((int)t != list.Count) throw new InvalidOperationException("Formats out of order at " + t);
                 list.Add(new LadderUnitFormat(t, n, o, s, a));
             };
@@ -156,6 +158,7 @@ namespace SolmeLin.Core.Models
             F(Types.DIVD, "DIVD", INT, BX, "S1:D S2:D D:d");
             F(Types.MODD, "MODD", INT, BX, "S1:D S2:D D:d");
             F(Types.REMD, "REMD", INT, BX, "S1:D S2:D D:d");
+            F(Types.CALLM, "CALLM", PRG, BX, "F:N A:W ...");
             F(Types.INCD, "INCD", INT, BX, "S:D D:d");
             F(Types.DECD, "DECD", INT, BX, "S:D D:d");
             F(Types.NEGD, "NEGD", INT, BX, "S:D D:d");
@@ -172,7 +175,6 @@ namespace SolmeLin.Core.Models
             F(Types.CJ, "CJ", PRG, BX, "L:N");
             F(Types.LBL, "LBL", PRG, BX, "L:N");
             F(Types.CALL, "CALL", PRG, BX, "P:N");
-            F(Types.CALLM, "CALLM", PRG, BX, "F:N A:W ...");
             F(Types.FOR, "FOR", PRG, BX, "n:W");
             F(Types.NEXT, "NEXT", PRG, CL, "");
             F(Types.BREAK, "BREAK", PRG, CL, "");

@@ -28,11 +28,17 @@ namespace SolmeLin.Core.Models
             ADDF, SUBF, MULF, DIVF, MODF, REMF, SQRT, POW, SIN, COS, TAN, ASIN, ACOS, ATAN, ABSF, NEGF,
             // 整数运算
             ADD, SUB, MUL, DIV, MOD, REM, INC, DEC, NEG, ABS,
-            ADDD, SUBD, MULD, DIVD, MODD, REMD, INCD, DECD, NEGD, ABSD, BITCOUNT, BITCOUNTD,
+            ADDD, SUBD, MULD, DIVD, MODD, REMD,
+            // 程序树为117、123、118、138号指令给出“创建带参数的函数”（QuickTreeView的funcs_sep）。
+            // 调用带参数的函数的指令只有CALLM（程序控制），编号117；118、123、138号没有指令，Formats中为不用的格式
+            CALLM = 117,
+            INCD = 119, DECD, NEGD, ABSD,
+            BITCOUNT = 124, BITCOUNTD,
             // 计时器、计数器
             TON, TONR, TOF, CTUD, ECNT,
-            // 程序控制
-            CJ, LBL, CALL, CALLM, FOR, NEXT, BREAK, MC, MCR, END, STL, STLE, ST, NOP,
+            // 程序控制（CALLM见上）
+            CJ, LBL, CALL, FOR, NEXT, BREAK, MC,
+            MCR = 139, END, STL, STLE, ST, NOP,
             // 移位
             SHL, SHR, SHLD, SHRD, ROL, ROR, ROLD, RORD, SFTL, SFTR, WSFL, WSFR,
             // 中断

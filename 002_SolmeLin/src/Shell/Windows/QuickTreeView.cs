@@ -364,7 +364,7 @@ namespace SolmeLin.Shell.Windows
 
                 // Instructions with these type numbers get the CreateParamsFunc menu entry. All
                 // others get no menu.
-                var funcs_sep = new int[] { (int)LadderUnitModel.Types.CALLM };
+                var funcs_sep = new int[] { 117, 123, 118, 138 };
                 // Only the first 340 formats are listed, and formats not marked IsUsed are
                 // skipped.
                 for (int i = 0; i < Math.Min(340, LadderUnitModel.Formats.Length); ++i)
