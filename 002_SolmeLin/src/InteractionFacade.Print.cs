@@ -11,11 +11,6 @@ namespace SolmeLin
     {
         #region 打印
         /// <summary>
-        /// 软元件初始化窗口，由它在打开时设置；为null时打印中没有软元件初始化一节
-        /// </summary>
-        public IElementInitializeWindow WNDEleInit { get; set; }
-
-        /// <summary>
         /// 打开打印对话框打印当前工程，没有打开的工程时不做任何事。关闭时保存字体设置并释放打印机。
         /// </summary>
         public void ShowPrintDialog()

@@ -190,6 +190,9 @@ namespace SolmeLin
                             var owner = e.Item.Parent?.RelativeObject as FuncBlockModel;
                             if (owner != null && ptview.CheckPassword(e.Item)) Navigate(owner, func.Offset);
                             break;
+                        default:
+                            OpenTreeItem(e.Item);
+                            break;
                     }
                     break;
                 case ProjectTreeViewOpenTypes.ChangePassword:
@@ -205,6 +208,9 @@ namespace SolmeLin
                         };
                         dialog.ShowDialog();
                     }
+                    break;
+                default:
+                    OnTreeCommand(e);
                     break;
             }
         }
@@ -226,16 +232,6 @@ namespace SolmeLin
         {
             if (mdProj == null) return;
             mdProj.FuncBlocks.Add(new FuncBlockModel(mdProj, "# New", string.Empty, false));
-        }
-
-        /// <summary>新建Modbus表，名称不与已有的表重复</summary>
-        public void CreateModbusTable()
-        {
-            if (mdProj == null) return;
-            string name = Properties.Resources.Modbus_Table;
-            for (int i = 1; mdProj.Modbus.Children.Any(m => m.Name == name); i++)
-                name = string.Format("{0}_{1}", Properties.Resources.Modbus_Table, i);
-            mdProj.Modbus.Children.Add(new ModbusModel(mdProj.Modbus, name));
         }
 
         /// <summary>打开程序段所在的程序并选中单元格</summary>

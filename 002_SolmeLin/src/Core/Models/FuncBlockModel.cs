@@ -5,6 +5,8 @@ using System.IO;
 using System.Text;
 using System.Text.RegularExpressions;
 
+using SolmeLin.Shell.Windows;
+
 namespace SolmeLin.Core.Models
 {
     /// <summary>
@@ -25,6 +27,7 @@ namespace SolmeLin.Core.Models
         private string path;
         private object qtvitem;
         private List<FuncModel> funcs;
+        private object view; // 视图类型不出现在字段上，无WPF时也能加载本类
         #endregion
 
         /// <summary>
@@ -99,6 +102,8 @@ namespace SolmeLin.Core.Models
         public object QTVItem { get { return qtvitem; } set { qtvitem = value; } }
         /// <summary>代码中定义的函数</summary>
         public IEnumerable<FuncModel> Funcs { get { return funcs; } }
+        /// <summary>打开的编辑页，未打开时为空</summary>
+        public FuncBlockViewModel View { get { return (FuncBlockViewModel)view; } set { view = value; } }
         #endregion
 
         #region 代码分析

@@ -4,6 +4,7 @@ using System.ComponentModel;
 using System.IO;
 
 using SolmeLin.Shell.Models;
+using SolmeLin.Shell.Windows;
 
 namespace SolmeLin.Core.Models
 {
@@ -14,7 +15,7 @@ namespace SolmeLin.Core.Models
     {
         private ProjectModel parent;
         private ObservableCollection<ModbusModel> children;
-        private IViewModel view;
+        private IViewModel view; // 视图类型不出现在字段上，无WPF时也能加载本类
 
         public ModbusTableModel(ProjectModel _parent)
         {
@@ -35,11 +36,13 @@ namespace SolmeLin.Core.Models
         public ProjectModel Parent { get { return parent; } }
         IModel IModel.Parent { get { return parent; } }
         public IList<ModbusModel> Children { get { return children; } }
-        public IViewModel View
+        /// <summary>打开的Modbus表页，未打开时为空</summary>
+        public ModbusTableViewModel View
         {
-            get { return view; }
+            get { return (ModbusTableViewModel)view; }
             set { ModelViews.Link(this, ref view, value); }
         }
+        IViewModel IModel.View { get { return View; } set { View = (ModbusTableViewModel)value; } }
 
         /// <summary>某张表的内容改变</summary>
         public void InvokeModify()

@@ -1,6 +1,7 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
+using System.Collections.ObjectModel;
 using System.ComponentModel;
 using System.IO;
 using System.Linq;
@@ -44,6 +45,7 @@ namespace SolmeLin.Core.Models
         private ValueInfo emptyinfo;
         private IViewModel view;
         private IStringMonitorCore strmoni;
+        private ObservableCollection<ElementInitializeModel> eleinits;
         #endregion
 
         public ValueManager(InteractionFacade _parent)
@@ -54,6 +56,7 @@ namespace SolmeLin.Core.Models
             offsets = new Dictionary<ValueModel.Bases, int>();
             offsetexs = new Dictionary<ValueModel.Bases, int>();
             emptyinfo = new ValueInfo(this, default(ValueModel.Bases), 0, string.Empty, false);
+            eleinits = new ObservableCollection<ElementInitializeModel>();
         }
 
         public event PropertyChangedEventHandler PropertyChanged = delegate { };
@@ -67,6 +70,7 @@ namespace SolmeLin.Core.Models
             View = null;
             infos.Clear();
             infodict.Clear();
+            eleinits.Clear();
             parent = null;
             strmoni = null;
         }
@@ -87,6 +91,8 @@ namespace SolmeLin.Core.Models
             get { return strmoni; }
             set { strmoni = value; PropertyChanged(this, new PropertyChangedEventArgs("StrMoni")); }
         }
+        /// <summary>软元件初始化：要初始化的软元件及其初始值和数据类型</summary>
+        public IList<ElementInitializeModel> EleInits { get { return eleinits; } }
         /// <summary>不存在的软元件，查找失败时返回</summary>
         public ValueInfo EmptyInfo { get { return emptyinfo; } }
         public int Count { get { return infos.Count; } }
@@ -201,7 +207,7 @@ namespace SolmeLin.Core.Models
 
         #region 保存/读取
         /// <summary>
-        /// 保存有注释或别名的软元件：个数，然后每个的名称、注释、别名
+        /// 保存有注释或别名的软元件：个数，然后每个的名称、注释、别名；再保存软元件初始化：个数，然后每一项
         /// </summary>
         public void Save(BinaryWriter writer)
         {
@@ -213,10 +219,12 @@ namespace SolmeLin.Core.Models
                 writer.Write(info.Comment);
                 writer.Write(info.Alias);
             }
+            writer.Write(eleinits.Count);
+            foreach (var eleinit in eleinits) eleinit.Save(writer);
         }
 
         /// <summary>
-        /// 读取注释和别名，当前设备没有的软元件被忽略
+        /// 读取注释、别名和软元件初始化，当前设备没有的软元件被忽略
         /// </summary>
         public void Load(BinaryReader reader)
         {
@@ -235,6 +243,13 @@ namespace SolmeLin.Core.Models
                 if (info == emptyinfo) continue;
                 info.Comment = comment;
                 info.Alias = alias;
+            }
+            eleinits.Clear();
+            count = reader.ReadInt32();
+            for (int i = 0; i < count; i++)
+            {
+                var eleinit = ElementInitializeModel.Load(this, reader);
+                if (eleinit != null) eleinits.Add(eleinit);
             }
         }
         #endregion

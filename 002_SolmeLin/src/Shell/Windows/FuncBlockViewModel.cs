@@ -20,9 +20,12 @@ namespace SolmeLin.Shell.Windows
             text.IsReadOnly = core.IsLibrary;
             text.TextChanged += (sender, e) => { if (core != null && core.Code != text.Text) core.Code = text.Text; };
             Content = text;
+            core.View = this;
         }
 
         public FuncBlockModel Core { get { return core; } }
+        /// <summary>编辑中的代码</summary>
+        public string Code { get { return text.Text; } }
         public override string Header { get { return core?.Name ?? string.Empty; } }
 
         /// <summary>
@@ -38,6 +41,7 @@ namespace SolmeLin.Shell.Windows
 
         public override void Dispose()
         {
+            if (core?.View == this) core.View = null;
             core = null;
             base.Dispose();
         }

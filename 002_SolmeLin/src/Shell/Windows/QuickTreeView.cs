@@ -699,7 +699,7 @@ namespace SolmeLin.Shell.Windows
         public void AddNewModbus()
         {
             InvokeDoubleClick(QTVI_Modbus);
-            IFParent.CreateModbusTable();
+            Project.Modbus.View.InitializeDialog(0);
         }
         /// <summary>
         /// 重置整个树
@@ -873,6 +873,8 @@ namespace SolmeLin.Shell.Windows
         private void _ExportFuncBlock(QuickTreeViewInfo item, string filepath)
         {
             var fbmodel = (FuncBlockModel)item.RelativeObject;
+            // Takes the text from an open editor first, so unsaved edits are exported.
+            if (fbmodel.View != null) fbmodel.Code = fbmodel.View.Code;
             var writer = new StreamWriter(filepath);
             writer.Write(fbmodel.Code);
             writer.Close();
@@ -1169,7 +1171,7 @@ namespace SolmeLin.Shell.Windows
                         // cleared after one use, so later additions from outside the tree go to
                         // the default folder.
                         parent = (newparent != null && !newparent.IsDisposed) ? newparent : QTVI_SubRoutines;
-                        item = null;
+                        if (importingitem != null) item = importingitem;
                         if (parent == null) parent = QTVI_SubRoutines;
                         newparent = null;
                         // 如果是新建的则创建一个不冲突的名字
@@ -1381,7 +1383,7 @@ namespace SolmeLin.Shell.Windows
                 break;
             case QuickTreeViewInfo.Flags.CreateModbus:
                 InvokeDoubleClick(item);
-                IFParent.CreateModbusTable();
+                ((ModbusTableModel)item.RelativeObject).View.InitializeDialog(0);
                 break;
             case QuickTreeViewInfo.Flags.Rename:
                 // 结点重命名
@@ -1559,7 +1561,7 @@ namespace SolmeLin.Shell.Windows
                         var name = Path.GetFileName(dialog2.SelectedPath);
                         int i1 = 0;
                         while (item.Children.FirstOrDefault(e => e.Text.Equals(name)) != null)
-                            name = string.Format("{0:s}_{1:d}", Path.GetFileName(dialog2.SelectedPath), i1++);
+                            name = string.Format("{0:s}_{1:d}", Properties.Resources.New_Folder, i1++);
                         var newitem2 = CreateItem(item, item.Type, item.Flag | QuickTreeViewInfo.Flags.Rename | QuickTreeViewInfo.Flags.Remove, name, iscritical: false, isorder: true);
                         _ImportFuncBlockFolder(newitem2, dialog2.SelectedPath);
                         RefreshItems();
@@ -1726,7 +1728,7 @@ namespace SolmeLin.Shell.Windows
                 {
                     if (mm != mmodel && mm.Name.Equals(newname))
                     {
-                        item.Rename(string.Format("{0} {1:s}。", Properties.Resources.Message_Fold_File_Exist, newname));
+                        item.Rename(string.Format("{0} {1:s}。", Properties.Resources.Message_Funcblock_Exist, newname));
                         return;
                     }
                 }
