@@ -1,4 +1,6 @@
+using System.IO;
 using System.Linq;
+using SolmeLin.Core.Generate;
 using SolmeLin.Core.Models;
 using SolmeLin.Core.Models.Converts;
 using SolmeLin.Core.Models.Converts.Delta;
@@ -78,24 +80,43 @@ namespace SolmeLin.Tests.Converts
             Assert.Equal(2, net.RowCount);
         }
 
-        [Fact]
-        public void XDParallelBranchKeepsItsContactAndCompiles()
+        [Theory]
+        [InlineData(false)]
+        [InlineData(true)]
+        public void ParallelBranchKeepsItsContactAndCompiles(bool kvs)
         {
-            XDProject origin = XDListingReader.Parse(new[]
-            {
-                "LADDER Main",
-                "ROW LD X3+|ANI M20|-|-|-|-|-|-|-|OUT Y2",
-                "ROW LD X4",
-            });
-            var convert = new XDConvertProject(origin);
             var project = NewProject();
-            convert.Diagrams[0].Target = project.MainDiagram;
-            convert.Diagrams[0].Convert();
-            LadderNetworkModel net = project.MainDiagram.Children[0];
-            Assert.Equal("LD X3", At(net, 0, 0).ToString());
+            if (kvs)
+            {
+                var convert = new KVSConvertProject(KVSListingReader.Parse(new[]
+                {
+                    "MODULE Main",
+                    "ROW LD R000+|LDB MR100|-|-|-|-|-|-|-|OUT R500",
+                    "ROW LD R001",
+                    "ROW |||||||||END",
+                }, KVSPLCType.Items[0]));
+                convert.AutoCreateValue();
+                KVSConvertDiagram dia = convert.Modules[0].Diagrams.Single();
+                dia.Target = project.MainDiagram;
+                dia.Convert();
+            }
+            else
+            {
+                var convert = new XDConvertProject(XDListingReader.Parse(new[]
+                {
+                    "LADDER Main",
+                    "ROW LD X3+|ANI M20|-|-|-|-|-|-|-|OUT Y2",
+                    "ROW LD X4",
+                }));
+                convert.Diagrams[0].Target = project.MainDiagram;
+                convert.Diagrams[0].Convert();
+            }
+            LadderNetworkModel net = project.MainDiagram.Children.Last();
+            Assert.Equal(kvs ? "LD X0" : "LD X3", At(net, 0, 0).ToString());
             Assert.Equal(LadderUnitModel.Types.VLine, net.GetVLine(0, 0).Type);
             Assert.DoesNotContain(net.Children, u => u.Type == LadderUnitModel.Types.VLine);
-            Assert.Null(SolmeLin.Core.Generate.InstHelper.Compile(project));
+            Assert.Null(InstHelper.Compile(project));
+            Assert.Contains(InstHelper.CFiles, f => File.ReadAllText(f).Contains("_q[0] = _q[1] = (uint8_t)(_q[0] | _q[1]);"));
         }
 
         [Fact]

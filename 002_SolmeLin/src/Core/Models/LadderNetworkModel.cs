@@ -122,7 +122,7 @@ namespace SolmeLin.Core.Models
                 {
                     rows.RemoveRange(count, rows.Count - count);
                     children.RemoveAll(u => u.Y >= count);
-                    vlines.RemoveAll(u => u.Y >= count - 1);
+                    vlines.RemoveAll(u => u.Y >= count);
                     linecomments.RemoveAll(c => c.Y >= count);
                 }
                 InvokeModify();
