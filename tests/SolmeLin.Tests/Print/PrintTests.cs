@@ -84,7 +84,9 @@ namespace SolmeLin.Tests.Print
             var project = SmallProject();
             byte[] plain = DiagramPage(project);
             project.ValueManager["X0"].Comment = "StartButton";
-            Assert.Equal("StartButton", project.MainDiagram.Children[0].Children.First().CommentableChildren.Single().Comment);
+            LadderUnitModel ld = project.MainDiagram.Children[0].Children.First();
+            Assert.Equal("StartButton", ld.CommentableChildren.Single().Comment);
+            Assert.Equal("StartButton", new ValueModel(ld, null) { Text = "K4X0" }.Comment);
             Assert.NotEqual(plain, DiagramPage(project));
         }
 

@@ -248,8 +248,8 @@ namespace SolmeLin.Core.Models
         /// 监视值：软元件由监视方绑定（地址改变时解除），常数为一个只带数值、不属于软元件的值
         /// </summary>
         public ValueStore Store { get { return store; } set { store = value; } }
-        /// <summary>注释，来自所属工程软元件表中的同名软元件</summary>
-        public string Comment { get { return parent?.Parent?.Parent?.Parent?.ValueManager[text].Comment ?? string.Empty; } }
+        /// <summary>注释，来自所属工程软元件表中的基软元件（D0V0、K4M0、D10.3取D0、M0、D10的注释）</summary>
+        public string Comment { get { return parent?.Parent?.Parent?.Parent?.ValueManager[ValueManager.GetName(bas, iswordbit ? offset >> 4 : offset)].Comment ?? string.Empty; } }
         #endregion
 
         #region 解析
