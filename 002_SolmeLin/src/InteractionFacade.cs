@@ -111,19 +111,25 @@ namespace SolmeLin
             if (mdProj == null) return false;
             if (string.IsNullOrEmpty(mdProj.FileName))
                 return !isauto && wndMain.ShowSaveAsDialog();
-            bool result = false;
-            try { result = SaveProjectWithoutSktoolNotice(); }
-            finally { mngpipe?.Send(result ? Threads.StdPipeManager.PLC_SAVE_STATE : Threads.StdPipeManager.PLC_SAVE_FAILED); }
+            bool result = SaveProjectWithoutSktoolNotice(!isauto);
+            mngpipe?.Send(result ? Threads.StdPipeManager.PLC_SAVE_STATE : Threads.StdPipeManager.PLC_SAVE_FAILED);
             return result;
         }
 
         /// <summary>
         /// 保存工程，不通知宿主
         /// </summary>
-        public bool SaveProjectWithoutSktoolNotice()
+        /// <param name="isnotice">失败时是否提示</param>
+        public bool SaveProjectWithoutSktoolNotice(bool isnotice = true)
         {
             if (mdProj == null) return false;
-            bool result = mdProj.CastSave();
+            bool result;
+            try { result = mdProj.CastSave(); }
+            catch (Exception e)
+            {
+                if (isnotice) MessageBox.Show(wndMain, e.Message, Path.GetFileName(mdProj.FileName), MessageBoxButton.OK, MessageBoxImage.Error);
+                return false;
+            }
             wndMain.UpdateTitle();
             return result;
         }
