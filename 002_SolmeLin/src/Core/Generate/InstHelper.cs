@@ -43,12 +43,12 @@ namespace SolmeLin.Core.Generate
         public static string Compile(ProjectModel project, IList<KeyValuePair<PLCOriginInst, string>> errors = null)
         {
             errors = errors ?? Generate(project);
-            if (errors.Count > 0) File.Delete(BinPath);
-            if (errors.Count > 0)
-                return string.Join("\n", errors.Select(e => string.Format("{0} / {1}: {2} — {3}",
-                    e.Key.Network?.Parent?.Name, e.Key.Network?.ID, e.Key.Inst, e.Value)));
             try
             {
+                if (errors.Count > 0) File.Delete(BinPath);
+                if (errors.Count > 0)
+                    return string.Join("\n", errors.Select(e => string.Format("{0} / {1}: {2} — {3}",
+                        e.Key.Network?.Parent?.Name, e.Key.Network?.ID, e.Key.Inst, e.Value)));
                 CompilerHelper.Compile(project.Device.Type);
                 return null;
             }
