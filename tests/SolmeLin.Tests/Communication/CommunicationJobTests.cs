@@ -137,21 +137,27 @@ namespace SolmeLin.Tests.Communication
             plc.Word(0x07)[200] = 0xCDEF;
             plc.Word(0x07)[201] = 0x0123;
             plc.Word(0x03)[5] = 1;
+            plc.Word(0x07)[10] = 0x0020;
+            plc.Word(0x03)[1] = 1;
             var values = new ProjectModel(null, "P", DeviceManager.GetDeviceByType(PLCType.FGs_32MT_A)).ValueManager;
-            Func<string, ValueModel.Types, ValueStore> add = (name, type) =>
+            Func<string, ValueModel.Types, int, ValueStore> add = (name, type, flag) =>
             {
-                var store = new ValueStore(values[name], type, ValueModel.Bases.INVALID, 0, 0) { VisualRefNum = 1 };
+                var store = new ValueStore(values[name], type, ValueModel.Bases.INVALID, 0, flag) { VisualRefNum = 1 };
                 values[name].Stores.Add(store);
                 return store;
             };
-            ValueStore d100 = add("D100", ValueModel.Types.Word), d200 = add("D200", ValueModel.Types.DWord), m5 = add("M5", ValueModel.Types.Bit);
-            ValueStore hidden = add("D300", ValueModel.Types.Word);
+            ValueStore d100 = add("D100", ValueModel.Types.Word, 0), d200 = add("D200", ValueModel.Types.DWord, 0), m5 = add("M5", ValueModel.Types.Bit, 0);
+            // D10.5 (the word's bit 5) and K4M0 (16 bits from M0 as a word)
+            ValueStore d10b5 = add("D10", ValueModel.Types.Bit, 5), k4m0 = add("M0", ValueModel.Types.Word, 16);
+            ValueStore hidden = add("D300", ValueModel.Types.Word, 0);
             hidden.VisualRefNum = 0;
             int rounds = 0;
             Assert.True(mng.Monitor(() => rounds < 2 ? values.GetVisibleStores() : null, () => rounds++));
             Assert.Equal((short)1234, d100.Value);
             Assert.Equal(0x0123CDEF, d200.Value);
             Assert.Equal(1, m5.Value);
+            Assert.Equal(1, d10b5.Value);
+            Assert.Equal((short)0x22, k4m0.Value);
             Assert.Null(hidden.Value);
             Assert.Equal(CommunicationType.None, mng.JobType);
         }

@@ -23,10 +23,15 @@ namespace SolmeLin.Tests.Core
             viewer.Write(new ValueStore(values["V0"], ValueModel.Types.Word, ValueModel.Bases.INVALID, 0, 0), BitConverter.GetBytes((short)5));
             viewer.Write(d10, BitConverter.GetBytes((short)-1234));
             viewer.Write(y0, new byte[] { 1 });
-            viewer.Update(new[] { d10, y0, indexed });
+            // D10.5 (bit 5 of -1234 = 0xFB2E is 1) and K2Y0 (8 bits from Y0 as a word)
+            var d10b5 = new ValueStore(values["D10"], ValueModel.Types.Bit, ValueModel.Bases.INVALID, 0, 5);
+            var k2y0 = new ValueStore(values["Y0"], ValueModel.Types.Word, ValueModel.Bases.INVALID, 0, 8);
+            viewer.Update(new[] { d10, y0, indexed, d10b5, k2y0 });
             Assert.Equal((short)-1234, d10.Value);
             Assert.Equal((short)-1234, indexed.Value);
             Assert.Equal(1, y0.Value);
+            Assert.Equal(1, d10b5.Value);
+            Assert.Equal((short)1, k2y0.Value);
         }
     }
 }

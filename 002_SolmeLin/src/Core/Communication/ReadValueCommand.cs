@@ -4,7 +4,8 @@ using System;
 namespace SolmeLin.Core.Communication
 {
     /// <summary>
-    /// Reads the value of one store, code 0x0A: a bit, or its one or two words, through its offset
+    /// Reads the value of one store, code 0x0A: a bit (Flag bits for a bit group such as K4M0), or
+    /// its one or two words (a word bit such as D10.5 reads its word), through its offset
     /// register when it is V/Z indexed. Frame: F0 F1 F2 | length u16 | 0x0A | address type |
     /// address u16 | count | offset register type (0 when not indexed) | its offset | CRC. The reply
     /// data from byte 7 holds one byte per bit (0 or 1) or two bytes per word, low byte first.
@@ -34,9 +35,8 @@ namespace SolmeLin.Core.Communication
 
         public byte FunctionCode { get; set; }
 
-        private int datacount;
         /// <summary>Data bytes the reply carries: the count of bits, or two per word.</summary>
-        public int DataCount { get { return datacount; } }
+        private int datacount;
 
         /// <summary>The data of a successful reply.</summary>
         public byte[] Data
@@ -63,8 +63,8 @@ namespace SolmeLin.Core.Communication
                 : CommandHelper.GetAddrType(_vstore.Base, (uint)_vstore.Offset)).Value;
             cmd[7] = (byte)(_vstore.Offset & 0xFF);
             cmd[8] = (byte)((_vstore.Offset >> 8) & 0xFF);
-            cmd[9] = (byte)(_vstore.IsBit ? 1 : _vstore.WordCount);
-            datacount = _vstore.IsBit ? 1 : _vstore.WordCount * 2;
+            cmd[9] = (byte)(_vstore.IsBit ? _vstore.BitCount : _vstore.WordCount);
+            datacount = _vstore.IsBit ? _vstore.BitCount : _vstore.WordCount * 2;
             // As in the indexed write, only the low byte of the offset register's number is sent.
             if (_vstore.IsIntra)
             {

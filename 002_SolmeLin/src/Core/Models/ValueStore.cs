@@ -1,4 +1,5 @@
 using System;
+using System.Linq;
 using System.Windows;
 
 namespace SolmeLin.Core.Models
@@ -84,6 +85,8 @@ namespace SolmeLin.Core.Models
         {
             get { return ValueModel.DoubleWordTypes.Contains(type) || type == ValueModel.Types.Float ? 2 : 1; }
         }
+        /// <summary>按位读写时的位数：位软元件上的字类型（位组合，如K4M0）为Flag位，其余为1</summary>
+        public int BitCount { get { return type == ValueModel.Types.Bit ? 1 : flag; } }
         /// <summary>使用者数目，为0时从软元件上移除</summary>
         public int RefNum { get { return refnum; } set { refnum = value; } }
         /// <summary>可见的使用者数目，为0时不必刷新</summary>
@@ -91,12 +94,15 @@ namespace SolmeLin.Core.Models
         #endregion
 
         /// <summary>
-        /// 由从PLC或仿真读到的内容设置Value：位为一个字节，值为0或1；字为低字节在前的WordCount个字，
-        /// 按数据类型成为short（Word、SHORT）、int（DWord）、uint（其它32位）、float或ushort（其它16位）
+        /// 由从PLC或仿真读到的内容设置Value：位为每位一个字节（0或1），位组合从起始位起按位拼成字；
+        /// 字为低字节在前的WordCount个字，字的位（D10.5）取其中Flag位，其它按数据类型成为short（Word、SHORT）、
+        /// int（DWord）、uint（其它32位）、float或ushort（其它16位）
         /// </summary>
         public void SetBytes(byte[] data)
         {
-            if (IsBit) { Value = data[0] != 0 ? 1 : 0; return; }
+            if (IsBit && type != ValueModel.Types.Bit) data = BitConverter.GetBytes(data.Select((b, i) => b != 0 ? 1L << i : 0).Sum());
+            else if (IsBit) { Value = data[0] != 0 ? 1 : 0; return; }
+            else if (type == ValueModel.Types.Bit) { Value = BitConverter.ToUInt16(data, 0) >> flag & 1; return; }
             switch (type)
             {
                 case ValueModel.Types.Word: case ValueModel.Types.SHORT: Value = BitConverter.ToInt16(data, 0); break;

@@ -39,8 +39,8 @@ namespace SolmeLin.Core.Simulate
             foreach (var store in stores)
             {
                 string name = GetName(store);
-                byte[] data = new byte[store.IsBit ? 1 : store.WordCount * 2];
-                int ret = name == null ? -1 : store.IsBit ? SimulateDllModel.GetBit(name, 1, data)
+                byte[] data = new byte[store.IsBit ? store.BitCount : store.WordCount * 2];
+                int ret = name == null ? -1 : store.IsBit ? SimulateDllModel.GetBit(name, store.BitCount, data)
                     : SimulateDllModel.GetWord_Byte(name, store.WordCount, data);
                 if (ret == 0) store.SetBytes(data);
             }
