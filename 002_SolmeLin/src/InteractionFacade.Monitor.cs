@@ -22,6 +22,8 @@ namespace SolmeLin
         private volatile bool simupaused;
         /// <summary>仿真刷新线程的编号：每次进入仿真加一，旧的线程随之结束</summary>
         private volatile int simurun;
+        /// <summary>监视任务在运行（从开始监视到任务结束）</summary>
+        private volatile bool monitorrunning;
 
         /// <summary>主窗口发出的事件：模式切换在此处理，再转发给所有窗口</summary>
         private void OnMainWindowPost(IWindow sender, IWindowEventArgs e)
@@ -88,37 +90,38 @@ namespace SolmeLin
         }
 
         /// <summary>
-        /// 开始刷新：数值趋势从头记录；返回每轮刷新之后调用的动作（数值趋势记录一个点，字符串监视更新长度和文字）
+        /// 开始刷新：数值趋势从头记录；返回每轮刷新之后调用的动作（在界面线程上：数值趋势记录一个点，字符串监视更新长度和文字）
         /// </summary>
         private Action BeginRefresh()
         {
             var valueline = mdvalueline;
             var strmoni = mdstrmonitor;
             valueline?.WriteInit();
-            return () =>
+            return () => wndMain.Dispatcher.BeginInvoke(new Action(() =>
             {
                 valueline?.WriteNext();
-                wndMain.Dispatcher.BeginInvoke(new Action(() =>
-                {
-                    strmoni?.UpdateLength();
-                    strmoni?.InvokeText();
-                }));
-            };
+                strmoni?.UpdateLength();
+                strmoni?.InvokeText();
+            }));
         }
 
         /// <summary>
-        /// 在线监视：检查连接后由通讯管理器的监视任务反复读取可见的监视值；
-        /// 连接失败时提示通讯失败并回到编辑模式
+        /// 在线监视：检查连接后由通讯管理器的监视任务反复读取可见的监视值；上一次的监视任务结束前不再开始；
+        /// 连接失败（或一轮中出错）时提示通讯失败并回到编辑模式
         /// </summary>
         public void StartMonitor()
         {
-            if (mdProj == null || mdProj.LadderMode != LadderModes.Normal || MNGComu.JobType == CommunicationType.Monitor) return;
+            if (mdProj == null || mdProj.LadderMode != LadderModes.Normal || monitorrunning) return;
+            monitorrunning = true;
             var project = mdProj;
             SetLadderMode(LadderModes.MONITOR);
             var refreshed = BeginRefresh();
             MNGComu.CheckLink(result =>
             {
-                bool ok = result && MNGComu.Monitor(() => GetModeStores(project, LadderModes.MONITOR), refreshed);
+                bool ok = false;
+                try { ok = result && MNGComu.Monitor(() => GetModeStores(project, LadderModes.MONITOR), refreshed); }
+                catch (Exception) { }
+                monitorrunning = false;
                 MNGComu.AbortAll();
                 if (ok) return;
                 ShowMessage(!result && MNGComu.MNGCurrent.Error == CommuicationError.Occupied
@@ -128,7 +131,8 @@ namespace SolmeLin
         }
 
         /// <summary>
-        /// 仿真：本程序作为一台PLC（其他实例在仿真串口连接中看到它），仿真显示把仿真寄存器的值复制到可见的监视值
+        /// 仿真：本程序作为一台PLC（其他实例在仿真串口连接中看到它），仿真显示把仿真寄存器的值复制到可见的监视值；
+        /// 一轮中出错时像监视断开一样提示通讯失败并回到编辑模式
         /// </summary>
         public void StartSimulate()
         {
@@ -140,11 +144,19 @@ namespace SolmeLin
             var refreshed = BeginRefresh();
             Task.Factory.StartNew(() =>
             {
-                for (IList<ValueStore> stores; run == simurun && (stores = GetModeStores(project, LadderModes.PLC)) != null; Thread.Sleep(CommunicationManager.MONITOR_INTERVAL))
+                try
                 {
-                    if (simupaused) continue;
-                    mngsimu.Viewer.Update(stores);
-                    refreshed();
+                    for (IList<ValueStore> stores; run == simurun && (stores = GetModeStores(project, LadderModes.PLC)) != null; Thread.Sleep(CommunicationManager.MONITOR_INTERVAL))
+                    {
+                        if (simupaused) continue;
+                        mngsimu.Viewer.Update(stores);
+                        refreshed();
+                    }
+                }
+                catch (Exception)
+                {
+                    ShowMessage(Properties.Resources.MessageBox_Communication_Failed);
+                    wndMain.Dispatcher.BeginInvoke(new Action(() => { if (run == simurun && mdProj == project) StopMode(LadderModes.PLC); }));
                 }
             }, TaskCreationOptions.LongRunning);
         }

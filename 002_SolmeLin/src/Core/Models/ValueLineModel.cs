@@ -436,6 +436,7 @@ namespace SolmeLin.Core.Models
             foreach (var vstory in children)
             {
                 ValueStore store = vstory.Store;
+                if (store.Value == null) continue;
                 if (vstory.IsFloat)
                 {
                     // Floats and doubles are stored as float. Other values must parse as text, and
