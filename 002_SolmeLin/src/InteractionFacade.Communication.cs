@@ -83,13 +83,19 @@ namespace SolmeLin
 
         /// <summary>
         /// 检查连接后在后台执行job，显示它返回的提示（为空不提示），最后断开连接；
-        /// 监视中连接由监视任务打开，job直接在后台执行，不重新连接也不断开
+        /// 监视中只执行与监视共用连接的job（withmonitor：写入软元件、取消强制），直接在后台执行（不另行检查连接），
+        /// 结束时监视任务已结束则断开；其它job提示先停止监视
         /// </summary>
-        private void RunPLCJob(Func<string> job)
+        private void RunPLCJob(Func<string> job, bool withmonitor = false)
         {
-            if (MNGComu.JobType == CommunicationType.Monitor)
+            if (monitorrunning)
             {
-                System.Threading.Tasks.Task.Factory.StartNew(() => ShowMessage(Run(job)));
+                if (!withmonitor) ShowMessage(Properties.Resources.Monitor_Stop_First);
+                else System.Threading.Tasks.Task.Factory.StartNew(() =>
+                {
+                    ShowMessage(Run(job));
+                    if (MNGComu.JobType != CommunicationType.Monitor) MNGComu.AbortAll();
+                });
                 return;
             }
             MNGComu.CheckLink(result =>
@@ -258,13 +264,14 @@ namespace SolmeLin
                 MNGSimu.Viewer.Write(vstore, data);
                 return;
             }
-            RunPLCJob(() => Result(MNGComu.WriteValue(vstore, data), null, Properties.Resources.MessageBox_Communication_Failed));
+            RunPLCJob(() => Result(MNGComu.WriteValue(vstore, data), null, Properties.Resources.MessageBox_Communication_Failed), true);
         }
 
-        /// <summary>取消软元件（isall时为该类全部软元件）的强制</summary>
+        /// <summary>取消软元件（isall时为该类全部软元件）的强制；仿真中没有强制，不发送</summary>
         public void CancelForce(ValueStore vstore, bool isall)
         {
-            RunPLCJob(() => Result(MNGComu.CancelForce(vstore, isall), null, Properties.Resources.MessageBox_Communication_Failed));
+            if (mdProj?.LadderMode == SolmeLin.Shell.Models.LadderModes.PLC) return;
+            RunPLCJob(() => Result(MNGComu.CancelForce(vstore, isall), null, Properties.Resources.MessageBox_Communication_Failed), true);
         }
 
         /// <summary>把电脑时间写入PLC</summary>

@@ -40,7 +40,8 @@ namespace SolmeLin.Shell.Windows
         private void OnPLCSimuStopClick(object sender, RoutedEventArgs e) { PostMode(MainWindowEventArgs.FLAG_STOP | MainWindowEventArgs.TYPE_TOGGLE_DOWN); }
 
         /// <summary>
-        /// 打开PLC菜单时按工程的模式勾选监视、仿真：两者互斥，仿真中才能开始、暂停、停止
+        /// 打开PLC菜单时按工程的模式勾选监视、仿真：两者互斥，仿真中才能开始、暂停、停止；
+        /// 监视中只有写入软元件和取消强制与监视共用连接，PLC菜单和设置菜单的其它通讯任务（下载、IAP……）不可用
         /// </summary>
         private void OnPLCMenuOpened(object sender, RoutedEventArgs e)
         {
@@ -50,6 +51,9 @@ namespace SolmeLin.Shell.Windows
             MI_PLCMonitor.IsEnabled = mode == LadderModes.Normal || mode == LadderModes.MONITOR;
             MI_PLCSimulate.IsEnabled = mode == LadderModes.Normal || mode == LadderModes.PLC;
             MI_PLCSimuStart.IsEnabled = MI_PLCSimuPause.IsEnabled = MI_PLCSimuStop.IsEnabled = mode == LadderModes.PLC;
+            foreach (var item in new[] { MI_PLCTest, MI_PLCRun, MI_PLCStop, MI_PLCPassword, MI_PLCDownload, MI_PLCDownloadFile, MI_PLCUpload, MI_PLCHolding,
+                MI_PLCFirmware, MI_PLCWriteTime, MI_PLCVersion, MI_PLCHardFault, MI_PLCReset, MI_PLCRawSend, MI_CommunicationParams, MI_ExpansionModuleCheck, MI_IapDownload })
+                item.IsEnabled = mode != LadderModes.MONITOR;
         }
 
         private void OnPLCTestClick(object sender, RoutedEventArgs e) { ifparent.IdentifyPLC(); }
