@@ -98,6 +98,15 @@ namespace SolmeLin.Tests.Core
             Assert.Equal(new[] { "D10", "D11" }, stories.Select(s => s.Store.Parent.Name));
             Assert.Equal(ValueModel.Bases.V, stories[1].Intra);
             Assert.Same(reopened.ValueManager["D11"], stories[1].Store.Parent);
+            // a row and a line on X100, then a model without X100 (Project Properties): the project still opens, without them
+            var x100 = reopened.ValueLine.AllocValueStore(reopened.ValueManager["X100"], ValueModel.Types.Bit, ValueModel.Bases.INVALID, 0, 0);
+            reopened.Monitor.Children[0].Add(new MonitorElement(reopened.Monitor.Children[0], x100));
+            reopened.ValueLine.Children.Add(new ValueStory(reopened.ValueLine, x100));
+            reopened.Device = DeviceManager.GetDeviceByType(PLCType.FGs_16MR_A);
+            reopened.Save(path);
+            reopened.Load(path);
+            Assert.Equal(new[] { "D10", "M0", "X1000", "D100" }, reopened.Monitor.Children.SelectMany(t => t.Children).Select(e => e.Store.Parent.Name));
+            Assert.Equal(new[] { "D10", "D11" }, reopened.ValueLine.Children.Select(s => s.Store.Parent.Name));
             File.Delete(path);
         }
     }

@@ -370,9 +370,13 @@ namespace SolmeLin.Core.Models
             for (int i = 0; i < header.dwItemCount; i++)
             {
                 MonitorItemHeader yhItem = (MonitorItemHeader)FileFormat.GetHeader(addr, FileHeaderTypes.MonitorTableItem);
-                MonitorElement item = new MonitorElement(this, yhItem);
+                // 当前设备没有的软元件（如改了机型）跳过，同从XML读取
+                if (ValueManager[FileFormat.GetString(yhItem.spName)] != ValueManager.EmptyInfo)
+                {
+                    MonitorElement item = new MonitorElement(this, yhItem);
 
-                Add(item);
+                    Add(item);
+                }
                 addr += yhItem.HeaderSize;
             }
         }

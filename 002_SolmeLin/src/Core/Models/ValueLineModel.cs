@@ -574,11 +574,15 @@ namespace SolmeLin.Core.Models
             for (int i = 0; i < header.dwCount; ++i)
             {
                 ValueStoryHeader hChild = (ValueStoryHeader)FileFormat.GetHeader(offset, FileHeaderTypes.ValueStory);
-                var child = new ValueStory(this, null);
-                child.Load(hChild);
-                children.Add(child);
-                // Two stored stories with the same name make Dictionary.Add throw.
-                childdict.Add(child.Name, child);
+                // 当前设备没有的软元件（如改了机型）跳过
+                if (ValueManager[FileFormat.GetString(hChild.spName)] != ValueManager.EmptyInfo)
+                {
+                    var child = new ValueStory(this, null);
+                    child.Load(hChild);
+                    children.Add(child);
+                    // Two stored stories with the same name make Dictionary.Add throw.
+                    childdict.Add(child.Name, child);
+                }
                 offset += hChild.HeaderSize;
             }            
         }
