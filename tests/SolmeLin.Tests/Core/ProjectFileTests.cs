@@ -101,6 +101,7 @@ namespace SolmeLin.Tests.Core
             // a row and a line on X100, then a model without X100 (Project Properties): the project still opens, without them
             var x100 = reopened.ValueLine.AllocValueStore(reopened.ValueManager["X100"], ValueModel.Types.Bit, ValueModel.Bases.INVALID, 0, 0);
             reopened.Monitor.Children[0].Add(new MonitorElement(reopened.Monitor.Children[0], x100));
+            Assert.True(reopened.IsModified);
             reopened.ValueLine.Children.Add(new ValueStory(reopened.ValueLine, x100));
             reopened.Device = DeviceManager.GetDeviceByType(PLCType.FGs_16MR_A);
             reopened.Save(path);

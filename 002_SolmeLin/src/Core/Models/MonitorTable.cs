@@ -168,6 +168,7 @@ namespace SolmeLin.Core.Models
             // Insert and Remove keep the same pairing.
             ele.PropertyChanged += OnChildrenPropertyChanged;
             children.Add(ele);
+            InvokeModify();
         }
 
         /// <summary>
@@ -180,6 +181,7 @@ namespace SolmeLin.Core.Models
             ele.PropertyChanged += OnChildrenPropertyChanged;
             // index must lie in [0, Count], otherwise List.Insert throws.
             children.Insert(index, ele);
+            InvokeModify();
         }
 
         /// <summary>
@@ -192,6 +194,7 @@ namespace SolmeLin.Core.Models
             ele.IsVisible = false;
             ele.PropertyChanged -= OnChildrenPropertyChanged;
             children.Remove(ele);
+            InvokeModify();
         }
 
         public void InvokeModify()
