@@ -23,8 +23,8 @@ namespace SolmeLin.Core.Models
         #region 文件格式
         /// <summary>工程文件的开头</summary>
         private static readonly byte[] FileMagic = Encoding.ASCII.GetBytes("SSP\x1A");
-        /// <summary>本程序写入的文件格式版本，读到更高的版本时拒绝打开</summary>
-        public const int FileFormatVersion = 1;
+        /// <summary>本程序写入的文件格式版本，读到更高的版本时拒绝打开；2起软元件注释后有软元件初始化表</summary>
+        public const int FileFormatVersion = 2;
         /// <summary>能打开本格式的最低软件版本，写入文件的MinorAppVersion</summary>
         private static readonly Utility.Version FormatAppVersion = new Utility.Version() { Ver_Main = 1, Ver_Sub = 0, Ver_Modify = 0 };
         /// <summary>StartPoint为新工程写入的文本文件内容</summary>
@@ -376,7 +376,7 @@ namespace SolmeLin.Core.Models
             passwordisenable = reader.ReadBoolean();
             Nolibrary = reader.ReadBoolean();
             paraproj.Load(XElement.Parse(reader.ReadString()));
-            valuemanager.Load(reader);
+            valuemanager.Load(reader, format);
             foreach (var diagram in diagrams) diagram.Dispose();
             diagrams.Clear();
             maindiagram = null;

@@ -232,9 +232,9 @@ namespace SolmeLin.Core.Models
         }
 
         /// <summary>
-        /// 读取注释、别名和软元件初始化，当前设备没有的软元件被忽略
+        /// 读取注释、别名和软元件初始化（文件格式2起才有），当前设备没有的软元件被忽略
         /// </summary>
-        public void Load(BinaryReader reader)
+        public void Load(BinaryReader reader, int format)
         {
             foreach (var info in infos)
             {
@@ -253,7 +253,7 @@ namespace SolmeLin.Core.Models
                 info.Alias = alias;
             }
             eleinits.Clear();
-            count = reader.ReadInt32();
+            count = format >= 2 ? reader.ReadInt32() : 0;
             for (int i = 0; i < count; i++)
             {
                 var eleinit = ElementInitializeModel.Load(this, reader);
