@@ -33,20 +33,26 @@ namespace SolmeLin.Device
         public static readonly PLCType GC070S_32MAA_V2_5 = new PLCType(EnumPLCType.SK_GC070_32MAA_V2_5, "GC070S_32MAA_V2_5");
 
         /// <summary>
-        /// Every model of EnumPLCType in its order, read-only: the models above under their own
-        /// names, the others named as their member. It must stay below them, since static fields
-        /// are set in textual order.
+        /// All models above in declaration order, read-only: the models the program has a device
+        /// for, offered by the model pickers. It must stay below them, since static fields are set
+        /// in textual order.
         /// </summary>
-        public static readonly IList<PLCType> List = new ReadOnlyCollection<PLCType>(AllModels(
+        public static readonly IList<PLCType> List = new ReadOnlyCollection<PLCType>(new PLCType[]
+        {
             FGs_16MR_A, FGs_32MT_A, FGm_64MT_A,
             GC043_16M4AI, GC050_32MAI, GC070_24MAI, GC070_24MAA, GC070_32MAA,
             GC043S_16M4AA, GC070S_32MAA,
-            GC043_16M4AI_V2_5, GC050_32MAI_V2_5, GC070_24MAA_V2_5, GC070_32MAA_V2_5, GC070S_32MAA_V2_5));
+            GC043_16M4AI_V2_5, GC050_32MAI_V2_5, GC070_24MAA_V2_5, GC070_32MAA_V2_5, GC070S_32MAA_V2_5
+        });
 
-        private static PLCType[] AllModels(params PLCType[] named)
+        /// <summary>
+        /// The model of an EnumPLCType value (as a PLC reports it): one of List, or for the other
+        /// models a type named as their member; null for a number EnumPLCType does not name.
+        /// </summary>
+        public static PLCType Get(EnumPLCType type)
         {
-            return Enum.GetValues(typeof(EnumPLCType)).Cast<EnumPLCType>()
-                .Select(t => named.FirstOrDefault(p => p.type == t) ?? new PLCType(t, t.ToString())).ToArray();
+            if (!Enum.IsDefined(typeof(EnumPLCType), type)) return null;
+            return List.FirstOrDefault(t => t.type == type) ?? new PLCType(type, type.ToString());
         }
         #endregion
 

@@ -1,3 +1,4 @@
+using SolmeLin.Core.Communication;
 using SolmeLin.Core.Models;
 using SolmeLin.Device;
 using Xunit;
@@ -35,6 +36,15 @@ namespace SolmeLin.Tests.Device
             Assert.True(device.GetRange(x).AssertValue((uint)x.Offset));
             Assert.Same(device.EYRange, device.GetRange(Value("Y200")));
             Assert.False(device.GetRange(Value("Y200")).AssertValue(128));
+        }
+
+        [Fact]
+        public void AReportedModelWithoutADeviceResolvesButIsNotOffered()
+        {
+            int code = (int)EnumPLCType.FGm_64MR_A_AC_DA;
+            var type = PLCMessage.GetPLCType(new[] { (byte)code, (byte)(code >> 8) });
+            Assert.Equal("FGm_64MR_A_AC_DA", type.Name);
+            Assert.DoesNotContain(type, PLCType.List);
         }
     }
 }

@@ -42,7 +42,7 @@ namespace SolmeLin.Core.Communication
         public static PLCType GetPLCType(byte[] typearray)
         {
             int code = typearray[0] | (typearray[1] << 8);
-            return PLCType.List.FirstOrDefault(t => (int)t.Type == code);
+            return PLCType.Get((EnumPLCType)code);
         }
     }
 }
