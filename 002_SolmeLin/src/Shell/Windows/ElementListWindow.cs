@@ -20,7 +20,10 @@ namespace SolmeLin.Shell.Windows
             dgitems.Columns.Add(new DataGridTextColumn { Header = Properties.Resources.Element, Binding = new Binding("ListName"), IsReadOnly = true });
             dgitems.Columns.Add(new DataGridTextColumn { Header = Properties.Resources.Comment, Binding = new Binding("Comment"), Width = new DataGridLength(1, DataGridLengthUnitType.Star) });
             dgitems.CellEditEnding += (sender, e) => { if (e.EditAction == DataGridEditAction.Commit) IFParent.MDProj?.InvokeModify(this); };
-            dgitems.ItemsSource = IFParent.MNGValue?.ToList();
+            var manager = IFParent.MNGValue;
+            dgitems.ItemsSource = manager?.ToList();
+            // 改机型时软元件表重建，清单随之换成新的软元件
+            if (manager != null) manager.PropertyChanged += (sender, e) => dgitems.ItemsSource = manager.ToList();
             Content = dgitems;
         }
 
