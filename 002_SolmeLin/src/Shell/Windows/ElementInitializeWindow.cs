@@ -29,7 +29,7 @@ namespace SolmeLin.Shell.Windows
             ifparent = _tabcontrol.IFParent;
             tbname = new TextBox { Width = 120, Margin = new Thickness(4) };
             tbname.KeyDown += (sender, e) => { if (e.Key == Key.Enter) Add(); };
-            var btadd = new CustomButton { Content = "添加", Margin = new Thickness(4) };
+            var btadd = new CustomButton { Content = Properties.Resources.Add, Margin = new Thickness(4) };
             btadd.Click += (sender, e) => Add();
             var btremove = new CustomButton { Content = Properties.Resources.MainWindow_Del, Margin = new Thickness(4) };
             btremove.Click += (sender, e) =>
@@ -86,7 +86,7 @@ namespace SolmeLin.Shell.Windows
             var info = manager[tbname.Text];
             if (info == manager.EmptyInfo)
             {
-                ifparent.ShowWarning(string.Format("工程中没有软元件{0}。", tbname.Text));
+                ifparent.ShowWarning(Properties.Resources.Exceed_Adddress);
                 return;
             }
             var item = manager.EleInits.FirstOrDefault(e => e.ShowName == info.Name);
