@@ -138,7 +138,7 @@ namespace SolmeLin
         }
 
         /// <summary>
-        /// 创建梯形图函数块：在函数块文件夹中新建函数块（工程树给出名称并进入重命名），
+        /// 创建梯形图函数块：在函数块文件夹中新建函数块（工程树给出不重复的名称，不进入重命名），
         /// 其中一个与它同名、没有参数的函数，梯形图用CALLM调用；然后打开它
         /// </summary>
         public void CreateLadderFuncBlock(QuickTreeViewInfo folder)
@@ -147,6 +147,8 @@ namespace SolmeLin
             ptview.LB_Main.SelectedItem = folder;
             ptview.AddNewFuncBlock();
             var funcblock = mdProj.FuncBlocks.Last();
+            // 函数以函数块此时的名称命名，所以不在树中改名
+            ((QuickTreeViewInfo)funcblock.QTVItem).RenameClose();
             funcblock.Code = string.Format("void {0}(void)\n{{\n}}\n", funcblock.Name);
             ptview.Rebuild((QuickTreeViewInfo)funcblock.QTVItem, funcblock);
             ShowFuncBlock(funcblock);
