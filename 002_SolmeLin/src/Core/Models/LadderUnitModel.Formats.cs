@@ -233,6 +233,8 @@ namespace SolmeLin.Core.Models
             // 字符串
             F(Types.StringMove, "SMOV", STR, BX, "S:W D:w");
             F(Types.StringLength, "SLEN", STR, BX, "S:W D:w");
+            // 程序树列出前340个编号（QuickTreeView），其余为不用的格式
+            while (list.Count < 340) list.Add(new LadderUnitFormat((Types)list.Count, string.Empty, AUX, HL, ""));
             Formats = list.ToArray();
             TypeOfNames = Formats.Where(f => f.Name.Length > 0).ToDictionary(f => f.Name, f => f.Type, StringComparer.OrdinalIgnoreCase);
         }

@@ -367,7 +367,7 @@ namespace SolmeLin.Shell.Windows
                 var funcs_sep = new int[] { 117, 123, 118, 138 };
                 // Only the first 340 formats are listed, and formats not marked IsUsed are
                 // skipped.
-                for (int i = 0; i < Math.Min(340, LadderUnitModel.Formats.Length); ++i)
+                for (int i = 0; i < 340; ++i)
                 {
                     var format = LadderUnitModel.Formats[i];
                     if (format.IsUsed)
