@@ -168,6 +168,7 @@ namespace SolmeLin.Core.Models
             // Insert and Remove keep the same pairing.
             ele.PropertyChanged += OnChildrenPropertyChanged;
             children.Add(ele);
+            InvokeModify();
         }
 
         /// <summary>
@@ -180,6 +181,7 @@ namespace SolmeLin.Core.Models
             ele.PropertyChanged += OnChildrenPropertyChanged;
             // index must lie in [0, Count], otherwise List.Insert throws.
             children.Insert(index, ele);
+            InvokeModify();
         }
 
         /// <summary>
@@ -192,6 +194,7 @@ namespace SolmeLin.Core.Models
             ele.IsVisible = false;
             ele.PropertyChanged -= OnChildrenPropertyChanged;
             children.Remove(ele);
+            InvokeModify();
         }
 
         public void InvokeModify()
@@ -370,9 +373,13 @@ namespace SolmeLin.Core.Models
             for (int i = 0; i < header.dwItemCount; i++)
             {
                 MonitorItemHeader yhItem = (MonitorItemHeader)FileFormat.GetHeader(addr, FileHeaderTypes.MonitorTableItem);
-                MonitorElement item = new MonitorElement(this, yhItem);
+                // 当前设备没有的软元件（如改了机型）跳过，同从XML读取
+                if (ValueManager[FileFormat.GetString(yhItem.spName)] != ValueManager.EmptyInfo)
+                {
+                    MonitorElement item = new MonitorElement(this, yhItem);
 
-                Add(item);
+                    Add(item);
+                }
                 addr += yhItem.HeaderSize;
             }
         }
