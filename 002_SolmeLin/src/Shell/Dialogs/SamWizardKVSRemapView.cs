@@ -1,4 +1,6 @@
 using SolmeLin.Core.Models.Converts.KVS;
+using System;
+using System.Collections;
 using System.Linq;
 using System.Windows;
 using System.Windows.Controls;
@@ -12,12 +14,23 @@ namespace SolmeLin.Shell.Dialogs
     public class SamWizardKVSRemapView : UserControl
     {
         private DataGrid grid;
+        private Func<KVSConvertProject, IEnumerable> rows;
 
         public SamWizardKVSRemapView()
+            : this(core => core.Remaps.SelectMany(r => r.Items), "EditingTarget",
+                new[] { "原软元件", "Origin" }, new[] { "个数", "Number" }, new[] { "目标软元件", "EditingTarget" }, new[] { "注释", "Comment" })
         {
+        }
+
+        /// <summary>
+        /// 表格列出转换工程中的行；columns为（标题，属性）对，只有名为editable的属性可以修改
+        /// </summary>
+        protected SamWizardKVSRemapView(Func<KVSConvertProject, IEnumerable> _rows, string editable, params string[][] columns)
+        {
+            rows = _rows;
             grid = new DataGrid { AutoGenerateColumns = false, CanUserAddRows = false, CanUserDeleteRows = false };
-            foreach (var col in new[] { new[] { "原软元件", "Origin" }, new[] { "个数", "Number" }, new[] { "目标软元件", "EditingTarget" }, new[] { "注释", "Comment" } })
-                grid.Columns.Add(new DataGridTextColumn { Header = col[0], Binding = new Binding(col[1]), IsReadOnly = col[1] != "EditingTarget" });
+            foreach (var col in columns)
+                grid.Columns.Add(new DataGridTextColumn { Header = col[0], Binding = new Binding(col[1]), IsReadOnly = col[1] != editable });
             Content = grid;
         }
 
@@ -32,7 +45,7 @@ namespace SolmeLin.Shell.Dialogs
         {
             var view = d as SamWizardKVSRemapView;
             var core = e.NewValue as KVSConvertProject;
-            if (view != null) view.grid.ItemsSource = core == null ? null : core.Remaps.SelectMany(r => r.Items).ToList();
+            if (view != null) view.grid.ItemsSource = core == null ? null : view.rows(core).Cast<object>().ToList();
         }
     }
 }
