@@ -90,8 +90,7 @@ namespace SolmeLin.Utility.Files.KVS
                 if (cell.Length == 0) continue;
                 if (cell == "-")
                 {
-                    // 横线：没有格式的单元
-                    ladder.Add(new KVSUnit(ladder, 0xFFFD), x, line.Y);
+                    ladder.HLines[x, line.Y] = new KVSLadder.HLine { X = x, Y = line.Y };
                     continue;
                 }
                 string[] words = cell.Split(new[] { ' ' }, StringSplitOptions.RemoveEmptyEntries);

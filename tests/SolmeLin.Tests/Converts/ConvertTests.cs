@@ -105,18 +105,26 @@ namespace SolmeLin.Tests.Converts
                 var convert = new XDConvertProject(XDListingReader.Parse(new[]
                 {
                     "LADDER Main",
-                    "ROW LD X3+|ANI M20|-|-|-|-|-|-|-|OUT Y2",
-                    "ROW LD X4",
+                    "ROW LD X3+|ANI M20|-|-|-|-|-|-|-|OUT Y10",
+                    "ROW LD X10",
                 }));
                 convert.Diagrams[0].Target = project.MainDiagram;
                 convert.Diagrams[0].Convert();
             }
             LadderNetworkModel net = project.MainDiagram.Children.Last();
             Assert.Equal(kvs ? "LD X0" : "LD X3", At(net, 0, 0).ToString());
+            // XD numbers X and Y in octal: the listing's X10 and Y10 stay X10 and Y10.
+            Assert.Equal(kvs ? "LD X1" : "LD X10", At(net, 0, 1).ToString());
+            LadderUnitModel output = net.Children.Single(u => u.Type == LadderUnitModel.Types.OUT);
+            Assert.Equal(kvs ? "OUT Y0" : "OUT Y10", output.ToString());
+            // The rung's horizontal lines run from the contacts to the output column.
+            Assert.All(Enumerable.Range(2, output.X - 2), x => Assert.Equal(LadderUnitModel.Types.HLine, net.GetChild(x, 0)?.Type));
             Assert.Equal(LadderUnitModel.Types.VLine, net.GetVLine(0, 0).Type);
             Assert.DoesNotContain(net.Children, u => u.Type == LadderUnitModel.Types.VLine);
             Assert.Null(InstHelper.Compile(project));
             Assert.Contains(InstHelper.CFiles, f => File.ReadAllText(f).Contains("_q[0] = _q[1] = (uint8_t)(_q[0] | _q[1]);"));
+            // No open cell cuts the output's row, so the output follows its contacts.
+            Assert.DoesNotContain(InstHelper.CFiles, f => File.ReadAllText(f).Contains("_q[0] = 0;"));
         }
 
         [Fact]

@@ -6,7 +6,7 @@ namespace SolmeLin.Utility.Files.KVS
 {
     /// <summary>
     /// KVS 模块的梯形图：ColCount 列 RowCount 行的单元格，每行有一个行信息（注释、脚本），
-    /// VLines[x, y] 表示第 x 列右侧从第 y 行连到第 y+1 行的竖线。
+    /// VLines[x, y] 表示第 x 列右侧从第 y 行连到第 y+1 行的竖线，HLines[x, y] 表示第 x 列第 y 行的横线。
     /// </summary>
     public class KVSLadder
     {
@@ -45,12 +45,20 @@ namespace SolmeLin.Utility.Files.KVS
             public int Y { get; set; }
         }
 
+        /// <summary>一条横线</summary>
+        public class HLine
+        {
+            public int X { get; set; }
+            public int Y { get; set; }
+        }
+
         public KVSLadder(KVSModule _parent, int _colcount)
         {
             parent = _parent;
             colcount = _colcount;
             children = new Grid<KVSUnit>(this);
             vlines = new Grid<VLine>(this);
+            hlines = new Grid<HLine>(this);
         }
 
         private KVSModule parent;
@@ -58,6 +66,7 @@ namespace SolmeLin.Utility.Files.KVS
         private List<KVSLadderLine> lines = new List<KVSLadderLine>();
         private Grid<KVSUnit> children;
         private Grid<VLine> vlines;
+        private Grid<HLine> hlines;
 
         public KVSModule Parent { get { return parent; } }
         public int ColCount { get { return colcount; } }
@@ -65,6 +74,7 @@ namespace SolmeLin.Utility.Files.KVS
         public IList<KVSLadderLine> Lines { get { return lines; } }
         public Grid<KVSUnit> Children { get { return children; } }
         public Grid<VLine> VLines { get { return vlines; } }
+        public Grid<HLine> HLines { get { return hlines; } }
 
         /// <summary>添加一行</summary>
         public KVSLadderLine AddLine()
@@ -83,7 +93,7 @@ namespace SolmeLin.Utility.Files.KVS
         }
 
         /// <summary>
-        /// 该单元右侧直接相连的指令：沿横向向右越过连线（没有格式的单元），
+        /// 该单元右侧直接相连的指令：沿横向向右越过横线和没有格式的单元，
         /// 途经竖线时也沿分支向下查找；占位符不算指令。
         /// </summary>
         public IEnumerable<KVSUnit> GetNextsNotLine(KVSUnit unit)
@@ -103,6 +113,7 @@ namespace SolmeLin.Utility.Files.KVS
                     FindNexts(cx, y + 1, result, visited);
                 if (cx + 1 >= colcount) return;
                 KVSUnit next = children[cx + 1, y];
+                if (next == null && hlines[cx + 1, y] != null) continue;
                 if (next == null) return;
                 if (next.Code == KVSUnit.PlaceHolderCode || next.Format == null) continue;
                 if (!result.Contains(next)) result.Add(next);

@@ -1,3 +1,4 @@
+using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Text.RegularExpressions;
@@ -26,7 +27,8 @@ namespace SolmeLin.Utility.Files.XD
             {
                 Match m = valueregex.Match(arg);
                 if (!m.Success) continue;
-                int ofs = int.Parse(m.Groups[2].Value);
+                // X、Y 按八进制编号
+                int ofs = m.Groups[1].Value == "X" || m.Groups[1].Value == "Y" ? Convert.ToInt32(m.Groups[2].Value, 8) : int.Parse(m.Groups[2].Value);
                 XDValueRange range = XDValueRange.Find(m.Groups[1].Value, ofs);
                 if (range == null) continue;
                 XDValue value;

@@ -183,6 +183,10 @@ namespace SolmeLin.Core.Models.Converts.KVS
                         // 为空，说明本点无指令，依据横线判断是否画出水平线
                         if (unit == null)
                         {
+                            if (origin.Ladder.HLines[colx, rowaddr] != null)
+                            {
+                                net1.Add(new LadderUnitModel(net1, LadderUnitTypes.HLine) { X = colx, Y = currow });
+                            }
                         }
                         else
                         {
