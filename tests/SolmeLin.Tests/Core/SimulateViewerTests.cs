@@ -23,15 +23,18 @@ namespace SolmeLin.Tests.Core
             viewer.Write(new ValueStore(values["V0"], ValueModel.Types.Word, ValueModel.Bases.INVALID, 0, 0), BitConverter.GetBytes((short)5));
             viewer.Write(d10, BitConverter.GetBytes((short)-1234));
             viewer.Write(y0, new byte[] { 1 });
-            // D10.5 (bit 5 of -1234 = 0xFB2E is 1) and K2Y0 (8 bits from Y0 as a word)
+            // Y10 is octal: the ninth output
+            viewer.Write(new ValueStore(values["Y10"], ValueModel.Types.Bit, ValueModel.Bases.INVALID, 0, 0), new byte[] { 1 });
+            // D10.5 (bit 5 of -1234 = 0xFB2E is 1) and K4Y0 (16 bits from Y0 as a word)
             var d10b5 = new ValueStore(values["D10"], ValueModel.Types.Bit, ValueModel.Bases.INVALID, 0, 5);
-            var k2y0 = new ValueStore(values["Y0"], ValueModel.Types.Word, ValueModel.Bases.INVALID, 0, 8);
-            viewer.Update(new[] { d10, y0, indexed, d10b5, k2y0 });
+            var k4y0 = new ValueStore(values["Y0"], ValueModel.Types.Word, ValueModel.Bases.INVALID, 0, 16);
+            viewer.Update(new[] { d10, y0, indexed, d10b5, k4y0 });
             Assert.Equal((short)-1234, d10.Value);
             Assert.Equal((short)-1234, indexed.Value);
             Assert.Equal(1, y0.Value);
             Assert.Equal(1, d10b5.Value);
-            Assert.Equal((short)1, k2y0.Value);
+            Assert.Equal((short)0x0101, k4y0.Value);
         }
+
     }
 }
