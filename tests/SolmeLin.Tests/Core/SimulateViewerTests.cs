@@ -1,4 +1,5 @@
 using System;
+using System.Linq;
 using SolmeLin.Core.Models;
 using SolmeLin.Core.Simulate;
 using SolmeLin.Device;
@@ -36,5 +37,30 @@ namespace SolmeLin.Tests.Core
             Assert.Equal((short)0x0101, k4y0.Value);
         }
 
+        [Fact]
+        public void RowsAndTrendLinesFollowAModelChange()
+        {
+            var project = new ProjectModel(null, "P", DeviceManager.GetDeviceByType(PLCType.FGs_32MT_A));
+            ValueStore Store(string name, ValueModel.Types type)
+                => project.ValueLine.AllocValueStore(project.ValueManager[name], type, ValueModel.Bases.INVALID, 0, 0);
+            var table = project.Monitor.Children.Single();
+            table.Add(new MonitorElement(table, Store("D10", ValueModel.Types.Word)));
+            table.Add(new MonitorElement(table, Store("X100", ValueModel.Types.Bit)));
+            // a row is read while the table's view (WPF) shows it; here row D10 shares its store with line D10, which is always read
+            var line = project.ValueLine;
+            foreach (var name in new[] { "D10", "D20" }) line.Children.Add(new ValueStory(line, Store(name, ValueModel.Types.Word)));
+            line.Children.Add(new ValueStory(line, Store("X100", ValueModel.Types.Bit)));
+            // Project Properties > model: FGs_16MR_A has no X100
+            project.Device = DeviceManager.GetDeviceByType(PLCType.FGs_16MR_A);
+            Assert.Equal(new[] { "D10" }, table.Children.Select(e => e.Name));
+            Assert.Equal(new[] { "D10", "D20" }, line.Children.Select(s => s.Name));
+            var viewer = new SimulateViewer(null);
+            viewer.Write(table.Children[0].Store, BitConverter.GetBytes((short)321));
+            viewer.Write(line.Children[1].Store, BitConverter.GetBytes((short)-7));
+            // a round of the simulation
+            viewer.Update(project.ValueManager.GetVisibleStores());
+            Assert.Equal((short)321, table.Children[0].Value);
+            Assert.Equal((short)-7, line.Children[1].Store.Value);
+        }
     }
 }

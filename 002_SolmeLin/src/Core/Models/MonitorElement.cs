@@ -105,6 +105,21 @@ namespace SolmeLin.Core.Models
             store.RefNum++;
         }
 
+        /// <summary>
+        /// 软元件表重建后（改了机型）按名称和读取方式取回新表的监视值，同读取时；显示状态随之转到新的监视值。
+        /// 新表没有该软元件时抛出异常。
+        /// </summary>
+        public void Reload()
+        {
+            ValueStore old = store;
+            bool visible = isvisible;
+            IsVisible = false;
+            Attach(FindStore(old.Parent.Name, old.Type, old.Intra, old.IntraOffset, old.Flag));
+            if (--old.RefNum == 0)
+                old.Parent?.RemoveStore(old);
+            IsVisible = visible;
+        }
+
         #endregion
 
         #region IDisposable 成员
