@@ -366,8 +366,7 @@ namespace SolmeLin.Threads
                             {
                                 ifparent.WNDMain.Dispatcher.Invoke(DispatcherPriority.Normal, new ThreadStart(() =>
                                 {
-                                    ifparent.SaveProjectWithoutSktoolNotice();
-                                    Send(PLC_SAVE_SUCCESS);
+                                    Send(ifparent.SaveProjectWithoutSktoolNotice() ? PLC_SAVE_SUCCESS : PLC_SAVE_FAILED);
                                 }));
                                 status = StdPipeStatus.Free;
                             }
@@ -391,8 +390,7 @@ namespace SolmeLin.Threads
                                 string path = string.Format("{0}\\{1}.ssr", App.SamDrawStartInfo.LadderPath, name);
                                 ifparent.WNDMain.Dispatcher.Invoke(DispatcherPriority.Normal, new ThreadStart(() =>
                                 {
-                                    ifparent.SaveAsProject(path, false, false);
-                                    Send(PLC_SAVE_SUCCESS);
+                                    Send(ifparent.SaveAsProject(path, false, false) ? PLC_SAVE_SUCCESS : PLC_SAVE_FAILED);
                                 }));
                                 status = StdPipeStatus.Free;
                             }
