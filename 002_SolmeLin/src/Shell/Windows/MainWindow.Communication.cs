@@ -88,7 +88,7 @@ namespace SolmeLin.Shell.Windows
         {
             var vstore = PromptValue(((MenuItem)sender).Header.ToString(), "D0 0", out string[] values);
             if (vstore == null) return;
-            string bad = values.FirstOrDefault(v => !ValueConverter.AssertInt(v));
+            string bad = values.FirstOrDefault(v => !int.TryParse(v, out int n) || n < short.MinValue || n > ushort.MaxValue);
             if (bad != null)
             {
                 MessageBox.Show(this, bad, Title);
