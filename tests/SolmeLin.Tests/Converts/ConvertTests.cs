@@ -67,6 +67,7 @@ namespace SolmeLin.Tests.Converts
                 "COMMENT first",
                 "ROW LD X0|-|-|-|-|-|-|-|-|OUT Y0",
                 "ROW LD M10|-|-|-|-|-|-|-|-|MOV K5 D100",
+                "ROW LD X1|-|-|-|-|-|-|-|-|ZRST Y0 Y17",
             });
             var convert = new XDConvertProject(origin);
             var project = NewProject();
@@ -77,7 +78,9 @@ namespace SolmeLin.Tests.Converts
             Assert.Equal("first", net.Description);
             Assert.Equal(LadderUnitModel.Types.LD, At(net, 0, 0).Type);
             Assert.Equal("D100", net.Children.Single(u => u.Type == LadderUnitModel.Types.MOV).Children[1].Text);
-            Assert.Equal(2, net.RowCount);
+            // ZRST counts its octal Y range: Y0..Y17 is 16 outputs.
+            Assert.Equal("RST Y0 K16", net.Children.Single(u => u.Type == LadderUnitModel.Types.RST).ToString());
+            Assert.Equal(3, net.RowCount);
         }
 
         [Theory]

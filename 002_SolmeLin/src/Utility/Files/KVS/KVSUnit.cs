@@ -27,7 +27,7 @@ namespace SolmeLin.Utility.Files.KVS
         public int X { get; set; }
         public int Y { get; set; }
         public List<KVSArg> Args { get { return args; } }
-        /// <summary>指令格式，占位符、脚本列与连线没有格式</summary>
+        /// <summary>指令格式，占位符与脚本列没有格式</summary>
         public KVSUnitFormat Format { get { return KVSUnitFormat.Get(Code); } }
         /// <summary>从累加器读入并写回累加器的指令（前接 LDA、后接 STA）</summary>
         public bool IsIn { get { return Format?.Kind == KVSUnitKind.In; } }

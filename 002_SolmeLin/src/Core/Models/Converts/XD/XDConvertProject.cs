@@ -709,6 +709,8 @@ namespace SolmeLin.Core.Models.Converts.XD
             bas = var.Substring(0, pnum);
             // The parse result is ignored, so a number too large for int leaves the offset at 0.
             int.TryParse(var.Substring(pnum, pnum2 - pnum), out ofs);
+            // X and Y are numbered in octal, as XDProject reads them.
+            if (bas == "X" || bas == "Y") ofs = System.Convert.ToInt32(var.Substring(pnum, pnum2 - pnum), 8);
             if (pnum2 < var.Length)
             {
                 sfx = var.Substring(pnum2);
