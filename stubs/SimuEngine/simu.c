@@ -38,16 +38,17 @@ typedef struct {
 static com_t coms[COM_COUNT];
 
 /* Finds the area and index of a name such as "D100" or "TV3"; count registers must fit.
- * X and Y numbers are octal, as the program names them ("Y10" is output 8). */
+ * X and Y numbers are octal, as the program names them ("Y10" is output 8; "Y8" is unknown). */
 static area_t *find(const char *name, int count, int *index)
 {
     size_t i, n;
+    char *end;
     if (name == 0 || count < 0) return 0;
     for (i = 0; i < sizeof(areas) / sizeof(areas[0]); i++) {
         n = strlen(areas[i].prefix);
         if (strncmp(name, areas[i].prefix, n) == 0 && isdigit((unsigned char)name[n])) {
-            *index = (int)strtol(name + n, 0, strcmp(areas[i].prefix, "X") && strcmp(areas[i].prefix, "Y") ? 10 : 8);
-            return *index + count <= AREA_SIZE ? &areas[i] : 0;
+            *index = (int)strtol(name + n, &end, strcmp(areas[i].prefix, "X") && strcmp(areas[i].prefix, "Y") ? 10 : 8);
+            return *index + count <= AREA_SIZE && !isdigit((unsigned char)*end) ? &areas[i] : 0;
         }
     }
     return 0;
