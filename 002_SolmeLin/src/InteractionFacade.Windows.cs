@@ -118,6 +118,8 @@ namespace SolmeLin
                 mdvalueline = mdProj.ValueLine;
                 mdpulse = new MonitorDiagramModel(mdProj);
                 wndmonitor.Core = mdmonitor;
+                // 改了机型时工程去掉新机型没有的监视行：所选的表重新选一次，表格重新列出它的行
+                mdProj.PropertyChanged += (sender, e) => { if (e.PropertyName == "Device") { var table = wndmonitor.CurrentTable; wndmonitor.CurrentTable = null; wndmonitor.CurrentTable = table; } };
                 wndstrmonitor.Core = mdstrmonitor;
                 wndvalueline.Core = mdvalueline;
                 ptview.ReinitializeComponent();
