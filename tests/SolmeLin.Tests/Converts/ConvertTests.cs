@@ -334,7 +334,7 @@ namespace SolmeLin.Tests.Converts
         [Fact]
         public void KVSAccumulatorChainFillsRowsDownward()
         {
-            var convert = Kvs("LD R001|-|-|-|-|-|-|-|-|OUT R501", "LD R000|LDA DM0|ENRA DM2|-|-|-|-|-|-|STA DM4", "|||||||||END");
+            var convert = Kvs("LD R001|-|-|-|-|-|-|-|-|OUT R501", "LD R000|LDA DM0|ENRA DM2|-|-|-|-|-|-|STA DM4", "LD R002|LDA DM0|-|-|-|-|-|-|-|STA DM2", "|||||||||END");
             var project = NewProject();
             KVSConvertDiagram dia = convert.Modules[0].Diagrams.Single();
             dia.Target = project.MainDiagram;
@@ -344,6 +344,8 @@ namespace SolmeLin.Tests.Converts
             Assert.Equal("OUT Y1", At(net, x, 0).ToString());
             Assert.Equal(LadderUnitModel.Types.WXOR, At(net, x, 1).Type);
             Assert.Equal(LadderUnitModel.Types.WINV, At(net, x, 2).Type);
+            // LDA then STA is one MOV.
+            Assert.Equal("MOV " + R(convert, "DM0") + " " + R(convert, "DM2"), project.MainDiagram.Children.SelectMany(n => n.Children).Single(u => u.Type == LadderUnitModel.Types.MOV).ToString());
         }
 
         [Fact]

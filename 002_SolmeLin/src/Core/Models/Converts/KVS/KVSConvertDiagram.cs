@@ -331,8 +331,8 @@ namespace SolmeLin.Core.Models.Converts.KVS
                                     if (_net.Format.Shape == LadderUnitShapes.Empty || _net.Format.Shape == LadderUnitShapes.Unit)
                                     {
                                         // pass
-                                        var net0t1 = _remap.ToPrevIn(parent.Parent, unit);
-                                        var net0tcnt = _remap.ToNextIn(parent.Parent, unit);
+                                        var net0t1 = _remap?.ToPrevIn(parent.Parent, unit);
+                                        var net0tcnt = _remap?.ToNextIn(parent.Parent, unit);
 
                                         // Bounding box of the chain in relative cells. It is
                                         // seeded with 0, so cell (0, 0) is always inside; negative
