@@ -82,13 +82,15 @@ int32_t _mod(int32_t a, int32_t b)
 static uint32_t tstart[384];
 static uint8_t cprev[256];
 
+/* Counts in the timer's base: T0-T199 100 ms, T200-T249 10 ms, the rest 1 ms (ticks are 1 ms). */
 static void tcount(int t)
 {
-    uint32_t el = (PLC_Ticks - tstart[t]) / 100;
+    uint32_t unit = t < 200 ? 100 : t < 250 ? 10 : 1;
+    uint32_t el = (PLC_Ticks - tstart[t]) / unit;
     if (el > 0)
     {
         TV[t] = (int16_t)(TV[t] + el > 32767 ? 32767 : TV[t] + el);
-        tstart[t] += el * 100;
+        tstart[t] += el * unit;
     }
 }
 
