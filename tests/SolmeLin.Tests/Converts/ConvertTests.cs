@@ -40,6 +40,7 @@ namespace SolmeLin.Tests.Converts
                 "COMMENT start motor",
                 "ROW LD R000|-|-|-|-|-|-|-|-|OUT R500",
                 "ROW LD R001|-|-|-|-|-|-|-|-|SET MR100",
+                "ROW LD R002|-|-|-|-|-|-|-|-|SFT MR100 MR110",
                 "ROW |||||||||END",
                 "VALUE R000 start button",
             }, KVSPLCType.Items[0]);
@@ -55,6 +56,8 @@ namespace SolmeLin.Tests.Converts
             Assert.Equal("LD X1", At(net, 0, 1).ToString());
             Assert.Equal("OUT Y0", net.Children.Single(u => u.Type == LadderUnitModel.Types.OUT).ToString());
             Assert.Equal(LadderUnitModel.Types.SET, net.Children.Single(u => u.Y == 1 && u.X == GlobalSetting.LadderXCapacity - 1).Type);
+            // A listing's SFT names no data, clock or reset row, so it has no helper function and stays in raw form.
+            Assert.Equal(LadderUnitModel.Types.KVSA, At(net, GlobalSetting.LadderXCapacity - 1, 2).Type);
             Assert.Equal("start button", convert.Remaps.SelectMany(r => r.Items).First().Comment);
         }
 

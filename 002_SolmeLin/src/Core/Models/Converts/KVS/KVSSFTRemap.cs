@@ -19,6 +19,8 @@ namespace SolmeLin.Core.Models.Converts.KVS
             if (!project.RemapContexts.TryGetValue(unit, out _context))
                 return ToUnitA(unit);
             KVSConvertUnitFunc _func = _context.UnitFunc;
+            if (_func == null)
+                return ToUnitA(unit);
             var ccu = target?.Clone();
             string _dst = null;
             string _src = null;
@@ -50,7 +52,7 @@ namespace SolmeLin.Core.Models.Converts.KVS
             KVSUnitRemapContext _context = null;
             if (!project.RemapContexts.TryGetValue(unit, out _context))
                 return null;
-            KVSConvertUnitFunc _func = _context.UnitFunc.Next;
+            KVSConvertUnitFunc _func = _context.UnitFunc?.Next;
             KVSConvertNetwork _ccn = null;
             var ccu = target?.Clone();
             if ((unit.Row & 0xF0) == 0x10)
