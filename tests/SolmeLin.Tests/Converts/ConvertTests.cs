@@ -165,6 +165,7 @@ namespace SolmeLin.Tests.Converts
                 "ROW ST X0|-|-|OT Y1",
                 "ROW ST R10|F0_MV DT10 DT20",
                 "ROW ST X1|TMR T5 SV5",
+                "ROW ST X2|CT C10 SV10",
             });
             var project = NewProject();
             new FPConvertProject(origin, project).Convert();
@@ -175,6 +176,8 @@ namespace SolmeLin.Tests.Converts
             Assert.Equal("LD M16", At(net, 0, 1).ToString());
             // A TMR timer lands in the 10 ms area as its current value.
             Assert.Equal("TV205", net.Children.Single(u => u.Type == LadderUnitModel.Types.TON).Children[0].Text);
+            // A CT counter is a CTUD of its counter and set value.
+            Assert.Equal("CV10", net.Children.Single(u => u.Type == LadderUnitModel.Types.CTUD).Children[0].Text);
         }
 
         [Fact]

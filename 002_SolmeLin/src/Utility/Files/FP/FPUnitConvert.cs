@@ -17,7 +17,7 @@ namespace SolmeLin.Utility.Files.FP
             // 定时器、计数器：定时器号与设定值
             foreach (var n in new[] { "TMX", "TMR", "TML" })
                 Add(new FPUnitBaseConvert { OldName = n, NewName = "TON", IsMatchAll = true });
-            Add(new FPUnitBaseConvert { OldName = "CT", NewName = "CTUD", Items = { new FPUnitBaseMatch { OID = 0 }, new FPUnitBaseMatch { OID = 1 }, new FPUnitBaseConst { Text = "K0" } } });
+            Add(new FPUnitBaseConvert { OldName = "CT", NewName = "CTUD", Items = { new FPUnitBaseMatch { OID = 0 }, new FPUnitBaseMatch { OID = 1 } } });
             // 高级指令
             Add(new FPUnitBaseConvert { OldName = "F0_MV", NewName = "MOV", IsMatchAll = true });
             Add(new FPUnitBaseConvert { OldName = "F1_DMV", NewName = "MOVD", IsMatchAll = true });
