@@ -41,6 +41,7 @@ namespace SolmeLin.Tests.Converts
                 "ROW LD R000|-|-|-|-|-|-|-|-|OUT R500",
                 "ROW LD R001|-|-|-|-|-|-|-|-|SET MR100",
                 "ROW LD R002|-|-|-|-|-|-|-|-|SFT MR100 MR110",
+                "ROW LD R003|-|-|-|-|-|-|-|-|C C0 #10 R004",
                 "ROW |||||||||END",
                 "VALUE R000 start button",
             }, KVSPLCType.Items[0]);
@@ -58,6 +59,8 @@ namespace SolmeLin.Tests.Converts
             Assert.Equal(LadderUnitModel.Types.SET, net.Children.Single(u => u.Y == 1 && u.X == GlobalSetting.LadderXCapacity - 1).Type);
             // A listing's SFT names no data, clock or reset row, so it has no helper function and stays in raw form.
             Assert.Equal(LadderUnitModel.Types.KVSA, At(net, GlobalSetting.LadderXCapacity - 1, 2).Type);
+            // The counter's following rung copies its preset into the counter register.
+            Assert.Equal("MOV K10 CV0", net.Children.Single(u => u.Type == LadderUnitModel.Types.MOV).ToString());
             Assert.Equal("start button", convert.Remaps.SelectMany(r => r.Items).First().Comment);
         }
 

@@ -279,8 +279,8 @@ namespace SolmeLin.Core.Models.Converts.KVS
                 return null;
             if (!project.Remap(unit.Args[1], ccu.Format.Formats[1], out _srcR))
                 return null;
-            ccu.Args.Add(_srcL);
             ccu.Args.Add(_srcR);
+            ccu.Args.Add(_srcL);
             _ccn.Items.Add(ccu);
             // One row holding the contact at column -1 and the copy at column 0.
             _ccn.RowCount = 1;
