@@ -12,5 +12,7 @@ namespace SolmeLin.Core.Models
         IProjectModel Parent { get; }
         /// <summary>字符串监视元素</summary>
         IEnumerable<IStringMonitorElement> Items { get; }
+        /// <summary>软元件表重建后各元素换到新表，新表没有起始字的去掉</summary>
+        void Reload();
     }
 }

@@ -148,7 +148,7 @@ namespace SolmeLin.Core.Models
         }
         /// <summary>工程文件的路径，未保存过时为空</summary>
         public string FileName { get { return filename; } }
-        /// <summary>设备，改变时按新设备的地址范围重建软元件表，监视表的行和数值趋势的线换到新表的监视值，新设备没有的软元件的去掉（同打开文件）</summary>
+        /// <summary>设备，改变时按新设备的地址范围重建软元件表，监视表的行、字符串监视的行和数值趋势的线换到新表的监视值，新设备没有的软元件的去掉（同打开文件）</summary>
         public PLCDevice Device
         {
             get { return device; }
@@ -169,6 +169,7 @@ namespace SolmeLin.Core.Models
                     if (info != valuemanager.EmptyInfo) story.Store = valueline.AllocValueStore(info, story.DataType, story.Intra, story.IntraOffset, story.Flag);
                     else valueline.Remove(story);
                 }
+                valuemanager.StrMoni?.Reload();
                 InvokeModify(this);
                 InvokePropertyChanged("Device");
             }

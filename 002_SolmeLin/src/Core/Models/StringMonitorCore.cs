@@ -133,6 +133,16 @@ namespace SolmeLin.Core.Models
                 item.UpdateLength();
         }
 
+        /// <summary>软元件表重建后各元素换到新表，新表没有起始字的去掉（同监视表的行）</summary>
+        public void Reload()
+        {
+            foreach (var item in items.ToArray())
+            {
+                if (ValueManager[item.Stores.FirstOrDefault()?.Parent.Name] != ValueManager.EmptyInfo) item.Reload();
+                else items.Remove(item);
+            }
+        }
+
         /// <summary>通知文本已改变的元素</summary>
         public void InvokeText()
         {

@@ -207,6 +207,14 @@ namespace SolmeLin.Core.Models
 
         public bool HasTextChanged { get { return hastextchanged; } }
 
+        /// <summary>软元件表重建后从新表重取各字，起始地址、最大长度、长度和显示状态不变</summary>
+        public void Reload()
+        {
+            int _length = length;
+            StartAddress = StartAddress;
+            Length = _length;
+        }
+
         #endregion
         #region 界面关联
 
