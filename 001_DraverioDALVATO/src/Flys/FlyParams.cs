@@ -148,7 +148,7 @@ namespace Draverio.DALVATO.Flys
             }
             set
             {
-                CurveType = Enum_LineType.Polygen2;
+                if (value) CurveType = Enum_LineType.Polygen2;
             }
         }
         /// <summary>
@@ -162,7 +162,7 @@ namespace Draverio.DALVATO.Flys
             }
             set
             {
-                CurveType = Enum_LineType.Polygen3;
+                if (value) CurveType = Enum_LineType.Polygen3;
             }
         }
         /// <summary>
@@ -176,7 +176,7 @@ namespace Draverio.DALVATO.Flys
             }
             set
             {
-                CurveType = Enum_LineType.Sin;
+                if (value) CurveType = Enum_LineType.Sin;
             }
         }
         /// <summary>

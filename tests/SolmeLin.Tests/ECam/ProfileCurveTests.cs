@@ -66,6 +66,17 @@ namespace SolmeLin.Tests.ECam
         }
 
         [Fact]
+        public void FlyCurveTypeOptionKeepsTheChosenType()
+        {
+            // Choosing an option button sets its flag and clears the other two.
+            var fly = new FlyParams();
+            fly.IsSin = true;
+            fly.IsPolygen2 = false;
+            fly.IsPolygen3 = false;
+            Assert.Equal(Enum_LineType.Sin, fly.CurveType);
+        }
+
+        [Fact]
         public void FreeProfileSegmentsAndInsertRemove()
         {
             var free = new FreeParams { CurveResolution = 4 };
