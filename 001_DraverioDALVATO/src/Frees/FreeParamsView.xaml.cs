@@ -83,8 +83,8 @@ namespace Draverio.DALVATO.Frees
 				return;
 			}
 			FreeParamsKeyPoint point = (FreeParamsKeyPoint)e.Row.DataContext;
-			// The chosen line type is written to the point as soon as the edit ends.
-			if (e.Column == ColumnL && e.EditingElement is ComboBox)
+			// The chosen line type is written to the point as soon as the edit is committed.
+			if (e.EditAction == DataGridEditAction.Commit && e.Column == ColumnL && e.EditingElement is ComboBox)
 			{
 				ComboBox box = (ComboBox)e.EditingElement;
 				point.LineType = (Curves.LineType)box.SelectedItem;
