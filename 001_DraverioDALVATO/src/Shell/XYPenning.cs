@@ -305,7 +305,11 @@ namespace Draverio.DALVATO.Shell {
                         }
                         // This replaces the position Y range from GetDimension before the grid is
                         // drawn, so the labels show velocity. A curve with zero velocity
-                        // everywhere gives 0..0, and the mapping divides by zero.
+                        // everywhere would give 0..0, so it is drawn on -1..1.
+                        if (vmax <= vmin) {
+                            vmin = -1;
+                            vmax = 1;
+                        }
                         ly0 = vmin * 1.1;
                         ly1 = vmax * 1.1;
                         DrawingFramework(ctx);
@@ -359,6 +363,10 @@ namespace Draverio.DALVATO.Shell {
                             var an = Curve.GetAccelerate(i, pn);
                             amin = Math.Min(amin, -Math.Abs(an));
                             amax = Math.Max(amax, Math.Abs(an));
+                        }
+                        if (amax <= amin) {
+                            amin = -1;
+                            amax = 1;
                         }
                         ly0 = amin * 1.1;
                         ly1 = amax * 1.1;
