@@ -160,7 +160,13 @@ namespace SolmeLin.AppMain
                     Arguments = string.Format("\"{0}\"", App.AutoOpenFileFullPath),
                     Verb = "runas"
                 };
-                System.Diagnostics.Process.Start(startInfo);
+                try
+                {
+                    System.Diagnostics.Process.Start(startInfo);
+                }
+                catch (System.ComponentModel.Win32Exception)
+                {
+                }
             }
         }
         /// <summary>
