@@ -106,7 +106,13 @@ namespace SolmeLin.Core.Communication.SamDrawUsb
             {
                 // The read is bounded by timeout milliseconds; if it has not finished, ret stays
                 // at -10.
-                Task.Factory.StartNew(() => ret = SamDrawUsbAPI.Read(data, size)).Wait(timeout);
+                byte[] buffer = new byte[data.Length];
+                Task<int> readTask = Task.Factory.StartNew(() => SamDrawUsbAPI.Read(buffer, size));
+                if (readTask.Wait(timeout))
+                {
+                    ret = readTask.Result;
+                    Array.Copy(buffer, data, Math.Min(size, data.Length));
+                }
                 if (ret == -10)
                     Open();
             }
