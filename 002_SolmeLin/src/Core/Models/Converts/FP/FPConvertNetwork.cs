@@ -97,7 +97,7 @@ namespace SolmeLin.Core.Models.Converts.FP
                             }
                             else if (fc is FPUnitFuncConvert fuc)
                             {
-                                Convert(u, u.X, ty, fuc, ref th);
+                                Convert(u, u.X, ty, fuc, sy - y0 + 1, ref th);
                             }
                         }
                         else
@@ -216,14 +216,14 @@ namespace SolmeLin.Core.Models.Converts.FP
         /// output pattern, right-aligned against LadderXCapacity. Rows past the defined outputs
         /// emit nothing.
         /// </summary>
-        protected void Convert(FPUnit unit, int tx, int ty, FPUnitFuncConvert fc, ref int th)
+        protected void Convert(FPUnit unit, int tx, int ty, FPUnitFuncConvert fc, int yofheight, ref int th)
         {
-            if (unit.YOfHeight - 1 >= fc.Outputs.Count())
+            if (yofheight - 1 >= fc.Outputs.Count())
             {
                 return;
             }
 
-            FPUnitFuncOutput output = fc.Outputs[unit.YOfHeight - 1];
+            FPUnitFuncOutput output = fc.Outputs[yofheight - 1];
             th = Math.Max(th, output.Height);
             for (int ox = 0; ox < output.Width; ox++)
             {
