@@ -33,7 +33,7 @@ namespace SolmeLin.Core.Models.Converts.KVS
         }
 
         /// <summary>
-        /// The call is emitted without a contact on the holding bit. A null target makes destunit
+        /// The call is gated by a contact on the holding bit. A null target makes destunit
         /// null, and the Args access then throws.
         /// </summary>
         public override KVSConvertNetwork ToMain(KVSConvertProject project,KVSUnit unit)
@@ -44,6 +44,13 @@ namespace SolmeLin.Core.Models.Converts.KVS
             if (module == null) { return null; }
 
             var retn = new KVSConvertNetwork();
+            KVSUnitRemapContext context = null;
+            if (project.RemapContexts.TryGetValue(unit, out context))
+            {
+                var ld = LD.Clone();
+                ld.Args.Add(context.UsedValues[0].Value);
+                retn.SetUnit(ld);
+            }
 
             var d = module.MainDiagram;
             destunit.Args.Add(d.Name);
