@@ -369,6 +369,8 @@ namespace SolmeLin.Tests.Converts
             KVSConvertUnitFunc pmov = KVSConvertProject.UnitFuncCreators[57856].ToUnitFunc(0, 1);
             Assert.Equal(new[] { "S", "D", "A" }, pmov.Args.Select(a => a.Name));
             Assert.Equal(ValueModel.Types.Word, pmov.Args[2].Format.Type);
+            // The clock routine of an ascending range also moves A into A+1 before A takes the data flag.
+            Assert.Contains("for (B-- ;(uint32_t)(A) <= (uint32_t)(B); B--)", KVSConvertProject.UnitFuncCreators[68].ToUnitFuncUnique(Make(convert, 68, 0x21, "DM0", "DM2")).Text);
             KVSUnit res = Make(convert, 68, 0x31, "DM0", "DM2");
             Assert.Equal("SFT_RES_0", KVSConvertProject.UnitFuncCreators[68].ToUnitFuncUnique(res).Name);
             Kvs("LD R000|MOV DM0 DM2");

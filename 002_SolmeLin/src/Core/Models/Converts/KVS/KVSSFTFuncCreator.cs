@@ -67,7 +67,7 @@ namespace SolmeLin.Core.Models.Converts.KVS
                     // The loop walks from B back toward A, so each cell is read before it is
                     // overwritten. A then receives the data flag.
                     bd.Append(string.Format("\tif ((uint32_t)(A) < (uint32_t)(B))\n\t{{\n"));
-                    bd.Append(string.Format("\t\tfor (B-- ;(uint32_t)(A) < (uint32_t)(B); B--)\n\t\t{{\n"));
+                    bd.Append(string.Format("\t\tfor (B-- ;(uint32_t)(A) <= (uint32_t)(B); B--)\n\t\t{{\n"));
                     if (tc.Equals("BIT"))
                         bd.Append(string.Format("\t\t\tB[1] = B[0];\n\t\t}}\n\t\tA[0] = {0};\n", dn));
                     else
