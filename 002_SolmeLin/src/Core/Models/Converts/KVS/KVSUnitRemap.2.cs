@@ -144,7 +144,7 @@ namespace SolmeLin.Core.Models.Converts.KVS
             // ÁúüÂÆû‰πãÊâÄÂú®
             string _a;
             string _b;
-            if (!project.Remap(unit.Args[0], _lf.Formats[1], out _a))
+            if (!project.Remap(unit.Args[0], _lf.Formats[0], out _a))
                 return ToUnitA(unit);
             if (!project.Remap(unit.Args[1], _lf.Formats[2], out _b))
                 return ToUnitA(unit);
