@@ -320,6 +320,15 @@ namespace SolmeLin.Tests.Converts
         }
 
         [Fact]
+        public void KVSConstantBitResetMaskKeepsTheWordWidth()
+        {
+            var convert = Kvs("LD R000|MOV DM0 DM2");
+            // BOUB with a constant bit ANDs the word with a mask of every other bit, four hex digits for a word.
+            KVSConvertUnit wand = KVSConvertProject.UnitRemaps[49].ToUnit(convert, Make(convert, 49, 1, "DM0", "#3"));
+            Assert.Equal(new[] { R(convert, "DM0"), "HFFF7", R(convert, "DM0") }, wand.Args);
+        }
+
+        [Fact]
         public void KVSMacroCallNamesTheMacroDiagram()
         {
             var convert = new KVSConvertProject(KVSListingReader.Parse(new[] {

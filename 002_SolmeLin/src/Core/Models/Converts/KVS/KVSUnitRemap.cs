@@ -126,7 +126,7 @@ namespace SolmeLin.Core.Models.Converts.KVS
         /// <returns></returns>
         protected string GetInvMask(int bit)
         {
-            return string.Format((bit <= 16 ? "H{0:X4}" : "H{0:X8}"), ~(1ul << bit));
+            return string.Format((bit <= 16 ? "H{0:X4}" : "H{0:X8}"), ~(1ul << bit) & (bit <= 16 ? 0xFFFFul : 0xFFFFFFFFul));
         }
 
         /// <summary>
@@ -216,7 +216,7 @@ namespace SolmeLin.Core.Models.Converts.KVS
             // Temporary name precedence: the suffix entry, then this mapping, then "LW_T".
             string _tempin = _sr?.TempIn ?? tempin ?? "LW_T";
             string _tempout = _sr?.TempOut ?? tempout ?? "LW_T";
-            if (_format != null && _format.Formats.Count() < unit.Args.Count() + 2)
+            if (_format == null || _format.Formats.Count() < unit.Args.Count() + 2)
                 return ToUnitAIn(unit, lda?.Args[0]?.ToString() ?? _tempin, sta?.Args[0]?.ToString() ?? _tempout);
             // The first argument of lda is remapped against the first slot and the first argument
             // of sta against the last slot.
@@ -254,7 +254,7 @@ namespace SolmeLin.Core.Models.Converts.KVS
             string _value;
             string _tempin = _sr?.TempIn ?? tempin ?? "LW_T";
             string _tempout = _sr?.TempOut ?? tempout ?? "LW_T";
-            if (_format != null && _format.Formats.Count() < unit.Args.Count() + 1)
+            if (_format == null || _format.Formats.Count() < unit.Args.Count() + 1)
                 return ToUnitAIn(unit, _tempin, sta?.Args[0]?.ToString() ?? _tempout);
             // If the output cannot be remapped, the fallback carries the raw text of sta's first
             // argument.
@@ -287,7 +287,7 @@ namespace SolmeLin.Core.Models.Converts.KVS
             string _value;
             string _tempin = _sr?.TempIn ?? tempin ?? "LW_T";
             string _tempout = _sr?.TempOut ?? tempout ?? "LW_T";
-            if (_format != null && _format.Formats.Count() < unit.Args.Count() + 1)
+            if (_format == null || _format.Formats.Count() < unit.Args.Count() + 1)
                 return ToUnitAIn(unit, lda?.Args[0]?.ToString() ?? _tempin, _tempout);
             if (lda != null && !project.Remap(lda.Args[0], _format.Formats.FirstOrDefault(), out _tempin))
                 return ToUnitAIn(unit, lda.Args[0].ToString(), _tempout);
