@@ -329,6 +329,17 @@ namespace SolmeLin.Tests.Converts
         }
 
         [Fact]
+        public void KVSDoubleWordShiftRightMovesTwoWordsPerElement()
+        {
+            var convert = Kvs("LD R000|MOV DM4 DM10", "LD R001|MOV DM7 DM20");
+            var wsr = new KVSWSRRemap { Target = LadderUnitModel.Types.DBMOV };
+            // Double form, 8 elements from DM10 shifted by 3: the copy target and the fill start both count two words per element.
+            KVSConvertUnit move = wsr.ToUnit(convert, Make(convert, 1, 3, "DM10", "#8", "#3"));
+            Assert.Equal(R(convert, "DM4"), move.Args[1]);
+            Assert.Equal(R(convert, "DM20"), move.Next.Args[1]);
+        }
+
+        [Fact]
         public void KVSMacroCallNamesTheMacroDiagram()
         {
             var convert = new KVSConvertProject(KVSListingReader.Parse(new[] {

@@ -60,9 +60,10 @@ namespace SolmeLin.Core.Models.Converts.KVS
             else
             {
                 KVSArg newArg1 = unit.Args[0].Clone();
-                // On the constant path the copy source is moved back by the shift amount. For
-                // example, an operand offset of 10 with a shift of 3 reads from offset 7.
-                newArg1.Offset -= unit.Args[2].OffsetBase;
+                // On the constant path the copy source is moved back by the shift amount, two words
+                // per element for double forms. For example, a single-word operand offset of 10
+                // with a shift of 3 reads from offset 7.
+                newArg1.Offset -= (uint)(unit.Args[2].OffsetBase * (suffix == 1 || suffix == 0 ? 1 : 2));
                 if (!project.Remap(newArg1, format.Formats[1], out arg1Copy))
                     return ToUnitA(unit);
             }
