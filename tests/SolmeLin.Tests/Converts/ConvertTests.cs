@@ -89,6 +89,26 @@ namespace SolmeLin.Tests.Converts
             Assert.Equal(3, net.RowCount);
         }
 
+        [Fact]
+        public void XDCommentBeforeGroupEndIsKept()
+        {
+            XDProject origin = XDListingReader.Parse(new[]
+            {
+                "LADDER Main",
+                "ROW GROUP",
+                "ROW LD X0|-|-|-|-|-|-|-|-|OUT Y0",
+                "COMMENT last",
+                "ROW GROUPE",
+            });
+            var convert = new XDConvertProject(origin);
+            var project = NewProject();
+            XDConvertDiagram dia = convert.Diagrams.Single();
+            dia.Target = project.MainDiagram;
+            dia.Convert();
+            LadderNetworkModel net = project.MainDiagram.Children[0];
+            Assert.Equal("last", net.LineComments.Single().Text);
+        }
+
         [Theory]
         [InlineData(false)]
         [InlineData(true)]

@@ -96,6 +96,11 @@ namespace SolmeLin.Core.Models.Converts.XD
                 }
                 dy++;
             }
+            if (cmt != null && sb != null)
+            {
+                cmt.Text = sb.ToString();
+                target.AddLC(cmt);
+            }
         }
 
         protected void ConvertUnit(XDUnit unit, int x, int y)
