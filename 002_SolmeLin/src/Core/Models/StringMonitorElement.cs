@@ -201,7 +201,7 @@ namespace SolmeLin.Core.Models
                 if (stores.Count() == 0) return;
                 var vs = System.Text.Encoding.Default.GetBytes(value);
                 Length = vs.Length;
-                stores[0].WriteBytes(vs, 0, vs.Length);
+                stores[0].WriteBytes(vs, 0, Math.Min(vs.Length, length));
             }
         }
 
