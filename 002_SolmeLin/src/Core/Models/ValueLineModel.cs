@@ -404,9 +404,9 @@ namespace SolmeLin.Core.Models
         }
         public int GetTime()
         {
-            // Built from day of month, hour, minute, second and millisecond of the clock; callers
+            // Milliseconds from the system tick counter; callers
             // only use differences between two calls.
-            return DateTime.Now.Millisecond + DateTime.Now.Second * 1000 + DateTime.Now.Minute * 60 * 1000 + DateTime.Now.Hour * 60 * 60 * 1000 + DateTime.Now.Day * 24 * 60 * 60 * 1000;
+            return Environment.TickCount;
         }
         public void WriteInit()
         {
