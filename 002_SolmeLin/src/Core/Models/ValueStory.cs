@@ -312,15 +312,15 @@ namespace SolmeLin.Core.Models
         double IGridPenningSource.YStart { get { return Count == 0 ? 0 : minvalue; } }
         double IGridPenningSource.YLength { get { return Count == 0 ? 100 : maxvalue - minvalue; } }
 
-        string IGridPenningSource.XUnit { get { return String.Empty; } }
-        string IGridPenningSource.YUnit { get { return "ms"; } }
-        IList<string> IGridPenningSource.XUnitEx { get { return new string[0]; } }
-        IList<int> IGridPenningSource.XValueBase { get { return new int[0]; } }
-        IList<string> IGridPenningSource.YUnitEx { get { return new string[3] { "s", "min", "h" }; } }
+        string IGridPenningSource.XUnit { get { return "ms"; } }
+        string IGridPenningSource.YUnit { get { return String.Empty; } }
+        IList<string> IGridPenningSource.XUnitEx { get { return new string[3] { "s", "min", "h" }; } }
         /// <summary>
         /// Each base is the factor to the next unit: 1000 ms per s, 60 s per min, 60 min per h.
         /// </summary>
-        IList<int> IGridPenningSource.YValueBase { get { return new int[3] { 1000, 60, 60 }; } }
+        IList<int> IGridPenningSource.XValueBase { get { return new int[3] { 1000, 60, 60 }; } }
+        IList<string> IGridPenningSource.YUnitEx { get { return new string[0]; } }
+        IList<int> IGridPenningSource.YValueBase { get { return new int[0]; } }
 
         IEnumerable<IGridPenningEntity> IGridPenningSource.GetEntities(Rect rect)
         {
