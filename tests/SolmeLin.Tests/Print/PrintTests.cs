@@ -91,6 +91,33 @@ namespace SolmeLin.Tests.Print
         }
 
         [Fact]
+        public void LastContactBeforeTheCoil_IsPrinted_WhereverThePageWidthEnds()
+        {
+            // A row of contacts up to column w and a coil in the last column; the contact at w
+            // must show on the page or its continuation, whether or not the coil fits.
+            int xmax = SolmeLin.Global.GlobalSetting.LadderXCapacity - 1;
+            for (int w = 1; w < xmax; w++)
+            {
+                var pages = new[] { "M" + w, "M" + (w + 100) }.Select(last =>
+                {
+                    var project = new ProjectModel(null, "Demo", DeviceManager.GetDeviceByType(PLCType.FGs_32MT_A));
+                    var net = project.MainDiagram.Children[0];
+                    for (int x = 0; x <= w; x++)
+                    {
+                        var contact = LadderUnitModel.Parse(net, "LD " + (x < w ? "M" + x : last));
+                        contact.X = x;
+                        net.Add(contact);
+                    }
+                    var coil = LadderUnitModel.Parse(net, "OUT Y0");
+                    coil.X = xmax;
+                    net.Add(coil);
+                    return DiagramPage(project);
+                }).ToArray();
+                Assert.False(pages[0].SequenceEqual(pages[1]), "contact at column " + w + " not printed");
+            }
+        }
+
+        [Fact]
         public void SelectSettings_FollowTheChosenOrder_AndEndAfterTheLast()
         {
             var settings = new PrintSelectSettings();

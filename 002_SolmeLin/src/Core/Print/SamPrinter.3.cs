@@ -138,11 +138,11 @@ namespace SolmeLin.Core.Print
                     if (a + xxw > clip.Width)
                     {
                         // A continuation is queued only when an element would be cut off. It
-                        // restarts at xx - 1 because that column is replaced by the outgoing arrow
-                        // marker. IDs increase in queue order.
+                        // restarts at the last drawn column because that column is replaced by the
+                        // outgoing arrow marker. IDs increase in queue order.
                         if (child2 != null)
                         {
-                            continueLines.Enqueue(pcl2 = new SamPrintContinueLine(++continueLineCount, xx - 1, yy));
+                            continueLines.Enqueue(pcl2 = new SamPrintContinueLine(++continueLineCount, xx >= xmax ? w : xx - 1, yy));
                         }
                         // When only the coil overflows, drawing stops at the last real element w.
                         falseH = xx >= xmax ? w : xx - 1;
