@@ -93,7 +93,7 @@ namespace SolmeLin
             filelength += 2 * sizeof(int);  //TreeInfo length
             writer.Write(filelength);
             // The type of the first item stands for the whole selection.
-            writer.Write((int)items.FirstOrDefault().Type);
+            writer.Write(items.Length > 0 ? (int)items[0].Type : (int)default(QuickTreeViewInfo.Types));
             writer.Write(ladderxcapacity);
             writer.Write(items.Length);
             foreach (var item in items)
