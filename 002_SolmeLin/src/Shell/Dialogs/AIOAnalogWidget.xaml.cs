@@ -79,9 +79,9 @@ namespace SolmeLin.Shell.Dialogs
             {
                 ((AIOAnalogParams)e.NewValue).PropertyChanged += OnCorePropertyChanged;
             }
-            // Core is read without a null check, so setting Core to null throws here.
-            SelectedAI = Core.AIs.FirstOrDefault();
-            SelectedAO = Core.AOs.FirstOrDefault();
+            // A null Core clears both selections.
+            SelectedAI = Core != null ? Core.AIs.FirstOrDefault() : null;
+            SelectedAO = Core != null ? Core.AOs.FirstOrDefault() : null;
         }
 
         protected virtual void OnSelectedAIChanged(DependencyPropertyChangedEventArgs e)
