@@ -277,12 +277,15 @@ namespace SolmeLin.Shell.Dialogs
 
         private void OnCom2PropertyChanged(object sender, PropertyChangedEventArgs e)
         {
-            // Any change of the serial port type sends the work mode back to Listen, whether or
-            // not Listen is enabled.
+            // Any change of the serial port type sends the work mode back to Listen when Listen is
+            // enabled, otherwise to Server.
             if (e.PropertyName.Equals("ComType"))
             {
                 this.RB_Wk_0.IsEnabled = this.RB_Wk_1.IsEnabled = Core.Parent.PARACom2.ComType == CommunicationInterfaceParams.ComTypes.FreePort;
-                this.RB_Wk_0.IsChecked = true;
+                if (this.RB_Wk_0.IsEnabled)
+                    this.RB_Wk_0.IsChecked = true;
+                else
+                    this.RB_Wk_2.IsChecked = true;
             }
         }
 
