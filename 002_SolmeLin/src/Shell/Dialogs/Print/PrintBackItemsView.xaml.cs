@@ -12,8 +12,8 @@ namespace SolmeLin.Shell.Dialogs.Print
         #region Dependency Property
 
         /// <summary>
-        /// The default is a fixed-size empty array, whose IsReadOnly is false, so it passes the
-        /// read-only checks in the move handlers.
+        /// The default is a fixed-size empty array, whose IsReadOnly is false, so the handlers that
+        /// add to Olds also check IsFixedSize.
         /// </summary>
         public static readonly DependencyProperty OldsProperty = DependencyProperty.Register(
             "Olds",
@@ -185,7 +185,7 @@ namespace SolmeLin.Shell.Dialogs.Print
         {
             if (Olds == null || News == null)
                 return;
-            if (Olds.IsReadOnly || News.IsReadOnly)
+            if (Olds.IsReadOnly || News.IsReadOnly || Olds.IsFixedSize || News.IsFixedSize)
                 return;
             object tValue = SelectedNew;
             if (tValue == null)
@@ -201,7 +201,7 @@ namespace SolmeLin.Shell.Dialogs.Print
         {
             if (Olds == null || News == null)
                 return;
-            if (Olds.IsReadOnly || News.IsReadOnly)
+            if (Olds.IsReadOnly || News.IsReadOnly || Olds.IsFixedSize || News.IsFixedSize)
                 return;
             foreach (var v in News)
                 Olds.Add(v);
