@@ -38,5 +38,17 @@ namespace SolmeLin.Tests.Windows
             Assert.Equal(1, list.First().Time);
             Assert.Equal(19999, list.Last().Time);
         }
+
+        [Fact]
+        public void PrependingToAFullRingDropsTheNewestPoint()
+        {
+            var list = new PulsePointList();
+            for (int i = 0; i < 19999; i++)
+                list.AddLast(new PulsePoint(i % 2 == 0 ? 0 : 100, i));
+            list.AddFirst(new PulsePoint(100, -1));
+            Assert.Equal(19999, list.Count());
+            Assert.Equal(-1, list.First().Time);
+            Assert.Equal(19997, list.Last().Time);
+        }
     }
 }

@@ -214,6 +214,8 @@ namespace SolmeLin.Shell.Windows
             }
 
             this.start = this._Prev(this.start);
+            if (this.start == this.end)           // 已满时丢弃最末坐标
+                this.end = this._Prev(this.end);
             this.points[this.start] = point;      // 赋值
         }
 
