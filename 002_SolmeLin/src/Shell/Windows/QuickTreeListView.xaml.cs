@@ -3,7 +3,7 @@ using System.ComponentModel;
 
 namespace SolmeLin.Shell.Windows
 {
-    public class QuickTreeFolder
+    public class QuickTreeFolder : INotifyPropertyChanged
     {
         bool isdisposed;
         string name;
