@@ -236,7 +236,7 @@ namespace SolmeLin.Shell.Windows
             {
                 if (oldinfo != null)
                 {
-                    if (oldinfo.Item != null)
+                    if (oldinfo.Item == this)
                         oldinfo.Item = null;
                 }
                 if (Info != null)
@@ -264,6 +264,10 @@ namespace SolmeLin.Shell.Windows
                                 this.Children.Remove(TB_ErrorMsg);
                             this.Height = 18;
                         }
+                    }
+                    else if (RenameOwner == this)
+                    {
+                        CloseRenameTextBox();
                     }
 
                 }
