@@ -13,12 +13,12 @@ namespace SolmeLin.Shell
         public double XLength { get { return 1000; } }
         public double YStart { get { return 0; } }
         public double YLength { get { return 100; } }
-        public string XUnit { get { return string.Empty; } }
-        public string YUnit { get { return "ms"; } }
-        public IList<string> XUnitEx { get { return new string[0]; } }
-        public IList<int> XValueBase { get { return new int[0]; } }
-        public IList<string> YUnitEx { get { return new string[] { "s", "min", "h" }; } }
-        public IList<int> YValueBase { get { return new int[] { 1000, 60, 60 }; } }
+        public string XUnit { get { return "ms"; } }
+        public string YUnit { get { return string.Empty; } }
+        public IList<string> XUnitEx { get { return new string[] { "s", "min", "h" }; } }
+        public IList<int> XValueBase { get { return new int[] { 1000, 60, 60 }; } }
+        public IList<string> YUnitEx { get { return new string[0]; } }
+        public IList<int> YValueBase { get { return new int[0]; } }
         public IEnumerable<IGridPenningEntity> GetEntities(Rect rect) { return Enumerable.Empty<IGridPenningEntity>(); }
         public Point GetRightsidePoint() { return new Point(0, 0); }
     }

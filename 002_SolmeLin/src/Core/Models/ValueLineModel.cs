@@ -301,16 +301,16 @@ namespace SolmeLin.Core.Models
                 return ymax - ymin;
             }
         }
-        string IGridPenningSource.XUnit { get { return string.Empty; } }
-        string IGridPenningSource.YUnit { get { return "ms"; } }
-        IList<string> IGridPenningSource.XUnitEx { get { return new string[0]; } }
-        IList<int> IGridPenningSource.XValueBase { get { return new int[0]; } }
+        string IGridPenningSource.XUnit { get { return "ms"; } }
+        string IGridPenningSource.YUnit { get { return string.Empty; } }
         /// <summary>
         /// Each unit is its base times the previous one: 1000 ms to 1 s, 60 s to 1 min, 60 min to 1
         /// h.
         /// </summary>
-        IList<string> IGridPenningSource.YUnitEx { get { return new string[] { "s", "min", "h" }; } }
-        IList<int> IGridPenningSource.YValueBase { get { return new int[] { 1000, 60, 60 }; } }
+        IList<string> IGridPenningSource.XUnitEx { get { return new string[] { "s", "min", "h" }; } }
+        IList<int> IGridPenningSource.XValueBase { get { return new int[] { 1000, 60, 60 }; } }
+        IList<string> IGridPenningSource.YUnitEx { get { return new string[0]; } }
+        IList<int> IGridPenningSource.YValueBase { get { return new int[0]; } }
         public event GridPenningEntityChangedEventHandler EntityChanged;
         public event GridPenningSizeChangedEventHandler SizeChanged;
         string IGridPenningSourceEX.GetXUnit(double xvalue)
