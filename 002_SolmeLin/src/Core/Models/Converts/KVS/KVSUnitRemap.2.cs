@@ -193,23 +193,23 @@ namespace SolmeLin.Core.Models.Converts.KVS
             if (!project.RemapContexts.TryGetValue(unit, out _context))
                 return ToUnitA(unit); // Êâæ‰∏çÂà∞ ‰∫§Áî±Êõ¥È´òÂ±ÇÊû∂Â§ÑÁêÜ
             // ÁúüÂÆû‰πãÊâÄÂú®
-            string _d;
             string _s;
-            // The destination is remapped with Formats[0] and the source with Formats[1],
+            string _d;
+            // The source string is remapped with Formats[0] and the destination with Formats[1],
             // following the argument order of the target format.
-            if (!project.Remap(unit.Args[0], _lf.Formats[0], out _d))
+            if (!project.Remap(unit.Args[0], _lf.Formats[0], out _s))
                 return ToUnitA(unit);
-            if (!project.Remap(unit.Args[1], _lf.Formats[1], out _s))
+            if (!project.Remap(unit.Args[1], _lf.Formats[1], out _d))
                 return ToUnitA(unit);
-            _unit.Args.Add(_d);
             _unit.Args.Add(_s);
+            _unit.Args.Add(_d);
             _unit.Args.Add(_context.UsedValues[0].Value);
-            // The string-length step reads the same destination _d just written by the main
-            // instruction and stores the result in the temporary word.
+            // The string-length step, a row above, reads the source string _s before the main
+            // instruction and stores its length in the temporary word.
             _ret.Next = STRLEN.Clone();
             _ret = _ret.Next;
             _ret.RelateY = -1;
-            _ret.Args.Add(_d);
+            _ret.Args.Add(_s);
             _ret.Args.Add(_context.UsedValues[0].Value);
             return _unit;
         }
