@@ -1,528 +1,471 @@
-using SolmeLin.Core.Models;
 using System;
 using System.Collections.Generic;
-using System.ComponentModel;
 using System.Linq;
+using System.IO;
+using System.ComponentModel;
+
 using Draverio.DALVATO.Curves;
+using SolmeLin.Core.Models;
 
 namespace Draverio.DALVATO
 {
     /// <summary>
-    /// TECAM数据集数据名称枚举定义
+    /// Base for cam curve parameter sets. Subclasses supply the key points, the plot bounds and a
+    /// fresh instance of their own type through Create.
     /// </summary>
-    public enum Enum_DALVATODataSetAddress
+    public abstract class DALVATOParams : ITECAMParams, INotifyPropertyChanged, ILadExSubCreator
     {
-        /// <summary>
-        /// 参数构图区 000位址字段
-        /// </summary>
-        Para_D0_ParaIndex,
-        /// <summary>
-        /// 参数构图区 002位址字段
-        /// </summary>
-        Para_D2_KeyPointCount,
-        /// <summary>
-        /// 参数构图区 004位址字段
-        /// </summary>
-        Para_D4_XPower,
-        /// <summary>
-        /// 参数构图区 006位址字段
-        /// </summary>
-        Para_D6_YPower,
-        /// <summary>
-        /// 参数构图区 008位址字段
-        /// </summary>
-        Para_D8_KeyPointUnit,
-        /// <summary>
-        /// 参数构图区 010位址字段
-        /// </summary>
-        Para_D10_XRMov,
-        /// <summary>
-        /// 参数构图区 012位址字段
-        /// </summary>
-        Para_D12_XRPls,
-        /// <summary>
-        /// 参数构图区 014位址字段
-        /// </summary>
-        Para_D14_YRMov,
-        /// <summary>
-        /// 参数构图区 014位址字段（飞剪）
-        /// </summary>
-        Para_D14_YDiameter,
-        /// <summary>
-        /// 参数构图区 016位址字段
-        /// </summary>
-        Para_D16_YRPls,
-        /// <summary>
-        /// 参数构图区 018位址字段
-        /// </summary>
-        Para_D18_YLimitedVelocity,
-        /// <summary>
-        /// 数据构图区 200位址字段
-        /// </summary>
-        Data_D0_XTotalLen,
-        /// <summary>
-        /// 数据构图区 202位址字段
-        /// </summary>
-        Data_D2_SyncDegree,
-        /// <summary>
-        /// 数据构图区 202位址字段（飞剪）
-        /// </summary>
-        Data_D2_XAcceLen,
-        /// <summary>
-        /// 数据构图区 204位址字段
-        /// </summary>
-        Data_D4_KnifeNumber,
-        /// <summary>
-        /// 数据构图区 204位址字段（飞剪）
-        /// </summary>
-        Data_D4_XSyncLen,
-        /// <summary>
-        /// 数据构图区 206位址字段
-        /// </summary>
-        Data_D6_CurveType,
-        /// <summary>
-        /// 数据构图区 206位址字段（飞剪）
-        /// </summary>
-        Data_D6_XDeceLen,
-        /// <summary>
-        /// 数据构图区 208位址字段
-        /// </summary>
-        Data_D8_SyncStartDegree,
-        /// <summary>
-        /// 数据构图区 208位址字段（飞剪）
-        /// </summary>
-        Data_D8_XPToNLen,
-        /// <summary>
-        /// 数据构图区 210位址字段
-        /// </summary>
-        Data_D10_SyncStartX,
-        /// <summary>
-        /// 数据构图区 210位址字段（飞剪）
-        /// </summary>
-        Data_D10_XNToPLen,
-        /// <summary>
-        /// 数据构图区 212位址字段
-        /// </summary>
-        Data_D12_StartVelocity,
-        /// <summary>
-        /// 数据构图区 212位址字段（飞剪）
-        /// </summary>
-        Data_D12_YLimitLen,
-        /// <summary>
-        /// 数据构图区 216位址字段
-        /// </summary>
-        Data_D16_XPreWaitLen,
-        /// <summary>
-        /// 数据构图区 链接区 200-300字段
-        /// </summary>
-        Data_D0_X = 200,
-        /// <summary>
-        /// 数据构图区 链接区 202-302字段
-        /// </summary>
-        Data_D2_Y,
-        /// <summary>
-        /// 数据构图区 链接区 204-304字段
-        /// </summary>
-        Data_D4_LineType,
-        /// <summary>
-        /// 数据构图区 链接区 206-306字段
-        /// </summary>
-        Data_D6_K,
-        /// <summary>
-        /// 数据构图区 链接区 208-308字段
-        /// </summary>
-        Data_D8_Resolution,
-    }
+        protected Enum_LineType curvetype = Enum_LineType.Polygen2;
+        protected int order;
 
-    /// <summary>
-    /// TECAM数据集数据地址定义
-    /// </summary>
-    public class DALVATODataSetAddress
-    {
-        private DALVATOParams parent;
-        private Enum_DALVATODataSetAddress e;
-        private bool ispara;
-        /// <summary>
-        /// offset is the register distance from ParaAddr or DataAddr, with index * 10 already
-        /// included.
-        /// </summary>
-        private int offset, index;
+        protected int curveresolution = 500;
+        protected double xrmov = 100;
+        protected int xrpls = 100000;
+        protected double yrmov = 100;
+        protected int yrpls = 100000;
 
+        protected double xpower = 1;
+        protected double ypower = 1;
+
+        protected int paraaddr = 100;
+        protected int dataaddr = 0;
+        protected int statusaddr;
+
+        protected int ylimitedvelocity;
+
+        protected bool ismm = false;
+        protected bool ispls = true;
+
+        protected int middleindex = 0;
+
+        public abstract IList<KeyPoint> GetKeyPoints();
+        public abstract void GetDimension(out double x0, out double x1, out double y0, out double y1);
+        public abstract ITECAMParams Create();
+
+        protected DALVATOParams() { }
+
+        public Enum_LineType CurveType { get { return curvetype; } set { _SetCurveType(value); } }
+        public int Order { get { return order; } set { _SetOrder(value); } }
+
+        public int CurveResolution { get { return curveresolution; } set { _SetCurveResolution(value); } }
+        public double XRMov { get { return xrmov; } set { _SetXRMov(value); } }
+        public int XRPls { get { return xrpls; } set { _SetXRPls(value); } }
+        public double YRMov { get { return yrmov; } set { _SetYRMov(value); } }
+        public int YRPls { get { return yrpls; } set { _SetYRPls(value); } }
+
+        public double XPower { get { return xpower; } set { _SetXPower(value); } }
+        public double YPower { get { return ypower; } set { _SetYPower(value); } }
         /// <summary>
-        /// 初始化TECAM数据集数据地址实例
+        /// Length per pulse. With the defaults 100 / 100000 this is 0.001. A zero pulse count gives
+        /// Infinity or NaN rather than an exception, because the division is done in double.
         /// </summary>
-        /// <param name="_parent">隶属子程序模块</param>
-        /// <param name="_e">数据名称枚举</param>
-        public DALVATODataSetAddress(DALVATOParams _parent, Enum_DALVATODataSetAddress _e)
-            : this(_parent, _e, 0)
-        { }
+        public double Xmmpls { get { return xrmov / xrpls; } }
+        public double Ymmpls { get { return yrmov / yrpls; } }
         /// <summary>
-        /// 初始化TECAM数据集数据地址实例
+        /// Ratio of X to Y length per pulse. Equal scaling on both axes gives 1.
         /// </summary>
-        /// <param name="_parent">隶属子程序模块</param>
-        /// <param name="_e">数据名称枚举</param>
-        /// <param name="_index">列表字段偏移量</param>
-        public DALVATODataSetAddress(DALVATOParams _parent, Enum_DALVATODataSetAddress _e, int _index)
+        public double XYRate { get { return Xmmpls / Ymmpls; } }
+
+        public int ParaAddr { get { return paraaddr; } set { _SetParaAddr(value); } }
+        public int DataAddr { get { return dataaddr; } set { _SetDataAddr(value); } }
+        public int StatusAddr { get { return statusaddr; } set { _SetStatusAddr(value); } }
+
+        public int YLimitedVelocity { get { return ylimitedvelocity; } set { _SetYLimitedVelocity(value); } }
+
+        public bool IsMM { get { return ismm; } set { _SetIsMM(value); } }
+        public bool IsPls { get { return ispls; } set { _SetIsPls(value); } }
+
+        public int MiddleIndex { get { return middleindex; } set { _SetMiddleIndex(value); } }
+
+        protected virtual void _SetOrder(int value)
         {
-            parent = _parent;
-            e = _e;
-            index = _index;
-            offset = 0;
-            ispara = true;
-            string name = e.ToString();
-            // "Para_D" and "Data_D" are both six characters long, so the offset is read from the
-            // digits starting at position 6. Renaming a member changes its address, while the
-            // numeric enum value plays no part: Data_D0_X = 200 still yields offset 0.
-            int p = 6, q = 6;
-            ispara = name.StartsWith("Para");
-            while (char.IsDigit(name[q])) q++;
-            // If there is no digit at position 6, the substring is empty, TryParse fails and
-            // offset stays 0.
-            int.TryParse(name.Substring(p, q - p), out offset);
-            // Each key point owns a 10-register block. Data_D6_K with index 3 lands 36 registers
-            // past DataAddr, so a DataAddr of 500 gives D536.
-            offset += index * 10;
+            order = value;
+            IvProp("Order");
+        }
+        protected virtual void _SetCurveType(Enum_LineType value)
+        {
+            curvetype = value;
+            IvProp("CurveType");
+            IvCurveUpdated();
+        }
+        protected virtual void _SetCurveResolution(int value)
+        {
+            curveresolution = value;
+            IvProp("CurveResolution");
+            IvCurveUpdated();
+        }
+        protected virtual void _SetXRMov(double value)
+        {
+            xrmov = value;
+            IvProp("XRMov");
+            IvCurveUpdated();
+        }
+        protected virtual void _SetXRPls(int value)
+        {
+            xrpls = value;
+            IvProp("XRPls");
+            IvCurveUpdated();
+        }
+        protected virtual void _SetYRMov(double value)
+        {
+            yrmov = value;
+            IvProp("YRMov");
+            IvCurveUpdated();
+        }
+        protected virtual void _SetYRPls(int value)
+        {
+            yrpls = value;
+            IvProp("YRPls");
+            IvCurveUpdated();
+        }
+        protected virtual void _SetXPower(double value)
+        {
+            xpower = value;
+            IvProp("XPower");
+        }
+        protected virtual void _SetYPower(double value)
+        {
+            ypower = value;
+            IvProp("YPower");
+        }
+        protected virtual void _SetParaAddr(int value)
+        {
+            paraaddr = value;
+            IvProp("ParaAddr");
+        }
+        protected virtual void _SetDataAddr(int value)
+        {
+            dataaddr = value;
+            IvProp("DataAddr");
+        }
+        protected virtual void _SetStatusAddr(int value)
+        {
+            statusaddr = value;
+            IvProp("StatusAddr");
+        }
+        protected virtual void _SetYLimitedVelocity(int value)
+        {
+            ylimitedvelocity = value;
+            IvProp("YLimitedVelocity");
+        }
+        /// <summary>
+        /// IsMM and IsPls exclude each other only when one is set true. Setting either false leaves
+        /// the other as it is, so both can be false. The nested set stops after one step because it
+        /// passes false.
+        /// </summary>
+        protected virtual void _SetIsMM(bool value)
+        {
+            ismm = value;
+            IvProp("IsMM");
+            if (IsMM)
+            {
+                IsPls = false;
+            }
+        }
+        protected virtual void _SetIsPls(bool value)
+        {
+            ispls = value;
+            IvProp("IsPls");
+            if (IsPls)
+            {
+                IsMM = false;
+            }
+        }
+        protected virtual void _SetMiddleIndex(int value)
+        {
+            // Clamped to 0..9999, so -5 stores 0 and 12000 stores 9999.
+            value = Math.Max(value, 0);
+            value = Math.Min(value, 9999);
+            middleindex = value;
+            IvProp("MiddleIndex");
         }
 
         /// <summary>
-        /// 数据地址
+        /// Shared by every instance and overwritten on each Polygen2 call. Points come back as
+        /// interleaved x,y pairs, so 10000 entries hold 5000 points.
         /// </summary>
-        public string Address { get { return "D" + ((ispara ? parent.ParaAddr : parent.DataAddr) + offset); } }
+        private static int[] buff = new int[10000];
+        private static byte[] bytebuff = new byte[8000];
+
         /// <summary>
-        /// 数据注解
+        /// Truncates toward zero. At 0.001 mm per pulse, 0.0015 mm gives 1 and -0.0015 mm gives -1.
         /// </summary>
-        public string Comment
+        public int Xmm2pls(double mm)
         {
-            get
+            return (int)(mm / Xmmpls);
+        }
+        public int Ymm2pls(double mm)
+        {
+            return (int)(mm / Ymmpls);
+        }
+        /// <summary>
+        /// Builds exactly kp1.Resolution points between kp0 and kp1, in the shape named by kp1's
+        /// line type. Any other line type gives an empty list. X steps are (i + 1) / (Resolution +
+        /// 2) of the span, so with Resolution 3 the points sit at 1/5, 2/5 and 3/5 and never at
+        /// either key point. Coordinates are truncated to int.
+        /// </summary>
+        public virtual IList<MidPoint> GetMidPoints(KeyPoint kp0, KeyPoint kp1)
+        {
+            //计算插补点
+
+            List<MidPoint> list = new List<MidPoint>();
+
+            if ((int)kp1.LineType == (int)Enum_LineType.Line)
             {
-                // Key point comments count from 1 although index counts from 0. Members without a
-                // case get an empty comment.
-                switch(e)
+                double x0 = kp0.X, x1 = kp1.X;
+                double y0 = kp0.Y, y1 = kp1.Y;
+                for (int i = 0; i < kp1.Resolution; ++i)
                 {
-                    case Enum_DALVATODataSetAddress.Para_D0_ParaIndex:
-                        return Properties.Resources.DALVATO_ParaIndex_Comment;
-                    case Enum_DALVATODataSetAddress.Para_D2_KeyPointCount:
-                        return Properties.Resources.DALVATO_KeyPointCount_Comment;
-                    case Enum_DALVATODataSetAddress.Para_D4_XPower:
-                        return Properties.Resources.DALVATO_XPower;
-                    case Enum_DALVATODataSetAddress.Para_D6_YPower:
-                        return Properties.Resources.DALVATO_YPower;
-                    case Enum_DALVATODataSetAddress.Para_D8_KeyPointUnit:
-                        return Properties.Resources.DALVATO_KeyPointUnit_Comment;
-                    case Enum_DALVATODataSetAddress.Para_D10_XRMov:
-                        return Properties.Resources.DALVATO_XRoundMove;
-                    case Enum_DALVATODataSetAddress.Para_D12_XRPls:
-                        return Properties.Resources.DALVATO_XRoundPulse;
-                    case Enum_DALVATODataSetAddress.Para_D14_YRMov:
-                        return Properties.Resources.DALVATO_YRoundMove;
-                    case Enum_DALVATODataSetAddress.Para_D14_YDiameter:
-                        return Properties.Resources.DALVATO_YDiameter;
-                    case Enum_DALVATODataSetAddress.Para_D16_YRPls:
-                        return Properties.Resources.DALVATO_YRoundPulse;
-                    case Enum_DALVATODataSetAddress.Para_D18_YLimitedVelocity:
-                        return Properties.Resources.YLimitedVelocity;
-                    case Enum_DALVATODataSetAddress.Data_D0_XTotalLen:
-                        return Properties.Resources.DALVATO_XTotalLength;
-                    case Enum_DALVATODataSetAddress.Data_D2_SyncDegree:
-                        return Properties.Resources.DALVATO_SyncDegree;
-                    case Enum_DALVATODataSetAddress.Data_D4_KnifeNumber:
-                        return Properties.Resources.DALVATO_KnifeNumber;
-                    case Enum_DALVATODataSetAddress.Data_D6_CurveType:
-                        return Properties.Resources.DALVATO_CurveType;
-                    case Enum_DALVATODataSetAddress.Data_D8_SyncStartDegree:
-                        return Properties.Resources.DALVATO_SyncStartDegree;
-                    case Enum_DALVATODataSetAddress.Data_D10_SyncStartX:
-                        return Properties.Resources.DALVATO_SyncStartX;
-                    case Enum_DALVATODataSetAddress.Data_D12_StartVelocity:
-                        return Properties.Resources.DALVATO_StartVelocity;
-                    case Enum_DALVATODataSetAddress.Data_D2_XAcceLen:
-                        return Properties.Resources.DALVATO_XAcceLength;
-                    case Enum_DALVATODataSetAddress.Data_D4_XSyncLen:
-                        return Properties.Resources.DALVATO_XSyncLength;
-                    case Enum_DALVATODataSetAddress.Data_D6_XDeceLen:
-                        return Properties.Resources.DALVATO_XDeceLength;
-                    case Enum_DALVATODataSetAddress.Data_D8_XPToNLen:
-                        return Properties.Resources.DALVATO_XPtonLength;
-                    case Enum_DALVATODataSetAddress.Data_D10_XNToPLen:
-                        return Properties.Resources.DALVATO_XNtopLength;
-                    case Enum_DALVATODataSetAddress.Data_D12_YLimitLen:
-                        return Properties.Resources.DALVATO_YLimitLength;
-                    case Enum_DALVATODataSetAddress.Data_D16_XPreWaitLen:
-                        return Properties.Resources.XPreWaitLength;
-                    case Enum_DALVATODataSetAddress.Data_D0_X:
-                        return string.Format(Properties.Resources.Format_KeyPointX_0Index, index + 1);
-                    case Enum_DALVATODataSetAddress.Data_D2_Y:
-                        return string.Format(Properties.Resources.Format_KeyPointY_0Index, index + 1);
-                    case Enum_DALVATODataSetAddress.Data_D4_LineType:
-                        return string.Format(Properties.Resources.Format_KeyPointLineType_0Index, index + 1);
-                    case Enum_DALVATODataSetAddress.Data_D6_K:
-                        return string.Format(Properties.Resources.Format_KeyPointK_0Index, index + 1);
-                    case Enum_DALVATODataSetAddress.Data_D8_Resolution:
-                        return string.Format(Properties.Resources.Format_KeyPointResolution_0Index, index + 1);
-                    default:
-                        return string.Empty;
+                    double _x = x0 + (x1 - x0) * (i + 1) / (kp1.Resolution + 2);
+                    double _y = y0 + (y1 - y0) * (i + 1) / (kp1.Resolution + 2);
+                    list.Add(new MidPoint((int)_x, (int)_y));
                 }
             }
-        }
-        /// <summary>
-        /// 连络地址
-        /// </summary>
-        public string Label { get { return string.Empty; } }
 
-    }
-
-    /// <summary>
-    /// TECAM子程序数据创建项目
-    /// </summary>
-    public class DALVATODataSetSubCreate
-        : ILadExSubCreate, INotifyPropertyChanged
-    {
-        private DALVATOParams parent;
-        private string name;
-        /// <summary>
-        /// Both lookups are built once in the constructor, so later changes to the key points only
-        /// show up in a new instance.
-        /// </summary>
-        private ILookup<string, string> valuecomments = null;
-        private ILookup<string, string> valuelabels = null;
-
-        /// <summary>
-        /// 初始化TECAM子程序数据创建项目实例
-        /// </summary>
-        /// <param name="_parent">隶属子程序模块</param>
-        public DALVATODataSetSubCreate(DALVATOParams _parent)
-        {
-            // These entries are shared by every profile kind. Offset 14 is added per kind, because
-            // fly profiles use it for the diameter and the others for the Y round move.
-            List<DALVATODataSetAddress> list = new List<DALVATODataSetAddress>();
-            parent = _parent;
-            list.Add(new DALVATODataSetAddress(parent, Enum_DALVATODataSetAddress.Para_D0_ParaIndex));
-            list.Add(new DALVATODataSetAddress(parent, Enum_DALVATODataSetAddress.Para_D2_KeyPointCount));
-            list.Add(new DALVATODataSetAddress(parent, Enum_DALVATODataSetAddress.Para_D4_XPower));
-            list.Add(new DALVATODataSetAddress(parent, Enum_DALVATODataSetAddress.Para_D6_YPower));
-            list.Add(new DALVATODataSetAddress(parent, Enum_DALVATODataSetAddress.Para_D8_KeyPointUnit));
-            list.Add(new DALVATODataSetAddress(parent, Enum_DALVATODataSetAddress.Para_D10_XRMov));
-            list.Add(new DALVATODataSetAddress(parent, Enum_DALVATODataSetAddress.Para_D12_XRPls));
-            list.Add(new DALVATODataSetAddress(parent, Enum_DALVATODataSetAddress.Para_D16_YRPls));
-            list.Add(new DALVATODataSetAddress(parent, Enum_DALVATODataSetAddress.Para_D18_YLimitedVelocity));
-            if(parent is Flys.FlyParams)
+            if (kp1.LineType == Enum_LineType.Polygen2)
             {
-                list.Add(new DALVATODataSetAddress(parent, Enum_DALVATODataSetAddress.Para_D14_YDiameter));
-                list.Add(new DALVATODataSetAddress(parent, Enum_DALVATODataSetAddress.Data_D0_XTotalLen));
-                list.Add(new DALVATODataSetAddress(parent, Enum_DALVATODataSetAddress.Data_D2_SyncDegree));
-                list.Add(new DALVATODataSetAddress(parent, Enum_DALVATODataSetAddress.Data_D4_KnifeNumber));
-                list.Add(new DALVATODataSetAddress(parent, Enum_DALVATODataSetAddress.Data_D6_CurveType));
-                list.Add(new DALVATODataSetAddress(parent, Enum_DALVATODataSetAddress.Data_D8_SyncStartDegree));
-                list.Add(new DALVATODataSetAddress(parent, Enum_DALVATODataSetAddress.Data_D10_SyncStartX));
-                list.Add(new DALVATODataSetAddress(parent, Enum_DALVATODataSetAddress.Data_D12_StartVelocity));
-            }
-            else if(parent is Follows.FollowParams)
-            {
-                list.Add(new DALVATODataSetAddress(parent, Enum_DALVATODataSetAddress.Para_D14_YRMov));
-                list.Add(new DALVATODataSetAddress(parent, Enum_DALVATODataSetAddress.Data_D0_XTotalLen));
-                list.Add(new DALVATODataSetAddress(parent, Enum_DALVATODataSetAddress.Data_D2_XAcceLen));
-                list.Add(new DALVATODataSetAddress(parent, Enum_DALVATODataSetAddress.Data_D4_XSyncLen));
-                list.Add(new DALVATODataSetAddress(parent, Enum_DALVATODataSetAddress.Data_D6_XDeceLen));
-                list.Add(new DALVATODataSetAddress(parent, Enum_DALVATODataSetAddress.Data_D8_XPToNLen));
-                list.Add(new DALVATODataSetAddress(parent, Enum_DALVATODataSetAddress.Data_D10_XNToPLen));
-                list.Add(new DALVATODataSetAddress(parent, Enum_DALVATODataSetAddress.Data_D12_YLimitLen));
-                list.Add(new DALVATODataSetAddress(parent, Enum_DALVATODataSetAddress.Data_D16_XPreWaitLen));
-            }
-            else if(parent is Frees.FreeParams)
-            {
-                // Key point entries come in blocks of five addresses per point, the same i * 10
-                // layout that GetStlList writes.
-                Frees.FreeParams free = parent as Frees.FreeParams;
-                IList<KeyPoint> points = free.GetKeyPoints();
-                list.Add(new DALVATODataSetAddress(parent, Enum_DALVATODataSetAddress.Para_D14_YRMov));
-                for(int i = 0; i < points.Count(); i++)
+                MidPointP2 mp2 = new MidPointP2();
+                // The endpoints are truncated to int and kp0's slope is narrowed to float before
+                // the curve is computed.
+                mp2.Execute((int)kp0.X, (int)kp0.Y, (float)kp0.K, (int)kp1.X, (int)kp1.Y, kp1.Resolution, buff);
+                for (int i = 0; i < kp1.Resolution; ++i)
                 {
-                    list.Add(new DALVATODataSetAddress(parent, Enum_DALVATODataSetAddress.Data_D0_X, i));
-                    list.Add(new DALVATODataSetAddress(parent, Enum_DALVATODataSetAddress.Data_D2_Y, i));
-                    list.Add(new DALVATODataSetAddress(parent, Enum_DALVATODataSetAddress.Data_D4_LineType, i));
-                    list.Add(new DALVATODataSetAddress(parent, Enum_DALVATODataSetAddress.Data_D6_K, i));
-                    list.Add(new DALVATODataSetAddress(parent, Enum_DALVATODataSetAddress.Data_D8_Resolution, i));
+                    list.Add(new MidPoint(buff[i * 2], buff[i * 2 + 1]));
                 }
             }
-            // ToLookup keeps repeated addresses under one key instead of throwing, so an address
-            // listed more than once carries every comment given to it.
-            valuecomments = list.ToLookup(_addr => _addr.Address, _addr => _addr.Comment);
-            valuelabels = list.ToLookup(_addr => _addr.Address, _addr => _addr.Label);
-        }
 
-        public DALVATOParams Parent { get { return parent; } }
+            if (kp1.LineType == Enum_LineType.Polygen3 || kp1.LineType == Enum_LineType.Exp)
+            {
+                Polygon3Params poly3 = kp1.Poly3;
 
-        /// <summary>
-        /// 指定名称
-        /// </summary>
-        public string Name { get { return name; } set { _SetName(value); } }
-        /// <summary>
-        /// 默认名称
-        /// </summary>
-        public string DefaultName { get { return Properties.Resources.DALVATO_DATASET_Initialize; } }
-        /// <summary>
-        /// 目录路径
-        /// </summary>
-        public string DirectoryPath { get { return Properties.Resources.DALVATO_DATASET_DirectoryPath; } }
-        /// <summary>
-        /// 描述
-        /// </summary>
-        public string Description { get { return Properties.Resources.DALVATO_DATASET_Initialize_Description; } }
+                double x0 = kp0.X, x1 = kp1.X;
+                double y0 = kp0.Y, y1 = kp1.Y;
 
-        /// <summary>
-        /// 数据注解内容
-        /// </summary>
-        public ILookup<string, string> ValueComments { get { return valuecomments; } }
-        /// <summary>
-        /// 连络区注解内容
-        /// </summary>
-        public ILookup<string, string> ValueLabels { get { return valuelabels; } }
+                double a3 = poly3.A3, a2 = poly3.A2, a1 = poly3.A1, a0 = poly3.A0;
 
-        /// <summary>
-        /// Raises PropertyChanged for Name so bound views refresh.
-        /// </summary>
-        protected void _SetName(string value)
-        {
-            name = value;
-            IvProp("Name");
-        }
-
-        /// <summary>
-        /// Returns instruction lines, each a mnemonic followed by its operands. Network 0 fills the
-        /// parameter area from ParaAddr and network 1 fills the data area from DataAddr. Fields sit
-        /// two registers apart because each move writes a 32-bit value into a register pair.
-        /// </summary>
-        public IEnumerable<string[]> GetStlList()
-        {
-            // Read for every kind, but used only in the free profile branches.
-            IList<KeyPoint> keypoints = parent.GetKeyPoints();
-            List<string[]> result = new List<string[]>();
-            result.Add(new string[] { "NETWORK", "0" });
-            result.Add(new string[] { "LD", "M8151" });
-            // The first parameter register receives a constant chosen by profile kind, except that
-            // mid profiles supply their own MiddleIndex.
-            if (parent is Flys.FlyParams)
-            {
-                result.Add(new string[] { "MOVD", "K10050", "D" + parent.ParaAddr });
-            }
-            else if(parent is Follows.FollowParams)
-            {
-                result.Add(new string[] { "MOVD", "K10051", "D" + parent.ParaAddr });
-            }
-            else if(parent is Frees.MidParams)
-            {
-                result.Add(new string[] { "MOVD", "K" + parent.MiddleIndex, "D" + parent.ParaAddr });
-            }
-            else
-            {
-                result.Add(new string[] { "MOVD", "K10000", "D" + parent.ParaAddr });
-            }
-            // The point count, X and Y powers and unit flag are written only for the kinds named
-            // on each line, and other kinds leave those registers untouched. For mid profiles the
-            // count is the number of mid points.
-            if(parent is Frees.FreeParams) { result.Add(new string[] { "MOVD", "K" + keypoints.Count(), "D" + (parent.ParaAddr + 2) }); }
-            else if(parent is Frees.MidParams) { result.Add(new string[] { "MOVD", "K" + (parent as Frees.MidParams).MidPoints.Count(), "D" + (parent.ParaAddr + 2) }); }
-            if(parent is Frees.FreeParams) { result.Add(new string[] { "MOVF", "K" + parent.XPower, "D" + (parent.ParaAddr + 4) }); }
-            if(parent is Frees.FreeParams) { result.Add(new string[] { "MOVF", "K" + parent.YPower, "D" + (parent.ParaAddr + 6) }); }
-            // The unit flag is 0 when IsPls is set and 1 otherwise.
-            if(parent is Frees.FreeParams) { result.Add(new string[] { "MOVD", "K" + (parent.IsPls ? 0 : 1), "D" + (parent.ParaAddr + 8) }); }
-            // Mid profiles skip the round settings at offsets 10 to 16.
-            if(!(parent is Frees.MidParams))
-            {
-                result.Add(new string[] { "MOVF", "K" + parent.XRMov, "D" + (parent.ParaAddr + 10) });
-                result.Add(new string[] { "MOVD", "K" + parent.XRPls, "D" + (parent.ParaAddr + 12) });
-                // Offset 14 holds the diameter for fly profiles and the Y round move for all
-                // others, matching the two enum members that share D14.
-                if (parent is Flys.FlyParams)
+                for (int i = 0; i < kp1.Resolution; ++i)
                 {
-                    result.Add(new string[] { "MOVF", "K" + (parent as Flys.FlyParams).YDiameter, "D" + (parent.ParaAddr + 14) });
+                    double _x = x0 + (x1 - x0) * (i + 1) / (kp1.Resolution + 2), _y;
+                    // The cubic is evaluated on absolute x, not on the offset from x0. Exp
+                    // segments use the same Poly3 coefficients.
+                    _y = _x * _x * _x * a3 + _x * _x * a2 + _x * a1 + a0;
+                    list.Add(new MidPoint((int)_x, (int)_y));
+                }
+            }
+
+            if (kp1.LineType == Enum_LineType.Sin)
+            {
+                SinParams sin = kp1.Sin;
+
+                double x0 = kp0.X, x1 = kp1.X;
+                double y0 = kp0.Y, y1 = kp1.Y;
+
+                for (int i = 0; i < kp1.Resolution; ++i)
+                {
+                    double _x = x0 + (x1 - x0) * (i + 1) / (kp1.Resolution + 2), _y;
+                    _y = sin.GetMove(_x);
+                    list.Add(new MidPoint((int)_x, (int)_y));
+                }
+            }
+
+            return list;
+        }
+        public virtual ITECAMParams Clone()
+        {
+            var ret = Create();
+            ret.Load(this);
+            return ret;
+        }
+        /// <summary>
+        /// Copies the curve, scaling, unit and velocity settings, but not ParaAddr, DataAddr or
+        /// StatusAddr. Each assignment runs its setter, so change events fire for every property.
+        /// IsPls is set after IsMM, which reproduces the source pair whenever the source does not
+        /// have both true.
+        /// </summary>
+        public virtual void Load(ITECAMParams _that)
+        {
+            DALVATOParams that = _that as DALVATOParams;
+            if (that == null) return;
+            Order = that.Order;
+            CurveType = that.CurveType;
+            CurveResolution = that.CurveResolution;
+            XRMov = that.XRMov;
+            XRPls = that.XRPls;
+            YRMov = that.YRMov;
+            YRPls = that.YRPls;
+            XPower = that.XPower;
+            YPower = that.YPower;
+            IsMM = that.IsMM;
+            IsPls = that.IsPls;
+            MiddleIndex = that.MiddleIndex;
+            YLimitedVelocity = that.YLimitedVelocity;
+        }
+        /// <summary>
+        /// Field order and types form the saved layout. Load(BinaryReader) must read them back in
+        /// exactly this order.
+        /// </summary>
+        public virtual void Save(BinaryWriter bw)
+        {
+            bw.Write(Order);
+            bw.Write((int)CurveType);
+            bw.Write(CurveResolution);
+            bw.Write(XRMov);
+            bw.Write(XRPls);
+            bw.Write(YRMov);
+            bw.Write(YRPls);
+            bw.Write(XPower);
+            bw.Write(YPower);
+            bw.Write(IsMM);
+            bw.Write(IsPls);
+            bw.Write(MiddleIndex);
+            bw.Write(YLimitedVelocity);
+        }
+        public virtual void Load(BinaryReader br)
+        {
+            Order = br.ReadInt32();
+            CurveType = (Enum_LineType)br.ReadInt32();
+            CurveResolution = br.ReadInt32();
+            XRMov = br.ReadDouble();
+            XRPls = br.ReadInt32();
+            YRMov = br.ReadDouble();
+            YRPls = br.ReadInt32();
+            XPower = br.ReadDouble();
+            YPower = br.ReadDouble();
+            IsMM = br.ReadBoolean();
+            IsPls = br.ReadBoolean();
+            MiddleIndex = br.ReadInt32();
+            YLimitedVelocity = br.ReadInt32();
+        }
+
+        /// <summary>
+        /// Header layout in bytes: 0 type code (10000, 10050 for FlyParams, 10051 for FollowParams,
+        /// MiddleIndex for MidParams), 4 point count, 8 and 12 X and Y power as float, 16 unit flag
+        /// (0 pulses, 1 mm), 20 X length as float, 24 X pulses, 32 Y pulses, 36 Y velocity limit.
+        /// Offset 28 is not written. Always returns 80.
+        /// </summary>
+        public virtual unsafe int WritePara_KeyPoint(byte[] data, IList<KeyPoint> kps)
+        {
+            fixed (byte* p = &data[0])
+            {
+                *((int*)p) = 10000; //type
+                if (this is Flys.FlyParams)
+                {
+                    *((int*)p) = 10050;
+                }
+                if (this is Follows.FollowParams)
+                {
+                    *((int*)p) = 10051;
+                }
+                // Checked after the other type tests, so for MidParams the type slot holds
+                // MiddleIndex.
+                if (this is Frees.MidParams)
+                {
+                    *((int*)p) = MiddleIndex;
+                }
+                *((int*)(p + 4)) = kps.Count();
+                if (this is Frees.MidParams)
+                {
+                    *((int*)(p + 4)) = ((Frees.MidParams)this).MidPoints.Count();
+                }
+                *((float*)(p + 8)) = (float)xpower;
+                *((float*)(p + 12)) = (float)ypower;
+                *((int*)(p + 16)) = ispls ? 0 : 1; //是否mm
+                *((float*)(p + 20)) = (float)xrmov;
+                *((int*)(p + 24)) = xrpls;
+                *((int*)(p + 32)) = yrpls;
+                *((int*)(p + 36)) = ylimitedvelocity;
+            }
+
+            // Swaps the two bytes of every 16-bit word across the whole array, so data needs an
+            // even length. On a little-endian machine 10000 is written as 10 27 00 00 and sent as
+            // 27 10 00 00: each word goes high byte first while the low word stays first.
+            for (int i = 0; i < data.Length; i += 2)
+            {
+                byte k = data[i];
+                data[i] = data[i + 1];
+                data[i + 1] = k;
+            }
+            return 80;
+        }
+
+        public virtual int WriteData_KeyPoint(byte[] data, IList<KeyPoint> kps)
+        {
+            //用于写入派生类的数据参数
+            return 0;
+        }
+
+        /// <summary>
+        /// Undoes the word swap in place, so the caller's array is changed. The point count at
+        /// offset 4 is not read, and offset 0 is read only for MidParams.
+        /// </summary>
+        public virtual unsafe void ReadPara_KeyPoint(byte[] data, int bytecount)
+        {
+            for (int i = 0; i < data.Length; i += 2)
+            {
+                byte k = data[i];
+                data[i] = data[i + 1];
+                data[i + 1] = k;
+            }
+
+            fixed (byte* p = &data[0])
+            {
+                if (this is Frees.MidParams)
+                {
+                    MiddleIndex = *((int*)(p));
+                }
+                XPower = *((float*)(p + 8));
+                YPower = *((float*)(p + 12));
+                // Zero selects pulses. Any other value selects mm.
+                if (*((int*)(p + 16)) == 0)
+                {
+                    IsPls = true;
                 }
                 else
                 {
-                    result.Add(new string[] { "MOVF", "K" + parent.YRMov, "D" + (parent.ParaAddr + 14) });
+                    IsMM = true;
                 }
-                result.Add(new string[] { "MOVD", "K" + parent.YRPls, "D" + (parent.ParaAddr + 16) });
+                XRMov = *((float*)(p + 20));
+                XRPls = *((int*)(p + 24));
+                YRPls = *((int*)(p + 32));
+                YLimitedVelocity = *((int*)(p + 36));
             }
-            // The Y velocity limit is written for every kind.
-            result.Add(new string[] { "MOVD", "K" + parent.YLimitedVelocity, "D" + (parent.ParaAddr + 18) });
-
-            result.Add(new string[] { "NETWORK", "1" });
-            result.Add(new string[] { "LD", "M8151" });
-            if(parent is Flys.FlyParams)
-            {
-                Flys.FlyParams fly = parent as Flys.FlyParams;
-                result.Add(new string[] { "MOVF", "K" + fly.XTotalLen, "D" + parent.DataAddr });
-                result.Add(new string[] { "MOVF", "K" + fly.SyncDegree, "D" + (parent.DataAddr + 2) });
-                result.Add(new string[] { "MOVD", "K" + fly.KnifeNumber, "D" + (parent.DataAddr + 4) });
-                // The curve type is stored as the controller reads it back (FlyParams.ReadData_KeyPoint):
-                // 2 for Polygen3, 1 for Sin and 0 for Polygen2.
-                result.Add(new string[] { "MOVD", "K" + (fly.CurveType == Enum_LineType.Polygen3 ? 2 : fly.CurveType == Enum_LineType.Sin ? 1 : 0), "D" + (parent.DataAddr + 6) });
-                result.Add(new string[] { "MOVF", "K" + fly.SyncStartDegree, "D" + (parent.DataAddr + 8) });
-                result.Add(new string[] { "MOVF", "K" + fly.SyncStartX, "D" + (parent.DataAddr + 10) });
-                result.Add(new string[] { "MOVF", "K" + fly.StartVelocity, "D" + (parent.DataAddr + 12) });
-            }
-            else if(parent is Follows.FollowParams)
-            {
-                Follows.FollowParams follow = parent as Follows.FollowParams;
-                result.Add(new string[] { "MOVF", "K" + follow.XTotalLen, "D" + parent.DataAddr });
-                result.Add(new string[] { "MOVF", "K" + follow.XAcceLen, "D" + (parent.DataAddr + 2) });
-                result.Add(new string[] { "MOVF", "K" + follow.XSyncLen, "D" + (parent.DataAddr + 4) });
-                result.Add(new string[] { "MOVF", "K" + follow.XDeceLen, "D" + (parent.DataAddr + 6) });
-                result.Add(new string[] { "MOVF", "K" + follow.XPToNLen, "D" + (parent.DataAddr + 8) });
-                result.Add(new string[] { "MOVF", "K" + follow.XNToPLen, "D" + (parent.DataAddr + 10) });
-                result.Add(new string[] { "MOVF", "K" + follow.YLimitLen, "D" + (parent.DataAddr + 12) });
-                // Offset 14 of the data area is skipped for follow profiles, as the enum defines
-                // no data field there.
-                result.Add(new string[] { "MOVF", "K" + follow.XPreWaitLen, "D" + (parent.DataAddr + 16) });
-            }
-            else if(parent is Frees.FreeParams)
-            {
-                for(int i = 0; i < keypoints.Count(); i++)
-                {
-                    KeyPoint point = keypoints[i];
-                    // IsMM selects a float move for X and Y, otherwise a 32-bit integer move. Line
-                    // type, K and resolution always use the same moves.
-                    if(parent.IsMM)
-                    {
-                        // Key point i starts at DataAddr + i * 10, with X, Y, line type, K and
-                        // resolution at +0, +2, +4, +6 and +8.
-                        result.Add(new string[] { "MOVF", "K" + point.X, "D" + (parent.DataAddr + i * 10) });
-                        result.Add(new string[] { "MOVF", "K" + point.Y, "D" + (parent.DataAddr + i * 10 + 2) });
-                    }
-                    else
-                    {
-                        result.Add(new string[] { "MOVD", "K" + point.X, "D" + (parent.DataAddr + i * 10) });
-                        result.Add(new string[] { "MOVD", "K" + point.Y, "D" + (parent.DataAddr + i * 10 + 2) });
-                    }
-                    result.Add(new string[] { "MOVD", "K" + (int)point.LineType, "D" + (parent.DataAddr + i * 10 + 4) });
-                    result.Add(new string[] { "MOVF", "K" + point.K, "D" + (parent.DataAddr + i * 10 + 6) });
-                    result.Add(new string[] { "MOVD", "K" + point.Resolution, "D" + (parent.DataAddr + i * 10 + 8) });
-                }
-            }
-            else if(parent is Frees.MidParams)
-            {
-                Frees.MidParams mid = parent as Frees.MidParams;
-                for(int i = 0; i < mid.MidPoints.Count(); i++)
-                {
-                    Frees.MidParamsMidPoint point = mid.MidPoints[i];
-                    // Mid points are packed four registers apart, X then Y, unlike the
-                    // ten-register key point blocks.
-                    result.Add(new string[] { "MOVD", "K" + point.X, "D" + (parent.DataAddr + i * 4) });
-                    result.Add(new string[] { "MOVD", "K" + point.Y, "D" + (parent.DataAddr + i * 4 + 2) });
-                }
-            }
-            return result;
         }
 
-        public event System.ComponentModel.PropertyChangedEventHandler PropertyChanged;
+        /// <summary>
+        /// Only swaps byte pairs in place. Nothing is read into this object here.
+        /// </summary>
+        public virtual void ReadData_KeyPoint(byte[] data, int bytecount)
+        {
+            for (int i = 0; i < data.Length; i += 2)
+            {
+                byte k = data[i];
+                data[i] = data[i + 1];
+                data[i + 1] = k;
+            }
+        }
 
+        public IEnumerable<ILadExSubCreate> GetCreates()
+        {
+            yield return new DALVATODataSetSubCreate(this);
+        }
+
+        //notify
+        public event PropertyChangedEventHandler PropertyChanged;
         protected void IvProp(string name)
         {
             if (PropertyChanged != null)
-            {
-                PropertyChanged(this, new System.ComponentModel.PropertyChangedEventArgs(name));
-            }
+                PropertyChanged(this, new PropertyChangedEventArgs(name));
         }
 
+        public event EventHandler CurveUpdated;
+        /// <summary>
+        /// Raised only by the curve type, resolution and axis scaling setters, not by power,
+        /// address or unit changes.
+        /// </summary>
+        protected void IvCurveUpdated()
+        {
+            if (CurveUpdated != null)
+                CurveUpdated(this, new EventArgs());
+        }
     }
 }

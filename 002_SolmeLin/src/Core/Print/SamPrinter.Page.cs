@@ -1,4 +1,4 @@
-// SamPrinter.cs
+// SamPrinter.Page.cs
 //
 // SolmeLin ladder diagram printer class.
 //
