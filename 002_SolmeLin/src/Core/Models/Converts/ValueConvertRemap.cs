@@ -242,14 +242,13 @@ namespace SolmeLin.Core.Models.Converts
             {
                 ValueConvertPoint prev = i - 1 >= 0 ? cpts[i - 1] : null;
                 ValueConvertPoint cur = cpts[i];
-                // Despite the name this is the previous point's Start, so gaps are measured start
-                // to start.
-                int prevOldEnd = prev == null ? oldstart - 1 : prev.Start;
-                int prevSamEnd = prev == null ? samstart - 1 : prev.SamStart;
+                // The previous point's Start, so gaps are measured start to start.
+                int prevOldStart = prev == null ? oldstart - 1 : prev.Start;
+                int prevSamStart = prev == null ? samstart - 1 : prev.SamStart;
                 int curOldSt = cur.Start;
                 // Example: old range starts at 0, new at 100. A first point at old 5 gets 99 + (5
                 // - (-1)) = 105.
-                int offset = prevSamEnd + (curOldSt - prevOldEnd);
+                int offset = prevSamStart + (curOldSt - prevOldStart);
                 bool moved = true;
                 cur.SamStart = offset;
                 // Repeats only while some start still increases; if nothing moves the loop stops,
@@ -261,18 +260,18 @@ namespace SolmeLin.Core.Models.Converts
                     {
                         prev = j - 1 >= 0 ? cpts[j - 1] : null;
                         cur = cpts[j];
-                        prevOldEnd = prev == null ? oldstart - 1 : prev.Start;
-                        prevSamEnd = prev == null ? samstart - 1 : prev.SamStart;
+                        prevOldStart = prev == null ? oldstart - 1 : prev.Start;
+                        prevSamStart = prev == null ? samstart - 1 : prev.SamStart;
                         curOldSt = cur.Start;
                         int curSamSt = cur.SamStart;
                         // Halves the gap to the previous new start: with previous 100 and current
                         // 120, medium becomes 110.
-                        int medium = Math.Max(prevSamEnd + (curSamSt - prevSamEnd) / 2, samstart);
+                        int medium = Math.Max(prevSamStart + (curSamSt - prevSamStart) / 2, samstart);
                         if (prev != null)
                         {
                             // Keeps room for every address of the previous point, so mapped ranges
                             // do not overlap.
-                            medium = Math.Max(medium, prevSamEnd + prev.End - prev.Start + 1);
+                            medium = Math.Max(medium, prevSamStart + prev.End - prev.Start + 1);
                         }
                         // Only an increase counts as movement, which ends the outer loop once the
                         // layout settles.

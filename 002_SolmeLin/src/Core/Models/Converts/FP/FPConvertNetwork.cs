@@ -62,10 +62,10 @@ namespace SolmeLin.Core.Models.Converts.FP
                     // Units with top byte 0x04 become plain horizontal wires.
                     if (mc == 0x04000000u)
                     {
-                        LadderUnitModel vlum = LadderUnitModel.Create(target, LadderUnitModel.Types.HConnection);
-                        vlum.X = sx;
-                        vlum.Y = ty;
-                        target.Add(vlum);
+                        LadderUnitModel hlum = LadderUnitModel.Create(target, LadderUnitModel.Types.HConnection);
+                        hlum.X = sx;
+                        hlum.Y = ty;
+                        target.Add(hlum);
                         continue;
                     }
 
@@ -154,10 +154,10 @@ namespace SolmeLin.Core.Models.Converts.FP
                 {
                     continue;
                 }
-                LadderUnitModel hulum = LadderUnitModel.Create(target, LadderUnitModel.Types.HConnection);
-                hulum.X = x;
-                hulum.Y = ty;
-                target.Add(hulum);
+                LadderUnitModel hlum = LadderUnitModel.Create(target, LadderUnitModel.Types.HConnection);
+                hlum.X = x;
+                hlum.Y = ty;
+                target.Add(hlum);
             }
         }
 
@@ -204,10 +204,10 @@ namespace SolmeLin.Core.Models.Converts.FP
                 {
                     continue;
                 }
-                LadderUnitModel hulum = LadderUnitModel.Create(target, LadderUnitModel.Types.HConnection);
-                hulum.X = x;
-                hulum.Y = ty;
-                target.Add(hulum);
+                LadderUnitModel hlum = LadderUnitModel.Create(target, LadderUnitModel.Types.HConnection);
+                hlum.X = x;
+                hlum.Y = ty;
+                target.Add(hlum);
             }
         }
 
@@ -245,10 +245,10 @@ namespace SolmeLin.Core.Models.Converts.FP
                     }
                     if (item.IsH)
                     {
-                        LadderUnitModel hulum = LadderUnitModel.Create(target, LadderUnitModel.Types.HConnection);
-                        hulum.X = ttx;
-                        hulum.Y = tty;
-                        target.Add(hulum);
+                        LadderUnitModel hlum = LadderUnitModel.Create(target, LadderUnitModel.Types.HConnection);
+                        hlum.X = ttx;
+                        hlum.Y = tty;
+                        target.Add(hlum);
                         // A cell that is a wire holds no instruction.
                         continue;
                     }

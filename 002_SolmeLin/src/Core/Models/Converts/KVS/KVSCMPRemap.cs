@@ -34,30 +34,30 @@ namespace SolmeLin.Core.Models.Converts.KVS
             LadderUnitFormat format = LadderUnitModel.Formats[(int)result.InstType];
             KVSUnitRemapContext context = null;
             string src1 = null;
-            string dist = su?.TempIn ?? TempIn ?? "LW_T";
-            string temp = su?.TempOut ?? TempOut ?? "LW_T";
+            string tempin = su?.TempIn ?? TempIn ?? "LW_T";
+            string tempout = su?.TempOut ?? TempOut ?? "LW_T";
             // With no context there is no result bit, so the unit falls back to raw form using the
             // default registers.
             if (!project.RemapContexts.TryGetValue(unit, out context))
             {
-                return this.ToUnitAIn(unit, dist, temp);
+                return this.ToUnitAIn(unit, tempin, tempout);
             }
             // The comparison result is written to the first reserved bit rather than to a
             // register.
-            temp = context.UsedValues[0].Value;
-            if (lda != null && !project.Remap(lda.Args[0], format.Formats.FirstOrDefault(), out dist))
+            tempout = context.UsedValues[0].Value;
+            if (lda != null && !project.Remap(lda.Args[0], format.Formats.FirstOrDefault(), out tempin))
             {
-                return this.ToUnitAIn(unit, lda.Args[0].ToString(), temp);
+                return this.ToUnitAIn(unit, lda.Args[0].ToString(), tempout);
             }
             if (!project.Remap(unit.Args[0], format.Formats[1], out src1))
             {
-                return this.ToUnitAIn(unit, dist, temp);
+                return this.ToUnitAIn(unit, tempin, tempout);
             }
             // The argument order is the loaded value, then the compared operand, then the result
             // bit.
-            result.Args.Add(dist);
+            result.Args.Add(tempin);
             result.Args.Add(src1);
-            result.Args.Add(temp);
+            result.Args.Add(tempout);
             return result;
         }
     }

@@ -83,10 +83,10 @@ namespace SolmeLin.Core.Models.Converts.KVS
             KVSUnitRemapContext context = null;
             string val = null;
             string offsetIn = suffixmap?.TempIn ?? TempIn ?? "LW_T";
-            string statempin = suffixmap?.TempOut ?? TempOut ?? "LW_T";
+            string statempout = suffixmap?.TempOut ?? TempOut ?? "LW_T";
 
-            if (!project.Remap(unit.Args[0], descformat.Formats.FirstOrDefault(), out offsetIn)) { return ToUnitAIn(unit, unit.Args[0].ToString(), sta?.Args[0]?.ToString() ?? statempin); }
-            if (sta != null && !project.Remap(sta.Args[0], descformat.Formats.LastOrDefault(), out statempin)) { return ToUnitAIn(unit, offsetIn, sta.Args[0].ToString()); }
+            if (!project.Remap(unit.Args[0], descformat.Formats.FirstOrDefault(), out offsetIn)) { return ToUnitAIn(unit, unit.Args[0].ToString(), sta?.Args[0]?.ToString() ?? statempout); }
+            if (sta != null && !project.Remap(sta.Args[0], descformat.Formats.LastOrDefault(), out statempout)) { return ToUnitAIn(unit, offsetIn, sta.Args[0].ToString()); }
 
             // A constant Args[1] gives a literal mask from GetMask, and no shift or invert steps
             // follow.
@@ -94,16 +94,16 @@ namespace SolmeLin.Core.Models.Converts.KVS
             {
                 destunit.Args.Add(offsetIn);
                 destunit.Args.Add(GetMask((int)unit.Args[1].OffsetBase));
-                destunit.Args.Add(statempin);
+                destunit.Args.Add(statempout);
                 return destunit;
             }
-            if (!project.RemapContexts.TryGetValue(unit, out context)) { return ToUnitAIn(unit, offsetIn, statempin); }
+            if (!project.RemapContexts.TryGetValue(unit, out context)) { return ToUnitAIn(unit, offsetIn, statempout); }
 
-            if (!project.Remap(unit.Args[1], descformat.Formats[1], out val)) { return ToUnitAIn(unit, offsetIn, statempin); }
+            if (!project.Remap(unit.Args[1], descformat.Formats[1], out val)) { return ToUnitAIn(unit, offsetIn, statempout); }
 
             destunit.Args.Add(offsetIn);
             destunit.Args.Add(context.UsedValues[0].Value);
-            destunit.Args.Add(statempin);
+            destunit.Args.Add(statempout);
 
             // 32-bit suffixes 2 and 3 use DSHL and DINV on HFFFFFFFF; the others use SHL and INV
             // on HFFFF. Either way the result is a mask with the low val bits set.

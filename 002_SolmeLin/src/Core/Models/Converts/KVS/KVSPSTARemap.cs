@@ -85,28 +85,28 @@ namespace SolmeLin.Core.Models.Converts.KVS
             string val = null;
             // Defaults used when no operand is given; each Remap call below overwrites its
             // variable even if it fails.
-            string ldatempout = suffixmap?.TempIn ?? TempIn ?? "LW_T";
+            string ldatempin = suffixmap?.TempIn ?? TempIn ?? "LW_T";
             string offsetOut = suffixmap?.TempOut ?? TempOut ?? "LW_T";
 
             // Args[0] uses the last operand format and the lda argument uses the first, so their
             // order in the call is reversed relative to PLDA.
-            if (!project.Remap(unit.Args[0], descformat.Formats.LastOrDefault(), out offsetOut)) { return ToUnitAIn(unit, lda?.Args[0]?.ToString() ?? ldatempout, unit.Args[0].ToString()); }
-            if (lda != null && !project.Remap(lda.Args[0], descformat.Formats.FirstOrDefault(), out ldatempout)) { return ToUnitAIn(unit, lda.Args[0].ToString(), offsetOut); }
+            if (!project.Remap(unit.Args[0], descformat.Formats.LastOrDefault(), out offsetOut)) { return ToUnitAIn(unit, lda?.Args[0]?.ToString() ?? ldatempin, unit.Args[0].ToString()); }
+            if (lda != null && !project.Remap(lda.Args[0], descformat.Formats.FirstOrDefault(), out ldatempin)) { return ToUnitAIn(unit, lda.Args[0].ToString(), offsetOut); }
 
             // With a constant Args[1] the mask is a literal from GetMask on its value, and no
             // shift steps are added.
             if (unit.Args[1].IsConst)
             {
-                destunit.Args.Add(ldatempout);
+                destunit.Args.Add(ldatempin);
                 destunit.Args.Add(GetMask((int)unit.Args[1].OffsetBase));
                 destunit.Args.Add(offsetOut);
                 return destunit;
             }
-            if (!project.RemapContexts.TryGetValue(unit, out context)) { return ToUnitAIn(unit,ldatempout,offsetOut); }
+            if (!project.RemapContexts.TryGetValue(unit, out context)) { return ToUnitAIn(unit,ldatempin,offsetOut); }
 
-            if (!project.Remap(unit.Args[1], descformat.Formats[1], out val)) { return ToUnitAIn(unit, ldatempout, offsetOut); }
+            if (!project.Remap(unit.Args[1], descformat.Formats[1], out val)) { return ToUnitAIn(unit, ldatempin, offsetOut); }
 
-            destunit.Args.Add(ldatempout);
+            destunit.Args.Add(ldatempin);
             destunit.Args.Add(context.UsedValues[0].Value);
             destunit.Args.Add(offsetOut);
 
