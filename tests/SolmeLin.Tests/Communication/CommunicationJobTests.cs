@@ -221,7 +221,7 @@ namespace SolmeLin.Tests.Communication
         {
             byte[] reply = mng.SendRaw(new CommunicationTestCommand().GetCommand());
             Assert.Equal(47, reply.Length);
-            Assert.Equal(0x60, reply[5]);
+            Assert.Equal(CommunicationDataDefine.RESPONSE_OK, reply[5]);
         }
 
         [Fact]

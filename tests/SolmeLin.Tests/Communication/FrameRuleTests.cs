@@ -58,7 +58,7 @@ namespace SolmeLin.Tests.Communication
         public void ExceptionReplyEndsTheCommandWithItsError()
         {
             byte[] exc = { 0xF0, 0xF1, 0xF2, 0x07, 0x00, (byte)FGs_ERR_CODE.FGs_PASSWORD_ERR, 0x06 };
-            var cmd = new PasswordCheckCommand(0x06, "x");
+            var cmd = new PasswordCheckCommand(CommunicationDataDefine.PASSWORD_DOWNLOAD, "x");
             cmd.ResponseCommand = exc;
             Assert.True(cmd.IsComplete);
             Assert.False(cmd.IsSuccess);
@@ -71,7 +71,7 @@ namespace SolmeLin.Tests.Communication
         [Fact]
         public void ShortFilesCrcFrameIsWhole()
         {
-            byte[] frame = new DownloadCRCCheckCommand(0x30, new byte[] { 9, 8 }).GetCommand();
+            byte[] frame = new DownloadCRCCheckCommand(CommunicationDataDefine.FILE_EXE, new byte[] { 9, 8 }).GetCommand();
             Assert.Equal(19, frame.Length);
             Assert.Equal(19, frame[3] | frame[4] << 8);
             Assert.Equal(new byte[] { 9, 8, 0, 0 }, frame.Skip(13).Take(4));

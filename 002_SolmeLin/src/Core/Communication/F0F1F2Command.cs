@@ -170,7 +170,7 @@ namespace SolmeLin.Core.Communication
         }
         public virtual bool RecvCheck()
         {
-            return RecvCode== 0x60;
+            return RecvCode== CommunicationDataDefine.RESPONSE_OK;
         }
 
         public virtual void RecvReadStart()

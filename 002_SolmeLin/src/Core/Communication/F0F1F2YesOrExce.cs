@@ -12,7 +12,7 @@ namespace SolmeLin.Core.Communication
         {
             // An exception is exactly 7 bytes, with a declared length of 7 and a code other than
             // 0x60.
-            get { return RecvIndex == 7 && RecvCode != 0x60 && RecvCount == 7; }
+            get { return RecvIndex == 7 && RecvCode != CommunicationDataDefine.RESPONSE_OK && RecvCount == 7; }
         }
         public override bool IsComplete
         {

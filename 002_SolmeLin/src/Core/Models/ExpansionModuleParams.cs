@@ -108,7 +108,7 @@ namespace SolmeLin.Core.Models
         {
             get
             {
-                int max = Math.Min(parent?.NewDevice?.IsMini == true ? 4 : 8, children.Count);
+                int max = Math.Min(parent?.NewDevice?.IsMini == true ? 4 : UNIT_COUNT, children.Count);
                 return existcount < max ? children[existcount] : null;
             }
         }

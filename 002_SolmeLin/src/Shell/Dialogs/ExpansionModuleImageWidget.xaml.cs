@@ -31,9 +31,9 @@ namespace SolmeLin.Shell.Dialogs
             parent = _parent;
             core = _core;
 
-            btUnits = new ExpansionModuleUnitButton[9];
+            btUnits = new ExpansionModuleUnitButton[ExpansionModuleParams.UNIT_COUNT + 1];
             btUnits[0] = new ExpansionModuleUnitButton(core.Children.FirstOrDefault(), ExpansionModuleUnitButton.Types.PLC);
-            for (int i = 1; i <= 8; i++)
+            for (int i = 1; i <= ExpansionModuleParams.UNIT_COUNT; i++)
             {
                 // Only the unit slots report IsEnabled changes; the PLC button's child is not
                 // subscribed here.
@@ -121,7 +121,7 @@ namespace SolmeLin.Shell.Dialogs
                 if (core.Parent.NewDevice.IsMini)
                     return core.ExistCount < 4;
                 else
-                    return core.ExistCount < 8;
+                    return core.ExistCount < ExpansionModuleParams.UNIT_COUNT;
             }
         }
 

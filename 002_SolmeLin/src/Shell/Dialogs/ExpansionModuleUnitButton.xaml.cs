@@ -226,7 +226,7 @@ namespace SolmeLin.Shell.Dialogs
                 // The chain is capped at 4 units on a mini device and 8 otherwise. Example: a mini
                 // device with ExistCount 4 gives false. The controller tile also refuses insert
                 // while mini I/O occupies the first slot.
-                return ((para.NewDevice.IsMini ? core.Parent.ExistCount < 4 : core.Parent.ExistCount < 8) && (type != Types.PLC || core.Parent.HasMiniIO == false));
+                return ((para.NewDevice.IsMini ? core.Parent.ExistCount < 4 : core.Parent.ExistCount < SolmeLin.Core.Models.ExpansionModuleParams.UNIT_COUNT) && (type != Types.PLC || core.Parent.HasMiniIO == false));
             }
         }
 

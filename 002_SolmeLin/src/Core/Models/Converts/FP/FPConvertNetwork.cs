@@ -60,7 +60,7 @@ namespace SolmeLin.Core.Models.Converts.FP
 
                     var mc = u.MainCode & 0xff000000u;
                     // Units with top byte 0x04 become plain horizontal wires.
-                    if (mc == 0x04000000u)
+                    if (mc == FPUnit.LineCode)
                     {
                         LadderUnitModel hlum = LadderUnitModel.Create(target, LadderUnitModel.Types.HConnection);
                         hlum.X = sx;

@@ -110,7 +110,7 @@ namespace SolmeLin.Core.Models.Converts.KVS
                             var code = tmp_unit.Code;
                             // Placeholders (0xFFFE) and script columns (0xFF) add no slices, but
                             // the search still continues past them.
-                            if (code == 65534 || code == 255)
+                            if (code == Util.Files.KVS.KVSUnit.PlaceHolderCode || code == Util.Files.KVS.KVSUnit.ScriptCode)
                             {
                                 // pass，下一行
                             }
@@ -192,7 +192,7 @@ namespace SolmeLin.Core.Models.Converts.KVS
                         {
                             var _code = unit.Code;
                             // 65534说明本单位为某指令占位符，直接跳过
-                            if (_code == 0xFFFE)
+                            if (_code == Util.Files.KVS.KVSUnit.PlaceHolderCode)
                             {
                                 // pass
                             }
@@ -544,7 +544,7 @@ namespace SolmeLin.Core.Models.Converts.KVS
                                             var tmp1 = origin.Ladder.Children[origin.Ladder.ColCount - 1, rowaddr];
                                             if (tmp1 != null)
                                             {
-                                                if (tmp1.Code != 0xFFFE && tmp1.Code != 0xFF)
+                                                if (tmp1.Code != Util.Files.KVS.KVSUnit.PlaceHolderCode && tmp1.Code != Util.Files.KVS.KVSUnit.ScriptCode)
                                                 {
                                                     string tmp1fname = null;
 
