@@ -3,7 +3,7 @@ using SolmeLin.Utility.Files.KVS;
 
 namespace SolmeLin.Core.Models.Converts.KVS
 {
-    #region KVSDASCRemap Â§ÑÁêÜÁ±ª
+    #region KVSDASCRemap 处理类
     /// <summary>
     /// Rewrites one source string instruction as its target instruction followed by two block moves
     /// that fill the two temporary words the target instruction reads.
@@ -44,18 +44,18 @@ namespace SolmeLin.Core.Models.Converts.KVS
         /// </summary>
         public override KVSConvertUnit ToUnit(KVSConvertProject project,KVSUnit unit)
         {
-            // Ëé∑ÂèñÂêéÁºÄ
+            // 获取后缀
             byte _sr = (byte)(unit.Row & 0x07);
-            // Ëé∑ÂèñÂÆû‰æãÊåá‰ª§
+            // 获取实例指令
             KVSConvertUnit _unit = Suffixs.FirstOrDefault(_sr_ => _sr_.Code == _sr)?.TargetUnit?.Clone()?? target?.Clone();
             KVSConvertUnit _ret = _unit;
             LadderUnitFormat _lf = LadderUnitModel.Formats[(int)_unit.InstType];
-            // Ëé∑Âèñ‰∏ä‰∏ãÊñá
+            // 获取上下文
             KVSUnitRemapContext _context;
             // A unit with no registered context gets no temporaries, so it falls back to ToUnitA.
             if (!project.RemapContexts.TryGetValue(unit, out _context))
-                return ToUnitA(unit); // Êâæ‰∏çÂà∞ ‰∫§Áî±Êõ¥È´òÂ±ÇÊû∂Â§ÑÁêÜ
-            // ÁúüÂÆû‰πãÊâÄÂú®
+                return ToUnitA(unit); // 找不到 交由更高层架处理
+            // 真实之所在
             string _a;
             string _b;
             // Both operands are remapped before any argument is appended. If either fails, the
@@ -107,7 +107,7 @@ namespace SolmeLin.Core.Models.Converts.KVS
         #endregion
     }
     #endregion
-    #region KVSRDASCRemap Â§ÑÁêÜÁ±ª
+    #region KVSRDASCRemap 处理类
     /// <summary>
     /// Same two-temporary context as KVSDASCRemap. Here the target takes the temporary between the
     /// two remapped operands and adds no helper moves.
@@ -130,18 +130,18 @@ namespace SolmeLin.Core.Models.Converts.KVS
         }
         public override KVSConvertUnit ToUnit(KVSConvertProject project,KVSUnit unit)
         {
-            // Ëé∑ÂèñÂêéÁºÄ
+            // 获取后缀
             byte _sr = (byte)(unit.Row & 0x07);
-            // Ëé∑ÂèñÂÆû‰æãÊåá‰ª§
+            // 获取实例指令
             KVSConvertUnit _unit = Suffixs.FirstOrDefault(_sr_ => _sr_.Code == _sr)?.TargetUnit?.Clone() ?? target?.Clone();
             // _unit is dereferenced here before the context check. A suffix or default target
             // therefore has to exist even for units that later fall back to ToUnitA.
             LadderUnitFormat _lf = LadderUnitModel.Formats[(int)_unit.InstType];
-            // Ëé∑Âèñ‰∏ä‰∏ãÊñá
+            // 获取上下文
             KVSUnitRemapContext _context;
             if (!project.RemapContexts.TryGetValue(unit, out _context))
-                return ToUnitA(unit); // Êâæ‰∏çÂà∞ ‰∫§Áî±Êõ¥È´òÂ±ÇÊû∂Â§ÑÁêÜ
-            // ÁúüÂÆû‰πãÊâÄÂú®
+                return ToUnitA(unit); // 找不到 交由更高层架处理
+            // 真实之所在
             string _a;
             string _b;
             if (!project.Remap(unit.Args[0], _lf.Formats[0], out _a))
@@ -156,7 +156,7 @@ namespace SolmeLin.Core.Models.Converts.KVS
         #endregion
     }
     #endregion
-    #region KVSRHASCRemap Â§ÑÁêÜÁ±ª
+    #region KVSRHASCRemap 处理类
     /// <summary>
     /// Rewrites one instruction as the target instruction followed by a string-length step that
     /// writes into a local temporary.
@@ -182,17 +182,17 @@ namespace SolmeLin.Core.Models.Converts.KVS
         }
         public override KVSConvertUnit ToUnit(KVSConvertProject project, KVSUnit unit)
         {
-            // Ëé∑ÂèñÂêéÁºÄ
+            // 获取后缀
             byte _sr = (byte)(unit.Row & 0x07);
-            // Ëé∑ÂèñÂÆû‰æãÊåá‰ª§
+            // 获取实例指令
             KVSConvertUnit _unit = Suffixs.FirstOrDefault(_sr_ => _sr_.Code == _sr)?.TargetUnit?.Clone() ?? target?.Clone();
             KVSConvertUnit _ret = _unit;
             LadderUnitFormat _lf = LadderUnitModel.Formats[(int)_unit.InstType];
-            // Ëé∑Âèñ‰∏ä‰∏ãÊñá
+            // 获取上下文
             KVSUnitRemapContext _context;
             if (!project.RemapContexts.TryGetValue(unit, out _context))
-                return ToUnitA(unit); // Êâæ‰∏çÂà∞ ‰∫§Áî±Êõ¥È´òÂ±ÇÊû∂Â§ÑÁêÜ
-            // ÁúüÂÆû‰πãÊâÄÂú®
+                return ToUnitA(unit); // 找不到 交由更高层架处理
+            // 真实之所在
             string _s;
             string _d;
             // The source string is remapped with Formats[0] and the destination with Formats[1],
@@ -216,7 +216,7 @@ namespace SolmeLin.Core.Models.Converts.KVS
         #endregion
     }
     #endregion
-    #region KVSSMID Â§ÑÁêÜÁ±ª
+    #region KVSSMID 处理类
     /// <summary>
     /// Substring rewrite: the main instruction reads two temporaries, and two moves load the
     /// position and the count into them.
@@ -245,11 +245,11 @@ namespace SolmeLin.Core.Models.Converts.KVS
             KVSConvertUnit _unit = Suffixs.FirstOrDefault(_sr_ => _sr_.Code == _sr)?.TargetUnit?.Clone() ?? target?.Clone();
             KVSConvertUnit _ret = _unit;
             LadderUnitFormat _lf = LadderUnitModel.Formats[(int)_unit.InstType];
-            // Ëé∑Âèñ‰∏ä‰∏ãÊñá
+            // 获取上下文
             KVSUnitRemapContext _context;
             if (!project.RemapContexts.TryGetValue(unit, out _context))
-                return ToUnitA(unit); // Êâæ‰∏çÂà∞ ‰∫§Áî±Êõ¥È´òÂ±ÇÊû∂Â§ÑÁêÜ
-            // ÁúüÂÆû‰πãÊâÄÂú®
+                return ToUnitA(unit); // 找不到 交由更高层架处理
+            // 真实之所在
             string _d;
             string _s;
             string _p;
@@ -284,7 +284,7 @@ namespace SolmeLin.Core.Models.Converts.KVS
         #endregion
     }
     #endregion
-    #region KVSSRPLCRemap Â§ÑÁêÜÁ±ª
+    #region KVSSRPLCRemap 处理类
     /// <summary>
     /// Replace rewrite built from the main instruction, two moves into temporaries, and a final
     /// string move.
@@ -317,7 +317,7 @@ namespace SolmeLin.Core.Models.Converts.KVS
             KVSUnitRemapContext _context;
             if (!project.RemapContexts.TryGetValue(unit, out _context))
                 return ToUnitA(unit);
-            // ÁúüÂÆû‰πãÊâÄÂú®
+            // 真实之所在
             string _d;
             string _a;
             string _p;
@@ -336,9 +336,9 @@ namespace SolmeLin.Core.Models.Converts.KVS
                 return ToUnitA(unit);
             // The destination _d is not an argument of the head unit. It is written only by the
             // final string move.
-            _unit.Args.Add(_a); // Ê∫êÂú∞ÂùÄ
-            _unit.Args.Add(_p); // ÂÅèÁßªÂú∞ÂùÄ
-            _unit.Args.Add(_context.UsedValues[0].Value); // ‰∏¥Êó∂ÂÄº
+            _unit.Args.Add(_a); // 源地址
+            _unit.Args.Add(_p); // 偏移地址
+            _unit.Args.Add(_context.UsedValues[0].Value); // 临时值
             _ret.Next = MOV.Clone();
             _ret = _ret.Next;
             _ret.RelateY = -2;
@@ -361,7 +361,7 @@ namespace SolmeLin.Core.Models.Converts.KVS
         #endregion
     }
     #endregion
-    #region KVSSINSRemap Â§ÑÁêÜÁ±ª
+    #region KVSSINSRemap 处理类
     /// <summary>
     /// Insert rewrite. It reserves no temporaries and overrides no GetContext, so ToUnit never
     /// looks up RemapContexts.
@@ -380,7 +380,7 @@ namespace SolmeLin.Core.Models.Converts.KVS
             KVSConvertUnit _unit = Suffixs.FirstOrDefault(_sr_ => _sr_.Code == _sr)?.TargetUnit?.Clone() ?? target?.Clone();
             KVSConvertUnit _ret = _unit;
             LadderUnitFormat _lf = LadderUnitModel.Formats[(int)_unit.InstType];
-            // ÁúüÂÆû‰πãÊâÄÂú®
+            // 真实之所在
             string _d;
             string _s;
             string _a;
@@ -395,9 +395,9 @@ namespace SolmeLin.Core.Models.Converts.KVS
                 return ToUnitA(unit);
             // The head unit takes both sources and the count. The string move after it then copies
             // _a into the destination _d.
-            _unit.Args.Add(_s); // Ê∫êÂú∞ÂùÄ1
-            _unit.Args.Add(_a); // Ê∫êÂú∞ÂùÄ2
-            _unit.Args.Add(_n); // Â≠óÁ¨¶Êï∞Èáè
+            _unit.Args.Add(_s); // 源地址1
+            _unit.Args.Add(_a); // 源地址2
+            _unit.Args.Add(_n); // 字符数量
             _ret.Next = STRMOV.Clone();
             _ret = _ret.Next;
             _ret.RelateY = -1;
@@ -408,7 +408,7 @@ namespace SolmeLin.Core.Models.Converts.KVS
         #endregion
     }
     #endregion
-    #region KVSSDELRemap Â§ÑÁêÜÁ±ª
+    #region KVSSDELRemap 处理类
     /// <summary>
     /// Delete rewrite: the head writes _d using the first temporary, two moves load the position
     /// and count, and a string move copies _s into _d.
@@ -438,11 +438,11 @@ namespace SolmeLin.Core.Models.Converts.KVS
             KVSConvertUnit _unit = Suffixs.FirstOrDefault(_sr_ => _sr_.Code == _sr)?.TargetUnit?.Clone() ?? target?.Clone();
             KVSConvertUnit _ret = _unit;
             LadderUnitFormat _lf = LadderUnitModel.Formats[(int)_unit.InstType];
-            // Ëé∑Âèñ‰∏ä‰∏ãÊñá
+            // 获取上下文
             KVSUnitRemapContext _context;
             if (!project.RemapContexts.TryGetValue(unit, out _context))
-                return ToUnitA(unit); // Êâæ‰∏çÂà∞ ‰∫§Áî±Êõ¥È´òÂ±ÇÊû∂Â§ÑÁêÜ
-            // ÁúüÂÆû‰πãÊâÄÂú®
+                return ToUnitA(unit); // 找不到 交由更高层架处理
+            // 真实之所在
             string _d;
             string _s;
             string _p;
@@ -456,8 +456,8 @@ namespace SolmeLin.Core.Models.Converts.KVS
             // Here the count is remapped with Formats[1], the same format as the position.
             if (!project.Remap(unit.Args[3], _lf.Formats[1], out _n))
                 return ToUnitA(unit);
-            _unit.Args.Add(_d); // Ê∫êÂú∞ÂùÄ
-            _unit.Args.Add(_context.UsedValues[0].Value); // ÂÅèÁßªÂú∞ÂùÄ
+            _unit.Args.Add(_d); // 源地址
+            _unit.Args.Add(_context.UsedValues[0].Value); // 偏移地址
             _ret.Next = MOV.Clone();
             _ret = _ret.Next;
             _ret.RelateY = -2;

@@ -49,7 +49,7 @@ namespace SolmeLin.Core.Models.Converts.KVS
         /// </summary>
         public int MarginBack
         {
-            get { return marginback; }   // Êï∞ÂÄºÁ¥ßÊé•
+            get { return marginback; }   // 数值紧接
             set { marginback = value; }
         }
         private int number;
@@ -104,7 +104,7 @@ namespace SolmeLin.Core.Models.Converts.KVS
             set
             {
                 if (value == null) return;
-                // Êü•ÊâæÁ¨¨‰∏Ä‰∏™Êï∞Â≠óÂØπÂ∫î‰Ωç
+                // 查找第一个数字对应位
                 int _x;
                 int _i = 0;
                 while (_i < value.Length && !Char.IsDigit(value[_i])) _i++;
