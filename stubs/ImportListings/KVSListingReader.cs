@@ -123,7 +123,7 @@ namespace SolmeLin.Utility.Files.KVS
             {
                 long n = long.Parse(word.Substring(1));
                 arg.Code = 10;
-                arg.Offset = (ulong)(uint)n;
+                arg.Offset = (uint)n;
                 return arg;
             }
             if (word.StartsWith("$"))

@@ -176,8 +176,7 @@ namespace SolmeLin.AppMain
         private static bool CheckPrincipal()
         {
             var logon = new System.Security.Principal.WindowsPrincipal(System.Security.Principal.WindowsIdentity.GetCurrent());
-            var admin = logon.IsInRole(System.Security.Principal.WindowsBuiltInRole.Administrator);
-            return admin;
+            return logon.IsInRole(System.Security.Principal.WindowsBuiltInRole.Administrator);
         }
     }
 }

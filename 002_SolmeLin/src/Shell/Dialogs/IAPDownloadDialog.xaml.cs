@@ -102,7 +102,7 @@ namespace SolmeLin.Shell.Dialogs
         private void BTN_Browser_Click(object sender, RoutedEventArgs e)
         {
             var dialog = new OpenFileDialog();
-            dialog.Filter = $"{"Bin file"}|*.{"bin"}";
+            dialog.Filter = "Bin file|*.bin";
             dialog.Multiselect = false;
 
             var result = dialog.ShowDialog();
