@@ -13,8 +13,8 @@ sh stubs/PLCRuntime/build.sh
 pgrep -x cupsd >/dev/null || { cupsd; sleep 2; }
 lpstat -d 2>/dev/null | grep -q PDF || { lpadmin -p PDF -E -v cups-pdf:/ -m lsb/usr/cups-pdf/CUPS-PDF_opt.ppd && lpadmin -d PDF; }
 dotnet build tests/SolmeLin.Tests -nologo -v q
-dotnet build 001_DraverioDALVATO/example -nologo -v q
-gcc -shared -fPIC -o 002_SolmeLin/bin/Debug/net48/libsimu.so stubs/SimuEngine/simu.c
-cp 002_SolmeLin/bin/Debug/net48/libsimu.so tests/SolmeLin.Tests/bin/Debug/net48/
-gcc -shared -fPIC -o 002_SolmeLin/bin/Debug/net48/libdownT.so stubs/downT/downT.c
+dotnet build Draverio.DALVATO/example -nologo -v q
+gcc -shared -fPIC -o SolmeLin/bin/Debug/net48/libsimu.so stubs/SimuEngine/simu.c
+cp SolmeLin/bin/Debug/net48/libsimu.so tests/SolmeLin.Tests/bin/Debug/net48/
+gcc -shared -fPIC -o SolmeLin/bin/Debug/net48/libdownT.so stubs/downT/downT.c
 mono "${NUGET_PACKAGES:-$HOME/.nuget/packages}/xunit.runner.console/2.9.3/tools/net48/xunit.console.exe" tests/SolmeLin.Tests/bin/Debug/net48/SolmeLin.Tests.dll
