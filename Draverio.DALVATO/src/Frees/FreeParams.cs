@@ -513,6 +513,8 @@ namespace Draverio.DALVATO.Frees
 					fixed (byte *ptr = &data[20 * i])
 					{
 						FreeParamsKeyPoint k = keypoints[i];
+						// The next point still has its old X, so the clamp is skipped.
+						k.IsFreeEdit = true;
 						if (IsMM)
 						{
 							k.X = *(float *)(ptr + 00);
@@ -523,6 +525,7 @@ namespace Draverio.DALVATO.Frees
 							k.X = *(int *)(ptr + 00);
 							k.Y = *(int *)(ptr + 04);
 						}
+						k.IsFreeEdit = false;
 						int _linetypevalue = *(int *)(ptr + 08);
 						k.LineType = LineTypeList.FirstOrDefault(_linetype => (int)_linetype.E == _linetypevalue) ?? LineTypeList.FirstOrDefault();
 						k.K = *(float *)(ptr + 12);

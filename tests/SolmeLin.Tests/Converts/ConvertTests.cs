@@ -259,6 +259,26 @@ namespace SolmeLin.Tests.Converts
             Assert.False(ok);
         }
 
+        [Fact]
+        public void ArrangeHalvesGapsUntilAPointFitsTheNewArea()
+        {
+            var remap = new ValueConvertRemap("D", 0, 10000, "D", 0, 99);
+            bool ok;
+            remap.Add(0, 0, 1, out ok);
+            remap.Add(500, 500, 1, out ok);
+            remap.Arrange();
+            Assert.InRange(remap.RemapIndex(500), 1, 99);
+        }
+
+        [Fact]
+        public void KVSTimerReadOnlyByAScriptGetsNoTarget()
+        {
+            var convert = new KVSConvertProject(KVSListingReader.Parse(new[] {
+                "MODULE Main CYCLE", "SCRIPT DM0 = T5", "ROW LD R000|-|-|-|-|-|-|-|-|OUT R500", "ROW |||||||||END",
+            }, KVSPLCType.Items[0]));
+            Assert.False(convert.Remaps.Single(r => r.KVSBase == "T").Items.Single().HasTarget);
+        }
+
         private static KVSConvertProject Kvs(params string[] rows)
         {
             var convert = new KVSConvertProject(KVSListingReader.Parse(new[] { "MODULE Main" }.Concat(rows.Select(r => "ROW " + r)).ToArray(), KVSPLCType.Items[0]));

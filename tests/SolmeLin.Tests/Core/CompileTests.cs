@@ -73,6 +73,21 @@ namespace SolmeLin.Tests.Core
         }
 
         [Fact]
+        public void Compile_SourceThatFailsAfterAGoodCompile_LeavesNoBinary()
+        {
+            var project = NewProject();
+            var network = project.MainDiagram.Children[0];
+            Put(network, 0, 0, "LD X0");
+            Put(network, 1, 0, "OUT Y0");
+            Assert.Null(InstHelper.Compile(project));
+            var errors = InstHelper.Generate(project);
+            File.AppendAllText(InstHelper.CFiles.First(), "not C\n");
+
+            Assert.NotNull(InstHelper.Compile(project, errors));
+            Assert.False(File.Exists(InstHelper.BinPath));
+        }
+
+        [Fact]
         public void Generate_UnsupportedInstructionMissingLabelOrOutOfRange_PointsBackToTheUnit()
         {
             var project = NewProject();

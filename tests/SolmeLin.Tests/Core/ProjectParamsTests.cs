@@ -4,6 +4,7 @@ using System.Xml.Linq;
 using SolmeLin.Core.Files;
 using SolmeLin.Core.Models;
 using SolmeLin.Device;
+using Norrotor.Protocol;
 using Xunit;
 
 namespace SolmeLin.Tests.Core
@@ -60,6 +61,15 @@ namespace SolmeLin.Tests.Core
             var loaded = Fresh();
             loaded.Load((ProjectHeader)FileFormat.GetHeader(located.LPHeader, FileHeaderTypes.Project));
             AssertEdited(loaded);
+        }
+
+        [Fact]
+        public void SerialSettingsComeBackAfterTheNetworkPort()
+        {
+            var com = new CommunicationParams(null) { BaudRateIndex = 5, DataBitIndex = 1, DownPackNum = 512 };
+            com.PortType = PortTypes.ENET;
+            com.PortType = PortTypes.COM;
+            Assert.Equal(new[] { 5, 1, 512 }, new[] { com.BaudRateIndex, com.DataBitIndex, com.DownPackNum });
         }
 
         [Fact]

@@ -41,6 +41,9 @@ namespace SolmeLin.Tests.ECam
             Assert.Equal(60, free.WriteData_KeyPoint(data, free.GetKeyPoints()));
             var freeback = new FreeParams();
             freeback.AddRight(freeback.KeyPoints[0]);
+            // Old points left of the image's new places do not hold the new X back.
+            freeback.KeyPoints[1].X = 10;
+            freeback.KeyPoints[2].X = 20;
             freeback.ReadData_KeyPoint(data, 60);
             Assert.Equal(values, freeback.KeyPoints.Select(p => new[] { p.X, p.Y, p.K }));
             Assert.All(freeback.KeyPoints, p => Assert.Equal(Enum_LineType.Polygen3, p.LineType.E));

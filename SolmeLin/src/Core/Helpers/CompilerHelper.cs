@@ -429,11 +429,13 @@ namespace SolmeLin.Core.Helpers
                 cfiles.Insert(0, string.Format("{0}\\downc.c", dir_arm_working));
                 Process cmd = null;
                 string _out = null;
-                // Object names depend only on their index, so every build overwrites the same
-                // downc_N.o files.
+                // Object names depend only on their index, so every build writes the same
+                // downc_N.o files. They are removed first, so a source that fails to compile
+                // cannot link the object of an earlier build.
                 for (int i = 0; i < cfiles.Count(); i++)
                 {
                     string ofile = string.Format("{0}\\downc_{1}.o", dir_build, i);
+                    File.Delete(Native(ofile));
                     ofiles.Add(ofile);
                 }
                 // On Windows XP, all commands are fed to one cmd shell through stdin and run in

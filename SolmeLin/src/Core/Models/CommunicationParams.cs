@@ -55,8 +55,8 @@ namespace SolmeLin.Core.Models
             }
             set
             {
-                // The early return matters here: without it, setting ENET again would restore old
-                // values over the current ones, and setting COM again would overwrite the
+                // The early return matters here: without it, setting COM again would restore old
+                // values over the current ones, and setting ENET again would overwrite the
                 // snapshot.
                 if(portType == value)
                     return;
@@ -64,13 +64,13 @@ namespace SolmeLin.Core.Models
                 portType = value;
                 PropertyChanged?.Invoke(this, new PropertyChangedEventArgs("PortType"));
 
-                // Entering ENET writes the remembered serial, firmware-update and packet settings
-                // back into the live properties. Any other type takes a snapshot of them into the
+                // Leaving ENET writes the remembered serial, firmware-update and packet settings
+                // back into the live properties. Entering ENET takes a snapshot of them into the
                 // last* fields. The PortType change notice is raised before this, so listeners see
                 // the new type while the serial values are still the old ones.
-                if (PortType == PortTypes.ENET)
+                if (PortType != PortTypes.ENET)
                 {
-                    // switch from comm to netif
+                    // switch from netif to comm
 
                     SerialPortIndex = Array.IndexOf(SerialTransportManager.PORTNAMES, lastportname);
                     // IndexOf gives -1 when the remembered name is null or no longer listed, and
@@ -608,8 +608,8 @@ namespace SolmeLin.Core.Models
         #endregion
 
         /// <summary>
-        /// Serial settings kept across port-type switches. PortType fills them when set to a type
-        /// other than ENET and copies them back when set to ENET. Load also seeds them from the
+        /// Serial settings kept across port-type switches. PortType fills them when set to ENET
+        /// and copies them back when set to any other type. Load also seeds them from the
         /// file. lastportname stays null until a port index is set or a snapshot is taken.
         /// </summary>
         private string lastportname = null;
@@ -681,8 +681,8 @@ namespace SolmeLin.Core.Models
             try { portType = (Norrotor.Protocol.PortTypes)Enum.Parse(typeof(Norrotor.Protocol.PortTypes), xele.Element("PortType").Value); } catch(Exception) { }
             // Only this setting goes through its property setter, which refreshes lastportname and
             // HwDesc and raises a notice. The other fields are written directly and raise none.
-            // Each index is also copied into its last* field, so a later switch to ENET restores
-            // the loaded values.
+            // Each index is also copied into its last* field, so a later switch away from ENET
+            // restores the loaded values.
             try { lastportindex = SerialPortIndex = int.Parse(xele.Element("SerialPortIndex").Value); }catch(Exception){}
             try { lastbaudrateindex = baudrateindex = int.Parse(xele.Element("BaudRateIndex").Value); } catch (Exception) { }
             try { lastdatabitsindex = databitindex = int.Parse(xele.Element("DataBitIndex").Value); } catch (Exception) { }

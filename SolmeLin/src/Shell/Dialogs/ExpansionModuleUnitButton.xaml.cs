@@ -275,8 +275,8 @@ namespace SolmeLin.Shell.Dialogs
 
         /// <summary>
         /// The covers are set directly on named elements instead of through bindings. They only
-        /// change when this method runs: here that is in the constructor and when ModuleType
-        /// changes.
+        /// change when this method runs: here that is in the constructor and when ModuleType or
+        /// the project's NewDevice changes.
         /// </summary>
         protected void UpdateCover()
         {
@@ -356,7 +356,7 @@ namespace SolmeLin.Shell.Dialogs
         public event System.ComponentModel.PropertyChangedEventHandler PropertyChanged = new System.ComponentModel.PropertyChangedEventHandler((a, b) => { });
 
         /// <summary>
-        /// Only NewDevice affects this tile. It changes the controller's name and picture.
+        /// Only NewDevice affects this tile. It changes the controller's name, picture and covers.
         /// </summary>
         private void OnParaPropertyChanged(object sender, System.ComponentModel.PropertyChangedEventArgs e)
         {
@@ -365,6 +365,7 @@ namespace SolmeLin.Shell.Dialogs
                 case "NewDevice":
                     PropertyChanged(this, new System.ComponentModel.PropertyChangedEventArgs("TypeName"));
                     PropertyChanged(this, new System.ComponentModel.PropertyChangedEventArgs("ImageSource"));
+                    UpdateCover();
                     break;
             }
         }

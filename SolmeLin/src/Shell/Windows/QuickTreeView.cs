@@ -1939,8 +1939,9 @@ namespace SolmeLin.Shell.Windows
                 // 文件一样改名
                 var renamedic = new Dictionary<QuickTreeViewInfo, List<QuickTreeViewInfo>>();
                 // Map of the target's child texts, used to rename dragged items that would clash
-                // in the new folder.
-                var droptexts = DropItem.Children.ToDictionary(i => i.Text);
+                // in the new folder: the folder dropped on, or the parent of the node dropped on.
+                var droptarget = DropItem.IsFolder ? DropItem : DropItem.Parent;
+                var droptexts = droptarget.Children.ToDictionary(i => i.Text);
                 foreach (var item in DragItems)
                 {
                     if (!renamedic.ContainsKey(item.Parent))
@@ -1958,7 +1959,7 @@ namespace SolmeLin.Shell.Windows
                     // Only items that come from another parent are renamed. The suffix starts at
                     // _0 and counts up until it is free, and the new name is written into the
                     // model or folder so the node text follows.
-                    if (item.Parent != DropItem && droptexts.ContainsKey(itemreallyname))
+                    if (item.Parent != droptarget && droptexts.ContainsKey(itemreallyname))
                     {
                         while (droptexts.ContainsKey(itemreallynamenew)) itemreallynamenew = string.Format("{0}_{1}", itemreallyname, ++num);
                         itemreallyname = itemreallynamenew;

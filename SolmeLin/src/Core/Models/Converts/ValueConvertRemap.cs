@@ -251,8 +251,8 @@ namespace SolmeLin.Core.Models.Converts
                 int offset = prevSamStart + (curOldSt - prevOldStart);
                 bool moved = true;
                 cur.SamStart = offset;
-                // Repeats only while some start still increases; if nothing moves the loop stops,
-                // and the point may remain beyond SamEnd.
+                // Repeats while some start still changes; once nothing moves the loop stops, and
+                // a point that cannot fit may remain beyond SamEnd.
                 while (cur.SamStart > samend && moved)
                 {
                     moved = false;
@@ -273,9 +273,9 @@ namespace SolmeLin.Core.Models.Converts
                             // do not overlap.
                             medium = Math.Max(medium, prevSamStart + prev.End - prev.Start + 1);
                         }
-                        // Only an increase counts as movement, which ends the outer loop once the
+                        // Any change counts as movement, which ends the outer loop once the
                         // layout settles.
-                        moved |= medium > curSamSt;
+                        moved |= medium != curSamSt;
                         cur.SamStart = medium;
                     }
                 }

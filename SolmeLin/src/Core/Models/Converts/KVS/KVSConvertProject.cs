@@ -1335,11 +1335,12 @@ namespace SolmeLin.Core.Models.Converts.KVS
                         if (rrg.KVSBase == "T")
                         {
                             // Only the first arg whose parent has code 52, 53 or 54 picks the
-                            // pool. A timer referenced only by other instructions gets no target.
+                            // pool. A timer referenced only by other instructions or by scripts
+                            // (whose args have no parent) gets no target.
                             foreach (KVSArg arg in rmp.Origin.Args)
                             {
                                 bool b = false;
-                                switch (arg.Parent.Code)
+                                switch (arg.Parent?.Code)
                                 {
                                     case 52:
                                         b = true;
