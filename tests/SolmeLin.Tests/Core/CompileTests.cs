@@ -59,31 +59,23 @@ namespace SolmeLin.Tests.Core
         }
 
         [Fact]
-        public void Compile_GenerationErrorAfterAGoodCompile_LeavesNoBinary()
+        public void Compile_GenerationOrCompileErrorAfterAGoodCompile_LeavesNoBinary()
         {
             var project = NewProject();
             var network = project.MainDiagram.Children[0];
             Put(network, 0, 0, "LD X0");
             Put(network, 1, 0, "OUT Y0");
+            Assert.Null(InstHelper.Compile(project));
+            // A source that fails to compile does not link the object of the good compile.
+            var errors = InstHelper.Generate(project);
+            File.AppendAllText(InstHelper.CFiles.First(), "not C\n");
+            Assert.NotNull(InstHelper.Compile(project, errors));
+            Assert.False(File.Exists(InstHelper.BinPath));
+
             Assert.Null(InstHelper.Compile(project));
             Put(network, 0, 1, "TRD D0");
 
             Assert.NotNull(InstHelper.Compile(project));
-            Assert.False(File.Exists(InstHelper.BinPath));
-        }
-
-        [Fact]
-        public void Compile_SourceThatFailsAfterAGoodCompile_LeavesNoBinary()
-        {
-            var project = NewProject();
-            var network = project.MainDiagram.Children[0];
-            Put(network, 0, 0, "LD X0");
-            Put(network, 1, 0, "OUT Y0");
-            Assert.Null(InstHelper.Compile(project));
-            var errors = InstHelper.Generate(project);
-            File.AppendAllText(InstHelper.CFiles.First(), "not C\n");
-
-            Assert.NotNull(InstHelper.Compile(project, errors));
             Assert.False(File.Exists(InstHelper.BinPath));
         }
 
