@@ -959,11 +959,12 @@
               var arg = new AppInteractionEventArgs(msg);
               Writed(this, arg);
               
-              // A dropped stream discards queued messages. The writing flag is not reset in that
-              // case.
+              // A dropped stream discards queued messages and releases the writing flag, so a
+              // relinked stream writes again.
               if(stream == null || !stream.IsConnected)
               {
                   quene.Clear();
+                  fresetwriting();
               }
               else
               {

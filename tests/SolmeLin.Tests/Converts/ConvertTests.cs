@@ -421,6 +421,8 @@ namespace SolmeLin.Tests.Converts
         public void KVSRangesFunctionsAndStepEnd()
         {
             var convert = Kvs("LD R000|MOV EM0 DM0");
+            // A fill's target spans the count given by the instruction's constant operand.
+            Assert.Equal(5, Kvs("LD R000|FMOV DM0 DM10 #5").Remaps.SelectMany(r => r.Items).Single(v => v.Origin.Offset == 10).Number);
             var x = new KVSValueRemapRange(convert) { SamBase = "X" };
             int ofs;
             Assert.False(x.SamTryParseOffset("18", out ofs));

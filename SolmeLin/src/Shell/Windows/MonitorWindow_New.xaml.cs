@@ -242,6 +242,8 @@ namespace SolmeLin.Shell.Windows
 
         private void BT_Add_Click(object sender, RoutedEventArgs e)
         {
+            if (CurrentTable == null)
+                return;
             ifparent.ShowAddMonitorValueDialog(result =>
             {
                 foreach (var single in result.GetMultiResults())
