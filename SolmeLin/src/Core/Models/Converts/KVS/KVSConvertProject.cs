@@ -862,8 +862,8 @@ namespace SolmeLin.Core.Models.Converts.KVS
                         KVSArgFormat af = arg.Format;
                         if (af == null) continue;
                         // Number is the widest span any referencing arg needs: CountBase plus
-                        // CountFactor times the instruction's constant operand CountID. For example, base 0,
-                        // factor 1 and a constant 8 give 8. A non-constant count sets
+                        // CountFactor times the instruction's constant operand CountID. For example,
+                        // base 0, factor 1 and a constant 8 give 8. A non-constant count sets
                         // HasVarNumber, which makes _AutoRemap spread targets in proportion.
                         int number = af.CountBase;
                         if (af.CountID >= 0 && af.CountID < arg.Parent.Args.Count())
